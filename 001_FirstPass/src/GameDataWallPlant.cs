@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>
+/// Has no fields.
+/// </summary>
+public class GameDataWallPlant : MonoBehaviour 
+{
+	
+	
+}

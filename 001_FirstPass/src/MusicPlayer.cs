@@ -1,0 +1,22 @@
+using UnityEngine;
+
+public class MusicPlayer : MonoBehaviour {
+
+	// Use this for initialization
+	void Start () {
+		// Keeps the music running across scene loads.
+		GameObject.DontDestroyOnLoad(transform.gameObject);
+		AudioSource music = GetComponent<AudioSource>();
+		
+		// Already playing music is left alone so the track does not restart.
+		if(music != null &&  music.isPlaying == false)
+		{
+			music.Play();
+		}
+	}
+	
+	// Update is called once per frame
+	void Update () {
+	
+	}
+}

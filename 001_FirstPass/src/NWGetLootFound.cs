@@ -1,0 +1,37 @@
+using LitJson;
+using MongoDB.Bson;
+using NinjaWarriorClassLib;
+
+/// <summary>
+/// Fetches the loot found by the current player and hands it to LootManager.
+/// </summary>
+public class NWGetLootFound
+{
+	public bool lootFoundLoaded = false;
+
+	public NWGetLootFound ()
+	{
+	}
+
+	public void Send(){
+		Ixnonex.NinjaWarrior.IxnonexDebug.LogUI("Entering NWGetLootFound.Send");
+		ClientConnection newConn = new ClientConnection(new ClientConnection.ReplyDelegate(this.OnReply));
+		SentBase readyData = new SentBase();
+		readyData.accountID = Ixnonex.NinjaWarrior.Globals.Player.Data._id;
+		newConn.Send("NWGETLOOTFOUND", readyData);
+	}
+
+	public void OnReply(ClientConnection conn){
+		NWMidoriyamaLootDataList lootFoundData = JsonMapper.ToObject<NWMidoriyamaLootDataList> (conn.RawMessage ());
+		if (lootFoundData.errorCode == ErrorCode.OK) {
+			// The whole loot object is replaced, not merged.
+			LootManager.Instance.LootFound = lootFoundData;
+			Ixnonex.NinjaWarrior.IxnonexDebug.LogUI("Loot found data loaded!");
+		} else {
+			Ixnonex.NinjaWarrior.IxnonexDebug.LogUI("Loot found data failed to load!");
+		}
+		// Set even when loading failed, so it means a reply arrived, not that loot data is
+		// present.
+		lootFoundLoaded = true;
+	}
+}
