@@ -4,7 +4,6 @@ using NinjaWarriorClassLib.Achievements;
 using NinjaWarriorClassLib.Sent;
 using NinjaWarriorClassLib.Reply;
 using NinjaWarriorClassLib;
-using NinjaWarriorClassLib.Message;
 using Ixnonex.NinjaWarrior;
 using MongoDB.Bson;
 
@@ -166,7 +165,7 @@ public class AchievementManager
         if (achievementProgress.ContainsKey(achKey))
             return achievementProgress[achKey].status;
         else
-            return AchievementStatus.AchievementReached;
+            return AchievementStatus.PendingClaim;
     }
 
     public void OnAchievementAction(AchievementType type, int count)
@@ -263,7 +262,7 @@ public class AchievementManager
                     // Progress is clamped to the goal: goal 10 with a total of 12 stores 10.
                     achievementProgress[achievement._id].goalCount = achievement.tiers[achievementProgress[achievement._id].currentTier].goalAmount;
 
-                    achievementProgress[achievement._id].status = AchievementStatus.AchievementReached;
+                    achievementProgress[achievement._id].status = AchievementStatus.PendingClaim;
                     OnAchievementUnlocked(achievement);
                 }
             }
@@ -276,7 +275,7 @@ public class AchievementManager
                 {
                     achievementProgress[achievement._id].goalCount = achievement.tiers[achievementProgress[achievement._id].currentTier].goalAmount;
 
-                    achievementProgress[achievement._id].status = AchievementStatus.AchievementReached;
+                    achievementProgress[achievement._id].status = AchievementStatus.PendingClaim;
                     OnAchievementUpdated(achievementProgress[achievement._id]);
                     OnAchievementUnlocked(achievement);
                 }
@@ -380,11 +379,11 @@ public class AchievementManager
 
         //If there are rewards, then acquire it to the inventory
         if (claimedRewards.claimedAvatarPart != ObjectId.Empty)
-            InventoryManager.Inventory.AcquireItem(ObjectId.Parse(achRef.tiers[achProgress.currentTier].rewardAvatarID), NinjaWarriorClassLib.PurchaseType.Unlocked, 1, NinjaWarriorClassLib.ItemType.Cosmetic, false, claimedRewards.claimedAvatarPart);
+            InventoryManager.Inventory.AcquireItem(ObjectId.Parse(achRef.tiers[achProgress.currentTier].rewardAvatarID), NinjaWarriorClassLib.PurchaseType.Reward, 1, NinjaWarriorClassLib.ItemType.AvatarPart, false, claimedRewards.claimedAvatarPart);
         if (claimedRewards.claimedBoost != ObjectId.Empty)
-            InventoryManager.Inventory.AcquireItem(ObjectId.Parse(achRef.tiers[achProgress.currentTier].rewardBoostID), PurchaseType.Unlocked, 1, ItemType.Boost, false, claimedRewards.claimedBoost);
+            InventoryManager.Inventory.AcquireItem(ObjectId.Parse(achRef.tiers[achProgress.currentTier].rewardBoostID), PurchaseType.Reward, 1, ItemType.Boost, false, claimedRewards.claimedBoost);
         if (claimedRewards.claimedCrafting != ObjectId.Empty)
-            InventoryManager.Inventory.AcquireItem(ObjectId.Parse(achRef.tiers[achProgress.currentTier].rewardCraftingID), PurchaseType.Unlocked, 1, ItemType.Crafting, false, claimedRewards.claimedCrafting);
+            InventoryManager.Inventory.AcquireItem(ObjectId.Parse(achRef.tiers[achProgress.currentTier].rewardCraftingID), PurchaseType.Reward, 1, ItemType.Crafting, false, claimedRewards.claimedCrafting);
 
         Globals.Player.UpdateXp((uint)claimedRewards.claimedXP);
         Globals.Player.UpdateCoin(claimedRewards.claimedCoins);
@@ -398,7 +397,7 @@ public class AchievementManager
         }
         else
         {
-            achProgress.status = AchievementStatus.Complete;
+            achProgress.status = AchievementStatus.Completed;
         }
     }
 }

@@ -42,7 +42,7 @@ public class AssetBundleRetriever : MonoBehaviour
 		
 		cacheDataLoaded = true;
 		
-		if (this.request.Response.errorCode == ErrorCode.OK)
+		if (this.request.Response.errorCode == ErrorCode.SUCCESS)
 		{
 			// GetAssetBundleHashes succeeded
 			if (Globals.IgnoreCache || AssetBundleManager.Instance.CacheData.Count == 0)

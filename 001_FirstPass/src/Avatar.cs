@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 
 using NinjaWarriorClassLib;
-using Ixnonex.NinjaWarrior.Globals;
+using static Ixnonex.NinjaWarrior.Globals;
 
 public class Avatar
 {
@@ -180,7 +180,7 @@ public class Avatar
 	{
 		string newAvatarAsset = "";
 		// Special case: eyes and mouth items
-		if (slot == NWEquipmentSlot.Eyes || slot == NWEquipmentSlot.Mouth)
+		if (slot == NWEquipmentSlot.SlotEyes || slot == NWEquipmentSlot.SlotMouth)
 		{
 			// An empty id or one not found in the reference table leaves the asset empty, and
 			// SetSlotPiece then falls back to the slot's default piece.
@@ -393,21 +393,21 @@ public class Avatar
 		}
 		
 		// Check if piece hides hair or head
-		if(avatarPieceData[(int)NWEquipmentSlot.Head] != null) {
-			NWRefAvatarPartData headItem = InventoryManager.Inventory.GetAvatarPartFromAssetName(avatarPieceData[(int)NWEquipmentSlot.Head].name);		
+		if(avatarPieceData[(int)NWEquipmentSlot.SlotHat] != null) {
+			NWRefAvatarPartData headItem = InventoryManager.Inventory.GetAvatarPartFromAssetName(avatarPieceData[(int)NWEquipmentSlot.SlotHat].name);		
             if(headItem != null) {
                 if(headItem.hideHair) {
-                   if(avatarPieceObjects[(int)NWEquipmentSlot.Hair] != null) {
-                        avatarPieceObjects[(int)NWEquipmentSlot.Hair].GetComponent<Renderer>().enabled = false;
-                   } else if(avatarPieceData[(int)NWEquipmentSlot.Hair] != null) {
-                        ((GameObject)avatarPieceData[(int)NWEquipmentSlot.Hair].avatarPiece).GetComponent<Renderer>().enabled = false;
+                   if(avatarPieceObjects[(int)NWEquipmentSlot.SlotHair] != null) {
+                        avatarPieceObjects[(int)NWEquipmentSlot.SlotHair].GetComponent<Renderer>().enabled = false;
+                   } else if(avatarPieceData[(int)NWEquipmentSlot.SlotHair] != null) {
+                        ((GameObject)avatarPieceData[(int)NWEquipmentSlot.SlotHair].avatarPiece).GetComponent<Renderer>().enabled = false;
                    }
                }
                if(headItem.hideHead) {
-                   if(avatarPieceObjects[(int)NWEquipmentSlot.Face] != null) {
-                        avatarPieceObjects[(int)NWEquipmentSlot.Face].GetComponent<Renderer>().enabled = false;
-                   } else if(avatarPieceData[(int)NWEquipmentSlot.Face] != null) {
-                        ((GameObject)avatarPieceData[(int)NWEquipmentSlot.Face].avatarPiece).GetComponent<Renderer>().enabled = false;
+                   if(avatarPieceObjects[(int)NWEquipmentSlot.SlotHead] != null) {
+                        avatarPieceObjects[(int)NWEquipmentSlot.SlotHead].GetComponent<Renderer>().enabled = false;
+                   } else if(avatarPieceData[(int)NWEquipmentSlot.SlotHead] != null) {
+                        ((GameObject)avatarPieceData[(int)NWEquipmentSlot.SlotHead].avatarPiece).GetComponent<Renderer>().enabled = false;
                    }
                }
             }
@@ -742,7 +742,7 @@ public class Avatar
 		for(int i = 0; i < equippedItems.Count; i++)
 		{
 			// we need to perform a special lookup to get eyes and mouth items
-			if (equippedItems[i] != MongoDB.Bson.ObjectId.Empty && (i == (int)NWEquipmentSlot.Eyes || i == (int)NWEquipmentSlot.Mouth))
+			if (equippedItems[i] != MongoDB.Bson.ObjectId.Empty && (i == (int)NWEquipmentSlot.SlotEyes || i == (int)NWEquipmentSlot.SlotMouth))
 			{
                 if (isAvatarFemale)
 					configurationAssetNames[i] = InventoryManager.Inventory.avatarPartsRef[equippedItems[i]].assetNameFemale;

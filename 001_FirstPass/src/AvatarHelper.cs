@@ -85,7 +85,7 @@ public class AvatarHelper : MonoBehaviour
 	private System.Collections.IEnumerator RequestAvatarPieceCo(RequestAvatarPieceParams requestPieceParams)
 	{
 		AvatarPieceRequest request = AvatarSystemManager.Instance.RequestSlotPiece(requestPieceParams.name);
-		while (request.result == AvatarPieceRequest.Result.eNONE)
+		while (request.result == AvatarPieceRequest.Result.ePENDING)
 		{
 			if (AbortCoRoutine)
 			{
@@ -169,16 +169,16 @@ public class AvatarHelper : MonoBehaviour
 			}
 			
 			// An unknown type is logged and the piece still goes into HAT.
-			NWEquipmentSlot destSlot = NWEquipmentSlot.HAT;
+			NWEquipmentSlot destSlot = NWEquipmentSlot.SlotHat;
 			switch (piece)
 			{
-				case "acc"	: destSlot = NWEquipmentSlot.ACCESSORY		; break;
-				case "hat"	: destSlot = NWEquipmentSlot.HAT			; break;
-				case "hair"	: destSlot = NWEquipmentSlot.HAIR			; break;
-				case "head"	: destSlot = NWEquipmentSlot.HEAD			; break;
-				case "torso": destSlot = NWEquipmentSlot.TORSO			; break;
-				case "legs"	: destSlot = NWEquipmentSlot.LEGS			; break;
-				case "shoes": destSlot = NWEquipmentSlot.FOOT_ACCESSORY	; break;
+				case "acc"	: destSlot = NWEquipmentSlot.SlotAccessory		; break;
+				case "hat"	: destSlot = NWEquipmentSlot.SlotHat			; break;
+				case "hair"	: destSlot = NWEquipmentSlot.SlotHair			; break;
+				case "head"	: destSlot = NWEquipmentSlot.SlotHead			; break;
+				case "torso": destSlot = NWEquipmentSlot.SlotTorso			; break;
+				case "legs"	: destSlot = NWEquipmentSlot.SlotLegs			; break;
+				case "shoes": destSlot = NWEquipmentSlot.SlotShoes	; break;
 
 				default:
 					IxnonexDebug.LogError("Hit the default case of avatar parts switch statement. This might mean there is a typo on a part name or there is a slot position we are not yet supporting: " + piece);
@@ -186,7 +186,7 @@ public class AvatarHelper : MonoBehaviour
 			}
 
 			AvatarPieceRequest request = AvatarSystemManager.Instance.RequestSlotPiece(currConfig);
-			while (request.result == AvatarPieceRequest.Result.eNONE)
+			while (request.result == AvatarPieceRequest.Result.ePENDING)
 			{
 				yield return Globals.waitForEndOfFrame;
 			}

@@ -5,7 +5,6 @@ using MongoDB.Bson;
 using Ixnonex.NinjaWarrior;
 using NinjaWarriorClassLib;
 using NinjaWarriorClassLib.Sent;
-using IxnonexMarket.Common;
 
 //Part manager backend
 
@@ -40,12 +39,12 @@ public class AvatarPartsManager
 	
 	public void BuyAvatarPart(ObjectId refId, PurchaseType purchaseType, int level)
 	{
-		InventoryManager.Inventory.AcquireItem(refId, purchaseType, level, ItemType.AvatarParts);
+		InventoryManager.Inventory.AcquireItem(refId, purchaseType, level, ItemType.AvatarPart);
 	}
 	
 	public void SellAvatarPart(ObjectId id)
 	{
-		InventoryManager.Inventory.SellItem(id, 1, ItemType.AvatarParts);
+		InventoryManager.Inventory.SellItem(id, 1, ItemType.AvatarPart);
 	}
 	
 	public void FuseAvatarParts(string fuseItemId, List<string> itemsTofuseIds)
@@ -55,7 +54,7 @@ public class AvatarPartsManager
 	
 	public void GiveAvatarParts(ObjectId id, ObjectId recipientId)
 	{
-		InventoryManager.Inventory.GiftItem(id, recipientId, ItemType.AvatarParts);
+		InventoryManager.Inventory.GiftItem(id, recipientId, ItemType.AvatarPart);
 	}
 	
 	public NWAvatarPartsData GetInvPart(ObjectId instID)

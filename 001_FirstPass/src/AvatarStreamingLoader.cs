@@ -83,28 +83,28 @@ public class AvatarStreamingLoader : MonoBehaviour
                 // "acc" and unknown parts fall back to Weapon.
                 string[] tokens = request.name.Split('_');
                 string partSlot = tokens[1];
-                NWEquipmentSlot slot = NWEquipmentSlot.Weapon;
+                NWEquipmentSlot slot = NWEquipmentSlot.SlotAccessory;
                 switch (partSlot)
                 {
                     case "acc":
                         break;
                     case "hair":
-                        slot = NWEquipmentSlot.Hair;
+                        slot = NWEquipmentSlot.SlotHair;
                         break;
                     case "head":
-                        slot = NWEquipmentSlot.Face;
+                        slot = NWEquipmentSlot.SlotHead;
                         break;
                     case "hat":
-                        slot = NWEquipmentSlot.Head;
+                        slot = NWEquipmentSlot.SlotHat;
                         break;
                     case "torso":
-                        slot = NWEquipmentSlot.Body;
+                        slot = NWEquipmentSlot.SlotTorso;
                         break;
                     case "legs":
-                        slot = NWEquipmentSlot.Feet;
+                        slot = NWEquipmentSlot.SlotLegs;
                         break;
                     case "shoes":
-                        slot = NWEquipmentSlot.Foot;
+                        slot = NWEquipmentSlot.SlotShoes;
                         break;
                 }
 
@@ -538,6 +538,8 @@ public class AvatarPieceData
     public string plus;
 
     public NWEquipmentSlot slot;
+    public bool defaultSkinColor;
+    public bool toTint;
 
     /// <summary>
     /// Returns a copy with a plain MeshRenderer and MeshFilter in place of the skinned renderer,
@@ -912,28 +914,28 @@ public class AvatarPieceLoader
                 avatarPieceData.plus = tokens[4];
             }
 
-            NWEquipmentSlot slot = NWEquipmentSlot.Weapon;
+            NWEquipmentSlot slot = NWEquipmentSlot.SlotAccessory;
             switch (avatarPieceData.part)
             {
                 case "acc":
                     break;
                 case "hair":
-                    slot = NWEquipmentSlot.Hair;
+                    slot = NWEquipmentSlot.SlotHair;
                     break;
                 case "head":
-                    slot = NWEquipmentSlot.Face;
+                    slot = NWEquipmentSlot.SlotHead;
                     break;
                 case "hat":
-                    slot = NWEquipmentSlot.Head;
+                    slot = NWEquipmentSlot.SlotHat;
                     break;
                 case "torso":
-                    slot = NWEquipmentSlot.Body;
+                    slot = NWEquipmentSlot.SlotTorso;
                     break;
                 case "legs":
-                    slot = NWEquipmentSlot.Feet;
+                    slot = NWEquipmentSlot.SlotLegs;
                     break;
                 case "shoes":
-                    slot = NWEquipmentSlot.Foot;
+                    slot = NWEquipmentSlot.SlotShoes;
                     break;
                 default:
                     break;

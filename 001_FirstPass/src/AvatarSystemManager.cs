@@ -85,7 +85,7 @@ public class AvatarSystemManager
         }
 
         bool skinned = true;
-        NWEquipmentSlot slot = NWEquipmentSlot.None;
+        NWEquipmentSlot slot = NWEquipmentSlot.SlotNone;
         // Unknown tokens and "acc" stay under NWEquipmentSlot.None. Head, hair, hat and
         // accessories are not skinned.
         switch(avatarSlot) {
@@ -94,30 +94,30 @@ public class AvatarSystemManager
                 break;
 
             case "head":
-                slot = NWEquipmentSlot.Head;
+                slot = NWEquipmentSlot.SlotHead;
                 skinned = false;
                 break;
 
             case "hair":
-                slot = NWEquipmentSlot.Hair;
+                slot = NWEquipmentSlot.SlotHair;
                 skinned = false;
                 break;
 
             case "hat":
-                slot = NWEquipmentSlot.Hat;
+                slot = NWEquipmentSlot.SlotHat;
                 skinned = false;
                 break;
 
             case "legs":
-                slot = NWEquipmentSlot.Legs;
+                slot = NWEquipmentSlot.SlotLegs;
                 break;
 
             case "shoes":
-                slot = NWEquipmentSlot.Shoes;
+                slot = NWEquipmentSlot.SlotShoes;
                 break;
 
             case "torso":
-                slot = NWEquipmentSlot.Torso;
+                slot = NWEquipmentSlot.SlotTorso;
                 break;
         }
 
@@ -191,7 +191,7 @@ public class AvatarSystemManager
     public AvatarPieceData GetSlotPiece(string name) {
         AvatarPieceData piece = null;
 
-        int max = (int)NWEquipmentSlot.Shoes;
+        int max = (int)NWEquipmentSlot.SlotShoes;
 
         for (int i=0; i<=max; i++) {
             NWEquipmentSlot slot = (NWEquipmentSlot)i;
@@ -274,9 +274,9 @@ public class AvatarSystemManager
         // Only the first registered set is used.
         AvatarSet currentSet = avatarSets[0];
 
-        avatar.SetAvatarBase(currentSet.avatarBase);
+        avatar.SetAvatarBase((GameObject)currentSet.avatarBase);
         if (ragdoll)
-            avatar.SetRagdollBase(currentSet.avatarRagdoll);
+            avatar.SetRagdollBase((GameObject)currentSet.avatarRagdoll);
 
         int totalItems = 4;
         // One random index from 0 to 3 is shared by every slot, so all pieces are picked from the
@@ -284,7 +284,7 @@ public class AvatarSystemManager
         int index = UnityEngine.Random.Range(0, 10000) % totalItems;
 
         // Iterate each AvatarSlot
-        int count = (int)NWEquipmentSlot.Shoes + 1;
+        int count = (int)NWEquipmentSlot.SlotShoes + 1;
         for (int i=0; i<count; i++) {
             NWEquipmentSlot avatarSlot = (NWEquipmentSlot)i;
             List<AvatarPieceData> slotList = currentSet.GetPiecesBySlot(avatarSlot);
@@ -297,7 +297,7 @@ public class AvatarSystemManager
                 index = slotList.Count - 1;
 
                 // A hat is only worn when the set has more hats than the drawn index.
-                if (avatarSlot == NWEquipmentSlot.Hat)
+                if (avatarSlot == NWEquipmentSlot.SlotHat)
                     continue;
             }
 
@@ -335,9 +335,9 @@ public class AvatarSystemManager
             avatar = new Avatar();
         AvatarSet currentSet = avatarSets[0];
 
-        avatar.SetAvatarBase(currentSet.avatarBase);
+        avatar.SetAvatarBase((GameObject)currentSet.avatarBase);
         if (ragdoll)
-            avatar.SetRagdollBase(currentSet.avatarRagdoll);
+            avatar.SetRagdollBase((GameObject)currentSet.avatarRagdoll);
 
         // Indexed by NWEquipmentSlot value, so the order must match the enum. The first two slots
         // have no default and stay empty unless equipped.
@@ -364,7 +364,7 @@ public class AvatarSystemManager
             {
                 // Hair and head store the part reference id directly. Other slots store an
                 // inventory item id, which is resolved to its refID below.
-                if (i == (int)NWEquipmentSlot.Hair || i == (int)NWEquipmentSlot.Head)
+                if (i == (int)NWEquipmentSlot.SlotHair || i == (int)NWEquipmentSlot.SlotHead)
                 {
                     if(StatsManager.Player.Data.isFemale)
                     {

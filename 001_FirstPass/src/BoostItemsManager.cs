@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using MongoDB.Bson;
-using AssemblyCSharp;
 using NinjaWarriorClassLib;
 using NinjaWarriorClassLib.Sent;
 using Ixnonex.NinjaWarrior;
@@ -57,17 +56,17 @@ public class BoostItemsManager
 
     public void GiveBoostItemGift(ObjectId id, ObjectId recipientId)
     {
-        InventoryManager.Inventory.GiftItem(id, recipientId, ItemType.boost);
+        InventoryManager.Inventory.GiftItem(id, recipientId, ItemType.Boost);
     }
 
     public void BuyBoostItem(ObjectId refId, PurchaseType purchaseType, int count)
     {
-        InventoryManager.Inventory.AcquireItem(refId, purchaseType, count, ItemType.boost);
+        InventoryManager.Inventory.AcquireItem(refId, purchaseType, count, ItemType.Boost);
     }
 
     public void SellBoostItem(ObjectId id, int count)
     {
-        InventoryManager.Inventory.SellItem(id, count, ItemType.boost);
+        InventoryManager.Inventory.SellItem(id, count, ItemType.Boost);
     }
 
     /// <summary>

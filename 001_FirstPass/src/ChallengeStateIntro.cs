@@ -275,7 +275,7 @@ public class ChallengeStateIntro : BaseState
                     }
                     else
                     {
-                        if (Globals.mode == NinjaWarriorClassLib.Mode.Challenge || Globals.mode == NinjaWarriorClassLib.Mode.Recording)
+                        if (Globals.mode == NinjaWarriorClassLib.Mode.SinglePlayer || Globals.mode == NinjaWarriorClassLib.Mode.SinglePractice)
                         {
                             Globals.CourseTimer.Resume();
                             Globals.PlayerTimer.Init(Timer.TimerType.CountUp, 0);
@@ -286,7 +286,7 @@ public class ChallengeStateIntro : BaseState
                         }
 
                         // The opponent timer runs in every mode but Challenge, when there is one.
-                        if (Globals.mode != NinjaWarriorClassLib.Mode.Challenge && Globals.OpponentTimer != null)
+                        if (Globals.mode != NinjaWarriorClassLib.Mode.SinglePlayer && Globals.OpponentTimer != null)
                         {
                             Globals.OpponentTimer.Resume();
                         }

@@ -80,7 +80,7 @@ public class ChallengeStateOutro : BaseState
         results.gameObject.transform.GetComponent<UIPanel>().enabled = true;
         pauseButton.SetActive(false);
 
-        if (Globals.mode == Mode.Challenge || Globals.mode == Mode.Recording)
+        if (Globals.mode == Mode.SinglePlayer || Globals.mode == Mode.SinglePractice)
         {
             // No previous record or current attempt is faster than before.
             if (entryData == null || (long)(Globals.PlayerTimer.GetCurrentTimeRaw() * 1000f) < entryData.leaderboardData.courseTime)
@@ -109,9 +109,9 @@ public class ChallengeStateOutro : BaseState
                 won = true;
                 animOutro = playerLocomotion.transform.FindChild("Avatar").animation["NW_celebration_00" + rand.Next(1, 4)].clip;
 
-                if (Globals.mode == Mode.Campaign)
+                if (Globals.mode == Mode.Multiplayer)
                 {
-                    AchievementManager.Instance.OnAchievementAction(Achievements.AchievementType.WinOnlineRace, 1);
+                    AchievementManager.Instance.OnAchievementAction(NinjaWarriorClassLib.Achievements.AchievementType.MultiPlayerVictories, 1);
                 }
             }
         }
@@ -169,7 +169,7 @@ public class ChallengeStateOutro : BaseState
         {
             
             onceOnly = true;
-            if (Globals.mode == Mode.Challenge || Globals.mode == Mode.Recording)
+            if (Globals.mode == Mode.SinglePlayer || Globals.mode == Mode.SinglePractice)
             {
                 if (playerLocomotion.currLvl != null && playerLocomotion.currLvl.midoriyama)
                 {

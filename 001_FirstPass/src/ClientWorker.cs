@@ -7,7 +7,6 @@ using LitJson;
 using Crypto;
 
 using NinjaWarriorClassLib;
-using VeltaTor.NW;
 
 // WARNING This code is provided as-is as an example of writing a Worker class that doesn't 
 // handle multiple-requests to the same ClientConnection object well. In a few cases, data

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 
 using MongoDB.Bson;
 using UnityEngine;
-using AssemblyCSharp;
 using NinjaWarriorClassLib;
 using NinjaWarriorClassLib.Sent;
 
@@ -48,6 +47,6 @@ public class CraftingPartsManager
     public void GiveCraftingItemGift(ObjectId id, ObjectId recipientId)
     {
         // send to server to add 
-        InventoryManager.Inventory.GiftItem(id, recipientId, ItemType.crafting);
+        InventoryManager.Inventory.GiftItem(id, recipientId, ItemType.Crafting);
     }
 }

@@ -1,15 +1,9 @@
 using UnityEngine;
 using Ixnonex;
-using Ixnonex.Shared.Attributes;
-using Ixnonex.Debug;
-using Ixnonex.Dressup.MetaData;
-using NinjaWarriorClassLib.ItemMessages;
 using NinjaWarriorClassLib.Achievements;
-using NinjaWarriorClassLib.PlayerKickLanding;
 
 using Globals = Ixnonex.NinjaWarrior.Globals;
 using Ixnonex.NinjaWarrior;
-using Ixnonex.Store;
 
 
 /// <summary>

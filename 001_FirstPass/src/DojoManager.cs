@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using MongoDB.Bson;
 using MongoDB.Bson.Serialization;
-using SimpleJSON;
 using NinjaWarriorClassLib;
-using Ixnonex.NinjaWarrior.Globals;
 
 /// <summary>
 /// Singleton that sends dojo requests on behalf of the current player, whose id comes from
@@ -148,9 +146,9 @@ public class DojoManager
         NWDojoChangeRank dojoChangeRank = new NWDojoChangeRank();
         // A leader who hands over leadership is lowered to RANK1 locally. This happens before
         // Send, without waiting for a reply.
-        if(newRank == NWDojoData.DojoRank.LEADER && Ixnonex.NinjaWarrior.Globals.Player.Data.dojoRank == NWDojoData.DojoRank.LEADER)
+        if(newRank == NWDojoData.DojoRank.MASTER && Ixnonex.NinjaWarrior.Globals.Player.Data.dojoRank == NWDojoData.DojoRank.MASTER)
         {
-            Ixnonex.NinjaWarrior.Globals.Player.Data.dojoRank = NWDojoData.DojoRank.RANK1;
+            Ixnonex.NinjaWarrior.Globals.Player.Data.dojoRank = NWDojoData.DojoRank.SENSEI;
         }
         dojoChangeRank.Send(data);
 

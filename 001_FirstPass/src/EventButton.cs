@@ -31,7 +31,7 @@ public class EventButton : MonoBehaviour
 		}
 	}
 	
-	public void OnClick()
+	public virtual void OnClick()
 	{
 		// Nothing is sent and no sound plays unless a menu was found and this component is
 		// enabled.

@@ -86,10 +86,10 @@ public class GhostManager : MonoBehaviour
         {
 			// The ghost belongs to the player's own account in SINGLE_PLAY and SENNA, and to the
 			// opponent in every other mode.
-			if(Ixnonex.NinjaWarrior.Globals.mode == NinjaWarriorClassLib.Mode.SINGLE_PLAY ||
-			   Ixnonex.NinjaWarrior.Globals.mode == NinjaWarriorClassLib.Mode.SENNA)
+			if(Ixnonex.NinjaWarrior.Globals.mode == NinjaWarriorClassLib.Mode.SinglePlayer ||
+			   Ixnonex.NinjaWarrior.Globals.mode == NinjaWarriorClassLib.Mode.SinglePractice)
 				ghostAccountId = Ixnonex.NinjaWarrior.Globals.Player.Data._id;
-			else if(Ixnonex.NinjaWarrior.Globals.mode == NinjaWarriorClassLib.Mode.RACE)
+			else if(Ixnonex.NinjaWarrior.Globals.mode == NinjaWarriorClassLib.Mode.Multiplayer)
 				ghostAccountId = Ixnonex.NinjaWarrior.Globals.multiplayerOpponent.oppStageData.accountID;
 			else
 				ghostAccountId = Ixnonex.NinjaWarrior.Globals.multiplayerOpponent.oppStageData.accountID;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Ixnonex.NinjaWarrior;
 using Ixnonex;
-using Ixnonex.UI;
 using Ixnonex.Shared;
 using NinjaWarriorClassLib;
 using MongoDB.Bson;
@@ -107,7 +106,7 @@ public class Popup : Menu_Base {
 	
 	public override void ReceiveEvent (MenuEventParam param)
 	{
-		if(param.eventType == MenuEvent.ButtonClick)
+		if(param.eventType == MenuEvents.ButtonClicked)
 		{
 			// An OK popup destroys itself at once, but PopupManager still holds it until
 			// GetDecision runs.

@@ -1,6 +1,5 @@
 using UnityEngine;
-using UI;
-using Ixnonex.NinjaWarrior.Globals;
+using Ixnonex.NinjaWarrior;
 
 /// <summary>
 /// Builds the in-game UI once; CreateInGameUI does nothing when an instance already exists.

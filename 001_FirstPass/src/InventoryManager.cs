@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using AssemblyCSharp;
 using NinjaWarriorClassLib;
 using NinjaWarriorClassLib.Sent;
 using NinjaWarriorClassLib.Reply;
@@ -270,15 +269,15 @@ public class InventoryManager
         // send to server to add 
         switch(itemType)
         {
-            case ItemType.avatarPart:
+            case ItemType.AvatarPart:
                 NWGiveAvatarPartGift msgAPart = new NWGiveAvatarPartGift();
                 msgAPart.Send(AvatarParts.Part(id), recipeintId);
                 break;
-            case ItemType.boost:
+            case ItemType.Boost:
                 NWGiveBoostItemGift msgBoost = new NWGiveBoostItemGift();
                 msgBoost.Send(BoostItems.Item(id), recipeintId);
                 break;
-            case ItemType.crafting:
+            case ItemType.Crafting:
                 NWGiveCraftingItemGift msgCrafting = new NWGiveCraftingItemGift();
                 msgCrafting.Send(CraftingParts.Item(id), recipeintId);
                 break;
@@ -334,13 +333,13 @@ public class InventoryManager
     {
         switch(invItem.itemType)
         {
-            case ItemType.avatarPart:
+            case ItemType.AvatarPart:
                 return Inventory.avatarPartsRef[invItem.refID];
-            case ItemType.boost:
+            case ItemType.Boost:
                 return Inventory.boostsRef[invItem.refID];
-            case ItemType.crafting:
+            case ItemType.Crafting:
                 return Inventory.craftingItemsRef[invItem.refID];
-            case ItemType.none:
+            case ItemType.None:
             default:
                 return null;
         }

@@ -5,7 +5,6 @@ using Random = UnityEngine.Random;
 using System;
 using Ixnonex;
 using Ixnonex.NinjaWarrior;
-using MsgPack.Serialization;
 using NinjaWarriorClassLib;
 using NinjaWarriorClassLib.Sent;
 
@@ -166,7 +165,7 @@ public class ItemContainerUtility : MonoBehaviour
 
         switch (refItem.itemType)
         {
-            case ItemType.avatarPart:
+            case ItemType.AvatarPart:
                 UIUtils.SetUIWidgetRecursively(inventorySlot.lblCountBoostNum.gameObject, false);
                 UIUtils.SetUIWidgetRecursively(inventorySlot.lblCountBoostX.gameObject, false);
                 UIUtils.SetUIWidgetRecursively(inventorySlot.lblLV.gameObject, true);
@@ -186,7 +185,7 @@ public class ItemContainerUtility : MonoBehaviour
                         UIUtils.SetUIWidgetRecursively(inventorySlot.sprStars[i].gameObject, false);
                 }
                 break;
-            case ItemType.booster:
+            case ItemType.Boost:
                 inventorySlot.lblCountBoostNum.text = "1";
                 UIUtils.SetUIWidgetRecursively(inventorySlot.lblCountBoostNum.gameObject, true);
                 UIUtils.SetUIWidgetRecursively(inventorySlot.lblCountBoostX.gameObject, true);
@@ -292,7 +291,7 @@ public class ItemContainerUtility : MonoBehaviour
 
             switch (invItem.itemType)
             {
-                case ItemType.avatarPart:
+                case ItemType.AvatarPart:
                     UIUtils.SetUIWidgetRecursively(inventorySlot.lblCountBoostNum.gameObject, false);
                     UIUtils.SetUIWidgetRecursively(inventorySlot.lblCountBoostX.gameObject, false);
                     UIUtils.SetUIWidgetRecursively(inventorySlot.lblLV.gameObject, true);
@@ -310,7 +309,7 @@ public class ItemContainerUtility : MonoBehaviour
                             UIUtils.SetUIWidgetRecursively(inventorySlot.sprStars[i].gameObject, false);
                     }
                     break;
-                case ItemType.booster:
+                case ItemType.Boost:
                     inventorySlot.lblCountBoostNum.text = invItem.levelOrCount.ToString();
                     UIUtils.SetUIWidgetRecursively(inventorySlot.lblCountBoostNum.gameObject, true);
                     UIUtils.SetUIWidgetRecursively(inventorySlot.lblCountBoostX.gameObject, true);
@@ -349,7 +348,7 @@ public class ItemContainerUtility : MonoBehaviour
                     }
                     break;
                 // Consumables show a count but no medals or stars.
-                case ItemType.consumable:
+                case ItemType.Crafting:
                     inventorySlot.lblCountBoostNum.text = invItem.levelOrCount.ToString();
                     UIUtils.SetUIWidgetRecursively(inventorySlot.lblCountBoostNum.gameObject, true);
                     UIUtils.SetUIWidgetRecursively(inventorySlot.lblCountBoostX.gameObject, true);
@@ -880,31 +879,31 @@ public class ItemContainerUtility : MonoBehaviour
         Vector3 extraPosition = new Vector3(0, 0, -50);
         switch (avatarPieceData.slot)
         {
-            case NWEquipmentSlot.shoulderPad:
+            case NWEquipmentSlot.SlotShoulderPad:
                 item.transform.localScale = new Vector3(65, 65, 65);
                 break;
 
-            case NWEquipmentSlot.weapon:
+            case NWEquipmentSlot.SlotAccessory:
                 item.transform.localScale = new Vector3(70, 70, 70);
                 extraPosition += new Vector3(0, 20, 0);
                 break;
 
-            case NWEquipmentSlot.bottom:
+            case NWEquipmentSlot.SlotLegs:
                 item.transform.localScale = new Vector3(150, 150, 150);
                 extraPosition += new Vector3(0, -25, 0);
                 break;
 
-            case NWEquipmentSlot.top:
+            case NWEquipmentSlot.SlotTorso:
                 item.transform.localScale = new Vector3(150, 150, 150);
                 extraPosition += new Vector3(0, -35, 0);
                 break;
 
-            case NWEquipmentSlot.chest:
+            case NWEquipmentSlot.SlotChest:
                 item.transform.localScale = new Vector3(150, 150, 150);
                 extraPosition += new Vector3(0, -35, 0);
                 break;
 
-            case NWEquipmentSlot.hat:
+            case NWEquipmentSlot.SlotHat:
                 item.transform.localScale = new Vector3(80, 80, 80);
                 extraPosition += new Vector3(0, 10, 0);
                 break;

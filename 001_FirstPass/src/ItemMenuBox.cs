@@ -193,7 +193,7 @@ public class ItemMenuBox : MonoBehaviour
 
         // Only hair and head are checked against the player's equipped list. Every other slot
         // always shows as not equipped.
-        if (avatarPart.slot == NWEquipmentSlot.HAIR || avatarPart.slot == NWEquipmentSlot.HEAD)
+        if (avatarPart.slot == NWEquipmentSlot.SlotHair || avatarPart.slot == NWEquipmentSlot.SlotHead)
         {
             SetEquippedBox(Globals.Player.Data.equippedAvatarItems[(int)avatarPart.slot] == avatarPart._id);
         }
@@ -540,31 +540,31 @@ public class ItemMenuBox : MonoBehaviour
         modelObject.transform.parent = transform;
         switch (requestPart.data.slot)
         {
-            case NWEquipmentSlot.ACCESSORY:
+            case NWEquipmentSlot.SlotAccessory:
                 modelObject.transform.localScale = AVATAR_ACCESSORY_SCALE;
                 modelObject.transform.localPosition = AVATAR_ACCESSORY_POSITION;
                 break;
-            case NWEquipmentSlot.HAIR:
+            case NWEquipmentSlot.SlotHair:
                 modelObject.transform.localScale = AVATAR_HAIR_SCALE;
                 modelObject.transform.localPosition = AVATAR_HAIR_POSITION;
                 break;
-            case NWEquipmentSlot.HAT:
+            case NWEquipmentSlot.SlotHat:
                 modelObject.transform.localScale = AVATAR_HAT_SCALE;
                 modelObject.transform.localPosition = AVATAR_HAT_POSITION;
                 break;
-            case NWEquipmentSlot.HEAD:
+            case NWEquipmentSlot.SlotHead:
                 modelObject.transform.localScale = AVATAR_HEAD_SCALE;
                 modelObject.transform.localPosition = AVATAR_HEAD_POSITION;
                 break;
-            case NWEquipmentSlot.LEGS:
+            case NWEquipmentSlot.SlotLegs:
                 modelObject.transform.localScale = AVATAR_LEGS_SCALE;
                 modelObject.transform.localPosition = AVATAR_LEGS_POSITION;
                 break;
-            case NWEquipmentSlot.SHOES:
+            case NWEquipmentSlot.SlotShoes:
                 modelObject.transform.localScale = AVATAR_SHOES_SCALE;
                 modelObject.transform.localPosition = AVATAR_SHOES_POSITION;
                 break;
-            case NWEquipmentSlot.TORSO:
+            case NWEquipmentSlot.SlotTorso:
                 modelObject.transform.localScale = AVATAR_TORSO_SCALE;
                 modelObject.transform.localPosition = AVATAR_TORSO_POSITION;
                 break;
@@ -630,25 +630,25 @@ public class ItemMenuBox : MonoBehaviour
         Vector3 scaleTo = new Vector3(1, 1, 1);
         switch (requestPart.data.slot)
         {
-            case NWEquipmentSlot.ACCESSORY:
+            case NWEquipmentSlot.SlotAccessory:
                 scaleTo = AVATAR_ACCESSORY_SCALE;
                 break;
-            case NWEquipmentSlot.HAIR:
+            case NWEquipmentSlot.SlotHair:
                 scaleTo = AVATAR_HAIR_SCALE;
                 break;
-            case NWEquipmentSlot.HAT:
+            case NWEquipmentSlot.SlotHat:
                 scaleTo = AVATAR_HAT_SCALE;
                 break;
-            case NWEquipmentSlot.HEAD:
+            case NWEquipmentSlot.SlotHead:
                 scaleTo = AVATAR_HEAD_SCALE;
                 break;
-            case NWEquipmentSlot.LEGS:
+            case NWEquipmentSlot.SlotLegs:
                 scaleTo = AVATAR_LEGS_SCALE;
                 break;
-            case NWEquipmentSlot.SHOES:
+            case NWEquipmentSlot.SlotShoes:
                 scaleTo = AVATAR_SHOES_SCALE;
                 break;
-            case NWEquipmentSlot.TORSO:
+            case NWEquipmentSlot.SlotTorso:
                 scaleTo = AVATAR_TORSO_SCALE;
                 break;
         }

@@ -122,17 +122,17 @@ public class ItemMenuCycler : MonoBehaviour
 			// Upper and lower body parts are listed even when they are not inShop or are set
 			// pieces. Other slots need setBonus 0 and inShop. The SET filter lists every part with
 			// a set bonus.
-			if ((avatarSlot != NWEquipmentSlot.SET && avatarPartRef.setBonus == 0 && avatarPartRef.inShop && this.AvatarFilterApplies(avatarPartRef.slot)) ||
-				(avatarSlot == NWEquipmentSlot.UPPER_BODY && avatarPartRef.slot == NWEquipmentSlot.UPPER_BODY) ||
-				(avatarSlot == NWEquipmentSlot.LOWER_BODY && avatarPartRef.slot == NWEquipmentSlot.LOWER_BODY) || 
-				(avatarSlot == NWEquipmentSlot.SET && avatarPartRef.setBonus > 0))
+			if ((avatarSlot != NWEquipmentSlot.SlotSet && avatarPartRef.setBonus == 0 && avatarPartRef.inShop && this.AvatarFilterApplies(avatarPartRef.slot)) ||
+				(avatarSlot == NWEquipmentSlot.SlotTorso && avatarPartRef.slot == NWEquipmentSlot.SlotTorso) ||
+				(avatarSlot == NWEquipmentSlot.SlotLegs && avatarPartRef.slot == NWEquipmentSlot.SlotLegs) || 
+				(avatarSlot == NWEquipmentSlot.SlotSet && avatarPartRef.setBonus > 0))
 			{
 				shopItemsList.Add(avatarPartRef);
 			}
 		}
 
 		int boxCount;
-		if (avatarSlot != NWEquipmentSlot.SET) {
+		if (avatarSlot != NWEquipmentSlot.SlotSet) {
 			// cycleIndex starts as the count of items already placed in boxes, which is the next
 			// list index to load when scrolling down.
 			boxCount = cycleIndex = Mathf.Min(BOX_MAX, shopItemsList.Count);
@@ -410,7 +410,7 @@ public class ItemMenuCycler : MonoBehaviour
 			if (cycleFilter == CyclerMode.ShopAvatar || cycleFilter == CyclerMode.ShopBoosts)
 			{
 				int cycledCount;
-				if(cycleFilter == CyclerMode.ShopAvatar && avatarFilter == NWEquipmentSlot.SET)
+				if(cycleFilter == CyclerMode.ShopAvatar && avatarFilter == NWEquipmentSlot.SlotSet)
 					cycledCount = shopSetList.Count;
 				else
 					cycledCount = shopItemsList.Count;
@@ -434,7 +434,7 @@ public class ItemMenuCycler : MonoBehaviour
 
 				NWAvatarPartsData invPart;
 				if (cycleFilter == CyclerMode.ShopAvatar) {
-					if (avatarFilter == NWEquipmentSlot.SET) {
+					if (avatarFilter == NWEquipmentSlot.SlotSet) {
 						StartCoroutine (itemBoxes [i].FillItemBoxSetCo (shopSetList [cycleIndex++]));
 					} else {
 						StartCoroutine (itemBoxes [i].FillItemBoxCo (shopItemsList [cycleIndex++] as NWRefAvatarPartData));
@@ -454,8 +454,8 @@ public class ItemMenuCycler : MonoBehaviour
 			}
 
 			// If after cycling the last of the items are displayed, lock the cycling since there are no more items to cycle
-			if ((cycleFilter == CyclerMode.ShopAvatar && avatarFilter== NWEquipmentSlot.SET && cycleIndex >= shopSetList.Count) ||
-				((cycleFilter == CyclerMode.ShopAvatar && avatarFilter != NWEquipmentSlot.SET )|| cycleFilter == CyclerMode.ShopBoosts) && cycleIndex >= shopItemsList.Count ||
+			if ((cycleFilter == CyclerMode.ShopAvatar && avatarFilter== NWEquipmentSlot.SlotSet && cycleIndex >= shopSetList.Count) ||
+				((cycleFilter == CyclerMode.ShopAvatar && avatarFilter != NWEquipmentSlot.SlotSet )|| cycleFilter == CyclerMode.ShopBoosts) && cycleIndex >= shopItemsList.Count ||
 				(cycleFilter == CyclerMode.InventoryAvatar || cycleFilter == CyclerMode.InventoryBoosts) && cycleIndex >= inventoryItemList.Count)
 			{
 				canCycleDown = false;
@@ -508,7 +508,7 @@ public class ItemMenuCycler : MonoBehaviour
 
 				NWAvatarPartsData invPart;
 				if (cycleFilter == CyclerMode.ShopAvatar) {
-					if (avatarFilter == NWEquipmentSlot.SET) {
+					if (avatarFilter == NWEquipmentSlot.SlotSet) {
 						StartCoroutine (itemBoxes [i].FillItemBoxSetCo (shopSetList [dataTracker++]));
 					} else {
 						StartCoroutine (itemBoxes [i].FillItemBoxCo (shopItemsList [dataTracker++] as NWRefAvatarPartData));
@@ -539,7 +539,7 @@ public class ItemMenuCycler : MonoBehaviour
 	private bool AvatarFilterApplies(NWEquipmentSlot pieceSlot)
 	{
 		// EQUIPMENT acts as "any slot".
-		return (avatarFilter == NWEquipmentSlot.EQUIPMENT || avatarFilter == pieceSlot) ? true : false;
+		return (avatarFilter == NWEquipmentSlot.SlotNone || avatarFilter == pieceSlot) ? true : false;
 	}
 
 	private bool BoostFilterApplies(NWRefBoostData boostRef)
@@ -548,17 +548,17 @@ public class ItemMenuCycler : MonoBehaviour
 		// BoostType.All matches everything, and any other value matches nothing.
 		switch (boostFilter)
 		{
-			case BoostType.Health:
+			case BoostType.Endurance:
 				return boostRef.statBoostValue[(int) StatType.HEALTH] > 0 ? true : false;
-			case BoostType.Attack :
+			case BoostType.Strength :
 				return boostRef.statBoostValue[(int) StatType.ATTACK] > 0 ? true : false;
-			case BoostType.Defense :
+			case BoostType.Dexterity :
 				return boostRef.statBoostValue[(int) StatType.DEFENSE] > 0 ? true : false;
 			case BoostType.Speed :
 				return boostRef.statBoostValue[(int) StatType.SPEED] > 0 ? true : false;
-			case BoostType.Potential :
+			case BoostType.Jump :
 				return boostRef.statBoostValue[(int) StatType.POTENTIAL] > 0 ? true : false;
-			case BoostType.All :
+			case BoostType.Total :
 				return true;
 			default:
 				return false;

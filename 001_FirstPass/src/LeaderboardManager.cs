@@ -120,7 +120,7 @@ public class LeaderboardManager
             personalLeaderBoard.Add(levelID, newLeaderBoardEntry);
             // The completion count is distinct cleared stages plus found loot entries, counted
             // after this stage was added.
-            AchievementManager.Instance.OnAchievementAction(AchievementType.LEVEL_COMPLETION_COUNT, personalLeaderBoard.Count + LootManager.Instance.LootFound.data.Count);
+            AchievementManager.Instance.OnAchievementAction(AchievementType.LevelsCompleted, personalLeaderBoard.Count + LootManager.Instance.LootFound.data.Count);
             addEntryDL.Send(Globals.Player.Data._id, levelData, courseTime);
         }
         else
@@ -135,8 +135,8 @@ public class LeaderboardManager
             Dictionary<string, string> themeNameDict = new Dictionary<string, string>();
             themeNameDict.Add("theme", Globals.GetCurrentThemeRefs()[Globals.currentThemeIndex].name);
 
-            AchievementManager.Instance.OnAchievementAction(AchievementType.THEME_COMPLETION_STARS, themeNameDict, GetThemeStars(Globals.currentThemeIndex));
-            AchievementManager.Instance.OnAchievementAction(AchievementType.THEME_COMPLETION_SPEED, themeNameDict, GetThemeTimeInSeconds(Globals.currentThemeIndex));
+            AchievementManager.Instance.OnAchievementAction(AchievementType.StarsObtained, themeNameDict, GetThemeStars(Globals.currentThemeIndex));
+            AchievementManager.Instance.OnAchievementAction(AchievementType.LevelTimeCompleted, themeNameDict, GetThemeTimeInSeconds(Globals.currentThemeIndex));
         }
 
         return addEntryDL;
@@ -455,7 +455,7 @@ public class LeaderboardManager
     /// </summary>
     public bool StageCompleted(ObjectId lvlID)
     {
-        if (Globals.mode == NinjaWarriorClassLib.Mode.FreePlayMidoriyama)
+        if (Globals.mode == NinjaWarriorClassLib.Mode.SinglePractice)
         {
             return true;
         }
@@ -468,7 +468,7 @@ public class LeaderboardManager
         {
             foreach (NWMidoriyamaLootData data in LootManager.Instance.LootFound.data)
             {
-                if (Globals.mode == NinjaWarriorClassLib.Mode.Free_Play)
+                if (Globals.mode == NinjaWarriorClassLib.Mode.SinglePractice)
                     continue;
 
                 if (data.levelID == lvlID)
@@ -486,7 +486,7 @@ public class LeaderboardManager
     {
         // In Challenge mode queries must read local personal times, so the cache is replaced
         // before checking.
-        if (Globals.mode == NinjaWarriorClassLib.Mode.Challenge)
+        if (Globals.mode == NinjaWarriorClassLib.Mode.Multiplayer)
         {
             Leaderboard.SetPersonalAsCache();
         }
@@ -512,7 +512,7 @@ public class LeaderboardManager
             }
         }
 
-        if (Globals.mode == NinjaWarriorClassLib.Mode.Free_Play)
+        if (Globals.mode == NinjaWarriorClassLib.Mode.SinglePractice)
         {
             return cachedLeaderBoard.ContainsKey(themes[themeIndex].levels[levelIndex].levelID.ToString());
         }
@@ -582,7 +582,7 @@ public class LeaderboardManager
 
                 if (themes[ti].levels[li].midoriyama)
                 {
-                    if (Globals.mode != NinjaWarriorClassLib.Mode.Free_Play)
+                    if (Globals.mode != NinjaWarriorClassLib.Mode.SinglePractice)
                     {
                         foreach (NWMidoriyamaLootData data in LootManager.Instance.LootFound.data)
                         {

@@ -1,6 +1,5 @@
 using UnityEngine;
-using Ixnonex.NinjaWarrior.Globals;
-using UI;
+using Ixnonex.NinjaWarrior;
 
 public class LevelCompleteScreen : MonoBehaviour
 {
@@ -48,7 +47,7 @@ public class LevelCompleteScreen : MonoBehaviour
     public void ShowScreen(bool show)
     {
         levelCompleteScrn.SetActive(show);
-        completeTime.text = Game.playerTimer.ToString();
+        completeTime.text = Globals.PlayerTimer.ToString();
     }
 
     private void UpdateCoin(int value)

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Ninja;
 using Ixnonex.NinjaWarrior;
 using NinjaWarriorClassLib;
 

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 
 using UnityEngine;
-using AssemblyCSharp;
 using NinjaWarriorClassLib;
 using NinjaWarriorClassLib.Reply;
 using Ixnonex;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Popup;
 
 /// <summary>
 /// Added at runtime to menu buttons. While locked it disables the MenuButton, swaps sprites and

@@ -1,4 +1,3 @@
-using NinjaWarriorClassLib.Actions;
 using NinjaWarriorClassLib.Achievements;
 
 using UnityEngine;
@@ -599,7 +598,7 @@ public class LocomotionBalanceLog : LocomotionBase
 		touchInput.Clear();
 		
 		// Every exit counts toward the log achievement, whether the player crossed or fell.
-		AchievementManager.Instance.OnAchievementAction(AchievementType.COMPLETE_LOG_OBSTACLE, 1);
+		AchievementManager.Instance.OnAchievementAction(AchievementType.Balanace, 1);
 		
 		return (false);
 	}

@@ -259,7 +259,7 @@ public class LocomotionBarSwing : LocomotionBase
         playerLocomotion.transform.localScale = new Vector3(2,2,2);
         playerLocomotion.transform.localRotation = new Quaternion(Quaternion.identity.x, playerLocomotion.transform.rotation.y, Quaternion.identity.z, 0);
 
-        AchievementManager.Instance.OnAchievementAction(NinjaWarriorClassLib.Achievements.AchievementType.NINJAA_WARRIOR_COURSE_2_STRENGTH_20, 1);
+        AchievementManager.Instance.OnAchievementAction(NinjaWarriorClassLib.Achievements.AchievementType.BarSwing, 1);
 
 
         playerLocomotion.DeactiveStrength();

@@ -33,7 +33,7 @@ public class LocomotionRagdoll : LocomotionBase
 
 	public override bool Enter()
 	{
-        AchievementManager.Instance.OnAchievementAction(NinjaWarriorClassLib.Achievements.AchievementType.Death, 1);
+        AchievementManager.Instance.OnAchievementAction(NinjaWarriorClassLib.Achievements.AchievementType.Deaths, 1);
 
 		playerLocomotion.StartedRagdoll();
 		LocomotionRopeSwing rope = ( LocomotionRopeSwing )playerLocomotion.GetLocomotionState( LocomotionBase.LocomotionStates.RopeSwing );

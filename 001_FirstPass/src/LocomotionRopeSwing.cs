@@ -527,7 +527,7 @@ public class LocomotionRopeSwing : LocomotionBase
         playerLocomotion.EnableCollision(true);
 
         // Every exit from this state, whatever the cause, counts one achievement action.
-        NinjaWarriorClassLib.Achievements.AchievementManager.Instance.OnAchievementAction(NinjaWarriorClassLib.Achievements.AchievementType.SMELLS_LIKE_ACHIEVEMENT, 1);
+        AchievementManager.Instance.OnAchievementAction(NinjaWarriorClassLib.Achievements.AchievementType.Swing, 1);
 
         playerLocomotion.DeactiveStrength();
 

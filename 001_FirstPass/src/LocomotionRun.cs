@@ -572,8 +572,8 @@ public class LocomotionRun : LocomotionBase
         // The distance run is the z distance covered from entry, cut down to a whole number; e.g.
         // 12.7 gives 12.
         int amount = (int)Mathf.Abs(playerLocomotion.transform.localPosition.z - runningStartPoint.z);
-        AchievementManager.Instance.OnAchievementAction(AchievementType.Steps_Run, amount);
-        AchievementManager.Instance.OnAchievementAction(AchievementType.Steps_Any, amount);
+        AchievementManager.Instance.OnAchievementAction(AchievementType.RunDistance, amount);
+        AchievementManager.Instance.OnAchievementAction(AchievementType.RunTotal, amount);
         
         startRun = false;
 

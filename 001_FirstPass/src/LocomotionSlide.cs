@@ -236,7 +236,7 @@ public class LocomotionSlide : LocomotionBase {
 		touchInput.Clear();
 
 		// Counts one slide each time the state is left, whatever distance was slid.
-		AchievementManager.Instance.OnAchievementAction(AchievementType.SLIDE_DIST, 1);
+		AchievementManager.Instance.OnAchievementAction(AchievementType.Slide, 1);
 
 		return false;
 	}

@@ -115,7 +115,7 @@ public class LocomotionSurf : LocomotionBase {
 
 		// Update achievement.
 		AchievementManager.Instance.OnAchievementAction(
-				NinjaWarriorClassLib.Achievements.AchievementType.SURF_DIST, 1);
+				NinjaWarriorClassLib.Achievements.AchievementType.Surf, 1);
 		return false;
 	}
 	

@@ -218,7 +218,7 @@ public class LocomotionTrampoline : LocomotionBase {
 			// regular jump.
 			metaData.Add("boosted", "true");
 			AchievementManager.Instance.OnAchievementAction(
-				AchievementType.TRAMPOLINE_JUMP, metaData, 1);
+				AchievementType.Trampoline, metaData, 1);
 		}
 
 		// Any trampoline jump.
@@ -226,7 +226,7 @@ public class LocomotionTrampoline : LocomotionBase {
 			= new System.Collections.Generic.Dictionary<string, string>(1);
 		generalData.Add("regular", "true");
 		AchievementManager.Instance.OnAchievementAction(
-			AchievementType.TRAMPOLINE_JUMP, generalData, 1);
+			AchievementType.Trampoline, generalData, 1);
 
 		return false;
 	}

@@ -151,7 +151,7 @@ public class LocomotionTuckAndRoll : LocomotionBase
 		controller.height = initHeight;
 		controller.center = initCenter;
 		
-		AchievementManager.Instance.OnAchievementAction(NinjaWarriorClassLib.Achievements.AchievementType.ROLLS, 1);
+		AchievementManager.Instance.OnAchievementAction(NinjaWarriorClassLib.Achievements.AchievementType.TuckNRoll, 1);
 		return false;
 	}
 	

@@ -431,7 +431,7 @@ public class LocomotionWallClimb : LocomotionBase
 
         // Every exit from this state counts as one obstacle overcome, including dropping off the
         // bottom.
-        AchievementManager.Instance.OnAchievementAction(AchievementType.BonusObstaclesOvercome, 1);
+        AchievementManager.Instance.OnAchievementAction(AchievementType.WallClimb, 1);
 
         playerLocomotion.DeactiveStrength();
 

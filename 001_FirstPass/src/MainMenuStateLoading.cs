@@ -1,4 +1,3 @@
-using Ixnonex.Boot;
 using Ixnonex.Shared;
 using UnityEngine;
 using Ixnonex.NinjaWarrior;

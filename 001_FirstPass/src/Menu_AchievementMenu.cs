@@ -96,7 +96,7 @@ public class Menu_AchievementMenu : Menu_Base
     //HANDLE INCOMING MESSAGES FROM OTHER OBJECTS WHOICH IMPLEMENT RECIEVEEVENT
     public override void ReceiveEvent(MenuEventParam param)
     {
-        if (param.eventType == Menu_Base.EventParamType.GENERAL_SENDER)
+        if (param.eventType == Menu_Base.MenuEvents.ButtonClicked)
         {
             // The claim button sits two levels below the box root. The grandparent of the sender
             // is the box that gets refilled after the claim.
@@ -158,7 +158,7 @@ public class Menu_AchievementMenu : Menu_Base
     private void FillAchievementBox(GameObject achievementBox, Achievement ach)
     {
         NWSentAchievements achData = AchievementManager.Instance.GetAchievementProgress(ach._id);
-        if (achData.status == AchievementStatus.COMPLETED)
+        if (achData.status == AchievementStatus.Completed)
         {
             this.countCompletedAchievements++;
         }
@@ -171,7 +171,7 @@ public class Menu_AchievementMenu : Menu_Base
         // The claim button shows only for the player's own achievements while they are in the
         // claiming state. Every other case, including any friend's achievement, shows progress
         // instead.
-        if (achData.status != AchievementStatus.CLAIMING || isFriend)
+        if (achData.status != AchievementStatus.PendingClaim || isFriend)
         {
             UIUtils.SetUIWidgetRecursively(eventBtn.gameObject, false);
             GameObject progLbl = achievementBox.transform.FindChild("achievement_box/lbl_progress_number").gameObject;
@@ -240,7 +240,7 @@ public class Menu_AchievementMenu : Menu_Base
         Transform achieveRewardTfm = achievementBox.transform.FindChild("achievement_box/rewards");
         // Finished achievements hide all rewards and show the completed label. Unfinished ones
         // show the current tier's rewards.
-        if (achData.status != AchievementStatus.COMPLETED)//Any one which is not done.
+        if (achData.status != AchievementStatus.Completed)//Any one which is not done.
         {
             UIUtils.SetUIWidgetRecursively(achievementBox.transform.FindChild("achievement_box/lbl_completed").gameObject, false);
             achieveRewardTfm.FindChild("reward_exp/lbl_exp_#").GetComponent<UILabel>().text = "EXP: " + ach.tiers[achData.currentTier].experience.ToString();
@@ -302,7 +302,7 @@ public class Menu_AchievementMenu : Menu_Base
     {
         // Tutorial progress, per-theme stars and times, and the course count are re-sent on every
         // visit. This lets achievements earned elsewhere reach their goals here.
-        AchievementManager.Instance.OnAchievementAction(AchievementType.CONST_COMPLETE_TUTORIAL, Globals.Player.Data.tutorialProgress);
+        AchievementManager.Instance.OnAchievementAction(AchievementType.TutorialComplete, Globals.Player.Data.tutorialProgress);
         for (int i = 0; i < Globals.GetCurrentThemeRefs().Count; i++)
         {
             // A fresh dictionary is built for each theme so that each action carries only that
@@ -310,12 +310,12 @@ public class Menu_AchievementMenu : Menu_Base
             Dictionary<string, string> themeParams = new Dictionary<string, string>(1);
             themeParams.Add("theme", Globals.GetCurrentThemeRefs()[i].name);
 
-            AchievementManager.Instance.OnAchievementAction(AchievementType.CONST_SHOOTING_STAR_COLLECTOR, themeParams, LeaderboardManager.Leaderboard.GetThemeStars(i));
-            AchievementManager.Instance.OnAchievementAction(AchievementType.CONST_TIME_TRIALIST, themeParams, LeaderboardManager.Leaderboard.GetThemeTimeInSeconds(i));
+            AchievementManager.Instance.OnAchievementAction(AchievementType.StarsObtained, themeParams, LeaderboardManager.Leaderboard.GetThemeStars(i));
+            AchievementManager.Instance.OnAchievementAction(AchievementType.LevelTimeCompleted, themeParams, LeaderboardManager.Leaderboard.GetThemeTimeInSeconds(i));
         }
         // Course progress is the number of personal leaderboard entries plus the number of loot
         // entries found.
-        AchievementManager.Instance.OnAchievementAction(AchievementType.CONST_COURSE_CHALLENGER, LeaderboardManager.Leaderboard.personalLeaderBoard.Count + LootManager.Instance.LootFound.data.Count);        
+        AchievementManager.Instance.OnAchievementAction(AchievementType.LevelsCompleted, LeaderboardManager.Leaderboard.personalLeaderBoard.Count + LootManager.Instance.LootFound.data.Count);        
         NWSavePlayerAchievements saveAchObj = AchievementManager.Instance.PushToServer();
         while (!saveAchObj.replyReceived)
         {

@@ -114,7 +114,7 @@ public class Menu_Chance : Menu_Base {
 			   !TutorialManager.Instance.FirstChanceInst().rewardSelected){
 				
 				
-				type = PurchaseType.GachaPremiumFirst;
+				type = PurchaseType.GachaTutorial;
 			}else{
 				type = PurchaseType.GachaPremium;
 			}
@@ -175,7 +175,7 @@ public class Menu_Chance : Menu_Base {
 	
 	public override void ReceiveEvent(MenuEventParam param)
 	{
-		if(param.eventType == MenuEventType.MenuButtonPressed)
+		if(param.eventType == MenuEvents.ButtonClicked)
 		{
 			if(param.sender.name.ToLower().Contains("btn_chance") && !chestChosen){
 				chestChosen = true;

@@ -35,7 +35,7 @@ public class Menu_ChanceReminder : Menu_Base {
 	
 	public override void ReceiveEvent(MenuEventParam param)
 	{
-		if(param.eventType == MenuEventType.MenuButtonPressed)
+		if(param.eventType == MenuEvents.ButtonClicked)
 		{
 			// Stored so Exit can tell which button closed the screen.
 			senderName = param.sender.name;

@@ -79,7 +79,7 @@ public class Menu_ChanceSelection : Menu_Base {
 	
 	public override void ReceiveEvent(MenuEventParam param)
 	{
-		if(param.eventType == MenuEventType.MenuButtonPressed)
+		if(param.eventType == MenuEvents.ButtonClicked)
 		{
 			switch(param.sender.name){
 				

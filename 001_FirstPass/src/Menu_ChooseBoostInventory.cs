@@ -38,7 +38,7 @@ public class Menu_ChooseBoostInventory : Menu_InventoryBase {
 		UIUtils.SetUIWidgetRecursively(sharedInventoryUI.inventoryHeader, false);
 		FillStageInfo(Globals.currentThemeIndex, Globals.currentLevel); // set the level name of text
 		
-		if (Globals.mode == Mode.MULTIPLAYER) {
+		if (Globals.mode == Mode.Multiplayer) {
 			// ninja points stuffs for multi
 			CalculateNinjaPoints();
 		}
@@ -54,12 +54,12 @@ public class Menu_ChooseBoostInventory : Menu_InventoryBase {
 		// It also switches before SetGhost, so a run entered from multiplayer takes the BATTLE
 		// ghost branch. Moving this line changes which ghost and which point display appear.
 		if (opParams.Contains("fromMultiplayer")) {
-			Globals.mode = Mode.BATTLE;
+			Globals.mode = Mode.Battle;
 		}
 		
 		SetGhost();
 		
-		if(Globals.mode != Mode.MULTIPLAYER) {
+		if(Globals.mode != Mode.Multiplayer) {
 			// The stored personal time is divided by 10000 and then by 1000, which treats it as
 			// 100-nanosecond ticks and yields seconds. For example, 123,450,000 gives 12,345 ms,
 			// which gives 12.345 s. Multiplayer skips this step.
@@ -76,10 +76,10 @@ public class Menu_ChooseBoostInventory : Menu_InventoryBase {
 		if (isShowing) {
 			base.ReceiveEvent(param);
 			
-			if (param.eventType == SpriteEventType.CLICK) {
+			if (param.eventType == MenuEvents.ButtonClicked) {
 				// The small left button also starts the game, but only on the avatar tab.
 				if (param.sender.gameObject == sharedInventoryUI.bigButton || // Only go to game button is big
-					(inventoryFilter == InventoryFilter.Avatar && param.sender.gameObject == sharedInventoryUI.smallButtonL)) 
+					(inventoryFilter == InventoryFilter.AvatarParts && param.sender.gameObject == sharedInventoryUI.smallButtonL)) 
 				{
 					GoToGame();
 				}
@@ -126,13 +126,13 @@ public class Menu_ChooseBoostInventory : Menu_InventoryBase {
 		
 		// The multiplayer opponent avatar is already configured, so its pieces are copied as they
 		// are.
-		if(Globals.mode == Mode.MULTIPLAYER) {
+		if(Globals.mode == Mode.Multiplayer) {
 			// Use the opponent avatar as it is already configured
 			gender = PlayerAvatarManager.Instance.OpponentAvatar.GetGender();
 			skinColor = PlayerAvatarManager.Instance.OpponentAvatar.GetSkinColor();
 			avatarAssetNames = PlayerAvatarManager.Instance.OpponentAvatar.GetSlotPieces();
 		}
-		else if(Globals.mode == Mode.BATTLE) {
+		else if(Globals.mode == Mode.Battle) {
 			// avatarAssetNames has seven slots, and the parts list fills them by position.
 			for(int x = 0; x < Globals.multiplayerOpponent.oppStageData.equippedParts.Count; x++) {
 				if(InventoryManager.Inventory.avatarPartsRef.ContainsKey(Globals.multiplayerOpponent.oppStageData.equippedParts[x].partRefId)) {
@@ -151,7 +151,7 @@ public class Menu_ChooseBoostInventory : Menu_InventoryBase {
 			gender = Globals.multiplayerOpponent.oppStageData.isFemale;
 			skinColor = InventoryManager.AvatarParts.GetAvatarColor(Globals.multiplayerOpponent.oppStageData.avatarSkinColor);
 		}
-		else if(Globals.mode == Mode.CHALLENGE || Globals.mode == Mode.RETALIATE) {
+		else if(Globals.mode == Mode.SinglePlayer || Globals.mode == Mode.SinglePractice) {
 			// When there is no personal leaderboard entry for this level, the ghost keeps the
 			// defaults: gender true, white skin and empty slots.
 			string levelKey = Globals.GetCurrentThemeRefs()[Globals.currentThemeIndex].levels[Globals.currentLevel].levelID.ToString();
@@ -304,7 +304,7 @@ public class Menu_ChooseBoostInventory : Menu_InventoryBase {
 		ShowGoToEquipButtons(true);
 		
 		// ninja points stuffs for multi
-		if (Globals.mode == Mode.MULTIPLAYER) {
+		if (Globals.mode == Mode.Multiplayer) {
 			CalculateNinjaPoints();
 		}
 	}
@@ -315,7 +315,7 @@ public class Menu_ChooseBoostInventory : Menu_InventoryBase {
 		ShowGoToEquipButtons(false);
 		
 		// ninja points stuffs for multiplayer
-		if (Globals.mode == Mode.MULTIPLAYER) {
+		if (Globals.mode == Mode.Multiplayer) {
 			CalculateNinjaPoints();
 		}
 	}
@@ -327,7 +327,7 @@ public class Menu_ChooseBoostInventory : Menu_InventoryBase {
 		base.RefreshCycler();
 		lastSelectedItem = null;
 		
-		if (inventoryFilter == InventoryFilter.Avatar) {
+		if (inventoryFilter == InventoryFilter.AvatarParts) {
 			sharedInventoryUI.menuCycler.CycleInventoryAvatarParts(avatarPartFilter);
 		}
 		else if (inventoryFilter == InventoryFilter.Boosts) {
@@ -376,7 +376,7 @@ public class Menu_ChooseBoostInventory : Menu_InventoryBase {
 		}
 		
 		// ninja points stuffs for multiplayer
-		if (Globals.mode == Mode.MULTIPLAYER) {
+		if (Globals.mode == Mode.Multiplayer) {
 			CalculateNinjaPoints();
 		}
 	}
@@ -420,7 +420,7 @@ public class Menu_ChooseBoostInventory : Menu_InventoryBase {
 		}
 		
 		// ninja points stuffs for multiplayer
-		if (Globals.mode == Mode.MULTIPLAYER) {
+		if (Globals.mode == Mode.Multiplayer) {
 			CalculateNinjaPoints();
 		}
 	}
@@ -481,7 +481,7 @@ public class Menu_ChooseBoostInventory : Menu_InventoryBase {
         string bark = string.Empty;
 		
 		if (selectedBoosts.Count > 0) {
-			AchievementManager.Instance.OnAchievementAction(AchievementType.USE_MULTIPLE_BOOSTS, selectedBoosts.Count);	
+			AchievementManager.Instance.OnAchievementAction(AchievementType.BoostUsed, selectedBoosts.Count);	
 		}
 		
 		// Boosts are popped from the end, so the analytics string lists them in reverse selection
@@ -517,7 +517,7 @@ public class Menu_ChooseBoostInventory : Menu_InventoryBase {
 		} else {
 			Bark.Event(new string[] { "PLAYER", "STARTLEVEL", Globals.mode.ToString(), 
                 Globals.GetCurrentLevel().levelID.ToString(), "NOTRETALIATION", bark });
-            if (inventoryFilter == InventoryFilter.Avatar)
+            if (inventoryFilter == InventoryFilter.AvatarParts)
             {
                 sharedInventoryUI.menuCycler.ResetCycler();
             }
@@ -579,7 +579,7 @@ public class Menu_ChooseBoostInventory : Menu_InventoryBase {
 					
 				    Bark.Event(new string[] { "PLAYER", "STARTLEVEL", Globals.mode.ToString(), 
 						Globals.GetCurrentLevel().levelID.ToString(), "RETALIATION", bark });
-	                if (inventoryFilter == InventoryFilter.Avatar)
+	                if (inventoryFilter == InventoryFilter.AvatarParts)
 	                {
 	                    sharedInventoryUI.menuCycler.ResetCycler();
 	                }

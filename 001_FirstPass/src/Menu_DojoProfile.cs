@@ -205,7 +205,7 @@ public class Menu_DojoProfile : Menu_Base
 
     public override void ReceiveEvent(MenuEventParam param)
     {
-        if (param.eventType == MenuEvents.Click)
+        if (param.eventType == MenuEvents.ButtonClicked)
         {
             // Buttons are matched by object name, so the leave and join buttons must keep names
             // that no member-row button uses.
@@ -378,12 +378,12 @@ public class Menu_DojoProfile : Menu_Base
         {
             // Rank checks compare enum values, relying on the order pending < initiate < noob <
             // master. Promoting is rank + 1, and demoting an initiate sets none.
-            if (Globals.Player.Data.dojoRank >= NWDojoData.DojoRank.pending)
+            if (Globals.Player.Data.dojoRank >= NWDojoData.DojoRank.PENDING)
             {
                 MenuManager.Instance.GetMenu(MenusToDisplay.MessageMenu).Enter("dojo");
             }
             //Player is pending
-            if (Globals.Player.Data.dojoRank == NWDojoData.DojoRank.pending)
+            if (Globals.Player.Data.dojoRank == NWDojoData.DojoRank.PENDING)
             {
                 dojoPendingLabel.text = Localization.instance.Localize("ID_PENDING");
             }
@@ -392,7 +392,7 @@ public class Menu_DojoProfile : Menu_Base
                 dojoPendingLabel.text = string.Empty;
             }
             //Sets buttons depending on whether you can leave
-            if (Globals.Player.Data.dojoRank != NWDojoData.DojoRank.master || DojoManager.Instance.cachedDojoMemberList.Count == 1)
+            if (Globals.Player.Data.dojoRank != NWDojoData.DojoRank.MASTER || DojoManager.Instance.cachedDojoMemberList.Count == 1)
             {
                 UIUtils.SetUIWidgetRecursively(leaveButton, true);
                 UIUtils.SetUIWidgetRecursively(joinButton, false);
@@ -419,7 +419,7 @@ public class Menu_DojoProfile : Menu_Base
         }
 
         //Edit dojo tab active
-        if (isMember && Globals.Player.Data.dojoRank == NWDojoData.DojoRank.master)
+        if (isMember && Globals.Player.Data.dojoRank == NWDojoData.DojoRank.MASTER)
         {
             UIUtils.SetUIWidgetRecursively(editDojoTab, true);
             UIUtils.SetUIWidgetRecursively(joinedDojoTabs.transform.FindChild("btn_tab_edit_dojo_info/spr_tab_grey_on").gameObject, false);
@@ -435,9 +435,9 @@ public class Menu_DojoProfile : Menu_Base
         {
             // Confirmed members are always listed. Pending requests are listed only to members of
             // this dojo whose own rank is noob or higher.
-            if (DojoManager.Instance.cachedDojoMemberList[ii].dojoRank > NWDojoData.DojoRank.pending
-                || (DojoManager.Instance.cachedDojoMemberList[ii].dojoRank == NWDojoData.DojoRank.pending
-                && isMember && Globals.Player.Data.dojoRank >= NWDojoData.DojoRank.noob))
+            if (DojoManager.Instance.cachedDojoMemberList[ii].dojoRank > NWDojoData.DojoRank.PENDING
+                || (DojoManager.Instance.cachedDojoMemberList[ii].dojoRank == NWDojoData.DojoRank.PENDING
+                && isMember && Globals.Player.Data.dojoRank >= NWDojoData.DojoRank.SENSEI))
             {
                 GameObject clone = UIUtils.LoadUIPrefab("UI/NW_UI_DOJO_MEMBER_LIST", tableMembers.transform, Vector3.zero, Vector3.one,
                     DojoManager.Instance.cachedDojoMemberList[ii].dojoPosition.ToString("D2")).gameObject;
@@ -474,16 +474,16 @@ public class Menu_DojoProfile : Menu_Base
                 UILabel dojoTitle = clone.transform.FindChild("lbl_dojo_title").GetComponent<UILabel>();
                 switch (DojoManager.Instance.cachedDojoMemberList[ii].dojoRank)
                 {
-                    case NWDojoData.DojoRank.initiate:
+                    case NWDojoData.DojoRank.INITIATE:
                         dojoTitle.text = "Initiate";
                         break;
-                    case NWDojoData.DojoRank.noob:
+                    case NWDojoData.DojoRank.SENSEI:
                         dojoTitle.text = "Ninja";
                         break;
-                    case NWDojoData.DojoRank.master:
+                    case NWDojoData.DojoRank.MASTER:
                         dojoTitle.text = "Master";
                         break;
-                    case NWDojoData.DojoRank.pending:
+                    case NWDojoData.DojoRank.PENDING:
                         dojoTitle.text = "Join Request";
                         break;
                 }
@@ -494,11 +494,11 @@ public class Menu_DojoProfile : Menu_Base
                     Destroy(clone.transform.FindChild("btn_promote").gameObject);
                     Destroy(clone.transform.FindChild("btn_demote").gameObject);
                 }
-                else if (DojoManager.Instance.cachedDojoMemberList[ii].dojoRank == NWDojoData.DojoRank.initiate)
+                else if (DojoManager.Instance.cachedDojoMemberList[ii].dojoRank == NWDojoData.DojoRank.INITIATE)
                 {
                     clone.transform.FindChild("btn_demote/lbl_demote").GetComponent<UILabel>().text = Localization.instance.Localize("ID_KICK");
                 }
-                else if (DojoManager.Instance.cachedDojoMemberList[ii].dojoRank == NWDojoData.DojoRank.pending)
+                else if (DojoManager.Instance.cachedDojoMemberList[ii].dojoRank == NWDojoData.DojoRank.PENDING)
                 {
                     clone.transform.FindChild("btn_demote/lbl_demote").GetComponent<UILabel>().text = Localization.instance.Localize("ID_DENY");
                     clone.transform.FindChild("btn_promote/lbl_promote").GetComponent<UILabel>().text = Localization.instance.Localize("ID_ACCEPT");
@@ -602,11 +602,11 @@ public class Menu_DojoProfile : Menu_Base
             string messagePrompt;
             if (promoting)
             {
-                if (selectedPlayer.dojoRank == NWDojoData.DojoRank.noob)
+                if (selectedPlayer.dojoRank == NWDojoData.DojoRank.SENSEI)
                 {
                     messagePrompt = Localization.instance.Localize("ID_DOJO_PROMOTE_MASTER_PROMPT");
                 }
-                else if (selectedPlayer.dojoRank == NWDojoData.DojoRank.pending)
+                else if (selectedPlayer.dojoRank == NWDojoData.DojoRank.PENDING)
                 {
                     messagePrompt = Localization.instance.Localize("ID_DOJO_REQUEST_CONFIRM_PROMPT");
                 }
@@ -617,11 +617,11 @@ public class Menu_DojoProfile : Menu_Base
             }
             else
             {
-                if (selectedPlayer.dojoRank == NWDojoData.DojoRank.initiate)
+                if (selectedPlayer.dojoRank == NWDojoData.DojoRank.INITIATE)
                 {
                     messagePrompt = Localization.instance.Localize("ID_DOJO_DEMOTE_KICK_PROMPT");
                 }
-                else if (selectedPlayer.dojoRank == NWDojoData.DojoRank.pending)
+                else if (selectedPlayer.dojoRank == NWDojoData.DojoRank.PENDING)
                 {
                     messagePrompt = Localization.instance.Localize("ID_DOJO_REQUEST_DENY_PROMPT");
                 }
@@ -648,9 +648,9 @@ public class Menu_DojoProfile : Menu_Base
                 {
                     // Demoting an initiate sets none, which removes them. Other ranks move one
                     // step down, so denying a pending request also lowers its value.
-                    if (selectedPlayer.dojoRank == NWDojoData.DojoRank.initiate)
+                    if (selectedPlayer.dojoRank == NWDojoData.DojoRank.INITIATE)
                     {
-                        newRank = NWDojoData.DojoRank.none;
+                        newRank = NWDojoData.DojoRank.NONE;
                     }
                     else
                     {
@@ -811,7 +811,7 @@ public class Menu_DojoProfile : Menu_Base
             {
                 yield return Globals.waitForEndOfFrame;
             }
-            if(sendObj.reply.errorCode == ErrorCode.OK)
+            if(sendObj.reply.errorCode == ErrorCode.SUCCESS)
             {
                 PopupManager.CreatePopup(Popup.PopupTypes.OkPopup, "Notice", Localization.instance.Localize("ID_DOJO_EDITED_SUCCESS"));
             }else

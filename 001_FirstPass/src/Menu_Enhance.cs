@@ -51,7 +51,7 @@ public class Menu_Enhance : Menu_InventoryBase
 	{
     if (this.isShowing)
     {
-      if (param.eventType == UIEventType.Press)
+      if (param.eventType == MenuEvents.ButtonClicked)
       {
         ItemMenuBox pressedBox = param.sender.GetComponent<ItemMenuBox>();
         
@@ -61,7 +61,7 @@ public class Menu_Enhance : Menu_InventoryBase
           // A press on an item box is fully handled here and never reaches the base handler.
           return;
         }
-        else if (param.sender.gameObject == this.sharedInventoryUI.bigButton && !maxReached)
+        else if (param.sender.gameObject == sharedInventoryUI.bigButton && !maxReached)
         {
           OnEnhanceItemButtonPressed();
         }
@@ -364,7 +364,7 @@ private IEnumerator EnhanceItemCo()
     }
     else
     {
-      UIUtils.SetUIWidgetRecursively(this.sharedInventoryUI.bigButton, false);
+      UIUtils.SetUIWidgetRecursively(sharedInventoryUI.bigButton, false);
     }
 
     // The inventory is recycled after the upgrade so consumed materials drop out of the list, and

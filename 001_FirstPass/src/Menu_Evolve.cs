@@ -1,7 +1,6 @@
 using Ixnonex;
 using Ixnonex.NinjaWarrior;
-using Ixnonex.NinjaWarrior.Globals;
-using Ixnonex.NinjaWarrior.Extensions;
+using static Ixnonex.NinjaWarrior.Globals;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -56,7 +55,7 @@ public class Menu_Evolve : Menu_InventoryBase
     {
         if (isShowing)
         {
-            if (param.eventType == MenuEventType.Pressed)
+            if (param.eventType == MenuEvents.ButtonClicked)
             {
                 ItemMenuBox selectedItemBox = param.sender.gameObject.GetComponent<ItemMenuBox>();
                 if (selectedItemBox != null)
@@ -263,7 +262,7 @@ public class Menu_Evolve : Menu_InventoryBase
 
                 // On any other error code nothing changes, and the menu stays in its non-evolving
                 // state.
-                if (evolveSendObject.reply.errorCode == ErrorCode.Okay)
+                if (evolveSendObject.reply.errorCode == ErrorCode.SUCCESS)
                 {
                     OnItemEvolved(itemToEvolve);
                 }

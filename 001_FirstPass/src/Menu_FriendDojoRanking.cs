@@ -135,14 +135,14 @@ public class Menu_FriendDojoRanking : Menu_Base
     /// </summary>
     public override void ReceiveEvent(MenuEventParam param)
     {
-        if (param.eventType == MenuEvents.Click)
+        if (param.eventType == MenuEvents.ButtonClicked)
         {
             if (param.sender.name == "btn_practice")
             {
                 //set mode and level
                 Globals.currentLevel = currentLvl;
                 Globals.currentThemeIndex = currentTheme;
-                Globals.mode = Mode.Practice;
+                Globals.mode = Mode.SinglePractice;
 
                 //attach the opponent for the practice
                 Globals.multiplayerOpponent = new NWRandomOpponent();
@@ -255,12 +255,12 @@ public class Menu_FriendDojoRanking : Menu_Base
                 // count argument. The results are read from
                 // LeaderboardManager.Leaderboard.leaderboardEntries once entriesLoaded becomes
                 // true.
-                fetchLeaderboards = LeaderboardManager.Leaderboard.FindRank(RankType.Friend,
+                fetchLeaderboards = LeaderboardManager.Leaderboard.FindRank(RankType.TimesFriendsPersonal,
                 Globals.GetCurrentThemeRefs()[currentTheme].levels[currentLvl].levelID, 5);
             }
             else
             {
-                fetchLeaderboards = LeaderboardManager.Leaderboard.FindRank(RankType.Dojo,
+                fetchLeaderboards = LeaderboardManager.Leaderboard.FindRank(RankType.TimesDojoPersonal,
                 Globals.GetCurrentThemeRefs()[currentTheme].levels[currentLvl].levelID, 5);
             }
 
@@ -335,7 +335,7 @@ public class Menu_FriendDojoRanking : Menu_Base
 
                 // Up to and including Completed, the normal practice label is hidden and the
                 // disabled one shows. Only progress beyond Completed shows the normal label.
-                if (Globals.Player.Data.tutorialProgress <= (int)(TutorialProgress.Completed))
+                if (Globals.Player.Data.tutorialProgress <= (int)(TutorialManager.TutorialProgress.Completed))
                 {
                     UIUtils.SetUIWidgetRecursively(leaderboardEntry.transform.FindChild("btn_practice/lbl_practice").gameObject, false);
                 }

@@ -91,12 +91,12 @@ public class Menu_Friends : Menu_Base
 		if(FriendManager.Instance.GetPendingFriendRequestsCount() > 0 && !Ixnonex.NinjaWarrior.Globals.skipProfile)
 		{
 			menuFilter = FriendMenuFilters.FriendRequests;
-			friendFilter = NinjaWarriorClassLib.NWRelationshipData.RelationStatus.Pending;
+			friendFilter = NinjaWarriorClassLib.NWRelationshipData.RelationStatus.PENDING;
 			friendTabManager.SelectIndex(1);
 		}else
 		{
 			menuFilter = FriendMenuFilters.YourFriends;
-			friendFilter = NinjaWarriorClassLib.NWRelationshipData.RelationStatus.Accepted;
+			friendFilter = NinjaWarriorClassLib.NWRelationshipData.RelationStatus.FRIENDS;
 			friendTabManager.Initialize();
 		}
 		
@@ -138,7 +138,7 @@ public class Menu_Friends : Menu_Base
 		if(friendsDrawDone)
 		{
 			friendsDrawDone = false;
-			if(param.eventType == MenuEvents.BUTTON_PRESSED)
+			if(param.eventType == MenuEvents.ButtonClicked)
 			{
 				if(menuFilter == FriendMenuFilters.FriendRequests)
 				{
@@ -147,7 +147,7 @@ public class Menu_Friends : Menu_Base
 						// eventMessage holds the friend's ObjectId string set on the row's
 						// buttons, and row objects are named "<id>_NW_UI_FRIENDS_BOX", which is
 						// why the Contains match below finds the row.
-						FriendManager.Instance.RespondToRequest(MongoDB.Bson.ObjectId.Parse(param.eventMessage), NinjaWarriorClassLib.NWRelationshipData.RelationStatus.Rejected);
+						FriendManager.Instance.RespondToRequest(MongoDB.Bson.ObjectId.Parse(param.eventMessage), NinjaWarriorClassLib.NWRelationshipData.RelationStatus.NONE);
 						foreach(Transform t in friendPanelGrid.transform)
 						{
 							if(t.name.Contains(param.eventMessage))
@@ -160,7 +160,7 @@ public class Menu_Friends : Menu_Base
 						friendsDrawDone = true;
 					}else
 					{
-						FriendManager.Instance.RespondToRequest(MongoDB.Bson.ObjectId.Parse(param.eventMessage), NinjaWarriorClassLib.NWRelationshipData.RelationStatus.Accepted);
+						FriendManager.Instance.RespondToRequest(MongoDB.Bson.ObjectId.Parse(param.eventMessage), NinjaWarriorClassLib.NWRelationshipData.RelationStatus.FRIENDS);
 						foreach(Transform t in friendPanelGrid.transform)
 						{
 							if(t.name.Contains(param.eventMessage))
@@ -172,7 +172,7 @@ public class Menu_Friends : Menu_Base
 						PopupManager.CreatePopup(Popup.PopupTypes.OkPopup, "FRIEND", "FRIEND REQUEST ACCEPTED");
 						friendsDrawDone = true;
 					}
-				}else if(friendFilter == NinjaWarriorClassLib.NWRelationshipData.RelationStatus.Accepted)
+				}else if(friendFilter == NinjaWarriorClassLib.NWRelationshipData.RelationStatus.FRIENDS)
 				{
 					// Row names start with the ObjectId followed by an underscore, so the first
 					// part of the split is the id passed to the profile menu as "friend|<id>".
@@ -207,18 +207,18 @@ public class Menu_Friends : Menu_Base
 					// DrawFriendsMenu, the gate stays closed until GetInviteID sets it back.
 					friendsDrawDone = false;
 					menuFilter = FriendMenuFilters.YourFriends;
-					friendFilter = NinjaWarriorClassLib.NWRelationshipData.RelationStatus.Accepted;
+					friendFilter = NinjaWarriorClassLib.NWRelationshipData.RelationStatus.FRIENDS;
 					break;
 				case "btn_suggested_friend":
 					menuFilter = FriendMenuFilters.SugguestedFriends;
 					break;
 				case "btn_friends_request":
 					menuFilter = FriendMenuFilters.FriendRequests;
-					friendFilter = NinjaWarriorClassLib.NWRelationshipData.RelationStatus.Pending;
+					friendFilter = NinjaWarriorClassLib.NWRelationshipData.RelationStatus.PENDING;
 					break;
 				case "btn_search_for_friend":
 					menuFilter = FriendMenuFilters.SearchFriends;
-					friendFilter = NinjaWarriorClassLib.NWRelationshipData.RelationStatus.Accepted;
+					friendFilter = NinjaWarriorClassLib.NWRelationshipData.RelationStatus.FRIENDS;
 					break;
 				case "btn_invite_friends":
 					menuFilter = FriendMenuFilters.InviteFriends;
@@ -320,8 +320,8 @@ public class Menu_Friends : Menu_Base
 		{
 			foreach(NinjaWarriorClassLib.NWFriendData friend in Ixnonex.NinjaWarrior.Globals.Player.Data.friendList)
 			{
-				if((friend.status == NinjaWarriorClassLib.NWRelationshipData.RelationStatus.Pending && menuFilter == FriendMenuFilters.FriendRequests) ||
-					(friend.status == NinjaWarriorClassLib.NWRelationshipData.RelationStatus.Accepted && menuFilter == FriendMenuFilters.YourFriends))
+				if((friend.status == NinjaWarriorClassLib.NWRelationshipData.RelationStatus.PENDING && menuFilter == FriendMenuFilters.FriendRequests) ||
+					(friend.status == NinjaWarriorClassLib.NWRelationshipData.RelationStatus.FRIENDS && menuFilter == FriendMenuFilters.YourFriends))
 				{
 					friendCount++;
 					picLoaded = false;
@@ -373,7 +373,7 @@ public class Menu_Friends : Menu_Base
 						
 						// Accepted friends cannot be denied, so the cancel button is removed.
 						// Pending rows keep it, tagged with the same id as the row.
-						if(friendFilter == NinjaWarriorClassLib.NWRelationshipData.RelationStatus.Accepted)
+						if(friendFilter == NinjaWarriorClassLib.NWRelationshipData.RelationStatus.FRIENDS)
 						{
 							GameObject.Destroy(xButton);
 						}else
@@ -512,7 +512,7 @@ public class Menu_Friends : Menu_Base
 		Ixnonex.NinjaWarrior.Globals.multiplayerOpponent.oppName = Ixnonex.NinjaWarrior.Globals.cachedPlayer.playerData.name;
 		Ixnonex.NinjaWarrior.Globals.multiplayerOpponent.oppLevel = (int)Ixnonex.NinjaWarrior.Globals.cachedPlayer.playerData.countLevel;
 	
-		MenuManager.Instance.ShowMenu(Menu_Base.MenusToDisplay.StageSelect, "skipProfile");
+		MenuManager.Instance.ShowMenu(MenusToDisplay.StageSelect, "skipProfile");
 	}
 	
 	IEnumerator GetInviteID()
@@ -526,7 +526,7 @@ public class Menu_Friends : Menu_Base
 		
 		// The raw invite id is encoded before it is shown, and this encoded form is what the
 		// player types into the game.
-		string inviteId = Ixnonex.Shared.Globals.Encode(saveInvite.inviteData.inviteID);
+		string inviteId = Ixnonex.NinjaWarrior.Globals.Encode(saveInvite.inviteData.inviteID);
 		
 		IxnonexDebug.Log("Invite ID: " + inviteId);
 		

@@ -201,7 +201,7 @@ public class Menu_Gacha : Menu_Base
                             FlurryBinding.logEvent(Ixnonex.NinjaWarrior.Globals.Player.Data._id + "_Gacha_Free_Reward_Avatar_Part_" + gachaResult._id, false);
 
                             // award real reward
-                            InventoryManager.Inventory.AcquireItem(gachaResult._id, PurchaseType.Gacha, 1, ItemType.AvatarPart);
+                            InventoryManager.Inventory.AcquireItem(gachaResult._id, PurchaseType.GachaFree, 1, ItemType.AvatarPart);
                         }
                     }
                     // offset the chance at which this item can be picked by avatarPart
@@ -227,7 +227,7 @@ public class Menu_Gacha : Menu_Base
                             FlurryBinding.logEvent(Ixnonex.NinjaWarrior.Globals.Player.Data._id + "_Gacha_Free_Reward_Boost_" + gachaResult._id, false);
 
                             // award real reward
-                            InventoryManager.Inventory.AcquireItem(gachaResult._id, PurchaseType.Gacha, 1, ItemType.Boost);
+                            InventoryManager.Inventory.AcquireItem(gachaResult._id, PurchaseType.GachaFree, 1, ItemType.Boost);
                         }
                     }
                     break;
@@ -263,7 +263,7 @@ public class Menu_Gacha : Menu_Base
                             FlurryBinding.logEvent(Ixnonex.NinjaWarrior.Globals.Player.Data._id + "_Gacha_Premium_Reward_Avatar_Part_" + gachaResult._id, false);
 
                             // award real reward
-                            InventoryManager.Inventory.AcquireItem(gachaResult._id, PurchaseType.PremiumGacha, 1, ItemType.AvatarPart);
+                            InventoryManager.Inventory.AcquireItem(gachaResult._id, PurchaseType.GachaPremium, 1, ItemType.AvatarPart);
                         }
                     }
                     // offset the chance at which this item can be picked by avatarPart
@@ -289,7 +289,7 @@ public class Menu_Gacha : Menu_Base
                             FlurryBinding.logEvent(Ixnonex.NinjaWarrior.Globals.Player.Data._id + "_Gacha_Premium_Reward_Boost_" + gachaResult._id, false);
 
                             // award real reward
-                            InventoryManager.Inventory.AcquireItem(gachaResult._id, PurchaseType.PremiumGacha, 1, ItemType.Boost);
+                            InventoryManager.Inventory.AcquireItem(gachaResult._id, PurchaseType.GachaPremium, 1, ItemType.Boost);
                         }
                     }
                     break;
@@ -320,7 +320,7 @@ public class Menu_Gacha : Menu_Base
                             FlurryBinding.logEvent(Ixnonex.NinjaWarrior.Globals.Player.Data._id + "_Gacha_Special_Reward_Avatar_Part_" + gachaResult._id, false);
 
                             // award real reward
-                            InventoryManager.Inventory.AcquireItem(gachaResult._id, PurchaseType.SpecialGacha, 1, ItemType.AvatarPart);
+                            InventoryManager.Inventory.AcquireItem(gachaResult._id, PurchaseType.GachaEvent, 1, ItemType.AvatarPart);
                         }
                     }
                     // offset the chance at which this item can be picked by avatarPart
@@ -346,7 +346,7 @@ public class Menu_Gacha : Menu_Base
                             FlurryBinding.logEvent(Ixnonex.NinjaWarrior.Globals.Player.Data._id + "_Gacha_Special_Reward_Boost_" + gachaResult._id, false);
 
                             // award real reward
-                            InventoryManager.Inventory.AcquireItem(gachaResult._id, PurchaseType.SpecialGacha, 1, ItemType.Boost);
+                            InventoryManager.Inventory.AcquireItem(gachaResult._id, PurchaseType.GachaEvent, 1, ItemType.Boost);
                         }
                     }
                     else if (randCell3 - this.chanceAvatarPartSpec - this.chanceBoostSpec > this.chanceCraftingSpec)
@@ -368,7 +368,7 @@ public class Menu_Gacha : Menu_Base
                         if (i == this.selected)
                         {
                             // award real reward
-                            InventoryManager.Inventory.AcquireItem(gachaResult._id, PurchaseType.SpecialGacha, 1, ItemType.CraftingItem);
+                            InventoryManager.Inventory.AcquireItem(gachaResult._id, PurchaseType.GachaEvent, 1, ItemType.Crafting);
                         }
                     }
 

@@ -2,18 +2,12 @@ using System.Collections.Generic;
 using UnityEngine;
 using System;
 using System.Collections;
-using Facebook;
-using Valteren.Json;
 using Ixnonex;
 using Ixnonex.NinjaWarrior;
-using Ixnonex.NinjaWarrior.Valteren;
-using LeaderboardManager;
+using static LeaderboardManager;
 using NinjaWarriorClassLib;
-using NinjaWarriorClassLib.Request;
 using NinjaWarriorClassLib.Reply;
-using NinjaWarriorLib;
 using MongoDB.Bson;
-using Popup;
 
 public class Menu_HomeMenu : Menu_Base
 {
@@ -87,7 +81,7 @@ public class Menu_HomeMenu : Menu_Base
 		
 		UIUtils.SetUIWidgetRecursively(this.gameObject, true);
 
-		Globals.mode = Mode.Story;
+		Globals.mode = Mode.SinglePlayer;
 		Globals.multiplayerOpponent = null;
 		Globals.isRetaliation = false;
 
@@ -237,7 +231,7 @@ public class Menu_HomeMenu : Menu_Base
 	
 	public override void ReceiveEvent(Menu_Base.MenuEventParam param)
 	{
-		if(param.eventType == Menu_Base.MenuEvents.MenuButtonOver)
+		if(param.eventType == Menu_Base.MenuEvents.ButtonClicked)
 		{
 			// Resetting theme and level to 0 ensures the special competition starts from the first
 			// level, whichever path follows.

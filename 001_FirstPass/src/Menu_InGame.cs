@@ -64,7 +64,7 @@ public class Menu_InGame : Menu_Base
 		UIUtils.SetUIWidgetRecursively(boostIcons.gameObject, false);
 
 		// Initialize timers
-		if (Globals.mode != Mode.SINGLEPLAYER && Globals.mode != Mode.MIDORIYAMA)
+		if (Globals.mode != Mode.SinglePlayer && Globals.mode != Mode.SpecialCompetition)
 		{
 			// Set up only once per run: Exit keeps the timer while pausing, so returning from the
 			// pause menu reuses it instead of resetting it and subscribing twice.
@@ -99,7 +99,7 @@ public class Menu_InGame : Menu_Base
 
 	public override void Update()
 	{
-		if(Globals.OpponentTimer != null && Globals.mode != Mode.SINGLEPLAYER)
+		if(Globals.OpponentTimer != null && Globals.mode != Mode.SinglePlayer)
 		{
 			// Once the opponent's recorded time is reached, the label is frozen on that exact
 			// value so it does not count past it.
@@ -125,12 +125,12 @@ public class Menu_InGame : Menu_Base
 	{
 		GameStates curState = StateManager.Instance.GetCurrentState();
 		// The pause button is ignored during the challenge outro.
-		if (curState != GameStates.ChallengeOutro && param.eventType == MenuEvent.BUTTON_CLICKED)
+		if (curState != GameStates.ChallengeOutro && param.eventType == MenuEvents.ButtonClicked)
 		{
 			if (param.sender.name == "btn_pause")
 			{
 				pausing = true;
-				StateManager.Instance.Set(GameStates.PauseMenu);
+				StateManager.Instance.Set(GameStates.ChallengePause);
 			}
 		}
 	}

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using NinjaWarriorClassLib;
 using MongoDB.Bson;
 using Ixnonex.NinjaWarrior;
-using Ixnonex.NinjaWarrior.Globals;
 
 public class Menu_InventoryBase : Menu_Base
 {
@@ -113,7 +112,7 @@ public class Menu_InventoryBase : Menu_Base
 				OnSubFilterSelected(param.sender.gameObject);
 			}
 		}
-		else if(param.eventType == Menu_Base.MenuEvents.ItemBoxSelected)
+		else if(param.eventType == Menu_Base.MenuEvents.ButtonClicked)
 		{
 			// lastSelectedBox is assigned before the null check, so a sender without an
 			// ItemMenuBox also clears the remembered box.
@@ -307,39 +306,39 @@ public class Menu_InventoryBase : Menu_Base
 		switch(name[2])
 		{
 			case "hat":
-				avatarPartFilter = NWEquipmentSlot.SLOT_HAT;
+				avatarPartFilter = NWEquipmentSlot.SlotHat;
 				SetMenuSubHeader(Localization.instance.Localize("ID_HAT"));
 				break;
 			
 			case "shirt":
-				avatarPartFilter = NWEquipmentSlot.SLOT_SHIRT;
+				avatarPartFilter = NWEquipmentSlot.SlotTorso;
 				SetMenuSubHeader(Localization.instance.Localize("ID_SHIRT"));
 				break;
 			
 			case "pants":
-				avatarPartFilter = NWEquipmentSlot.SLOT_PANTS;
+				avatarPartFilter = NWEquipmentSlot.SlotLegs;
 				SetMenuSubHeader(Localization.instance.Localize("ID_PANTS"));
 				break;
 			
 			case "shoes":
-				avatarPartFilter = NWEquipmentSlot.SLOT_SHOES;
+				avatarPartFilter = NWEquipmentSlot.SlotShoes;
 				SetMenuSubHeader(Localization.instance.Localize("ID_SHOES"));
 				break;
 			
 			case "accessories":
-				avatarPartFilter = NWEquipmentSlot.SLOT_ACCESSORIES;
+				avatarPartFilter = NWEquipmentSlot.SlotAccessory;
 				SetMenuSubHeader(Localization.instance.Localize("ID_ACCESSORIES"));
 				break;
 			
 			case "set":
-				avatarPartFilter = NWEquipmentSlot.SLOT_SET;
+				avatarPartFilter = NWEquipmentSlot.SlotSet;
 				SetMenuSubHeader(Localization.instance.Localize("ID_SET"));
 				break;
 			
 			case "all":
 			// An unknown filter name falls back to showing all parts rather than failing.
 			default:
-				avatarPartFilter = NWEquipmentSlot.SLOT_NONE;
+				avatarPartFilter = NWEquipmentSlot.SlotNone;
 				SetMenuSubHeader(Localization.instance.Localize("ID_SHOW_ALL"));
 				break;
 		}
@@ -398,7 +397,7 @@ public class Menu_InventoryBase : Menu_Base
 				
 			case "all":
 			default:
-				boostFilter = BoostType.All;
+				boostFilter = BoostType.Total;
 				SetMenuSubHeader(Localization.instance.Localize("ID_SHOW_ALL"));
 				break;
 		}
@@ -435,7 +434,7 @@ public class Menu_InventoryBase : Menu_Base
 			case "face":
 				customizeFilter = CustomizeFilter.Face;
 				SetMenuSubHeader(Localization.instance.Localize("ID_FACE"));
-				sharedInventoryUI.menuCycler.CycleStoreAvatarParts(NWEquipmentSlot.SLOT_FACE_TRAIT);
+				sharedInventoryUI.menuCycler.CycleStoreAvatarParts(NWEquipmentSlot.SlotHead);
 				break;
 				
 			case "gender":
@@ -449,7 +448,7 @@ public class Menu_InventoryBase : Menu_Base
 			default:
 				customizeFilter = CustomizeFilter.Hair;
 				SetMenuSubHeader(Localization.instance.Localize("ID_HAIR"));
-				sharedInventoryUI.menuCycler.CycleStoreAvatarParts(NWEquipmentSlot.SLOT_HAIR);
+				sharedInventoryUI.menuCycler.CycleStoreAvatarParts(NWEquipmentSlot.SlotHair);
 				break;
 		}
 		
@@ -482,17 +481,17 @@ public class Menu_InventoryBase : Menu_Base
 	{
 		// Only acts when the selection differs from the last previewed one, comparing the set list
 		// by reference for the set filter and the single part ref otherwise.
-		if( (avatarPartFilter == NWEquipmentSlot.SLOT_SET && lastSelectAvatarSet != selectedItem.GetSelectedAvatarRefSet()) || 
-			(avatarPartFilter != NWEquipmentSlot.SLOT_SET && lastSelectAvatarRef != selectedItem.GetSelectedAvatarRef()))
+		if( (avatarPartFilter == NWEquipmentSlot.SlotSet && lastSelectAvatarSet != selectedItem.GetSelectedAvatarRefSet()) || 
+			(avatarPartFilter != NWEquipmentSlot.SlotSet && lastSelectAvatarRef != selectedItem.GetSelectedAvatarRef()))
 		{
 			// Any previewed set is reverted first, because a set spans several slots and the
 			// single-part path only resets the one slot it replaces.
-			if(lastSelectAvatarSet != null || avatarPartFilter == NWEquipmentSlot.SLOT_SET)
+			if(lastSelectAvatarSet != null || avatarPartFilter == NWEquipmentSlot.SlotSet)
 			{
 				RevertPlayerAvatar();
 				lastSelectAvatarSet = null;
 			}
-			if(avatarPartFilter == NWEquipmentSlot.SLOT_SET)
+			if(avatarPartFilter == NWEquipmentSlot.SlotSet)
 			{
 				List<NWRefAvatarPartData> currentSetSelection = selectedItem.GetSelectedAvatarRefSet();
 				for(int i=0; i<currentSetSelection.Count; ++i)

@@ -302,27 +302,27 @@ public class Menu_ItemCollection : Menu_Base
                         Vector3 offset = new Vector3(0, 0, -150);
                         switch(kvp.Value.data.slot)
                         {
-                            case NWEquipmentSlot.SHOES:
+                            case NWEquipmentSlot.SlotShoes:
                                 itemObj.transform.localScale = new Vector3(75,75,75);
                                 offset += new Vector3(0, -100, 0);
                                 break;
-                            case NWEquipmentSlot.PANTS:
+                            case NWEquipmentSlot.SlotLegs:
                                 itemObj.transform.localScale = new Vector3(70,70,70);
                                 offset += new Vector3(0, -45, 0);
                                 break;
-                            case NWEquipmentSlot.GEAR:
+                            case NWEquipmentSlot.SlotAccessory:
                                 itemObj.transform.localScale = new Vector3(100,100,100);
                                 offset += new Vector3(0, 10, 0);
                                 break;
-                            case NWEquipmentSlot.JACKET:
+                            case NWEquipmentSlot.SlotJacket:
                                 itemObj.transform.localScale = new Vector3(150,150,150);
                                 offset += new Vector3(0, -20, 0);
                                 break;
-                            case NWEquipmentSlot.SHIRT:
+                            case NWEquipmentSlot.SlotTorso:
                                 itemObj.transform.localScale = new Vector3(150,150,150);
                                 offset += new Vector3(0, -20, 0);
                                 break;
-                            case NWEquipmentSlot.HEAD:
+                            case NWEquipmentSlot.SlotHead:
                                 itemObj.transform.localScale = new Vector3(150,150,150);
                                 offset += new Vector3(0, -40, 0);
                                 break;

@@ -15,7 +15,7 @@ public class Menu_LeaderBoardSelect : Menu_Base
 	{
         UIUtils.SetUIWidgetRecursively(gameObject, true);
         // Every entry starts in plain single-player mode. Only the season click above changes it.
-        Globals.mode = Mode.SINGLE;
+        Globals.mode = Mode.SinglePlayer;
 	}
 
     public override void Update()
@@ -32,12 +32,12 @@ public class Menu_LeaderBoardSelect : Menu_Base
 	{
         // Only a click from a sender whose name contains "special" opens the season board. Other
         // events are ignored.
-        if (param.eventType == MenuEvents.Clicked && param.sender.name.Contains("special"))
+        if (param.eventType == MenuEvents.ButtonClicked && param.sender.name.Contains("special"))
         {
             // Resets to the first theme and level before the seasonal single-player board opens.
             Globals.currentThemeIndex = 0;
             Globals.currentLevel = 0;
-            Globals.mode = Mode.SINGLE_PLAYER_SEASON;
+            Globals.mode = Mode.SpecialCompetition;
             MenuManager.Instance.ShowMenu(MenusToDisplay.SingePlayerLeaderboard, string.Empty);
         }
     }

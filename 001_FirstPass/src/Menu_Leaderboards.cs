@@ -324,7 +324,7 @@ public class Menu_Leaderboards : Menu_Base
                 StartCoroutine("SlideBoardCo");
             }
         }
-        else if (param.eventType == MenuEvents.Action)
+        else if (param.eventType == MenuEvents.ButtonClicked)
         {
             if (param.sender.name.Contains("profile"))
             {
@@ -506,11 +506,11 @@ public class Menu_Leaderboards : Menu_Base
             NWGetLeaderboardEntries getEntriesObj = null;
             if (mainFilter == LeaderBoardMainFilter.SinglePlayer)
             {
-                getEntriesObj = LeaderboardManager.Leaderboard.FindRank(RankType.Top, Globals.GetSinglePlayerThemeRefs()[currentThemeLevel.Item1].levels[currentThemeLevel.Item2].levelID, 30);
+                getEntriesObj = LeaderboardManager.Leaderboard.FindRank(RankType.TimesGlobalTop, Globals.GetSinglePlayerThemeRefs()[currentThemeLevel.Item1].levels[currentThemeLevel.Item2].levelID, 30);
             }
             else if (mainFilter == LeaderBoardMainFilter.SpecialCompetition)
             {
-                getEntriesObj = LeaderboardManager.Leaderboard.FindRank(RankType.Top, Globals.GetSpecialCompThemeRefs()[currentThemeLevel.Item1].levels[currentThemeLevel.Item2].levelID, 30);
+                getEntriesObj = LeaderboardManager.Leaderboard.FindRank(RankType.TimesGlobalTop, Globals.GetSpecialCompThemeRefs()[currentThemeLevel.Item1].levels[currentThemeLevel.Item2].levelID, 30);
             }
 
             // Polls once per frame until the reply sets entriesLoaded; a reply that never arrives
@@ -540,11 +540,11 @@ public class Menu_Leaderboards : Menu_Base
                 getEntriesObj = null;
                 if (mainFilter == LeaderBoardMainFilter.SinglePlayer)
                 {
-                    getEntriesObj = LeaderboardManager.Leaderboard.FindRank(RankType.Nearby, Globals.GetSinglePlayerThemeRefs()[currentThemeLevel.Item1].levels[currentThemeLevel.Item2].levelID, 2);
+                    getEntriesObj = LeaderboardManager.Leaderboard.FindRank(RankType.TimesGlobalPersonal, Globals.GetSinglePlayerThemeRefs()[currentThemeLevel.Item1].levels[currentThemeLevel.Item2].levelID, 2);
                 }
                 else if (mainFilter == LeaderBoardMainFilter.SpecialCompetition)
                 {
-                    getEntriesObj = LeaderboardManager.Leaderboard.FindRank(RankType.Nearby, Globals.GetSpecialCompThemeRefs()[currentThemeLevel.Item1].levels[currentThemeLevel.Item2].levelID, 2);
+                    getEntriesObj = LeaderboardManager.Leaderboard.FindRank(RankType.TimesGlobalPersonal, Globals.GetSpecialCompThemeRefs()[currentThemeLevel.Item1].levels[currentThemeLevel.Item2].levelID, 2);
                 }
 
                 while (!getEntriesObj.entriesLoaded)
@@ -690,7 +690,7 @@ public class Menu_Leaderboards : Menu_Base
         {
             if (mpSubFilter == MultiplayerSubFilter.TopDojo)
             {
-                NWGetNinjaPointLeaderBoardEntries sendObj = LeaderboardManager.Leaderboard.GetNinjaPointRankings(NinjaWarriorClassLib.Sent.NWGetNinjaPointEntryData.NinjaLeaderBoardRequest.TopDojo, 30, Globals.Player.Data._id);
+                NWGetNinjaPointLeaderBoardEntries sendObj = LeaderboardManager.Leaderboard.GetNinjaPointRankings(NinjaWarriorClassLib.Sent.NWGetNinjaPointEntryData.NinjaLeaderBoardRequest.GetDojoRanking, 30, Globals.Player.Data._id);
                 while (!sendObj.replyReceived)
                 {
                     yield return Globals.waitForEndOfFrame;
@@ -714,7 +714,7 @@ public class Menu_Leaderboards : Menu_Base
 
                     if (!inTopPercent)
                     {
-                        sendObj = LeaderboardManager.Leaderboard.GetNinjaPointRankings(NinjaWarriorClassLib.Sent.NWGetNinjaPointEntryData.NinjaLeaderBoardRequest.NearbyDojo, 2, Globals.Player.Data._id);
+                        sendObj = LeaderboardManager.Leaderboard.GetNinjaPointRankings(NinjaWarriorClassLib.Sent.NWGetNinjaPointEntryData.NinjaLeaderBoardRequest.GetNearbyDojoRanking, 2, Globals.Player.Data._id);
                         while (!sendObj.replyReceived)
                         {
                             yield return Globals.waitForEndOfFrame;
@@ -726,7 +726,7 @@ public class Menu_Leaderboards : Menu_Base
             }
             else if (mpSubFilter == MultiplayerSubFilter.TopPlayer)
             {
-                NWGetNinjaPointLeaderBoardEntries sendObj = LeaderboardManager.Leaderboard.GetNinjaPointRankings(NinjaWarriorClassLib.Sent.NWGetNinjaPointEntryData.NinjaLeaderBoardRequest.TopPlayer, 30, Globals.Player.Data._id);
+                NWGetNinjaPointLeaderBoardEntries sendObj = LeaderboardManager.Leaderboard.GetNinjaPointRankings(NinjaWarriorClassLib.Sent.NWGetNinjaPointEntryData.NinjaLeaderBoardRequest.GetPlayerRanking, 30, Globals.Player.Data._id);
                 while (!sendObj.replyReceived)
                 {
                     yield return Globals.waitForEndOfFrame;
@@ -746,7 +746,7 @@ public class Menu_Leaderboards : Menu_Base
 
                 if (!inTopPercent)
                 {
-                    sendObj = LeaderboardManager.Leaderboard.GetNinjaPointRankings(NinjaWarriorClassLib.Sent.NWGetNinjaPointEntryData.NinjaLeaderBoardRequest.Nearby, 2, Globals.Player.Data._id);
+                    sendObj = LeaderboardManager.Leaderboard.GetNinjaPointRankings(NinjaWarriorClassLib.Sent.NWGetNinjaPointEntryData.NinjaLeaderBoardRequest.GetNearbyPlayerRanking, 2, Globals.Player.Data._id);
                     while (!sendObj.replyReceived)
                     {
                         yield return Globals.waitForEndOfFrame;
@@ -955,7 +955,7 @@ public class Menu_Leaderboards : Menu_Base
                 Globals.multiplayerOpponent._id = entry.leaderboardData.accountID;
                 Globals.multiplayerOpponent.oppName = entry.username;
                 Globals.multiplayerOpponent.oppStageData = entry.leaderboardData;
-                Globals.mode = Mode.Challenge;
+                Globals.mode = Mode.Multiplayer;
                 MenuManager.Instance.ShowMenu(MenusToDisplay.BoostAvatarEditor, string.Empty);
                 break;
             }

@@ -64,7 +64,7 @@ public class Menu_LevelUpPopup : Menu_Base {
 			case ItemType.Boost:
 				rewardString = InventoryManager.Inventory.boostsRef[data.rewardItem._id].name;
 				break;
-			case ItemType.CraftingItem:
+			case ItemType.Crafting:
 				rewardString = InventoryManager.Inventory.craftingItemsRef[data.rewardItem._id].name;
 				break;
 			}
@@ -99,7 +99,7 @@ public class Menu_LevelUpPopup : Menu_Base {
 	
 	public override void ReceiveEvent (MenuEventParam param)
 	{
-		if(param.eventType == MenuEvent.ButtonClick)
+		if(param.eventType == MenuEvents.ButtonClicked)
 		{
 			if(param.sender.name == "btn_ok"){
 				// The popup closes only once every queued level has been shown.

@@ -70,7 +70,7 @@ public class Menu_LoginBonus : Menu_Base {
 	
 	public override void ReceiveEvent (MenuEventParam param)
     {
-		if(param.eventType == MenuEventType.EVENT_BUTTON)
+		if(param.eventType == MenuEvents.ButtonClicked)
         {
 			// The reward popup can only appear after a button press, even if the request finished
 			// earlier.
@@ -93,19 +93,19 @@ public class Menu_LoginBonus : Menu_Base {
 			// opens.
 			Menu_RewardPopup popUp = MenuManager.Instance.GetMenu(MenusToDisplay.RewardPopup) as Menu_RewardPopup;
 			popUp.toChanceScreen = true;
-			if( reward.reply.lootContainer.type == NinjaWarriorClassLib.LootType.ITEM)
+			if( reward.reply.lootContainer.type == NinjaWarriorClassLib.LootType.Item)
             {
 				MenuManager.Instance.ShowMenu(MenusToDisplay.RewardPopup, reward.reply.lootContainer.item._id.ToString()+"|"+reward.reply.lootContainer.item.itemType.ToString());
             }
-			else if( reward.reply.lootContainer.type == NinjaWarriorClassLib.LootType.COIN)
+			else if( reward.reply.lootContainer.type == NinjaWarriorClassLib.LootType.Coin)
 			{
 				// Coin and gem rewards reuse the popup's "text|itemType" format, with CONSUMABLE
 				// as the type.
-				MenuManager.Instance.ShowMenu(MenusToDisplay.RewardPopup, reward.reply.lootContainer.moneyValue.ToString()+" coins|"+NinjaWarriorClassLib.ItemType.CONSUMABLE.ToString());
+				MenuManager.Instance.ShowMenu(MenusToDisplay.RewardPopup, reward.reply.lootContainer.moneyValue.ToString()+" coins|"+NinjaWarriorClassLib.ItemType.Reward.ToString());
 			}
-			else if( reward.reply.lootContainer.type == NinjaWarriorClassLib.LootType.GEM)
+			else if( reward.reply.lootContainer.type == NinjaWarriorClassLib.LootType.Gem)
 			{
-				MenuManager.Instance.ShowMenu(MenusToDisplay.RewardPopup, reward.reply.lootContainer.moneyValue.ToString()+" gems|"+NinjaWarriorClassLib.ItemType.CONSUMABLE.ToString());
+				MenuManager.Instance.ShowMenu(MenusToDisplay.RewardPopup, reward.reply.lootContainer.moneyValue.ToString()+" gems|"+NinjaWarriorClassLib.ItemType.Reward.ToString());
 			}
 		}
 		else

@@ -245,7 +245,7 @@ public class Menu_MessageWall : Menu_Base
 			}
 			GetMessages();
 		}
-		else if (param.eventType == MenuEvents.ConfirmSelect)
+		else if (param.eventType == MenuEvents.ButtonClicked)
 		{
 			// Spaces are removed only to measure length, so a post needs at least two non-space
 			// characters; the sent text keeps its spaces.
@@ -260,7 +260,7 @@ public class Menu_MessageWall : Menu_Base
 			if (param.sender.name == "btn_post" && !messageSendLock && !inputLabel.text.Equals("Press to type..."))
 			{
 				// Only Master rank and above may post on a dojo wall.
-				if (wallFilter == WallFilter.Dojo && Globals.Player.Data.dojoRank < DojoRank.Master)
+				if (wallFilter == WallFilter.Dojo && Globals.Player.Data.dojoRank < NWDojoData.DojoRank.MASTER)
 				{
 					PopupManager.CreatePopup(Popup.PopupTypes.OkPopup, Localization.instance.Localize("ID_NOTICE"), Localization.instance.Localize("ID_DOJO_WALL_POST_WARNING"));
 				}
@@ -484,11 +484,11 @@ public class Menu_MessageWall : Menu_Base
 							}
 							EventButton evntBtn = messageBox.transform.FindChild("btn_reply").GetComponent<EventButton>();
 							// No reply button on the player's own posts or on plain system posts.
-							if (messageList[i].message.senderID == Globals.Player.Data._id || (messageList[i].message.senderID == Globals.MongoGlobals.systemMsgID && messageList[i].message.type == WallMessageType.standardPost))
+							if (messageList[i].message.senderID == Globals.Player.Data._id || (messageList[i].message.senderID == Globals.MongoGlobals.systemMsgID && messageList[i].message.type == WallMessageType.Message))
 							{
 								Destroy(evntBtn.gameObject);
 							}
-							else if (messageList[i].message.type == WallMessageType.responseMessage)
+							else if (messageList[i].message.type == WallMessageType.Gift)
 							{
 								UILabel buttonLabel = evntBtn.GetComponentInChildren<UILabel>();
 								Destroy(evntBtn.transform.FindChild("spr_reply").gameObject);
@@ -497,7 +497,7 @@ public class Menu_MessageWall : Menu_Base
 								// instead of the profile menu.
 								evntBtn.SetEventMessage("gift" + "|" + messageList[i].message.senderID.ToString());
 							}
-							else if (messageList[i].message.type == WallMessageType.standardPost)
+							else if (messageList[i].message.type == WallMessageType.Message)
 							{
 								evntBtn.SetEventMessage(messageList[i].message.senderID.ToString());
 								Destroy(evntBtn.transform.FindChild("spr_reply_gift").gameObject);
@@ -513,7 +513,7 @@ public class Menu_MessageWall : Menu_Base
 							messageBox.transform.FindChild("lbl_name").GetComponent<UILabel>().text = messageList[i].senderName;
 							// The dojo name shows only for opponents ranked Master or higher;
 							// otherwise the label is blanked and its icon hidden.
-							if (!string.IsNullOrEmpty(messageList[i].message.oppDojoName) && messageList[i].message.oppDojoRank >= DojoRank.Master)
+							if (!string.IsNullOrEmpty(messageList[i].message.oppDojoName) && messageList[i].message.oppDojoRank >= NWDojoData.DojoRank.MASTER)
 							{
 								messageBox.transform.FindChild("lbl_dojo_name").GetComponent<UILabel>().text = messageList[i].message.oppDojoName.ToString();
 							}
@@ -652,8 +652,8 @@ public class Menu_MessageWall : Menu_Base
 
 	bool MainFilterApplies(WallMessageType type)
 	{
-		if ((mainFilter == MessageWallFilter.MessageWall && (type == WallMessageType.responseMessage || type == WallMessageType.standardPost)) 
-			|| (mainFilter == MessageWallFilter.BattleLog && type == WallMessageType.battleLog))
+		if ((mainFilter == MessageWallFilter.MessageWall && (type == WallMessageType.Gift || type == WallMessageType.Message)) 
+			|| (mainFilter == MessageWallFilter.BattleLog && type == WallMessageType.Battle))
 		{
 			return true;
 		}

@@ -196,7 +196,7 @@ public class Menu_MidoriyamaResultMenu : Menu_Base
 	
 	public override void ReceiveEvent(MenuEventParam param)
 	{
-		if (param.eventType == MenuEvent.BUTTON_CLICKED)
+		if (param.eventType == MenuEvents.ButtonClicked)
 		{
 			if (param.sender.name == "btn_home")
 			{
@@ -272,13 +272,13 @@ public class Menu_MidoriyamaResultMenu : Menu_Base
 		// Other loot types leave the label text unchanged.
 		switch (reward.type)
 		{
-		case LootType.ITEM:
+		case LootType.Item:
 			label.text = Localization.instance.Localize(((NWPurchasableItemBase)reward.item).name);
 			break;
-		case LootType.MONEY_COIN:
+		case LootType.Coin:
 			label.text = string.Format(Localization.instance.Localize("ID_COINS_REWARD"), reward.moneyValue);
 			break;
-		case LootType.MONEY_GEM:
+		case LootType.Gem:
 			label.text = string.Format(Localization.instance.Localize("ID_GEMS_REWARD"), reward.moneyValue);
 			break;
 		}

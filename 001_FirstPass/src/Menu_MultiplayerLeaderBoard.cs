@@ -96,7 +96,7 @@ public class Menu_MultiplayerLeaderBoard : Menu_Base
 
     public override void ReceiveEvent(MenuEventParam param)
     {
-        if (param.eventType == MenuEvents.ButtonClick)
+        if (param.eventType == MenuEvents.ButtonClicked)
         {
             if (menuFilter == MultiPlayerLBFilter.Dojo)
             {

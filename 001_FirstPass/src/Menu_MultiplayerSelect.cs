@@ -52,7 +52,7 @@ public class Menu_MultiplayerSelect : Menu_Base
 
 	public override void ReceiveEvent(Menu_Base.MenuEventParam param)
 	{
-		if (param.eventType == MenuEventType.OnClick)
+		if (param.eventType == MenuEvents.ButtonClicked)
 		{
 			if (param.sender.name == "btn_random_opp")
 			{

@@ -64,7 +64,7 @@ public class Menu_PauseMenu : Menu_Base
         UIUtils.SetUIWidgetRecursively(InGameUI.topBar.gameObject, false);
         // Online, the home button becomes a forfeit, and restart and stage select are greyed out
         // and stop taking input.
-        if (Globals.mode == Mode.OnlineChallenge)
+        if (Globals.mode == Mode.Multiplayer)
         {
             transform.FindChild("pause_menu/btn_go_back_to_home/lbl_go_back_to_home").GetComponent<UILabel>().text = "FORFEIT";
             UIButton restart = transform.FindChild("pause_menu/btn_restart").GetComponent<UIButton>();
@@ -102,7 +102,7 @@ public class Menu_PauseMenu : Menu_Base
 
     public override void ReceiveEvent(MenuEventParam param)
     {
-        if (param.eventType == (int)MenuEventParam.Type.EventButtonClick)
+        if (param.eventType == MenuEvents.ButtonClicked)
         {
             // Resume has no lock and no tutorial check, so it always works.
             if (param.sender.name == "btn_resume")
@@ -116,7 +116,7 @@ public class Menu_PauseMenu : Menu_Base
                 // Set before branching so a second tap cannot start another state change or a
                 // second forfeit coroutine. Only a declined forfeit clears it again.
                 stateSwitchLock = true;
-                if (Globals.mode == Mode.OnlineChallenge) {
+                if (Globals.mode == Mode.Multiplayer) {
                     StartCoroutine(ConfirmForfeitCo());
                 }
                 else
@@ -126,7 +126,7 @@ public class Menu_PauseMenu : Menu_Base
 
                     // Exclusive competition levels send the player back to the competition menu
                     // instead of stage select.
-                    if (Globals.mode == Mode.ExclusiveCompetition)
+                    if (Globals.mode == Mode.SpecialCompetition)
                         MainMenu.menuToReturnTo = MenusToDisplay.SpecialCompetition;
                     else
                         MainMenu.menuToReturnTo = MenusToDisplay.StageSelect;          
@@ -145,7 +145,7 @@ public class Menu_PauseMenu : Menu_Base
                      Globals.Player.Data.tutorialProgress != 1)
             {
                 stateSwitchLock = true;
-                if (Globals.mode == Mode.OnlineChallenge) {
+                if (Globals.mode == Mode.Multiplayer) {
                     StartCoroutine(ConfirmForfeitCo());
                 } 
                 else

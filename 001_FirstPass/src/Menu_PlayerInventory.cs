@@ -3,8 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using NinjaWarriorClassLib;
 using UnityEngine;
-using NinjaWarriorClassLib.Enums;
-using Ixnonex.NinjaWarrior.Globals;
+using Ixnonex.NinjaWarrior;
+using static Ixnonex.NinjaWarrior.Globals;
 using NinjaWarriorClassLib.Achievements;
 using NinjaWarriorClassLib.Sent;
 
@@ -275,7 +275,7 @@ public class Menu_PlayerInventory : Menu_InventoryBase
 		if(!Player.Data.equippedAvatarItems.Contains(itemToSell._id))
 		{
 			NWRefItemBase refItem = null;
-			if(itemToSell.itemType == ItemType.AvatarParts)
+			if(itemToSell.itemType == ItemType.AvatarPart)
 			{
 				if(InventoryManager.Inventory.avatarPartsRef.ContainsKey(itemToSell.refID))
 				{
@@ -283,7 +283,7 @@ public class Menu_PlayerInventory : Menu_InventoryBase
 				}
 			}
 			
-			else if(itemToSell.itemType == ItemType.Boosts)
+			else if(itemToSell.itemType == ItemType.Boost)
 			{
 				if(InventoryManager.Inventory.boostsRef.ContainsKey(itemToSell.refID))
 				{
@@ -297,13 +297,13 @@ public class Menu_PlayerInventory : Menu_InventoryBase
 			{
 				//get sell price, send to popup
 				string sellConfirmMsg = Localization.instance.Localize("ID_SELL_CONFIRM");
-				if(itemToSell.itemType == ItemType.AvatarParts)
+				if(itemToSell.itemType == ItemType.AvatarPart)
 				{
 					// Avatar part sell price is indexed by the part's level, while a boost has one
 					// flat price.
 					sellConfirmMsg = string.Format(sellConfirmMsg, Localization.instance.Localize(refItem.name), (refItem as NWRefAvatarPartData).sellAmount[itemToSell.levelOrCount]);
 				}
-				else if(itemToSell.itemType == ItemType.Boosts)
+				else if(itemToSell.itemType == ItemType.Boost)
 				{ 
 					sellConfirmMsg = string.Format(sellConfirmMsg, Localization.instance.Localize(refItem.name), (refItem as NWRefBoostData).sellAmount);
 				}
@@ -327,7 +327,7 @@ public class Menu_PlayerInventory : Menu_InventoryBase
 					}
 					
 					RefreshCycler();
-					if(itemToSell.itemType == ItemType.AvatarParts)
+					if(itemToSell.itemType == ItemType.AvatarPart)
 					{
 						// Resets the avatar preview and updates the slot count, since a sold part
 						// frees a slot.
@@ -360,7 +360,7 @@ public class Menu_PlayerInventory : Menu_InventoryBase
 	private void OnCustomizePartEquipped()
 	{
 		// None is treated like Face, equipping the last selected vanity part.
-		if(customizeFilter == CustomizeFilter.Face || customizeFilter == CustomizeFilter.None)
+		if(customizeFilter == CustomizeFilter.Face || customizeFilter == CustomizeFilter.Hair)
 		{
 			EquipVanityAvatarPart(lastSelectAvatarRef);
 		}
@@ -489,13 +489,13 @@ public class Menu_PlayerInventory : Menu_InventoryBase
 			}
 			
 			//Achievement Homie Goodie - Send Gift to Opposite Dojo Request
-			if( Player.Data.dojoRank >= DojoRank.Contender && Player.Data.dojoID == Globals.cachedPlayer.playerData.dojoID && 
-				Globals.cachedPlayer.playerData.dojoRank >= DojoRank.Contender )
-				AchievementManager.Instance.OnAchievementAction(AchievementType.HomieGoodieSendGiftOppositeDojo,1);
+			if( Player.Data.dojoRank >= NWDojoData.DojoRank.INITIATE && Player.Data.dojoID == Globals.cachedPlayer.playerData.dojoID && 
+				Globals.cachedPlayer.playerData.dojoRank >= NWDojoData.DojoRank.INITIATE )
+				AchievementManager.Instance.OnAchievementAction(AchievementType.DojoMembersGifted,1);
 			
 			//Achievement Gift to Friend - Send Gift to Friend
 			if(FriendManager.Instance.IsFriend(Globals.cachedPlayer.playerData._id))
-				AchievementManager.Instance.OnAchievementAction(AchievementType.GiftToFriendSendGiftToFriend,1);
+				AchievementManager.Instance.OnAchievementAction(AchievementType.FriendsGifted,1);
 			
 			NWSendWallMessage sendObj = MessageManager.Instance.SendWallMessage(Globals.cachedPlayer.playerData._id, giftToSend._id, "ID_SEND_GIFT");
 			

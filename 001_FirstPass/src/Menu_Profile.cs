@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using Ixnonex.NinjaWarrior;
 using NWGlobals = Ixnonex.NinjaWarrior.Globals;
-using Ixnonex.Utils;
 using NinjaWarriorClassLib;
 using NinjaWarriorClassLib.Reply;
 using MongoDB.Bson;
@@ -238,7 +237,7 @@ public class Menu_Profile : Menu_Base
 	/// </summary>
 	public override void ReceiveEvent(MenuEventParam param)
 	{
-		if (param.eventType == Menu_Base.MenuEventType.ButtonEvent)
+		if (param.eventType == Menu_Base.MenuEvents.ButtonClicked)
 		{
 			if (param.sender.name == challengeButton.name)
 			{
@@ -396,7 +395,7 @@ public class Menu_Profile : Menu_Base
         }
         // The dojo is shown only when the player has a dojo ID, has at least Member rank, and dojo
         // data was supplied. The self path always passes null, so it always takes the else branch.
-        if ((player.dojoID != ObjectId.Empty) && (player.dojoRank >= DojoMember.DojoRanks.Member) && (dojoData != null))
+        if ((player.dojoID != ObjectId.Empty) && (player.dojoRank >= NWDojoData.DojoRank.INITIATE) && (dojoData != null))
 		{
             clanName.text = dojoData.name;
 			topDojoButton.collider.enabled = true;

@@ -192,7 +192,7 @@ public class Menu_RandomOpponent : Menu_Base
 
 	public override void ReceiveEvent (Menu_Base.MenuEventParam param)
 	{
-		if (param.eventType == MenuEventType.OnClick)
+		if (param.eventType == MenuEvents.ButtonClicked)
 		{
 			// Every click is ignored while a random opponent request is in flight, so a second
 			// request cannot start and a half-drawn opponent cannot be challenged.
@@ -313,8 +313,8 @@ public class Menu_RandomOpponent : Menu_Base
 		// were already shown.
 		if (!string.IsNullOrEmpty(Globals.multiplayerOpponent.oppDojoName))
 		{
-			if (Globals.multiplayerOpponent.dojoRank != NWDojoData.DojoRank.Brown && 
-				Globals.multiplayerOpponent.dojoRank != NWDojoData.DojoRank.Black)
+			if (Globals.multiplayerOpponent.dojoRank != NWDojoData.DojoRank.PENDING && 
+				Globals.multiplayerOpponent.dojoRank != NWDojoData.DojoRank.NONE)
 			{
 				oppDojoName.text = Globals.multiplayerOpponent.oppDojoName;
 				oppDojoIcon.spriteName = Globals.multiplayerOpponent.oppDojoIcon;

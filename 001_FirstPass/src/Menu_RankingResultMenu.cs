@@ -111,7 +111,7 @@ public class Menu_RankingResultMenu : Menu_Base
 		
 		// Practice keeps the chosen ghost opponent so replay and next can reuse it; every other
 		// mode drops it.
-		if (Ixnonex.NinjaWarrior.Globals.mode != NinjaWarriorClassLib.Mode.practice)
+		if (Ixnonex.NinjaWarrior.Globals.mode != NinjaWarriorClassLib.Mode.SinglePractice)
 		{
 			Ixnonex.NinjaWarrior.Globals.multiplayerOpponent = null;
 		}
@@ -128,9 +128,9 @@ public class Menu_RankingResultMenu : Menu_Base
 		UIUtils.SetUIWidgetRecursively(nextBtnDisabled, false);
 		
 		currBoard = StageRankingBoards.World;
-		currRankFilt = NinjaWarriorClassLib.RankType.nationWorldAllTimeRank;
+		currRankFilt = NinjaWarriorClassLib.RankType.TimesGlobalPersonal;
 		
-		if (opParams == "multiplayer" || Ixnonex.NinjaWarrior.Globals.mode == NinjaWarriorClassLib.Mode.multiplayer)
+		if (opParams == "multiplayer" || Ixnonex.NinjaWarrior.Globals.mode == NinjaWarriorClassLib.Mode.Multiplayer)
 		{
 			UIUtils.SetUIWidgetRecursively(nextBtn, false);
 			UIUtils.SetUIWidgetRecursively(selectStageBtn, false);
@@ -245,7 +245,7 @@ public class Menu_RankingResultMenu : Menu_Base
 			if (param.eventType == MenuEvents.PageUp && currBoard == StageRankingBoards.Personal)
 			{
 				currBoard = StageRankingBoards.World;
-				currRankFilt = NinjaWarriorClassLib.RankType.nationWorldAllTimeRank;
+				currRankFilt = NinjaWarriorClassLib.RankType.TimesGlobalPersonal;
 				// Fill the table first so the new content is in place while the container is
 				// parked off screen.
 				UpdateRankings();
@@ -258,13 +258,13 @@ public class Menu_RankingResultMenu : Menu_Base
 			else if (param.eventType == MenuEvents.PageDown && currBoard == StageRankingBoards.World)
 			{
 				currBoard = StageRankingBoards.Personal;
-				currRankFilt = NinjaWarriorClassLib.RankType.friendRank;
+				currRankFilt = NinjaWarriorClassLib.RankType.TimesFriendsPersonal;
 				UpdateRankings();
 				rankingContainer.transform.localPosition = new Vector3(Screen.width * -2.0f, 0.0f, 0.0f);
 				StartCoroutine(SlideRankingBoard());
 			}
 			
-			else if (param.eventType == MenuEvents.Select)
+			else if (param.eventType == MenuEvents.ButtonClicked)
 			{
 				if (param.sender.name.Contains("practice") || param.sender.name.Contains("challenge"))
 				{
@@ -281,7 +281,7 @@ public class Menu_RankingResultMenu : Menu_Base
 					
 					if (param.sender.name.Contains("practice"))
 					{
-						if (Ixnonex.NinjaWarrior.Globals.mode == NinjaWarriorClassLib.Mode.multiplayer)
+						if (Ixnonex.NinjaWarrior.Globals.mode == NinjaWarriorClassLib.Mode.Multiplayer)
 						{
 							// Practice keeps the current mode; "fromMultiplayer" is passed only
 							// when coming from a multiplayer result.
@@ -291,7 +291,7 @@ public class Menu_RankingResultMenu : Menu_Base
 					else if (param.sender.name.Contains("challenge"))
 					{
 						// A challenge always switches the game into multiplayer mode.
-						Ixnonex.NinjaWarrior.Globals.mode = NinjaWarriorClassLib.Mode.multiplayer;
+						Ixnonex.NinjaWarrior.Globals.mode = NinjaWarriorClassLib.Mode.Multiplayer;
 					}
 					
 					Ixnonex.NinjaWarrior.Globals.multiplayerOpponent = newOpponent;
@@ -329,22 +329,22 @@ public class Menu_RankingResultMenu : Menu_Base
 					switch (param.sender.name)
 					{
 					case "btn_dojo_member_ranking":
-						currRankFilt = NinjaWarriorClassLib.RankType.dojoRank;
+						currRankFilt = NinjaWarriorClassLib.RankType.TimesDojoPersonal;
 						UpdateRankings();
 						break;
 					
 					case "btn_friends_ranking":
-						currRankFilt = NinjaWarriorClassLib.RankType.friendRank;
+						currRankFilt = NinjaWarriorClassLib.RankType.TimesFriendsPersonal;
 						UpdateRankings();
 						break;
 
 					case "btn_world_daily_ranking":
-						currRankFilt = NinjaWarriorClassLib.RankType.nationWorldDailyRank;
+						currRankFilt = NinjaWarriorClassLib.RankType.TimesDailyPersonal;
 						UpdateRankings();
 						break;
 
 					case "btn_world_alltime_ranking":
-						currRankFilt = NinjaWarriorClassLib.RankType.nationWorldAllTimeRank;
+						currRankFilt = NinjaWarriorClassLib.RankType.TimesGlobalPersonal;
 						UpdateRankings();
 						break;
 					
@@ -369,7 +369,7 @@ public class Menu_RankingResultMenu : Menu_Base
 						
 						// Practice skips midoriyama stages: move one level further and, below,
 						// advance the state twice.
-						if (Ixnonex.NinjaWarrior.Globals.mode == NinjaWarriorClassLib.Mode.practice && nextLevel.midoriyama)
+						if (Ixnonex.NinjaWarrior.Globals.mode == NinjaWarriorClassLib.Mode.SinglePractice && nextLevel.midoriyama)
 						{
 							levelIndex++;
 							
@@ -389,10 +389,10 @@ public class Menu_RankingResultMenu : Menu_Base
 						}
 						
 						else if (
-								((Ixnonex.NinjaWarrior.Globals.mode == NinjaWarriorClassLib.Mode.normal &&
+								((Ixnonex.NinjaWarrior.Globals.mode == NinjaWarriorClassLib.Mode.SinglePlayer &&
 								LeaderboardManager.Leaderboard.StageUnlocked(Ixnonex.NinjaWarrior.Globals.GetCurrentThemeRefs()[themeIndex].levels[levelIndex].levelID, themeIndex)) 
 							    ||
-								(Ixnonex.NinjaWarrior.Globals.mode == NinjaWarriorClassLib.Mode.practice &&
+								(Ixnonex.NinjaWarrior.Globals.mode == NinjaWarriorClassLib.Mode.SinglePractice &&
 							    LeaderboardManager.Leaderboard.StageCompleted(Ixnonex.NinjaWarrior.Globals.GetCurrentThemeRefs()[themeIndex].levels[levelIndex].levelID) &&
 							    LeaderboardManager.Leaderboard.StageCompleted(LeaderboardManager.Leaderboard.cachedLeaderBoard, Ixnonex.NinjaWarrior.Globals.GetCurrentThemeRefs()[themeIndex].levels[levelIndex].levelID))
 								))
@@ -418,7 +418,7 @@ public class Menu_RankingResultMenu : Menu_Base
 								PopupManager.CreatePopup(Popup.PopupTypes.OkPopup, "Stage Locked", "You need more stars to unlock the next stage!");
 							}
 							
-							else if (LeaderboardManager.Leaderboard.GetLevelStars(currLevel.levelID) == 0 && Ixnonex.NinjaWarrior.Globals.mode == NinjaWarriorClassLib.Mode.normal)
+							else if (LeaderboardManager.Leaderboard.GetLevelStars(currLevel.levelID) == 0 && Ixnonex.NinjaWarrior.Globals.mode == NinjaWarriorClassLib.Mode.SinglePlayer)
 							{
 								PopupManager.CreatePopup(Popup.PopupTypes.OkPopup, "Stage Locked", "You need to get at least one star on the previous level!");
 							}
@@ -436,7 +436,7 @@ public class Menu_RankingResultMenu : Menu_Base
 						break;
 					
 					case "btn_replay":
-						if (Ixnonex.NinjaWarrior.Globals.mode == NinjaWarriorClassLib.Mode.practice)
+						if (Ixnonex.NinjaWarrior.Globals.mode == NinjaWarriorClassLib.Mode.SinglePractice)
 						{
 							// Practice replays reapply the ghost's equipment before the avatar
 							// editor opens.
@@ -509,7 +509,7 @@ public class Menu_RankingResultMenu : Menu_Base
 		
 		switch (currRankFilt)
 		{
-		case NinjaWarriorClassLib.RankType.friendRank:
+		case NinjaWarriorClassLib.RankType.TimesFriendsPersonal:
 			rankingFilterLbl.text = "FRIEND RANKING";
 			UIUtils.SetUIWidgetRecursively(friendFilterButton.transform.FindChild("bg_whitebox_on").gameObject, true);
 			UIUtils.SetUIWidgetRecursively(friendFilterButton.transform.FindChild("bg_whitebox_off").gameObject, false);
@@ -519,7 +519,7 @@ public class Menu_RankingResultMenu : Menu_Base
 			UIUtils.SetUIWidgetRecursively(rankingIcons.transform.FindChild("spr_icon_friend").gameObject, true);
 			break;
 		
-		case NinjaWarriorClassLib.RankType.dojoRank:
+		case NinjaWarriorClassLib.RankType.TimesDojoPersonal:
 			rankingFilterLbl.text = "DOJO MEMBER RANKING";
 			UIUtils.SetUIWidgetRecursively(friendFilterButton.transform.FindChild("bg_whitebox_on").gameObject, false);
 			UIUtils.SetUIWidgetRecursively(friendFilterButton.transform.FindChild("bg_whitebox_off").gameObject, true);
@@ -529,13 +529,13 @@ public class Menu_RankingResultMenu : Menu_Base
 			UIUtils.SetUIWidgetRecursively(rankingIcons.transform.FindChild("spr_icon_dojo").gameObject, true);
 			break;
 		
-		case NinjaWarriorClassLib.RankType.nationWorldDailyRank:
+		case NinjaWarriorClassLib.RankType.TimesDailyPersonal:
 			rankingFilterLbl.text = "DAILY WORLD RANKING";
 			
 			UIUtils.SetUIWidgetRecursively(rankingIcons.transform.FindChild("spr_icon_world_daily").gameObject, true);
 			break;
 		
-		case NinjaWarriorClassLib.RankType.nationWorldAllTimeRank:
+		case NinjaWarriorClassLib.RankType.TimesGlobalPersonal:
 			rankingFilterLbl.text = "ALL TIME WORLD RANKING";
 			
 			UIUtils.SetUIWidgetRecursively(rankingIcons.transform.FindChild("spr_icon_world_alltime").gameObject, true);

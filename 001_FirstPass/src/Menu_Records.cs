@@ -1,6 +1,5 @@
 using UnityEngine;
 using Ixnonex.NinjaWarrior;
-using Ixnonex.Utils;
 
 /// <summary>
 /// Records screen that only shows and hides its widgets. It has no content, input or per-frame

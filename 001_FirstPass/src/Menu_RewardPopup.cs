@@ -2,8 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using Ixnonex.NinjaWarrior;
-using Ixnonex.UI;
-using Hashtable = ExitGames.Client.Photon.Hashtable;
 using NinjaWarriorClassLib;
 using MongoDB.Bson;
 
@@ -69,7 +67,7 @@ public class Menu_RewardPopup : Menu_Base {
 	
 	public override void ReceiveEvent (MenuEventParam param)
 	{
-		if(param.eventType == MenuEvent.ButtonClick)
+		if(param.eventType == MenuEvents.ButtonClicked)
 		{
 			if(param.sender.name == "btn_ok"){
 				// The last reward has been shown: decide where to go next, and flag the
@@ -131,7 +129,7 @@ public class Menu_RewardPopup : Menu_Base {
 				}
 				
 				// Polls once per frame until the asset request leaves the loading state.
-				while(request.result == AvatarPieceRequest.Result.eLOADING){
+				while(request.result == AvatarPieceRequest.Result.ePENDING){
 					yield return Globals.waitForEndOfFrame;
 				}
 				
@@ -144,25 +142,25 @@ public class Menu_RewardPopup : Menu_Base {
 					// Each slot's mesh has its own size, so scale and vertical offset are tuned
 					// per slot to fit the same frame.
 					switch (ap.slot) {
-					case  NWEquipmentSlot.Shoes:
+					case  NWEquipmentSlot.SlotShoes:
 						newObject.transform.localScale = new Vector3(65, 65, 65);
 						break;
-					case  NWEquipmentSlot.Skirt:
+					case  NWEquipmentSlot.SlotLegs:
 						newObject.transform.localScale = new Vector3(70, 70, 70);
 						originalPos = originalPos + new Vector3(0,10,0);  
 						break;
-					case  NWEquipmentSlot.Hair:
+					case  NWEquipmentSlot.SlotHair:
 						newObject.transform.localScale = new Vector3(70, 70, 70);
 						break;
-					case  NWEquipmentSlot.Accessory:
+					case  NWEquipmentSlot.SlotAccessory:
 						newObject.transform.localScale = new Vector3(200, 200, 200);
 						originalPos = originalPos + new Vector3(0,-25,0); 
 						break;
-					case  NWEquipmentSlot.Clothing: 
+					case  NWEquipmentSlot.SlotTorso: 
 						newObject.transform.localScale = new Vector3(200, 200, 200);
 						originalPos = originalPos + new Vector3(0,-35,0);
 						break;
-					case  NWEquipmentSlot.Beard:
+					case  NWEquipmentSlot.SlotBeard:
 						newObject.transform.localScale = new Vector3 (200, 200, 200);	
 						originalPos = originalPos + new Vector3(0,-50,0);
 						break;
@@ -208,7 +206,7 @@ public class Menu_RewardPopup : Menu_Base {
 				UIUtils.AssignLayerRecursively(newObject.transform, LayerMask.NameToLayer("UI3D"));
 				yield break; 
 			}
-			case ItemType.CraftingItem:{
+			case ItemType.Crafting:{
 				yield break; 
 			}
 			case ItemType.Reward:{

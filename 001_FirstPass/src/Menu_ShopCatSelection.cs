@@ -28,7 +28,7 @@ public class Menu_ShopCatSelection : Menu_Base
     }
 
     public override void ReceiveEvent(MenuEventParam param) {
-        if(param.eventType == MenuEventParam.EventType.BUTTON_PRESS) {
+        if(param.eventType == MenuEvents.ButtonClicked) {
             // Dispatch is by the pressed object's name, so these strings must match the scene's
             // button names exactly; an unmatched name opens no menu.
             switch(param.sender.name) {

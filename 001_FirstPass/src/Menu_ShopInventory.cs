@@ -2,8 +2,8 @@ using System;
 using System.Collections;
 using UnityEngine;
 using NinjaWarriorClassLib;
-using NinjaWarriorClassLib.Enums;
-using Ixnonex.NinjaWarrior.Globals;
+using Ixnonex.NinjaWarrior;
+using static Ixnonex.NinjaWarrior.Globals;
 
 /// <summary>
 /// Shop screen for buying single avatar parts, full sets or boosts with coins or gems.
@@ -43,7 +43,7 @@ public class Menu_ShopInventory : Menu_InventoryBase
 		{
 			base.ReceiveEvent (param);
 			
-			if(param.eventType == Menu_Base.MenuEvent.Clicked && param.sender.gameObject == sharedInventoryUI.bigButton)
+			if(param.eventType == Menu_Base.MenuEvents.ButtonClicked && param.sender.gameObject == sharedInventoryUI.bigButton)
 			{
 				OnBuyButtonPressed(lastSelectedShopItem);
 			}
@@ -70,7 +70,7 @@ public class Menu_ShopInventory : Menu_InventoryBase
 		
 		lastSelectedShopItem = selectedItem.GetSelectedAvatarRef();
 		
-		if(avatarPartFilter == NWEquipmentSlot.Set)
+		if(avatarPartFilter == NWEquipmentSlot.SlotSet)
 		{
 			sharedInventoryUI.barGraph.DrawPlayerStatsWithAvatarPart(selectedItem.GetSelectedAvatarRefSet());
 		}
@@ -138,16 +138,16 @@ public class Menu_ShopInventory : Menu_InventoryBase
 		}
 		
 		//not enough slots for single part
-		else if(purchaseableItem.itemType == ItemType.AvatarParts &&
-				avatarPartFilter != NWEquipmentSlot.Set &&
+		else if(purchaseableItem.itemType == ItemType.AvatarPart &&
+				avatarPartFilter != NWEquipmentSlot.SlotSet &&
 				InventoryManager.AvatarParts.GetClaimedItemCount() >= Player.Data.inventorySlots)
 		{
 			PopupManager.CreatePopup(Popup.PopupTypes.OkPopup, Localization.instance.Localize("ID_NOTICE"), Localization.instance.Localize("ID_INVENTORY_FULL_CANT_PURCHASE"));
 		}
 		
 		//not enough slots for full set
-		else if(purchaseableItem.itemType == ItemType.AvatarParts &&
-				avatarPartFilter == NWEquipmentSlot.Set &&
+		else if(purchaseableItem.itemType == ItemType.AvatarPart &&
+				avatarPartFilter == NWEquipmentSlot.SlotSet &&
 				(InventoryManager.AvatarParts.GetClaimedItemCount() + lastSelectAvatarSet.Count > Player.Data.inventorySlots))
 		{
 			PopupManager.CreatePopup(Popup.PopupTypes.OkPopup, Localization.instance.Localize("ID_NOTICE"), Localization.instance.Localize("ID_INVENTORY_FULL_CANT_PURCHASE"));
@@ -155,7 +155,7 @@ public class Menu_ShopInventory : Menu_InventoryBase
 		
 		else
 		{	
-			PopupManager.CreatePurchaseConfirmPopup(purchaseableItem, (purchaseableItem.itemType == ItemType.AvatarParts && avatarPartFilter == NWEquipmentSlot.Set));
+			PopupManager.CreatePurchaseConfirmPopup(purchaseableItem, (purchaseableItem.itemType == ItemType.AvatarPart && avatarPartFilter == NWEquipmentSlot.SlotSet));
 			
 			while(!PopupManager.DecisionMade())
 			{
@@ -169,7 +169,7 @@ public class Menu_ShopInventory : Menu_InventoryBase
 				
 				// Sets go through their own request using the last selected set; the slot label
 				// updates only on success.
-				if(purchaseableItem.itemType == ItemType.AvatarParts && avatarPartFilter == NWEquipmentSlot.Set)
+				if(purchaseableItem.itemType == ItemType.AvatarPart && avatarPartFilter == NWEquipmentSlot.SlotSet)
 				{
 					NWPurchaseSet purchaseSet = new NWPurchaseSet();
 					purchaseSet.Send(lastSelectAvatarSet);
@@ -191,11 +191,11 @@ public class Menu_ShopInventory : Menu_InventoryBase
 					if(purchaseableItem.costGem > 0)
 					{
 						//gem purchase
-						acquireItemObj = InventoryManager.Inventory.AcquireItem(purchaseableItem._id, PurchaseType.GemBuy, 1, purchaseableItem.itemType);
+						acquireItemObj = InventoryManager.Inventory.AcquireItem(purchaseableItem._id, PurchaseType.Cash, 1, purchaseableItem.itemType);
 					}
 					else
 					{
-						acquireItemObj = InventoryManager.Inventory.AcquireItem(purchaseableItem._id, PurchaseType.CoinBuy, 1, purchaseableItem.itemType);	
+						acquireItemObj = InventoryManager.Inventory.AcquireItem(purchaseableItem._id, PurchaseType.Coins, 1, purchaseableItem.itemType);	
 					}
 					
 					// Waits for the server before updating the slot count, which applies only to
@@ -205,7 +205,7 @@ public class Menu_ShopInventory : Menu_InventoryBase
 						yield return Globals.waitForEndOfFrame;
 					}
 					
-					if(purchaseableItem.itemType == ItemType.AvatarParts)
+					if(purchaseableItem.itemType == ItemType.AvatarPart)
 					{
 						SetSlotLabel(InventoryManager.AvatarParts.GetClaimedItemCount(), Player.Data.inventorySlots);
 					}

@@ -179,7 +179,7 @@ public class Menu_SinglePlayerLeaderBoard : Menu_Base
 
 	public override void ReceiveEvent(Menu_Base.MenuEventParam param)
 	{
-		if (param.eventType == Menu_Base.MenuEvents.BtnEvent)
+		if (param.eventType == Menu_Base.MenuEvents.ButtonClicked)
 		{
 			this.ChallengePlayer(ObjectId.Parse(param.eventMessage));
 		}
@@ -344,7 +344,7 @@ public class Menu_SinglePlayerLeaderBoard : Menu_Base
 		{
 			if (!this.cachedPersonalLeaderBoard.ContainsKey(this.currentThemeIndex) || !this.cachedPersonalLeaderBoard[this.currentThemeIndex].ContainsKey(this.currentLevelIndex))
 			{
-				NWGetLeaderboardEntries getEntriesObj = LeaderboardManager.Leaderboard.FindRank(RankType.BT, Globals.GetCurrentThemeRefs()[this.currentThemeIndex].levels[this.currentLevelIndex].levelID, 30);
+				NWGetLeaderboardEntries getEntriesObj = LeaderboardManager.Leaderboard.FindRank(RankType.TimesGlobalPersonal, Globals.GetCurrentThemeRefs()[this.currentThemeIndex].levels[this.currentLevelIndex].levelID, 30);
 				while (!getEntriesObj.entriesLoaded)
 				{
 					yield return Globals.waitForEndOfFrame;
@@ -372,7 +372,7 @@ public class Menu_SinglePlayerLeaderBoard : Menu_Base
 			// reused until Exit clears it.
 			if (!this.cachedWorldLeaderBoard.ContainsKey(this.currentThemeIndex) || !this.cachedWorldLeaderBoard[this.currentThemeIndex].ContainsKey(this.currentLevelIndex))
 			{
-				NWGetLeaderboardEntries getEntriesObj = LeaderboardManager.Leaderboard.FindRank(RankType.WT, Globals.GetCurrentThemeRefs()[this.currentThemeIndex].levels[this.currentLevelIndex].levelID, 30);
+				NWGetLeaderboardEntries getEntriesObj = LeaderboardManager.Leaderboard.FindRank(RankType.TimesGlobalTop, Globals.GetCurrentThemeRefs()[this.currentThemeIndex].levels[this.currentLevelIndex].levelID, 30);
 				while (!getEntriesObj.entriesLoaded)
 				{
 					yield return Globals.waitForEndOfFrame;
@@ -391,7 +391,7 @@ public class Menu_SinglePlayerLeaderBoard : Menu_Base
 					// When the player's own account is not among the 30 world entries, a second
 					// request with a count of 2 is appended. The cached world list for this stage
 					// therefore holds the world rows followed by these extra rows.
-					getEntriesObj = LeaderboardManager.Leaderboard.FindRank(RankType.BT, Globals.GetCurrentThemeRefs()[this.currentThemeIndex].levels[this.currentLevelIndex].levelID, 2);
+					getEntriesObj = LeaderboardManager.Leaderboard.FindRank(RankType.TimesGlobalPersonal, Globals.GetCurrentThemeRefs()[this.currentThemeIndex].levels[this.currentLevelIndex].levelID, 2);
 					while (!getEntriesObj.entriesLoaded)
 					{
 						yield return Globals.waitForEndOfFrame;
@@ -537,7 +537,7 @@ public class Menu_SinglePlayerLeaderBoard : Menu_Base
 				Globals.multiplayerOpponent._id = current.leaderboardData.accountID;
 				Globals.multiplayerOpponent.oppName = current.username;
 				Globals.multiplayerOpponent.oppStageData = current.leaderboardData;
-				Globals.mode = Mode.Multi;
+				Globals.mode = Mode.Multiplayer;
 				MenuManager.Instance.ShowMenu(MenusToDisplay.BoostAvatarEditor, string.Empty);
 				break;
 			}

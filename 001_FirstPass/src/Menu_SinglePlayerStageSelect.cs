@@ -105,7 +105,7 @@ public class Menu_SinglePlayerStageSelect : Menu_Base {
 				
 		touchInput.enabled = true;
         // using cache data means I want to show a multiplayer race leaderboard
-        if (Globals.mode == Mode.MultiplayerRace && Globals.cachedPlayer.playerData._id != ObjectId.Empty)
+        if (Globals.mode == Mode.Multiplayer && Globals.cachedPlayer.playerData._id != ObjectId.Empty)
         {
             // The following line is a dirty hack, but we need to be certain of what the current leaderboard is in order to be sure to get the right ids for the stages
             LeaderboardManager.Leaderboard.SetCacheList(Globals.cachedPlayer.leaderboardTimesList);
@@ -238,11 +238,11 @@ public class Menu_SinglePlayerStageSelect : Menu_Base {
                 // FillLevelSlot, so it parses here.
                 Globals.currentLevel = Globals.GetLevelIndex(ObjectId.Parse(param.eventMessage));
 
-                if (Globals.mode == Mode.MultiplayerRace)
+                if (Globals.mode == Mode.Multiplayer)
                 {
                     // set the opponents id for the leaderboard entry here
                     ObjectId id = ObjectId.Parse(param.sender.GetComponent<EventButton>().eventMessage);
-                    if (Globals.mode == Mode.MultiplayerRace)
+                    if (Globals.mode == Mode.Multiplayer)
                     {
                         // Every matching entry is applied; if several share the challenge ID, the
                         // last one decides the opponent data and ghost outfit.
@@ -283,7 +283,7 @@ public class Menu_SinglePlayerStageSelect : Menu_Base {
                 else
                 {
                     // load personal best times
-                    if (Globals.mode == Mode.SinglePlayer || Globals.mode == Mode.Practice)
+                    if (Globals.mode == Mode.SinglePlayer || Globals.mode == Mode.SinglePractice)
                     {
                         ObjectId id = ObjectId.Parse(param.sender.GetComponent<EventButton>().eventMessage);
                         
@@ -433,7 +433,7 @@ public class Menu_SinglePlayerStageSelect : Menu_Base {
 		// the index must be in range before this runs.
 		themeName.text = Globals.GetCurrentThemeRefs()[Globals.currentThemeIndex].name.ToUpper();
 
-        if(Globals.mode == Mode.Practice)
+        if(Globals.mode == Mode.SinglePractice)
         {
             UIUtils.SetUIWidgetRecursively(themeStars.gameObject, false);
             UIUtils.SetUIWidgetRecursively(sprStar, false);
@@ -452,7 +452,7 @@ public class Menu_SinglePlayerStageSelect : Menu_Base {
                 // A theme counts as completed when its last level is completed.
                 themeCompleted = LeaderboardManager.Leaderboard.StageCompleted(Globals.GetCurrentThemeRefs()[Globals.currentThemeIndex].levels[Globals.GetCurrentThemeRefs()[Globals.currentThemeIndex].levels.Count - 1].levelID);
             }
-            else if (Globals.mode == Mode.MultiplayerRace)
+            else if (Globals.mode == Mode.Multiplayer)
             {
                 // the only cache I want to reference is the last level in the unlock set of the list
                 bool cachedCompleted = LeaderboardManager.Leaderboard.StageCompleted(LeaderboardManager.Leaderboard.cachedLeaderBoard, Globals.GetCurrentThemeRefs()[Globals.currentThemeIndex].levels[Globals.GetCurrentThemeRefs()[Globals.currentThemeIndex].levels.Count - 1].levelID);
@@ -621,11 +621,11 @@ public class Menu_SinglePlayerStageSelect : Menu_Base {
         // A stage is playable when it is unlocked in single player, completed on both the cached
         // and personal boards and not midoriyama in a multiplayer race, or always in practice.
         if ((LeaderboardManager.Leaderboard.StageUnlocked(levelId, Globals.currentThemeIndex) && Globals.mode == Mode.SinglePlayer)
-            || (Globals.mode == Mode.MultiplayerRace
+            || (Globals.mode == Mode.Multiplayer
             && LeaderboardManager.Leaderboard.StageCompleted(LeaderboardManager.Leaderboard.cachedLeaderBoard, levelId)
             && LeaderboardManager.Leaderboard.StageCompleted(LeaderboardManager.Leaderboard.personalLeaderBoard, levelId)
             && !LeaderboardManager.Leaderboard.GetLevel(levelId).midoriyama)
-            || Globals.mode == Mode.Practice)
+            || Globals.mode == Mode.SinglePractice)
         {
             eventBtn.enabled = true;
 
@@ -669,7 +669,7 @@ public class Menu_SinglePlayerStageSelect : Menu_Base {
                     countWorldRanking.text = string.Empty;
                 }
 
-                if (Globals.mode == Mode.Practice)
+                if (Globals.mode == Mode.SinglePractice)
                 {
                     UIUtils.SetUIWidgetRecursively(stageBtn.FindChild("spr_img_star_holder").gameObject, false);
                     UIUtils.SetUIWidgetRecursively(stageBtn.FindChild("star_1").gameObject, false);

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Ixnonex.NinjaWarrior;
 using Ixnonex;
-using Ixnonex.Ui;
 using NinjaWarriorClassLib;
 using System.Linq;
 using Ixnonex.Shared;
@@ -183,7 +182,7 @@ public class Menu_StageResultMenu : Menu_Base {
             {
                 bestTimeFront.text = Localization.instance.Localize("ID_FRIENDS_BEST_TIME");
             }
-            else if (Globals.mode == Mode.RandomOpponent)
+            else if (Globals.mode == Mode.Multiplayer)
             {
                 bestTimeFront.text = Localization.instance.Localize("ID_OPPONENTS_BEST_TIME");
             }
@@ -231,7 +230,7 @@ public class Menu_StageResultMenu : Menu_Base {
             }
 
             // Set up buttons
-            if (Globals.mode == Mode.RandomOpponent)
+            if (Globals.mode == Mode.Multiplayer)
             {
                 UIUtils.SetUIWidgetRecursively(btnNext, false);
                 UIUtils.SetUIWidgetRecursively(btnSelectStage, false);
@@ -260,7 +259,7 @@ public class Menu_StageResultMenu : Menu_Base {
         {
             Dictionary<string, string> dic = new Dictionary<string, string>(1);
             dic.Add("set", SetName);
-            AchievementManager.Instance.OnAchievementAction(Achievements.AchievementType.EditAvatarPart, dic, 1);
+            AchievementManager.Instance.OnAchievementAction(NinjaWarriorClassLib.Achievements.AchievementType.AvatarSetEquippedAndUsed, dic, 1);
         }
         AchievementManager.Instance.PushToServer();
     }
@@ -371,15 +370,15 @@ public class Menu_StageResultMenu : Menu_Base {
                 }
                 foreach (NWLootContainer currency in addEntryObj.reply.currencyRewards)
                 {
-                    if (currency.type == LootType.Money)
+                    if (currency.type == LootType.Coin)
                     {
                         // Each entry is "name|type"; currency has no item type, so
                         // ItemType.Invalid fills the second field.
-                        rewardParams.Add(currency.moneyValue.ToString() + " coins|" + ItemType.Invalid.ToString());
+                        rewardParams.Add(currency.moneyValue.ToString() + " coins|" + ItemType.Reward.ToString());
                     }
                     else if (currency.type == LootType.Gem)
                     {
-                        rewardParams.Add(currency.moneyValue.ToString() + " gems|" + ItemType.Invalid.ToString());
+                        rewardParams.Add(currency.moneyValue.ToString() + " gems|" + ItemType.Reward.ToString());
                     }
                 }
 
@@ -679,7 +678,7 @@ public class Menu_StageResultMenu : Menu_Base {
         }
 
         // Set up buttons
-        if (Globals.mode == Mode.RandomOpponent)
+        if (Globals.mode == Mode.Multiplayer)
         {
             UIUtils.SetUIWidgetRecursively(btnNext, false);
             UIUtils.SetUIWidgetRecursively(btnSelectStage, false);
@@ -741,7 +740,7 @@ public class Menu_StageResultMenu : Menu_Base {
     public override void ReceiveEvent(Menu_Base.MenuEventParam param)
     {
         // Next is different depend on mode
-        if (param.eventType == Menu_Base.MenuEvent.Click)
+        if (param.eventType == Menu_Base.MenuEvents.ButtonClicked)
         {
             switch (param.sender.name)
             {
@@ -771,7 +770,7 @@ public class Menu_StageResultMenu : Menu_Base {
                 Ixnonex.Shared.StateManager.Instance.Set(Ixnonex.Shared.GameStates.MainMenuLoading);
                 break;
             case "btn_replay":
-                if (Globals.mode == Mode.RandomOpponent)
+                if (Globals.mode == Mode.Multiplayer)
                 {
                     StartCoroutine(RematchCo()); 
                 }
@@ -804,7 +803,7 @@ public class Menu_StageResultMenu : Menu_Base {
         NWAcquireCurrency payGems = new NWAcquireCurrency();
         // The gem cost is sent as a negative amount to take it from the player; the rematch starts
         // only if the server reports success.
-        payGems.Send(Globals.Player.Data._id, PurchaseType.PurchaseGems, -Globals.MongoGlobals.randomOpponentRematchGemCost);
+        payGems.Send(Globals.Player.Data._id, PurchaseType.Cash, -Globals.MongoGlobals.randomOpponentRematchGemCost);
         while (!payGems.isDone) {
             yield return Globals.waitForEndOfFrame;
         }

@@ -366,27 +366,27 @@ public class Menu_TempInventory : Menu_Base {
 					Vector3 offset = new Vector3(0, 0, -100);
 					switch (kvp.Value.data.slot)
 					{
-					case NWEquipmentSlot.BODY:
+					case NWEquipmentSlot.SlotTorso:
 						itemObj.transform.localScale = new Vector3(45, 45, 45);
 						offset += new Vector3(0, -65, 0);
 						break;
-					case NWEquipmentSlot.HANDS:
+					case NWEquipmentSlot.SlotAccessory:
 						itemObj.transform.localScale = new Vector3(45, 45, 45);
 						offset += new Vector3(0, -30, 0);
 						break;
-					case NWEquipmentSlot.FACE:
+					case NWEquipmentSlot.SlotHead:
 						itemObj.transform.localScale = new Vector3(65, 65, 65);
 						offset += new Vector3(0, 7, 0);
 						break;
-					case NWEquipmentSlot.FEET:
+					case NWEquipmentSlot.SlotShoes:
 						itemObj.transform.localScale = new Vector3(100, 100, 100);
 						offset += new Vector3(0, -7, 0);
 						break;
-					case NWEquipmentSlot.LEGS:
+					case NWEquipmentSlot.SlotLegs:
 						itemObj.transform.localScale = new Vector3(100, 100, 100);
 						offset += new Vector3(0, -7, 0);
 						break;
-					case NWEquipmentSlot.HEAD:
+					case NWEquipmentSlot.SlotHat:
 						itemObj.transform.localScale = new Vector3(100, 100, 100);
 						offset += new Vector3(0, -15, 0);
 						break;

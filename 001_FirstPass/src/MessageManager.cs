@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-using Ixnonex.NinjaWarrior.Globals;
+using static Ixnonex.NinjaWarrior.Globals;
 
 using NinjaWarriorClassLib;
 
@@ -92,7 +92,7 @@ public class MessageManager
 	{
 		NWGetWallMessageParams wallParams = new NWGetWallMessageParams();
 		wallParams.reqWallID = Player.Data._id;
-		wallParams.reqFilter = WallFilter.All;
+		wallParams.reqFilter = WallFilter.Personal;
 
 		return ReceiveMesages( wallParams );
 	}
@@ -103,7 +103,7 @@ public class MessageManager
 	{
 		NWGetWallMessageParams wallParams = new NWGetWallMessageParams();
 		wallParams.reqWallID = wallOwnerID;
-		wallParams.reqFilter = WallFilter.Friends;
+		wallParams.reqFilter = WallFilter.Friend;
 
 		return ReceiveMesages( wallParams );
 	}
@@ -114,7 +114,7 @@ public class MessageManager
 	{
 		NWGetWallMessageParams wallParams = new NWGetWallMessageParams();
 		wallParams.reqWallID = Player.Data.dojoID;
-		wallParams.reqFilter = WallFilter.Clan;
+		wallParams.reqFilter = WallFilter.Dojo;
 
 		return ReceiveMesages( wallParams );
 	}
@@ -123,7 +123,7 @@ public class MessageManager
 	{
 		NWGetWallMessageParams wallParams = new NWGetWallMessageParams();
 		wallParams.reqWallID = wallOwnerID;
-		wallParams.reqFilter = WallFilter.All;
+		wallParams.reqFilter = WallFilter.Personal;
 
 		NWGetAllWallMessages wallMessage = new NWGetAllWallMessages();
 		wallMessage.Send( wallParams );
@@ -181,7 +181,7 @@ public class MessageManager
 	public NWCheckNewWallMessages CheckNewMessages()
 	{
 		NWGetWallMessageParams wallParams = new NWGetWallMessageParams();
-		wallParams.reqFilter = WallFilter.All;
+		wallParams.reqFilter = WallFilter.Personal;
 		wallParams.reqWallID = Player.Data._id;
 
 		return CheckMessages( wallParams );
@@ -190,7 +190,7 @@ public class MessageManager
 	public NWCheckNewWallMessages CheckNewDojoMessages()
 	{
 		NWGetWallMessageParams wallParams = new NWGetWallMessageParams();
-		wallParams.reqFilter = WallFilter.Clan;
+		wallParams.reqFilter = WallFilter.Dojo;
 		wallParams.reqWallID = Player.Data.dojoID;
 
 		return CheckMessages( wallParams );
@@ -252,7 +252,7 @@ public class MessageManager
 		}
 		
 		// Counted once per call, whatever the number of messages received.
-		AchievementManager.Instance.OnAchievementAction(AchievementType.RECEIVED_A_MESSAGE, 1);
+		AchievementManager.Instance.OnAchievementAction(AchievementType.MessagesReceived, 1);
 		
 		// New messages go at the end so the last element stays the newest one that lastChecked
 		// reads.

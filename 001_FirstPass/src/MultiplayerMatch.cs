@@ -1,7 +1,6 @@
 using UnityEngine;
 using Ixnonex.NinjaWarrior;
 using Ixnonex.Shared;
-using TemplateService;
 
 /// <summary>
 /// Disables most of the UI, and gives instructions on how to do a match vs another human.

@@ -25,11 +25,11 @@ public class NWAcquireCurrency
 		
 		cc.Send( "NWACQUIRECURRENCY", itemData );
 		
-		if( purchaseType == PurchaseType.Coin )
+		if( purchaseType == PurchaseType.Coins )
 		{
 			Bark.Event( new string[]{"PLAYER", "BUYCOINS", "OUT", quantity.ToString()} );
 		}
-		else if( purchaseType == PurchaseType.Gem )
+		else if( purchaseType == PurchaseType.Cash )
 		{
 			Bark.Event( new string[]{"PLAYER", "BUYGEMS", "OUT", quantity.ToString()} );
 		}
@@ -41,16 +41,16 @@ public class NWAcquireCurrency
 		
 		NWGenericReply reply = LitJson.JsonMapper.ToObject<NWGenericReply>( rawMessage );
 
-		if( reply.errorCode == ErrorCode.Success )
+		if( reply.errorCode == ErrorCode.SUCCESS )
 		{
 			// It's a gem if PurchaseType.Gem is the purchase type
-			if( itemData.purchaseType == PurchaseType.Gem )
+			if( itemData.purchaseType == PurchaseType.Cash )
 			{
 				IxnonexDebug.Log( "GIVING THE PLAYER CASH : " + itemData.quantity);
 				Globals.Player.UpdateGem( itemData.quantity );
 			}
 			// Otherwise they got coins!
-			else if( itemData.purchaseType == PurchaseType.Coin )
+			else if( itemData.purchaseType == PurchaseType.Coins )
 			{
 				IxnonexDebug.Log( "GIVING THE PLAYER COINS : " + itemData.quantity);
 				Globals.Player.UpdateCoin( itemData.quantity );

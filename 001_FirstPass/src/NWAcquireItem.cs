@@ -33,7 +33,7 @@ public class NWAcquireItem
 		
 		NWGenericReply reply = LitJson.JsonMapper.ToObject<NWGenericReply>( rawMessage );
 
-		if( reply.errorCode == ErrorCode.Success )
+		if( reply.errorCode == ErrorCode.SUCCESS )
 		{
 			AcquireItem( acquireItemData, reply._id );
 				
@@ -58,7 +58,7 @@ public class NWAcquireItem
 	{
 		switch( itemData.item.itemType )
 		{
-			case ItemType.Avatar:
+			case ItemType.AvatarPart:
 				NWRefAvatarPartData refPart = InventoryManager.Inventory.avatarPartsRef[itemData.item.itemRefID];
 				
 				if( InventoryManager.AvatarParts.GetClaimedItemCount() < Globals.Player.Data.inventorySlots )
@@ -67,7 +67,7 @@ public class NWAcquireItem
 					acquiredPart._id = itemData.itemID;
 					acquiredPart.refID = itemData.item.itemRefID;
 					acquiredPart.accountID = itemData.item.accountID;
-					acquiredPart.itemType = ItemType.Avatar;
+					acquiredPart.itemType = ItemType.AvatarPart;
 					acquiredPart.levelOrCount = itemData.item.levelOrCount;
 					acquiredPart.xp = 0;
 					
@@ -76,11 +76,11 @@ public class NWAcquireItem
 				
 				switch( itemData.item.purchase )
 				{
-					case PurchaseType.Gem:
+					case PurchaseType.Cash:
 						Globals.Player.UpdateGem( -refPart.costGem );
 					break;
 					
-					case PurchaseType.Coin:
+					case PurchaseType.Coins:
 						Globals.Player.UpdateCoin( -refPart.costCoin );
 					break;
 				}				
@@ -109,11 +109,11 @@ public class NWAcquireItem
 				
 					switch( itemData.item.purchase )
 					{
-						case PurchaseType.Gem:
+						case PurchaseType.Cash:
 							Globals.Player.UpdateGem( -boostRef.costGem );
 						break;
 						
-						case PurchaseType.Coin:
+						case PurchaseType.Coins:
 							Globals.Player.UpdateCoin( -boostRef.costCoin );
 						break;
 					}
@@ -134,13 +134,13 @@ public class NWAcquireItem
 			break;			
 		}
 		
-		if( itemData.item.itemType == ItemType.Avatar )
+		if( itemData.item.itemType == ItemType.AvatarPart )
 		{
-			AchievementManager.Instance.OnAchievementAction( Achievements.AchievementType.Fashionista,  1  );
+			AchievementManager.Instance.OnAchievementAction( NinjaWarriorClassLib.Achievements.AchievementType.AvatarPartsCollected,  1  );
 		}
 		else if( itemData.item.itemType == ItemType.Boost )
 		{
-			AchievementManager.Instance.OnAchievementAction( Achievements.AchievementType.Purchaser,  1  );
+			AchievementManager.Instance.OnAchievementAction( NinjaWarriorClassLib.Achievements.AchievementType.BoostCollected,  1  );
 		}
 	}
 }

@@ -39,7 +39,7 @@ public class NWAddFriend
 		
 		if (reply.errorCode == ErrorCode.SUCCESS)
 		{
-			AchievementManager.Instance.OnAchievementAction(Achievements.AchievementType.ADD_FRIENDS,1);
+			AchievementManager.Instance.OnAchievementAction(NinjaWarriorClassLib.Achievements.AchievementType.FriendsGained,1);
 			IxnonexDebug.LogUI("Friend request was successful");
 		}
 		else

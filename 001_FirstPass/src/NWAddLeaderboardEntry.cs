@@ -89,11 +89,11 @@ public class NWAddLeaderboardEntry
 
 			foreach (NWLootContainer item in reply.currencyRewards) 
 			{
-				if (item.type == LootType.COIN) 
+				if (item.type == LootType.Coin) 
 				{
 					Globals.Player.UpdateCoin(item.moneyValue);
 				}
-				else if (item.type == LootType.GEM) 
+				else if (item.type == LootType.Gem) 
 				{
 					Globals.Player.UpdateGem(item.moneyValue);
 				}

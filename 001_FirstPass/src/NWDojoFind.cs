@@ -58,7 +58,7 @@ public class NWDojoFind
 						Globals.Player.Data.dojoID = ObjectId.Empty;
 					}
 				}
-				else if (Globals.Player.Data.dojoID != ObjectId.Empty && reply.dojoRank >= NWDojoData.DojoRank.APPRENTICE)
+				else if (Globals.Player.Data.dojoID != ObjectId.Empty && reply.dojoRank >= NWDojoData.DojoRank.INITIATE)
 				{
 					Globals.Player.Data.dojoID = reply.dojoData._id;
 					Globals.Player.Data.dojoRank = reply.dojoRank;

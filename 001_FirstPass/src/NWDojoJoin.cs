@@ -31,7 +31,7 @@ public class NWDojoJoin
 		string replyString = conn.RawMessage();
 		
 		var messageObject = JsonMapper.ToObject<NWDojoJoinReply>(replyString);
-		if(messageObject.errorCode == ErrorCode.NWEC_OK){
+		if(messageObject.errorCode == ErrorCode.SUCCESS){
 			NWDojoJoinReply.JoinState joinResult = messageObject.joinResult;
 			switch(joinResult)
 			{

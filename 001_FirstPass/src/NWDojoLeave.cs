@@ -30,7 +30,7 @@ public class NWDojoLeave
 		string replyString = conn.RawMessage();
 		
 		var messageObject = JsonMapper.ToObject<NWDojoLeaveReply>(replyString);
-		if(messageObject.errorCode == ErrorCode.NWEC_OK){
+		if(messageObject.errorCode == ErrorCode.SUCCESS){
 			switch(messageObject.leaveResult)
 			{
 				// DISBANDED clears the wall messages and dojoID but keeps cachedDojo, unlike

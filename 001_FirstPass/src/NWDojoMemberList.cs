@@ -37,7 +37,7 @@ public class NWDojoMemberList
 		string replyString = conn.RawMessage();
 		reply = JsonMapper.ToObject<NWDojoMemberListReply>(replyString);
 		
-		if(reply.errorCode == ErrorCode.NWEC_OK){
+		if(reply.errorCode == ErrorCode.SUCCESS){
 			DojoManager.Instance.cachedDojoMemberList = reply.memberList;
 				
 			//if this is a personal request save it

@@ -30,7 +30,7 @@ public class NWDojoSearch
 		string replyString = conn.RawMessage();
 		
 		var messageObject = JsonMapper.ToObject<NWDojoDataList>(replyString);
-		if(messageObject.errorCode == ErrorCode.NWEC_OK){
+		if(messageObject.errorCode == ErrorCode.SUCCESS){
 			// Only the list is copied; the instance is kept so references held by callers stay
 			// valid.
 			dojoDataList.dojoList = messageObject.dojoList;

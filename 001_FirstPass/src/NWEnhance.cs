@@ -40,7 +40,7 @@ public class NWEnhance
 		string replyString = conn.RawMessage();
 		
 		reply = JsonMapper.ToObject<NWEnhanceReply>(replyString);
-		if(reply.errorCode == ErrorCode.NWEC_OK){
+		if(reply.errorCode == ErrorCode.SUCCESS){
 			IxnonexDebug.Log("Sent message succesful...! :)");
 			
 			// remove all materials from inventory we sent
@@ -56,7 +56,7 @@ public class NWEnhance
 			NWAvatarPartsData oldPartData = InventoryManager.AvatarParts.GetInvPart(enhanceData.baseID);
 			if(oldPartData.levelOrCount != reply.updatedItem.levelOrCount)
 			{
-				AchievementManager.Instance.OnAchievementAction(NinjaWarriorClassLib.Achievements.AchievementType.ENHANCE_KYUKI, 1);
+				AchievementManager.Instance.OnAchievementAction(NinjaWarriorClassLib.Achievements.AchievementType.AvatarPartsUpgraded, 1);
 			}
 			
 			// lockTillDate is set 60 seconds in the past so the updated part is treated as

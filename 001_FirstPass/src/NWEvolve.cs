@@ -37,10 +37,10 @@ public class NWEvolve
 		string replyString = conn.RawMessage();
 		
 		reply = JsonMapper.ToObject<NWEvolveReply>(replyString);
-		if(reply.errorCode == ErrorCode.NWEC_OK)
+		if(reply.errorCode == ErrorCode.SUCCESS)
 		{
 			IxnonexDebug.Log("NWEvolve Sent message succesful...! :)");
-			AchievementManager.Instance.OnAchievementAction(NinjaWarriorClassLib.Achievements.AchievementType.ENHANCE_KYUKI, 1);
+			AchievementManager.Instance.OnAchievementAction(NinjaWarriorClassLib.Achievements.AchievementType.AvatarPartsUpgraded, 1);
 			// NOTE: update player data with the new cost
 			Globals.Player.UpdateCoin(-reply.costCoins);
 			UpdateEvolvedItem();

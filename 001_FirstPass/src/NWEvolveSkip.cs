@@ -37,7 +37,7 @@ public class NWEvolveSkip
 		string replyString = conn.RawMessage();
 		
 		reply = JsonMapper.ToObject<NWEvolveReply>(replyString);
-		if(reply.errorCode == ErrorCode.NWEC_OK){
+		if(reply.errorCode == ErrorCode.SUCCESS){
 			IxnonexDebug.Log("NWEvolveSkip Sent message succesful...! :)");
 			
 			// The cost arrives in costCoins but is charged as gems here.

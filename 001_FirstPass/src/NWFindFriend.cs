@@ -45,7 +45,7 @@ public class NWFindFriend
 		
 		var messageObject = JsonMapper.ToObject<NWFriendDataList>(replyString);
 		friendDataList = messageObject;
-		if(messageObject.errorCode == ErrorCode.NWEC_OK){
+		if(messageObject.errorCode == ErrorCode.SUCCESS){
 			if(messageObject.friendDataList.Count > 0)
 			{
 				// Results are appended, not replaced, so the caller has to clear the list between

@@ -56,7 +56,7 @@ public class NWForfeit
 		string replyString = conn.RawMessage();
 		
 		var messageObject = JsonMapper.ToObject<NWForfeitReply>(replyString);
-		if(messageObject.errorCode == ErrorCode.NWEC_OK){
+		if(messageObject.errorCode == ErrorCode.SUCCESS){
 			IxnonexDebug.LogUI("Forfeit success!");
 			// npLoss is passed unchanged to UpdateNinjaPoints, so its sign decides whether points
 			// go down.

@@ -76,7 +76,7 @@ public class NWGetAchievementRefs
 		string replyString = conn.RawMessage();
 		
 		var messageObject = JsonMapper.ToObject<NWUpdatedAchievements>(replyString);
-		if(messageObject.errorCode == ErrorCode.NWEC_OK)
+		if(messageObject.errorCode == ErrorCode.SUCCESS)
 		{
 			IxnonexDebug.Log("Sent message succesful!");
 			AchievementManager.Instance.UpdateCachedAchievements(messageObject);

@@ -30,7 +30,7 @@ public class NWGetAllWallMessages
 	public void OnReply(ClientConnection conn){
 		string replyString = conn.RawMessage();
 		wallMessages = JsonMapper.ToObject<NWReceivedWallMessageList>(replyString);
-		if(wallMessages.errorCode == ErrorCode.NWEC_OK){
+		if(wallMessages.errorCode == ErrorCode.SUCCESS){
 			// These log texts mention leaderboards, although the data here is wall messages.
 			IxnonexDebug.LogUI("Leaderboard entry added/updated!");
 			MessageManager.Instance.SetWallMessages(wallMessages._id, wallMessages);

@@ -32,7 +32,7 @@ public class NWGetBanners
 		string messageType = messageObject.errorCode.ToString();
 		// Any error code other than the two no-data codes, including failures, is treated as
 		// banner data.
-		if(messageObject.errorCode != ErrorCode.NO_DATA && messageObject.errorCode != ErrorCode.NWEC_NODATA)
+		if(messageObject.errorCode != ErrorCode.SUCCESS_NO_RESPONSE && messageObject.errorCode != ErrorCode.SUCCESS_NO_RESPONSE)
 		{
 			string bannerID = String.Empty;
 			if(PlayerPrefs.HasKey("bannerID"))

@@ -34,7 +34,7 @@ public class NWGetCollectedItems
 
 		var messageObject = JsonMapper.ToObject<NWItemCollectionList>(replyString);
 		
-		if(messageObject.errorCode == ErrorCode.NWEC_OK){
+		if(messageObject.errorCode == ErrorCode.SUCCESS){
 			IxnonexDebug.LogUI("Got player's collected root!");
 			
 			//Update Player Collected Items

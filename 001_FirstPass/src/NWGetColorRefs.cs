@@ -59,7 +59,7 @@ public class NWGetColorRefs {
 
 	public void OnReply(ClientConnection conn){
 		NWRefAvatarColorList refColor = JsonMapper.ToObject<NWRefAvatarColorList> (conn.RawMessage ());
-		if (refColor.errorCode == ErrorCode.OK) {
+		if (refColor.errorCode == ErrorCode.SUCCESS) {
 			foreach (NWRefAvatarColor color in refColor.colorRefs) {
 				InventoryManager.AvatarParts.avatarColorRef.Add (color._id, color);
 				InventoryManager.AvatarParts.avatarColors.Add (color._id, new Color (color.color.r / 255f, color.color.g / 255f, color.color.b / 255f, color.color.a / 255f));
@@ -81,7 +81,7 @@ public class NWGetColorRefs {
 
 			LocalStorage.Save<List<NWRefAvatarColor>> ("/Refs/colorRefs.data", refColor.colorRefs);
 		} else {
-			Ixnonex.NinjaWarrior.IxnonexDebug.LogError("Color Refs could not be loaded...!");
+			IxnonexDebug.LogError("Color Refs could not be loaded...!");
 		}
 
 		// Set even on error, so callers waiting on this flag stop waiting; they cannot tell

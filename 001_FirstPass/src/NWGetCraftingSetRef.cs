@@ -24,10 +24,10 @@ public class NWGetCraftingSetRef
 		string message = conn.RawMessage();
 		NWRefCraftingSetDataList reply = JsonMapper.ToObject<NWRefCraftingSetDataList>(message);
 		
-		if(reply.errorCode == ErrorCode.OK){		
+		if(reply.errorCode == ErrorCode.SUCCESS){		
 		}
 		else{
-			Ixnonex.NinjaWarrior.IxnonexDebug.Log("NWGetNewGifts failed...");
+			IxnonexDebug.Log("NWGetNewGifts failed...");
 		}
 		
 		// Set whether or not the request succeeded.

@@ -25,7 +25,7 @@ public class NWGetFriends
 		string message = conn.RawMessage();
 		NWFriendDataList reply = JsonMapper.ToObject<NWFriendDataList>(message);
 		
-		if(reply.errorCode == ErrorCode.OK){
+		if(reply.errorCode == ErrorCode.SUCCESS){
 			// AddRange appends without clearing, so calling this twice duplicates every friend.
 			Ixnonex.NinjaWarrior.Globals.Player.Data.friendList.AddRange(reply.friendDataList);
 		}

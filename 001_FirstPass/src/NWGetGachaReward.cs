@@ -19,7 +19,7 @@ public class NWGetGachaReward
 	}
 	
 	public void Send(PurchaseType gachaType){
-		Ixnonex.NinjaWarrior.IxnonexDebug.LogUI("Entering NWGetGachaReward.Send");
+		IxnonexDebug.LogUI("Entering NWGetGachaReward.Send");
 		// Kept so OnReply knows which cost rule to apply.
 		this.gachaType = gachaType;
 		ClientConnection newConn = new ClientConnection(new ClientConnection.ReplyDelegate(this.OnReply));
@@ -30,16 +30,16 @@ public class NWGetGachaReward
 		string message = conn.RawMessage();
 		reply = JsonMapper.ToObject<NWGetGachaRewardReply>(message);
 		
-		if(reply.errorCode == ErrorCode.OK){
-			Ixnonex.NinjaWarrior.IxnonexDebug.LogUI("Got Gacha reward");
+		if(reply.errorCode == ErrorCode.SUCCESS){
+			IxnonexDebug.LogUI("Got Gacha reward");
 			switch(gachaType){
 			case PurchaseType.GachaFree:
 				// The free pull charges nothing and only records its time, in UTC.
 				Ixnonex.NinjaWarrior.Globals.Player.Data.dateLastGacha = DateTime.UtcNow;
 				break;
-			case PurchaseType.GachaStandart:
-			case PurchaseType.GachaSilver:
-			case PurchaseType.GachaGold:
+			case PurchaseType.GachaDaily:
+			case PurchaseType.GachaEvent:
+			case PurchaseType.GachaPremium:
 				// Costs arrive as positive amounts and are negated here to deduct them.
 				Ixnonex.NinjaWarrior.Globals.Player.UpdateCoin(-1 * reply.costCoin);
 				Ixnonex.NinjaWarrior.Globals.Player.UpdateGem(-1 * reply.costGem);
@@ -53,7 +53,7 @@ public class NWGetGachaReward
 				// server record.
 				InventoryManager.Inventory.AcquireItem(reply.reward.lootContainer.item._id, gachaType, 1, reply.reward.lootContainer.item.itemType, false, reply.reward.invItemID);
 				break;
-			case LootType.Gold:
+			case LootType.Coin:
 				Ixnonex.NinjaWarrior.Globals.Player.UpdateCoin(reply.reward.lootContainer.moneyValue);
 				break;
 			case LootType.Gem:
@@ -64,7 +64,7 @@ public class NWGetGachaReward
 			success = true;
 		}
 		else{
-			Ixnonex.NinjaWarrior.IxnonexDebug.LogUI("Failed to get Gacha reward");
+			IxnonexDebug.LogUI("Failed to get Gacha reward");
 			success = false;
 		}
 		

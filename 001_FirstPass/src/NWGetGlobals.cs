@@ -19,12 +19,12 @@ public class NWGetGlobals
 		// Unlike the other reference loaders, IgnoreCache is not checked here, so cached globals
 		// are used even when it is set.
 		if (Ixnonex.NinjaWarrior.Globals.RefHashData.ContainsKey ("nw_globals") && Ixnonex.NinjaWarrior.Globals.RefHashData ["nw_globals"]) {
-			Ixnonex.NinjaWarrior.IxnonexDebug.LogUI("Entering NWGetGlobals.Send");
+			IxnonexDebug.LogUI("Entering NWGetGlobals.Send");
 			ClientConnection newConn = new ClientConnection (new ClientConnection.ReplyDelegate (this.OnReply));
 			SentBase readyData = new SentBase ();
 			newConn.Send ("NWGETGLOBALS", readyData);
 		} else {
-			Ixnonex.NinjaWarrior.IxnonexDebug.LogUI("Entering NWGetGlobals.Send - Loading from Cache!");
+			IxnonexDebug.LogUI("Entering NWGetGlobals.Send - Loading from Cache!");
 			string cachePath = "";
 			if(Application.platform == RuntimePlatform.IPhonePlayer){
 				// Same iOS cache folder rule as the other reference loaders: 10 characters
@@ -45,7 +45,7 @@ public class NWGetGlobals
 				// Falls back to the server when the cache file is missing, even though the flag
 				// said the cache was current.
 				newConn.Send ("NWGETGLOBALS", readyData);
-				Ixnonex.NinjaWarrior.IxnonexDebug.LogUI("Entering NWGetGlobals.Send");
+				IxnonexDebug.LogUI("Entering NWGetGlobals.Send");
 				Debug.LogWarning ("Cache claimed ref was good, but file not found!");
 			}
 		}
@@ -57,10 +57,10 @@ public class NWGetGlobals
 	/// </summary>
 	public void OnReply(ClientConnection conn){
 		NWGlobalsData mongoGlobals = JsonMapper.ToObject<NWGlobalsData> (conn.RawMessage ());
-		if (mongoGlobals.errorCode == ErrorCode.OK) {
+		if (mongoGlobals.errorCode == ErrorCode.SUCCESS) {
 			Ixnonex.NinjaWarrior.Globals.MongoGlobals = mongoGlobals;
 			globalsLoaded = true;
-			Ixnonex.NinjaWarrior.IxnonexDebug.LogUI("Globals loaded!");
+			IxnonexDebug.LogUI("Globals loaded!");
 			
 			string cachePath = "";
 			if(Application.platform == RuntimePlatform.IPhonePlayer){
@@ -77,7 +77,7 @@ public class NWGetGlobals
 			// Saved only after a successful reply, so the cache never holds an error response.
 			LocalStorage.Save<NWGlobalsData> ("/Refs/globals.data", mongoGlobals);
 		} else {
-			Ixnonex.NinjaWarrior.IxnonexDebug.LogUI("Globals failed to load!");
+			IxnonexDebug.LogUI("Globals failed to load!");
 		}
 	}
 }

@@ -24,9 +24,9 @@ public class NWGetItemRefData
 			ClientConnection newConn = new ClientConnection (new ClientConnection.ReplyDelegate (this.OnReply));
 			SentBase readyData = new SentBase ();
 			newConn.Send ("NWGETITEMREFDATA", readyData);
-			Ixnonex.NinjaWarrior.IxnonexDebug.LogUI("Entering NWGetItemRefData.Send");
+			IxnonexDebug.LogUI("Entering NWGetItemRefData.Send");
 		} else {
-			Ixnonex.NinjaWarrior.IxnonexDebug.LogUI("Entering NWGetItemRefData.Send - Loading from Cache!");
+			IxnonexDebug.LogUI("Entering NWGetItemRefData.Send - Loading from Cache!");
 			string cachePath = "";
 			if(Application.platform == RuntimePlatform.IPhonePlayer){
 				cachePath = Application.persistentDataPath.Remove(Application.persistentDataPath.Length-10 )+ "/Library/Caches" + "/Refs";
@@ -67,7 +67,7 @@ public class NWGetItemRefData
 				ClientConnection newConn = new ClientConnection (new ClientConnection.ReplyDelegate (this.OnReply));
 				SentBase readyData = new SentBase ();
 				newConn.Send ("NWGETITEMREFDATA", readyData);
-				Ixnonex.NinjaWarrior.IxnonexDebug.LogUI("Entering NWGetItemRefData.Send");
+				IxnonexDebug.LogUI("Entering NWGetItemRefData.Send");
 				// The missing file is a warning only; the request above still loads the data.
 				Debug.LogWarning ("Cache claimed ref was good, but file not found!");
 			}
@@ -79,7 +79,7 @@ public class NWGetItemRefData
 	/// </summary>
 	public void OnReply(ClientConnection conn){
 		NWRefAllItems refItems = JsonMapper.ToObject<NWRefAllItems> (conn.RawMessage ());
-		if (refItems.errorCode == ErrorCode.OK) {
+		if (refItems.errorCode == ErrorCode.SUCCESS) {
 			foreach (NWRefAvatarPartData part in refItems.avatarParts) {
 				InventoryManager.Inventory.avatarPartsRef.Add (part._id, part);
 			}
@@ -102,7 +102,7 @@ public class NWGetItemRefData
 			
 			// Set before caching, so the refs are usable even if the save below throws.
 			itemRefsLoaded = true;
-			Ixnonex.NinjaWarrior.IxnonexDebug.LogUI("Item ref data loaded!");
+			IxnonexDebug.LogUI("Item ref data loaded!");
 			string cachePath = "";
 			if(Application.platform == RuntimePlatform.IPhonePlayer){
 				cachePath = Application.persistentDataPath.Remove(Application.persistentDataPath.Length-10 )+ "/Library/Caches" + "/Refs";
@@ -117,7 +117,7 @@ public class NWGetItemRefData
 
 			LocalStorage.Save<NWRefAllItems> ("/Refs/itemRefs.data", refItems);
 		} else {
-			Ixnonex.NinjaWarrior.IxnonexDebug.LogUI("Item ref data failed to load!");
+			IxnonexDebug.LogUI("Item ref data failed to load!");
 		}
 	}
 }

@@ -15,7 +15,7 @@ public class NWGetLeaderboardEntries
 	}
 
 	public void Send(ObjectId accountID, ObjectId challengeID, int count, RankType rank){
-		Ixnonex.NinjaWarrior.IxnonexDebug.LogUI("Entering NWGetLeaderboardEntries.Send");
+		IxnonexDebug.LogUI("Entering NWGetLeaderboardEntries.Send");
 		// Without a personal entry for this challenge the request is skipped and the list emptied,
 		// so no stale entries from another challenge remain shown.
 		if (!LeaderboardManager.Leaderboard.personalLeaderBoard.ContainsKey (challengeID.ToString ())) {
@@ -38,18 +38,18 @@ public class NWGetLeaderboardEntries
 
 	public void OnReply(ClientConnection conn){
 		NWLeaderboardDisplayDataList reply = JsonMapper.ToObject<NWLeaderboardDisplayDataList>(conn.RawMessage());
-		if(reply.errorCode == ErrorCode.OK){
+		if(reply.errorCode == ErrorCode.SUCCESS){
 			// Cleared only on success, so a failed reply keeps the previous entries.
 			LeaderboardManager.Leaderboard.leaderboardEntries.Clear ();
 			foreach (NWLeaderboardDisplayData displayData in reply.displayList) {
 				LeaderboardManager.Leaderboard.leaderboardEntries.Add (displayData);
 			}
-			Ixnonex.NinjaWarrior.IxnonexDebug.LogUI("Leaderboards loaded!");
+			IxnonexDebug.LogUI("Leaderboards loaded!");
 			// Stays false on error, so a caller polling it keeps waiting.
 			entriesLoaded = true;
 		}
 		else{
-			Ixnonex.NinjaWarrior.IxnonexDebug.LogUI("Leaderboards failed to load!");
+			IxnonexDebug.LogUI("Leaderboards failed to load!");
 		}
 		NetworkLoadingScreen.RemovePendingNetworkRequest ();
 	}

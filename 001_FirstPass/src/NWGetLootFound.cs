@@ -14,7 +14,7 @@ public class NWGetLootFound
 	}
 
 	public void Send(){
-		Ixnonex.NinjaWarrior.IxnonexDebug.LogUI("Entering NWGetLootFound.Send");
+		IxnonexDebug.LogUI("Entering NWGetLootFound.Send");
 		ClientConnection newConn = new ClientConnection(new ClientConnection.ReplyDelegate(this.OnReply));
 		SentBase readyData = new SentBase();
 		readyData.accountID = Ixnonex.NinjaWarrior.Globals.Player.Data._id;
@@ -23,12 +23,12 @@ public class NWGetLootFound
 
 	public void OnReply(ClientConnection conn){
 		NWMidoriyamaLootDataList lootFoundData = JsonMapper.ToObject<NWMidoriyamaLootDataList> (conn.RawMessage ());
-		if (lootFoundData.errorCode == ErrorCode.OK) {
+		if (lootFoundData.errorCode == ErrorCode.SUCCESS) {
 			// The whole loot object is replaced, not merged.
 			LootManager.Instance.LootFound = lootFoundData;
-			Ixnonex.NinjaWarrior.IxnonexDebug.LogUI("Loot found data loaded!");
+			IxnonexDebug.LogUI("Loot found data loaded!");
 		} else {
-			Ixnonex.NinjaWarrior.IxnonexDebug.LogUI("Loot found data failed to load!");
+			IxnonexDebug.LogUI("Loot found data failed to load!");
 		}
 		// Set even when loading failed, so it means a reply arrived, not that loot data is
 		// present.

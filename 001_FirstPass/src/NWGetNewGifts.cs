@@ -27,8 +27,8 @@ public class NWGetNewGifts
 		string message = conn.RawMessage();
 		NWGiftItemList reply = JsonMapper.ToObject<NWGiftItemList>(message);
 		
-		if(reply.errorCode == ErrorCode.OK){
-			Ixnonex.NinjaWarrior.IxnonexDebug.Log("NWGetNewGifts success!");
+		if(reply.errorCode == ErrorCode.SUCCESS){
+			IxnonexDebug.Log("NWGetNewGifts success!");
 			// A total of zero skips both lists, so they are only read when something was gifted.
 			if(reply.totalCount > 0){
 				foreach(NWAvatarPartsData avatarPart in reply.newAvatarParts.avatarParts){
@@ -43,7 +43,7 @@ public class NWGetNewGifts
 			}
 		}
 		else{
-			Ixnonex.NinjaWarrior.IxnonexDebug.Log("NWGetNewGifts failed...");
+			IxnonexDebug.Log("NWGetNewGifts failed...");
 		}
 		
 		replyReceived = true;

@@ -17,7 +17,7 @@ public class NWGetNinjaPointLeaderBoardEntries
 
 	public void Send(NWGetNinjaPointEntryData getRequest){
 		NetworkLoadingScreen.AddPendingNetworkRequest ();
-		Ixnonex.NinjaWarrior.IxnonexDebug.LogUI("Entering NWGetNinjaPointLeaderboardEntries.Send");
+		IxnonexDebug.LogUI("Entering NWGetNinjaPointLeaderboardEntries.Send");
 
 		ClientConnection newConn = new ClientConnection(new ClientConnection.ReplyDelegate(this.OnReply));
 		newConn.Send("NWGETNINJAPOINTLEADERBOARD" , getRequest);
@@ -25,13 +25,13 @@ public class NWGetNinjaPointLeaderBoardEntries
 	
 	public void OnReply(ClientConnection conn){
 		NWNinjaPointLeaderBoardEntryList reply = JsonMapper.ToObject<NWNinjaPointLeaderBoardEntryList>(conn.RawMessage());
-		if(reply.errorCode == ErrorCode.OK){
+		if(reply.errorCode == ErrorCode.SUCCESS){
 			// Replaces the cached list outright; on failure the previous cache is kept.
 			LeaderboardManager.Leaderboard.cachedNinjaPointEntries = reply.leaderboardList;
-			Ixnonex.NinjaWarrior.IxnonexDebug.LogUI("Leaderboards loaded!");
+			IxnonexDebug.LogUI("Leaderboards loaded!");
 		}
 		else{
-			Ixnonex.NinjaWarrior.IxnonexDebug.LogUI("Leaderboards failed to load!");
+			IxnonexDebug.LogUI("Leaderboards failed to load!");
 		}
 		// Set on both success and failure, before the loading screen count is released.
 		replyReceived = true;

@@ -16,7 +16,7 @@ public class NWGetPlayerAchievements
 
 	public void Send(){
 		NetworkLoadingScreen.AddPendingNetworkRequest ();
-		Ixnonex.NinjaWarrior.IxnonexDebug.LogUI("Entering NWGetPlayerAchievements.Send");
+		IxnonexDebug.LogUI("Entering NWGetPlayerAchievements.Send");
 
 		SentBase readyData = new SentBase();
 		readyData.accountID = Ixnonex.NinjaWarrior.Globals.Player.Data._id;
@@ -28,13 +28,13 @@ public class NWGetPlayerAchievements
 	public void OnReply(ClientConnection conn){
 		string message = conn.RawMessage();
 		NWStoredAchievements reply = JsonMapper.ToObject<NWStoredAchievements>(message);
-		if(reply.errorCode == ErrorCode.OK){
-			Ixnonex.NinjaWarrior.IxnonexDebug.Log("Sent message succesful!");
+		if(reply.errorCode == ErrorCode.SUCCESS){
+			IxnonexDebug.Log("Sent message succesful!");
 			// Only a successful reply reaches the manager; on error its state is left unchanged.
 			AchievementManager.Instance.ReceivedFromServer (reply);
 		}
 		else{
-			Ixnonex.NinjaWarrior.IxnonexDebug.LogWarning ("NWGetPlayerAchievements Sent message unsuccesful...! :(");
+			IxnonexDebug.LogWarning ("NWGetPlayerAchievements Sent message unsuccesful...! :(");
 		}
 		
 		// Always set, so it means a reply arrived, not that achievements were loaded.

@@ -17,7 +17,7 @@ public class NWGetPlayerData
 	public void Send (ObjectId playerID)
 	{
 		NetworkLoadingScreen.AddPendingNetworkRequest ();	
-		Ixnonex.NinjaWarrior.IxnonexDebug.LogUI("Entering NWGetPlayerData.Send");
+		IxnonexDebug.LogUI("Entering NWGetPlayerData.Send");
 		SentBase readyData = new SentBase();
 		// Unlike the other requests, the id comes from the caller, so it may be another player's.
 		readyData.accountID = playerID;
@@ -31,10 +31,10 @@ public class NWGetPlayerData
 	{
 		string message = conn.RawMessage ();
 		NWPlayerData reply = JsonMapper.ToObject<NWPlayerData> (message);
-		if (reply.errorCode == ErrorCode.OK) {
-			Ixnonex.NinjaWarrior.IxnonexDebug.Log ("Sent message succesful!");
+		if (reply.errorCode == ErrorCode.SUCCESS) {
+			IxnonexDebug.Log ("Sent message succesful!");
 		} else {
-			Ixnonex.NinjaWarrior.IxnonexDebug.LogWarning ("NWGetPlayerData Sent message unsuccesful...! :(");
+			IxnonexDebug.LogWarning ("NWGetPlayerData Sent message unsuccesful...! :(");
 		}
 		
 		// Set on both outcomes, then the pending request count is released.

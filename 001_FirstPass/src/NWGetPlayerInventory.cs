@@ -13,7 +13,7 @@ public class NWGetPlayerInventory
 	}
 
 	public void Send(){
-		Ixnonex.NinjaWarrior.IxnonexDebug.LogUI("Entering NWGetPlayerInventory.Send");
+		IxnonexDebug.LogUI("Entering NWGetPlayerInventory.Send");
 		ClientConnection newConn = new ClientConnection(new ClientConnection.ReplyDelegate(this.OnReply));
 		SentBase readyData = new SentBase();
 		readyData.accountID = Ixnonex.NinjaWarrior.Globals.Player.Data._id;
@@ -22,7 +22,7 @@ public class NWGetPlayerInventory
 
 	public void OnReply(ClientConnection conn){
 		NWInvAllItems invItems = JsonMapper.ToObject<NWInvAllItems> (conn.RawMessage ());
-		if (invItems.errorCode == ErrorCode.OK) {
+		if (invItems.errorCode == ErrorCode.SUCCESS) {
 			// Items are appended to the existing lists without clearing them, so loading twice
 			// duplicates the inventory.
 			foreach(NWAvatarPartsData avatarPart in invItems.avatarParts){
@@ -37,11 +37,11 @@ public class NWGetPlayerInventory
 				InventoryManager.CraftingParts.playerCraftingItems.Add(craftingData);
 			}
 
-			Ixnonex.NinjaWarrior.IxnonexDebug.LogUI("Player items loaded!");
+			IxnonexDebug.LogUI("Player items loaded!");
 			// Stays false on error, so a caller polling it keeps waiting after a failed reply.
 			itemsLoaded = true;
 		} else {
-			Ixnonex.NinjaWarrior.IxnonexDebug.LogUI("Player items failed to load!");
+			IxnonexDebug.LogUI("Player items failed to load!");
 		}
 	}
 }

@@ -27,7 +27,7 @@ public class NWGetPlayerLeaderBoardEntries
 	public void OnReply(ClientConnection conn){
 		string message = conn.RawMessage ();
 		NWLeaderboardDisplayDataList refItems = JsonMapper.ToObject<NWLeaderboardDisplayDataList> (conn.RawMessage ());
-		if (refItems.errorCode == ErrorCode.OK) {
+		if (refItems.errorCode == ErrorCode.SUCCESS) {
 			// With an empty list this clears the personal board, and the loop below adds nothing.
 			if( refItems.displayList.Count == 0){
 				LeaderboardManager.Leaderboard.personalLeaderBoard.Clear();
@@ -48,7 +48,7 @@ public class NWGetPlayerLeaderBoardEntries
 			// Saved on every success, including after the board was emptied.
 			LeaderboardManager.Leaderboard.SaveCachedLeaderboard();
 		} else {
-			Ixnonex.NinjaWarrior.IxnonexDebug.LogUI("player rank failed");
+			IxnonexDebug.LogUI("player rank failed");
 		}
 		replyReceived = true;
 		NetworkLoadingScreen.RemovePendingNetworkRequest ();

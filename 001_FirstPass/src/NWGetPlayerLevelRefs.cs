@@ -76,7 +76,7 @@ public class NWGetPlayerLevelRefs{
         // Parsing runs before the error check, so a reply that is not valid JSON throws here and
         // the loaded flag stays false.
         NinjaWarriorClassLib.NWPlayerLevelDataList reply = JsonMapper.ToObject<NWPlayerLevelDataList>(conn.RawMessage());
-        if (reply.errorCode == ErrorCode.ErrorNone)
+        if (reply.errorCode == ErrorCode.SUCCESS)
         {
             Globals.PlayerLevelRefs = reply;
             playerLevelRefsLoaded = true;

@@ -53,7 +53,7 @@ public class NWGetPlayerProfile
         // The parsed reply is kept even on error, so callers reading profileData must check its
         // error code.
         profileData = JsonMapper.ToObject<NWPlayerProfileData>(str);
-        if (profileData.errorCode == ErrorCode.ErrorNone)
+        if (profileData.errorCode == ErrorCode.SUCCESS)
         {
             Globals.cachedPlayer.leaderboardTimesList = profileData.leaderboardTimesList;
             

@@ -82,7 +82,7 @@ public class NWGetPurchasableItemRefs
     {
         NWRefAllPurchasableItems reply = JsonMapper.ToObject<NWRefAllPurchasableItems>(conn.RawMessage());
         
-        if (reply.errorCode == ErrorCode.ErrorNone)
+        if (reply.errorCode == ErrorCode.SUCCESS)
         {
             Globals.PurchasableItemRefs = reply;
             itemRefsLoaded = true;

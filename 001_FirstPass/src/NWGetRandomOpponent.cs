@@ -67,7 +67,7 @@ public class NWGetRandomOpponent
         // The new reply replaces the previous opponent, so old data is gone even when this request
         // fails.
         opponent = JsonMapper.ToObject<NWRandomOpponent> (conn.RawMessage ());
-        if (opponent.errorCode == NinjaWarriorClassLib.ErrorCode.ErrorNone)
+        if (opponent.errorCode == NinjaWarriorClassLib.ErrorCode.SUCCESS)
         {
             // Coins are charged only after the server returns an opponent; a failed request costs
             // nothing.
@@ -75,7 +75,7 @@ public class NWGetRandomOpponent
             FlurryBinding.logEvent(Globals.Player.Data._id + "_" + "Get_Random_Opponent_Returned_" + opponent.oppStageData.accountID, false);
             IxnonexDebug.Log ("OPPONENT FOUND : " + opponent.oppName);
         }
-        else if (opponent.errorCode == ErrorCode.ErrorUnknown)
+        else if (opponent.errorCode == ErrorCode.ERROR_GENERIC)
         {
             IxnonexDebug.LogUI(opponent.errorCode.ToString());
             IxnonexDebug.Log("RANDOM OPPONENT FAILED");

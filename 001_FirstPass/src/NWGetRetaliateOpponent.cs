@@ -45,14 +45,14 @@ public class NWGetRetaliateOpponent
     public void OnReply(ClientConnection conn)
     {
         NWRandomOpponent retaliateOpponent = JsonMapper.ToObject<NWRandomOpponent>(conn.RawMessage());
-        if (retaliateOpponent.errorCode == ErrorCode.ErrorNone)
+        if (retaliateOpponent.errorCode == ErrorCode.SUCCESS)
         {
             // Only a successful reply replaces the shared opponent; on failure the earlier value
             // stays.
             Globals.multiplayerOpponent = retaliateOpponent;
             success = true;
         }
-        else if (retaliateOpponent.errorCode == ErrorCode.ErrorUnknown)
+        else if (retaliateOpponent.errorCode == ErrorCode.ERROR_GENERIC)
         {
             IxnonexDebug.LogUI(retaliateOpponent.errorCode.ToString());
             IxnonexDebug.LogError("RETALIATE OPPONENT FAILED");

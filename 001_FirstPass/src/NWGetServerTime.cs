@@ -40,7 +40,7 @@ public class NWGetServerTime
         // Parsing happens before the error check, so invalid JSON throws here and replyReceived is
         // never set.
         NWServerTime localTime = JsonMapper.ToObject<NWServerTime>(conn.RawMessage());
-        if (localTime.errorCode == ErrorCode.ErrorNone)
+        if (localTime.errorCode == ErrorCode.SUCCESS)
         {
             // The server clock is set only on success; on failure the earlier value stays.
             Globals.ServerTime.Initialize(localTime.serverTime);

@@ -53,7 +53,7 @@ public class NWGetServerVersion
     public void OnReply (ClientConnection conn)
     {
         NWServerVersion serverVer = JsonMapper.ToObject<NWServerVersion>(conn.RawMessage());
-        if (serverVer.errorCode == ErrorCode.ErrorNone)
+        if (serverVer.errorCode == ErrorCode.SUCCESS)
         {
             Debug.LogWarning("Server version is listed as: " + serverVer.serverVersion);
             // On error ServerVersion keeps its earlier value, which is null if no reply has

@@ -46,7 +46,7 @@ public class NWGetSoloRank
         string str = conn.RawMessage ();
 
         NWPlayerNinjaPointData response = JsonMapper.ToObject<NWPlayerNinjaPointData>(str);
-        if (response.errorCode == ErrorCode.ErrorNone)
+        if (response.errorCode == ErrorCode.SUCCESS)
         {
             // The three rank fields are written only on success; on failure the old ranks stay.
             Globals.Player.Data.soloRank = response.rank;            

@@ -37,7 +37,7 @@ public class NWGetSpecialCompData
         string str = conn.RawMessage();
 
         NWSpecialCompData reply = JsonMapper.ToObject<NWSpecialCompData>(str);
-        if (reply.errorCode == ErrorCode.ErrorNone)
+        if (reply.errorCode == ErrorCode.SUCCESS)
         {
             // On error the earlier competition data stays in Globals.
             Globals.SpecialCompData = reply;

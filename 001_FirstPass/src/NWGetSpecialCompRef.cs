@@ -72,7 +72,7 @@ public class NWGetSpecialCompRef
     {
         NWRefSpecialCompData reply = JsonMapper.ToObject<NWRefSpecialCompData>(conn.RawMessage());
         
-        if (reply.errorCode == ErrorCode.ErrorNone)
+        if (reply.errorCode == ErrorCode.SUCCESS)
         {
             Globals.SpecialCompRef = reply;
             // On failure isDone is never set, so a caller polling it waits with no timeout.

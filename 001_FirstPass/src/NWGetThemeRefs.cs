@@ -72,7 +72,7 @@ public class NWGetThemeRefs{
 	public void OnReply(ClientConnection conn){
         // Parsing comes first, so invalid JSON throws and themeRefsLoaded stays false.
         NinjaWarriorClassLib.NWRefThemeDataList reply = JsonMapper.ToObject<NWRefThemeDataList>(conn.RawMessage());
-        if (reply.errorCode == ErrorCode.ErrorNone)
+        if (reply.errorCode == ErrorCode.SUCCESS)
         {
             Globals.ThemeRefs = reply;
             themeRefsLoaded = true;

@@ -50,9 +50,9 @@ public class NWGiveAvatarPartGift
     public void OnReply (ClientConnection conn)
     {
         NWAvatarPartsData response = JsonMapper.ToObject<NWAvatarPartsData>(conn.RawMessage());
-        if (response.errorCode == ErrorCode.ErrorNone)
+        if (response.errorCode == ErrorCode.SUCCESS)
         {
-            AchievementManager.Instance.OnAchievementAction(AchievementType.GiftItem, 1);
+            AchievementManager.Instance.OnAchievementAction(AchievementType.FriendsGifted, 1);
             // List.Remove matches by reference unless the type overrides Equals, so the item
             // passed to Send must be the object held in the inventory list.
             InventoryManager.AvatarParts.playerAvatarParts.Remove (partGift);

@@ -49,9 +49,9 @@ public class NWGiveBoostItemGift
     public void OnReply (ClientConnection conn)
     {
         NWBoostData response = JsonMapper.ToObject<NWBoostData>(conn.RawMessage());
-        if (response.errorCode == ErrorCode.ErrorNone)
+        if (response.errorCode == ErrorCode.SUCCESS)
         {
-            AchievementManager.Instance.OnAchievementAction(AchievementType.GiftItem, 1);
+            AchievementManager.Instance.OnAchievementAction(AchievementType.FriendsGifted, 1);
             // The count comes from the copy saved in Send; a stack of 3 becomes 2, and a count of
             // 1 or less removes the entry.
             if (boostGift.levelOrCount > 1)

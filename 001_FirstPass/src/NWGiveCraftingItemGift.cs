@@ -51,9 +51,9 @@ public class NWGiveCraftingItemGift
     public void OnReply(ClientConnection conn)
     {
         NWCraftingItemData response = JsonMapper.ToObject<NWCraftingItemData>(conn.RawMessage());
-        if (response.errorCode == ErrorCode.ErrorNone)
+        if (response.errorCode == ErrorCode.SUCCESS)
         {
-            AchievementManager.Instance.OnAchievementAction(AchievementType.GiftItem, 1);
+            AchievementManager.Instance.OnAchievementAction(AchievementType.FriendsGifted, 1);
             // Only one item is given per request: a stack of 5 becomes 4, and a count of 1 or less
             // removes the entry.
             if (craftingGift.levelOrCount > 1)

@@ -33,7 +33,7 @@ public class NWJoinSpecialComp
 		string jsonResult = conn.RawMessage();
 		NWGenericReply reply = JsonMapper.ToObject<NWGenericReply>(jsonResult);
 
-		if (reply.errorCode == ErrorCode.OK)
+		if (reply.errorCode == ErrorCode.SUCCESS)
 		{
 			// Local state is changed only after the server accepts. The buy-in gem cost is taken
 			// from the reference data, not from the reply.

@@ -45,7 +45,7 @@ public class NWLogin
 	{
 		NWPlayerData data = LitJson.JsonMapper.ToObject<NWPlayerData> (conn.RawMessage());
 
-        if (data.errorCode == ErrorCode.OK)
+        if (data.errorCode == ErrorCode.SUCCESS)
         {
 			// With an empty mobileIDs list, the stored MobileID is left unchanged.
 			if (data.mobileIDs.Count == 0)

@@ -9,10 +9,10 @@ public class NWPlayer
 	public NWPlayer ()
 	{
 		activeBoosts = new Dictionary<BoostType, float>();	
-		activeBoosts.Add( BoostType.Attack, 0 );
-		activeBoosts.Add( BoostType.Defense, 0 );
-		activeBoosts.Add( BoostType.ExtraClaws, 0 );
-		activeBoosts.Add( BoostType.Score, 0 );
+		activeBoosts.Add( BoostType.Strength, 0 );
+		activeBoosts.Add( BoostType.Dexterity, 0 );
+		activeBoosts.Add( BoostType.Jump, 0 );
+		activeBoosts.Add( BoostType.Endurance, 0 );
 		activeBoosts.Add( BoostType.Speed, 0 );
 
 		activeBoostsRef = new List<ObjectId>();
@@ -75,7 +75,7 @@ public class NWPlayer
 			{
 				ObjectId itemID = Globals.levelUpItemIDsToAdd[0];
 				InventoryManager.Inventory.AcquireItem( currentData.rewardItem._id, 
-													   PurchaseType.None, 
+													   PurchaseType.Reward, 
 													   1,
 													   currentData.rewardItem.itemType,
 													   false,
@@ -111,7 +111,7 @@ public class NWPlayer
 		
 		if( value > 0 )
 		{
-			AchievementManager.Instance.OnAchievementAction( Achievements.AchievementType.PointMaster,  value  );
+			AchievementManager.Instance.OnAchievementAction( NinjaWarriorClassLib.Achievements.AchievementType.NinjaPointsGathered,  value  );
 		}
 		
 		OnNinjaPointChange( value );
@@ -127,11 +127,11 @@ public class NWPlayer
 		
 		if( value < 0 )
 		{
-			AchievementManager.Instance.OnAchievementAction( Achievements.AchievementType.Miser,  -value );
+			AchievementManager.Instance.OnAchievementAction( NinjaWarriorClassLib.Achievements.AchievementType.CoinsSpent,  -value );
 		}
 		else
 		{
-			AchievementManager.Instance.OnAchievementAction( Achievements.AchievementType.CoinMaster,  value );
+			AchievementManager.Instance.OnAchievementAction( NinjaWarriorClassLib.Achievements.AchievementType.CoinsCollected,  value );
 		}
 		
 		OnCoinChange( value );

@@ -32,7 +32,7 @@ public class NWPurchaseInvSlots
     {
         NWGenericReply reply = JsonMapper.ToObject<NWGenericReply>(conn.RawMessage());
 		
-        if (reply.errorCode == ErrorCode.OK)
+        if (reply.errorCode == ErrorCode.SUCCESS)
         {
             Bark.Event("PLAYER", "PURCHASEINVSLOTS", "OK");
             IxnonexDebug.LogUI("Slots purchased!");

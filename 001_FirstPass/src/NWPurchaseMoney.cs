@@ -35,7 +35,7 @@ public class NWPurchaseMoney
     {
         NWGenericReply reply = JsonMapper.ToObject<NWGenericReply>(conn.RawMessage());
 		
-        if (reply.errorCode == ErrorCode.OK)
+        if (reply.errorCode == ErrorCode.SUCCESS)
         {
             Bark.Event("PLAYER", "PURCHASEMONEY", "OK", sentItemRefID);
             IxnonexDebug.LogUI("Money purchased!");

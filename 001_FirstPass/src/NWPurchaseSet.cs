@@ -33,20 +33,20 @@ public class NWPurchaseSet
 		{
 			itemList.data.Add(new NWAcquireItemData(Globals.Player.Data._id,
 			                                        part._id,
-			                                        PurchaseType.NONE,
+			                                        PurchaseType.Reward,
 			                                        1,
-			                                        ItemType.AVATAR));
+			                                        ItemType.AvatarPart));
 		}
 
 		// Only the first entry carries the payment type. The first part's coin cost decides
 		// between coin and gem for the whole set.
 		if (parts[0].costCoin > 0)
 		{
-			itemList.data[0].purchase = PurchaseType.CoinPurchase;
+			itemList.data[0].purchase = PurchaseType.Coins;
 		}
 		else
 		{
-			itemList.data[0].purchase = PurchaseType.GemPurchase;
+			itemList.data[0].purchase = PurchaseType.Cash;
 		}
 
 		conn.Send(ServerConnSettings.NWPurchaseSet, itemList);
@@ -59,7 +59,7 @@ public class NWPurchaseSet
 		string jsonResult = conn.RawMessage();
 		NWRewardItemDataList reply = JsonMapper.ToObject<NWRewardItemDataList>(jsonResult);
 		
-		if (reply.errorCode == ErrorCode.OK)
+		if (reply.errorCode == ErrorCode.SUCCESS)
 		{
 			// Items are granted from the reply's list rather than from the parts that were sent.
 			foreach (NWRewardItemData itemData in reply.data)

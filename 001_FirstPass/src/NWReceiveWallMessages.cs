@@ -27,7 +27,7 @@ public class NWReceiveWallMessages
 
 		// A LOCAL filter sends nothing and adds no pending request, so OnReply never runs to
 		// release one.
-		if (wallParams.reqFilter == WallFilter.LOCAL)
+		if (wallParams.reqFilter == WallFilter.Local)
 		{
 			replyReceived = true;
 		}
@@ -46,14 +46,14 @@ public class NWReceiveWallMessages
 		string jsonResult = conn.RawMessage ();
 		NWReceivedWallMessageList reply = JsonMapper.ToObject<NWReceivedWallMessageList> (jsonResult);
 		
-		if (reply.errorCode == ErrorCode.OK)
+		if (reply.errorCode == ErrorCode.SUCCESS)
 		{
 			// An empty list still counts as success, but newMessagesReceived stays false.
 			if (reply.messageList.Count > 0)
 			{
 				newMessagesReceived = true;
 				MessageManager.Instance.AddNewMessages(refID, reply);
-				AchievementManager.Instance.OnAchievementAction(AchievementType.RECEIVE_MESSAGE, reply.messageList.Count);
+				AchievementManager.Instance.OnAchievementAction(AchievementType.MessagesReceived, reply.messageList.Count);
 
 				IxnonexDebug.LogUI("Wall messages pulled!");
 			}

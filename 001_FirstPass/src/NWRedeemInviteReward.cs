@@ -23,7 +23,7 @@ public class NWRedeemInviteReward
         ClientConnection conn = new ClientConnection(OnReply);
         // The code passed in is decoded before sending. The raw value is still what gets logged
         // below.
-        rewardData.inviteID = Ixnonex.Shared.Globals.Decode(inviteID);
+        rewardData.inviteID = Ixnonex.NinjaWarrior.Globals.Decode(inviteID);
         // The player must have at least one mobile ID, because index 0 is read here.
         rewardData.mobileID = Globals.Player.Data.mobileIDs[0];
         rewardData._id = Globals.Player.Data._id;
@@ -37,12 +37,12 @@ public class NWRedeemInviteReward
         string jsonResult = conn.RawMessage();
         NWLootContainerReward reply = JsonMapper.ToObject<NWLootContainerReward>(jsonResult);
 
-        if (reply.errorCode == ErrorCode.OK)
+        if (reply.errorCode == ErrorCode.SUCCESS)
         {
             // Grants exactly one of the container's item, even if the loot is not an item type.
             InventoryManager.Inventory.AcquireItem(
                 reply.lootContainer.item._id, 
-                PurchaseType.NONE, 
+                PurchaseType.Reward, 
                 1, 
                 reply.lootContainer.item.itemType
             );

@@ -34,7 +34,7 @@ public class NWRemoveFriend
 		string jsonResult = conn.RawMessage();
 		NWGenericReply reply = JsonMapper.ToObject<NWGenericReply>(jsonResult);
 		
-		if (reply.errorCode == ErrorCode.OK)
+		if (reply.errorCode == ErrorCode.SUCCESS)
 		{
 			foreach (NWFriendData friendData in Globals.Player.Data.friendList)
 			{

@@ -49,7 +49,7 @@ public class NWRespondFriendRequest
 		string jsonResult = conn.RawMessage();
 		NWFriendData reply = JsonMapper.ToObject<NWFriendData>(jsonResult);
 
-		if (reply.errorCode == ErrorCode.OK)
+		if (reply.errorCode == ErrorCode.SUCCESS)
 		{
 			// The reply body is used only for its error code. The status applied is the one stored
 			// in Send.
@@ -63,7 +63,7 @@ public class NWRespondFriendRequest
 					// already in the local list.
 					if(friendStatus == NWRelationshipData.RelationStatus.FRIENDS)
 					{
-						AchievementManager.Instance.OnAchievementAction(AchievementType.FRIENDS_LIST, 1);
+						AchievementManager.Instance.OnAchievementAction(AchievementType.FriendsGained, 1);
 					}
 
 					break;

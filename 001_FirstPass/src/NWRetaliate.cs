@@ -5,7 +5,6 @@ using Ixnonex.NinjaWarrior;
 using LitJson;
 using NinjaWarriorClassLib;
 using NinjaWarriorClassLib.Sent;
-using NinjaWarriorClassLib.Shared;
 using NinjaWarriorClassLib.Reply;
 
 /// <summary>
@@ -36,7 +35,7 @@ public class NWRetaliate
         string jsonResult = conn.RawMessage();
         NWGenericReply reply = JsonMapper.ToObject<NWGenericReply>(jsonResult);
 
-        if (reply.errorCode == ErrorCode.OK)
+        if (reply.errorCode == ErrorCode.SUCCESS)
         {
             // Setting the shield end to now makes the shield expire at once. The TopBar flag
             // prompts a refresh.

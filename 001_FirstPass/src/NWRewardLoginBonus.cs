@@ -28,7 +28,7 @@ public class NWRewardLoginBonus  {
 		string jsonResult = conn.RawMessage();
 		reply = JsonMapper.ToObject<NWLootContainerReward>(jsonResult);
 
-		if(reply.errorCode == ErrorCode.OK){
+		if(reply.errorCode == ErrorCode.SUCCESS){
 			// The client timestamps the claim itself rather than using a server time.
 			Globals.Player.Data.dateLastLoginBonus = System.DateTime.UtcNow;
 
@@ -36,20 +36,20 @@ public class NWRewardLoginBonus  {
 			// as success.
 			switch(reply.lootContainer.type)
 			{
-				case LootType.ITEM:
+				case LootType.Item:
 					InventoryManager.Inventory.AcquireItem(reply.lootContainer.item._id, 
-															PurchaseType.NONE, 
+															PurchaseType.Reward, 
 															1,
 															reply.lootContainer.item.itemType,
 															false,
 															reply.invItemID);
 					Bark.Event("PLAYER", "LOGINBONUS", reply.invItemID.ToString ());
 					break;
-				case LootType.COIN:
+				case LootType.Coin:
 					Globals.Player.UpdateCoin(reply.lootContainer.moneyValue);
 					Bark.Event("PLAYER", "LOGINBONUS", reply.lootContainer.moneyValue.ToString () + " coins");
 					break;
-				case LootType.GEM:
+				case LootType.Gem:
 					Globals.Player.UpdateGem(reply.lootContainer.moneyValue);
 					Bark.Event("PLAYER", "LOGINBONUS", reply.lootContainer.moneyValue.ToString () + " gems");
 					break;

@@ -34,7 +34,7 @@ public class NWSaveFriendInvite
 		// invite ID it assigned.
 		inviteData = JsonMapper.ToObject<NWFriendInviteData>(jsonResult);
 
-		if(inviteData.errorCode == ErrorCode.OK){
+		if(inviteData.errorCode == ErrorCode.SUCCESS){
 			success = true;
 		}else{
 			success = false;

@@ -31,25 +31,25 @@ public class NWSaveMidoriyamaRewards
 		string jsonResult = conn.RawMessage();
 		reply = JsonMapper.ToObject<NWSaveMidoriyamaRewardsReply>(jsonResult);
 
-		if (reply.errorCode == ErrorCode.OK)
+		if (reply.errorCode == ErrorCode.SUCCESS)
 		{
 			// Each chest is applied by its loot type. Unhandled types are skipped silently.
 			foreach (NWLootContainerReward lootChest in reply.lootChests)
 			{
 				switch (lootChest.lootContainer.type)
 				{
-				case LootType.ITEM:
+				case LootType.Item:
 					InventoryManager.Inventory.AcquireItem(lootChest.lootContainer.item._id, 
-															PurchaseType.NONE, 
+															PurchaseType.Reward, 
 															1, 
 															lootChest.lootContainer.item.itemType,
 															false,
 															lootChest.invItemID);
 					break;
-				case LootType.COIN:
+				case LootType.Coin:
 					Globals.Player.UpdateCoin(lootChest.lootContainer.moneyValue);
 					break;
-				case LootType.GEM:
+				case LootType.Gem:
 					Globals.Player.UpdateGem(lootChest.lootContainer.moneyValue);
 					break;
 				}

@@ -3,7 +3,6 @@ using LitJson;
 using NinjaWarriorClassLib;
 using NinjaWarriorClassLib.Sent;
 using Ixnonex;
-using UIActions;
 
 /// <summary>
 /// Pushes locally queued achievement progress to the server.
@@ -28,7 +27,7 @@ public class NWSavePlayerAchievements
 		string jsonResult = conn.RawMessage();
 		ReplyBase reply = JsonMapper.ToObject<ReplyBase>(jsonResult);
 		
-		if (reply.errorCode == ErrorCode.OK)
+		if (reply.errorCode == ErrorCode.SUCCESS)
 		{
 			IxnonexDebug.Log("Sent message succesful!");
 			// The queue is cleared only on success, so failed updates stay queued for the next

@@ -45,7 +45,7 @@ public class NWSellItem
         {
             switch (itemData.itemType)
             {
-                case (NinjaWarriorClassLib.ItemType.AVATAR_PART):
+                case (NinjaWarriorClassLib.ItemType.AvatarPart):
                     // Inventory is only changed after the server confirms, so a failed sale leaves
                     // local data untouched.
                     NinjaWarriorClassLib.NWAvatarPartsData avatarPart = InventoryManager.AvatarParts.playerAvatarParts.Find(o => o._id == itemData.itemID);
@@ -56,7 +56,7 @@ public class NWSellItem
 				    InventoryManager.AvatarParts.playerAvatarParts.Remove(avatarPart);
                     break;
 
-                case (NinjaWarriorClassLib.ItemType.BOOST):
+                case (NinjaWarriorClassLib.ItemType.Boost):
                     NinjaWarriorClassLib.NWBoostData boost = InventoryManager.BoostItems.playerBoostItems.Find(o => o._id == itemData.itemID);
 				    NinjaWarriorClassLib.NWRefBoostData boostRef = InventoryManager.Inventory.boostsRef[InventoryManager.BoostItems.Item( itemData.itemID ).refID];
 					// Stacked items pay per unit, e.g. sellAmount 5 and count 4 gives 20 coins.
@@ -83,7 +83,7 @@ public class NWSellItem
                     }
                     break;
 
-                case (NinjaWarriorClassLib.ItemType.CRAFTING):
+                case (NinjaWarriorClassLib.ItemType.Crafting):
                     NinjaWarriorClassLib.NWCraftingItemData craftingItem = InventoryManager.CraftingParts.playerCraftingItems.Find(o => o._id == itemData.itemID);
 				    NinjaWarriorClassLib.NWRefCraftingData craftingItemRef = InventoryManager.Inventory.craftingItemsRef[InventoryManager.CraftingParts.Item( itemData.itemID ).refID];
 					soldFor = craftingItemRef.sellAmount * itemData.count;

@@ -17,6 +17,13 @@ public class PlayerAvatarManager
 	
 	private bool hasSetupPlayer = false;
 
+	// Indices into equippedAvatarItems that hold part reference ids (NWEquipmentSlot.SlotHair, SlotHead).
+	public enum AvatarParts
+	{
+		RightWeapon = 2,
+		LeftWeapon = 3
+	}
+
 	
 	private PlayerAvatarManager() { }
 	

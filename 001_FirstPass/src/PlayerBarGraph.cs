@@ -5,7 +5,7 @@ using NinjaWarriorClassLib;
 using NinjaWarriorClassLib.Reply;
 using UnityEngine;
 using Ixnonex.NinjaWarrior;
-using Ixnonex.NinjaWarrior.Globals;
+using static Ixnonex.NinjaWarrior.Globals;
 
 public class PlayerBarGraph : MonoBehaviour 
 {

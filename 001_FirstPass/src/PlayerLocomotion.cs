@@ -165,7 +165,7 @@ public class PlayerLocomotion : MonoBehaviour
         maxEndurance *= 1 + Globals.Player.activeBoosts[NinjaWarriorClassLib.BoostType.Endurance] + statList[0]; // 0 base stat
         speedJog *= 1 + Globals.Player.activeBoosts[NinjaWarriorClassLib.BoostType.Speed] + statList[4];          // 4 base stat
         speedRun *= 1 + Globals.Player.activeBoosts[NinjaWarriorClassLib.BoostType.Speed] + statList[4];			 // 4 base stat
-        jumpHeight *= 1 + Globals.Player.activeBoosts[NinjaWarriorClassLib.BoostType.JumpHeight] + statList[3];     // 3 base stat
+        jumpHeight *= 1 + Globals.Player.activeBoosts[NinjaWarriorClassLib.BoostType.Jump] + statList[3];     // 3 base stat
         strengthFactor *= 1 + Globals.Player.activeBoosts[NinjaWarriorClassLib.BoostType.Strength] + statList[1];   // 1 base stat
         dexterity = 1 + Globals.Player.activeBoosts[NinjaWarriorClassLib.BoostType.Dexterity] + statList[2];        // 2 base stat
 
@@ -574,7 +574,7 @@ public class PlayerLocomotion : MonoBehaviour
         return locomotionStates[state];
     }
 
-    public bool RequestState(LocomotionBase.LocomotionStates state, bool forceEnter)
+    public bool RequestState(LocomotionBase.LocomotionStates state, bool forceEnter = false)
     {
         return RequestState(state, forceEnter, 0);
     }
@@ -1262,7 +1262,7 @@ public class PlayerLocomotion : MonoBehaviour
 
     void OnApplicationQuit()
     {
-        if (Globals.mode == NinjaWarriorClassLib.Mode.Midoriyama)
+        if (Globals.mode == NinjaWarriorClassLib.Mode.SpecialCompetition)
         {
             NWForfeit forfeit = new NWForfeit();
             forfeit.Send();

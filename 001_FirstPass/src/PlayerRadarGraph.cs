@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using NinjaWarriorClassLib;
-using Ixnonex.NinjaWarrior.Globals;
+using Ixnonex.NinjaWarrior;
 
 /// <summary>
 /// Draws two radar graphs over each other, the primary at local z 0 and the secondary at z -1, and

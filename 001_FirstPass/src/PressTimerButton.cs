@@ -1,5 +1,4 @@
 using UnityEngine;
-using Ixnonex.NinjaWarrior.Globals;
 using NinjaWarriorClassLib;
 
 public class PressTimerButton : MonoBehaviour {

@@ -3,11 +3,11 @@ using System.Collections;
 
 using NinjaWarriorClassLib;
 using NinjaWarriorClassLib.Reply;
-using NinjaWarriorClassLib.DataModel;
 
 using MongoDB.Bson;
 
-using Ixnonex.NinjaWarrior.Globals;
+using Ixnonex.NinjaWarrior;
+using static Ixnonex.NinjaWarrior.Globals;
 using System.Timers;
 
 

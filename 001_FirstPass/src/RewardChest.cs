@@ -39,9 +39,9 @@ public class RewardChest : MonoBehaviour
     {
         switch(refItem.itemType)
         {
-            case ItemType.eBOOST:
+            case ItemType.Boost:
                 break;
-            case ItemType.eAVATAR_ITEM:
+            case ItemType.AvatarPart:
                 StartCoroutine(RequestAvatarItemCo(refItem));
                 break;
         }
@@ -84,7 +84,7 @@ public class RewardChest : MonoBehaviour
 
         switch(refItem.itemType)
         {
-            case ItemType.eAVATAR_ITEM:
+            case ItemType.AvatarPart:
                 while(avatarPieceData == null) yield return Globals.waitForEndOfFrame;
                 GameObject itemObj = avatarPieceData.InstantiateNonSkinnedMesh();
                 // If no mesh can be built, the reveal stops with the lid open and doneLerping is
@@ -94,7 +94,7 @@ public class RewardChest : MonoBehaviour
 
                 StartCoroutine(LerpItemOutOfBoxCo(itemObj, rewardItemLocator, lblTapToWin, localizeReward, lblReceived, ((NWPurchasableItemBase)refItem).name));
                 break;
-            case ItemType.eBOOST:
+            case ItemType.Boost:
                 GameObject boost = InventoryManager.BoostItems.InstantiateBoostObj(((ReplyBase)refItem)._id);
                 StartCoroutine(LerpItemOutOfBoxCo(boost, rewardItemLocator, lblTapToWin, localizeReward, lblReceived, ((NWPurchasableItemBase)refItem).name));
                 break;
@@ -105,21 +105,21 @@ public class RewardChest : MonoBehaviour
     /// Coin and gem rewards are built here from prefabs in Resources. Item loot goes to the item
     /// overload and this coroutine ends at once.
     /// </summary>
-    public IEnumerator ShowRewardCo(NWLootContainerReward lootReward, Transform rewardBoxLocator, Transform rewardItemLocator, UILabel lblTapToWin, UILocalize localizeReward, UILabel lblReceived)
+    public IEnumerator ShowRewardCo(NWLootContainerReward lootReward, Transform rewardBoxLocator, Transform rewardItemLocator, UILabel lblTapToWin = null, UILocalize localizeReward = null, UILabel lblReceived = null)
     {
         GameObject itemObj = null;
 
         switch(lootReward.lootContainer.type)
         {
-            case LootType.eITEM:
+            case LootType.Item:
                 StartCoroutine(ShowRewardCo(lootReward.lootContainer.item, rewardBoxLocator, rewardItemLocator, lblTapToWin, localizeReward, lblReceived));
                 yield break;
-            case LootType.eCOIN:
+            case LootType.Coin:
                 Object coinObj = Resources.Load("Art/Props/Props_Coin_Prefab");
                 itemObj = (GameObject)Instantiate(coinObj);
                 itemObj.transform.localScale = Vector3.one;
                 break;
-            case LootType.eGEM:
+            case LootType.Gem:
                 Object gemObj = Resources.Load("Art/Props/NW_Gem_Prefab");
                 itemObj = (GameObject)Instantiate(gemObj);
                 itemObj.transform.localScale = Vector3.one;
@@ -205,25 +205,25 @@ public class RewardChest : MonoBehaviour
             Vector3 offset = Vector3.zero;
             switch(avatarPieceData.slot)
             {
-                case NWEquipmentSlot.eHEAD:
+                case NWEquipmentSlot.SlotHead:
                     itemObj.transform.localScale = Vector3.one;
                     offset += new Vector3(0, -10, 0);
                     break;
-                case NWEquipmentSlot.eHEADGEAR:
+                case NWEquipmentSlot.SlotHat:
                     itemObj.transform.localScale = Vector3.one;
                     break;
-                case NWEquipmentSlot.eHAIR:
+                case NWEquipmentSlot.SlotHair:
                     itemObj.transform.localScale = Vector3.one;
                     break;
-                case NWEquipmentSlot.eSHIRT:
+                case NWEquipmentSlot.SlotTorso:
                     itemObj.transform.localScale = new Vector3(2.0f, 2.0f, 2.0f);
                     offset += new Vector3(0, -10, 0);
                     break;
-                case NWEquipmentSlot.ePANTS:
+                case NWEquipmentSlot.SlotLegs:
                     itemObj.transform.localScale = new Vector3(2.0f, 2.0f, 2.0f);
                     offset += new Vector3(0, -10, 0);
                     break;
-                case NWEquipmentSlot.eSHOES:
+                case NWEquipmentSlot.SlotShoes:
                     itemObj.transform.localScale = new Vector3(2.0f, 2.0f, 2.0f);
                     offset += new Vector3(0, -10, 0);
                     break;
@@ -353,9 +353,9 @@ public class RewardChest : MonoBehaviour
     {
         switch(refItem.itemType)
         {
-            case ItemType.eBOOST:
+            case ItemType.Boost:
                 break;
-            case ItemType.eAVATAR_ITEM:
+            case ItemType.AvatarPart:
                 StartCoroutine(RequestAvatarItemCo(refItem));
                 break;
         }
@@ -373,7 +373,7 @@ public class RewardChest : MonoBehaviour
 
         switch(refItem.itemType)
         {
-            case ItemType.eAVATAR_ITEM:
+            case ItemType.AvatarPart:
                 while(avatarPieceData == null) yield return Globals.waitForEndOfFrame;
                 GameObject itemObj = avatarPieceData.InstantiateNonSkinnedMesh();
                 if(itemObj == null)
@@ -382,7 +382,7 @@ public class RewardChest : MonoBehaviour
                 StartCoroutine(FadeBoxShowItem(itemObj));
                 break;
 
-            case ItemType.eBOOST:
+            case ItemType.Boost:
                 GameObject boost = InventoryManager.BoostItems.InstantiateBoostObj(((ReplyBase)refItem)._id);
                 StartCoroutine(FadeBoxShowItem(boost));
                 break;
@@ -395,15 +395,15 @@ public class RewardChest : MonoBehaviour
 
         switch(lootReward.lootContainer.type)
         {
-            case LootType.eITEM:
+            case LootType.Item:
                 StartCoroutine(ShowAlternateRewardCo(lootReward.lootContainer.item));
                 yield break;
-            case LootType.eCOIN:
+            case LootType.Coin:
                 Object coinObj = Resources.Load("Art/Props/Props_Coin_Prefab");
                 itemObj = (GameObject)Instantiate(coinObj);
                 itemObj.transform.localScale = Vector3.one;
                 break;
-            case LootType.eGEM:
+            case LootType.Gem:
                 Object gemObj = Resources.Load("Art/Props/NW_Gem_Prefab");
                 itemObj = (GameObject)Instantiate(gemObj);
                 itemObj.transform.localScale = Vector3.one;
@@ -436,22 +436,22 @@ public class RewardChest : MonoBehaviour
         {
             switch(avatarPieceData.slot)
             {
-                case NWEquipmentSlot.eHEAD:
+                case NWEquipmentSlot.SlotHead:
                     itemObj.transform.localScale = new Vector3(0.75f, 0.75f, 0.75f);
                     break;
-                case NWEquipmentSlot.eHEADGEAR:
+                case NWEquipmentSlot.SlotHat:
                     itemObj.transform.localScale = new Vector3(0.75f, 0.75f, 0.75f);
                     break;
-                case NWEquipmentSlot.eHAIR:
+                case NWEquipmentSlot.SlotHair:
                     itemObj.transform.localScale = new Vector3(1.25f, 1.25f, 1.25f);
                     break;
-                case NWEquipmentSlot.eSHIRT:
+                case NWEquipmentSlot.SlotTorso:
                     itemObj.transform.localScale = Vector3.one;
                     break;
-                case NWEquipmentSlot.ePANTS:
+                case NWEquipmentSlot.SlotLegs:
                     itemObj.transform.localScale = Vector3.one;
                     break;
-                case NWEquipmentSlot.eSHOES:
+                case NWEquipmentSlot.SlotShoes:
                     itemObj.transform.localScale = new Vector3(1.5f, 1.5f, 1.5f);
                     break;
                 default:

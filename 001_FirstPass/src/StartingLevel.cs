@@ -1,7 +1,5 @@
 using UnityEngine;
-using Ixnonex.Game;
-using Ixnonex.Game.Data;
-using Ixnonex.NinjaWarrior.Globals;
+using static Ixnonex.NinjaWarrior.Globals;
 
 /// <summary>
 /// Drives the first-run tutorial as a state machine; the owner must call Update once per frame, and

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using Ixnonex.Shared;
+using Ixnonex.NinjaWarrior;
 using System;
 using System.Collections;
 using System.IO;

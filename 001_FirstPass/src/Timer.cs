@@ -1,6 +1,5 @@
 using UnityEngine;
 using Ixnonex.NinjaWarrior;
-using Ixnonex.UI;
 
 public class Timer : MonoBehaviour {
 	public enum TimerType

@@ -1,8 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Ixnonex.NinjaWarrior.Globals;
-using UI;
+using Ixnonex.NinjaWarrior;
 using NinjaWarriorClassLib;
 
 /// <summary>

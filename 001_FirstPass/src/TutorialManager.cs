@@ -1,16 +1,10 @@
 using System;
 using UnityEngine;
 using Ixnonex;
-using Ixnonex.Shared.Attributes;
-using Ixnonex.Debug;
-using Ixnonex.Dressup.MetaData;
-using NinjaWarriorClassLib.ItemMessages;
 using NinjaWarriorClassLib.Achievements;
-using NinjaWarriorClassLib.PlayerKickLanding;
 
 using Globals = Ixnonex.NinjaWarrior.Globals;
 using Ixnonex.NinjaWarrior;
-using Ixnonex.Store;
 
 public class TutorialManager
 {
@@ -31,6 +25,14 @@ public class TutorialManager
 		DojoTutorial,
 		DesertSix,
 		DONE
+	}
+
+	// Values of Player.Data.tutorialProgress: 4 is the multiplayer match lesson, 9 the last lesson.
+	public enum TutorialProgress
+	{
+		WalkthroughMultiplayer = 4,
+		WalkthroughRestricted = 5,
+		Completed = 9
 	}
 	
 	private bool unHideText = false;
@@ -467,7 +469,7 @@ public class TutorialManager
     /// The ignore flags keep that element's current visibility; they never hide it. speechLabel.key
     /// is a localisation key, and Localize applies it at once.
     /// </summary>
-    public void ShowTutorialText(string textID, bool ignoreGirl, bool ignoreHand, bool ignoreArrow)
+    public void ShowTutorialText(string textID, bool ignoreGirl = false, bool ignoreHand = false, bool ignoreArrow = false)
     {
         if (!ignoreGirl)
         {
@@ -492,7 +494,7 @@ public class TutorialManager
     /// Re-shows the visuals without changing the text, so the last shown message stays in the
     /// bubble.
     /// </summary>
-    public void ShowTutorialText(bool ignoreGirl, bool ignoreHand, bool ignoreArrow)
+    public void ShowTutorialText(bool ignoreGirl = false, bool ignoreHand = false, bool ignoreArrow = false)
     {
         if (!ignoreGirl)
         {
@@ -627,7 +629,7 @@ public class TutorialManager
 		}
         saveTutorial.Send(Globals.Player.Data.tutorialProgress);
 
-        AchievementManager.Instance.OnAchievementAction(AchievementType.CourseTutorial, Globals.Player.Data.tutorialProgress);
+        AchievementManager.Instance.OnAchievementAction(AchievementType.TutorialComplete, Globals.Player.Data.tutorialProgress);
     }
 
     /// <summary>

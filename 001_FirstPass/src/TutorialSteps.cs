@@ -1,7 +1,5 @@
 using UnityEngine;
-using Ixnonex.Game;
-using Ixnonex.Game.Data;
-using Ixnonex.NinjaWarrior.Globals;
+using static Ixnonex.NinjaWarrior.Globals;
 
 public class TutorialSteps
 {

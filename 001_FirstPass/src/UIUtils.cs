@@ -236,7 +236,7 @@ public static class UIUtils
 	
 	//This function is unnecessary if you instantiate a gameObject as a child of another gameObject which then shares its layer
 	//In this situation however, its best to invoke this function after instantiating the prefab and assigning its parent
-	public static void AssignLayerRecursively(Transform parent, int layer)
+	public static void AssignLayerRecursively(this Transform parent, int layer)
 	{
 		parent.gameObject.layer = layer;
 		

@@ -9,5 +9,6 @@ namespace NinjaWarriorClassLib
 		Boost,
 		Crafting,
 		AvatarPart,
+		Reward,
 	}
 }

@@ -8,6 +8,8 @@ namespace NinjaWarriorClassLib
         SinglePlayer = 0,
         Multiplayer,
         SinglePractice,
-		SpecialCompetition
+		SpecialCompetition,
+		Battle,
+		Friends
     }
 }

@@ -17,6 +17,12 @@ namespace NinjaWarriorClassLib
         /// <summary>
         /// SlotSet comes after Total, so it is not counted among the slots.
         /// </summary>
-        SlotSet
+        SlotSet,
+        SlotEyes,
+        SlotMouth,
+        SlotBeard,
+        SlotJacket,
+        SlotChest,
+        SlotShoulderPad
     }
 }

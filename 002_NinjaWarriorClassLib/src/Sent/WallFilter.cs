@@ -8,5 +8,6 @@ namespace NinjaWarriorClassLib.Sent
 		Personal = 0,
 		Friend,
 		Dojo,
+		Local,
 	};
 }

@@ -1,0 +1,7 @@
+namespace NinjaWarriorClassLib
+{
+    public class NWBoostData : NWInvItemBase
+    {
+        public NWBoostData() { }
+    }
+}

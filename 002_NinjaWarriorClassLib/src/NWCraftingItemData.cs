@@ -1,0 +1,7 @@
+namespace NinjaWarriorClassLib
+{
+    public class NWCraftingItemData : NWInvItemBase
+    {
+        public NWCraftingItemData() { }
+    }
+}

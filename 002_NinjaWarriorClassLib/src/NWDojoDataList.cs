@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace NinjaWarriorClassLib
+{
+    public class NWDojoDataList : ReplyBase
+    {
+        public List<NWDojoData> dojoList;
+
+        public NWDojoDataList() { }
+    }
+}

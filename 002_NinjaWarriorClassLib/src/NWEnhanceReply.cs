@@ -1,0 +1,10 @@
+namespace NinjaWarriorClassLib
+{
+    public class NWEnhanceReply : ReplyBase
+    {
+        public int costCoins;
+        public NWAvatarPartsData updatedItem;
+
+        public NWEnhanceReply() { }
+    }
+}

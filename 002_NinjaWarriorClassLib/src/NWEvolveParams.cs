@@ -1,0 +1,11 @@
+using MongoDB.Bson;
+
+namespace NinjaWarriorClassLib
+{
+    public class NWEvolveParams : SentBase
+    {
+        public ObjectId baseID;
+
+        public NWEvolveParams() { }
+    }
+}

@@ -1,0 +1,9 @@
+namespace NinjaWarriorClassLib
+{
+    public class NWForfeitReply : ReplyBase
+    {
+        public int npLoss;
+
+        public NWForfeitReply() { }
+    }
+}

@@ -1,0 +1,9 @@
+namespace NinjaWarriorClassLib
+{
+    public class NWGenericReply : ReplyBase
+    {
+        public string message;
+
+        public NWGenericReply() { }
+    }
+}

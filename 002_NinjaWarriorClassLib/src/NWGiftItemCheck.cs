@@ -1,0 +1,9 @@
+namespace NinjaWarriorClassLib
+{
+    public class NWGiftItemCheck : ReplyBase
+    {
+        public int totalCount;
+
+        public NWGiftItemCheck() { }
+    }
+}

@@ -1,0 +1,7 @@
+namespace NinjaWarriorClassLib
+{
+    public class NWIdParams : SentBase
+    {
+        public NWIdParams() { }
+    }
+}

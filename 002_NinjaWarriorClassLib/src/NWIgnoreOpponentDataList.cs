@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace NinjaWarriorClassLib
+{
+    public class NWIgnoreOpponentDataList
+    {
+        public List<NWIgnoreOpponentData> ignoreOpponentDataList = new List<NWIgnoreOpponentData>();
+
+        public NWIgnoreOpponentDataList() { }
+    }
+}

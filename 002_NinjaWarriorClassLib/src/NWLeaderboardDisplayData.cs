@@ -1,0 +1,11 @@
+namespace NinjaWarriorClassLib
+{
+    public class NWLeaderboardDisplayData
+    {
+        public int rank;
+        public string username;
+        public NWLeaderboardEntryData leaderboardData;
+
+        public NWLeaderboardDisplayData() { }
+    }
+}

@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace NinjaWarriorClassLib
+{
+    public class NWLeaderboardDisplayDataList : ReplyBase
+    {
+        public List<NWLeaderboardDisplayData> displayList;
+
+        public NWLeaderboardDisplayDataList() { }
+    }
+}

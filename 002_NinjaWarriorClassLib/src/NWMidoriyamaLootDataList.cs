@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace NinjaWarriorClassLib
+{
+    public class NWMidoriyamaLootDataList : ReplyBase
+    {
+        public List<NWMidoriyamaLootData> data = new List<NWMidoriyamaLootData>();
+
+        public NWMidoriyamaLootDataList() { }
+    }
+}

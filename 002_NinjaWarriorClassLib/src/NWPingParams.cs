@@ -1,0 +1,7 @@
+namespace NinjaWarriorClassLib
+{
+    public class NWPingParams : SentBase
+    {
+        public NWPingParams() { }
+    }
+}

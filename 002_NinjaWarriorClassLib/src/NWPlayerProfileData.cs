@@ -1,0 +1,15 @@
+using NinjaWarriorClassLib.Reply;
+
+namespace NinjaWarriorClassLib
+{
+    public class NWPlayerProfileData : ReplyBase
+    {
+        public NWPlayerData playerData;
+        public NWDojoData dojoData;
+        public NWInvAllItems inventoryData;
+        public NWLeaderboardEntryDataList leaderboardTimesList;
+        public NWStoredAchievements storedAchievments;
+
+        public NWPlayerProfileData() { }
+    }
+}

@@ -1,0 +1,10 @@
+namespace NinjaWarriorClassLib
+{
+    public class NWPurchasableItemBase : ReplyBase
+    {
+        public string name;
+        public string assetName;
+
+        public NWPurchasableItemBase() { }
+    }
+}

@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace NinjaWarriorClassLib
+{
+    public class NWReceivedWallMessageList : ReplyBase
+    {
+        public List<NWWallMessageReceived> messageList = new List<NWWallMessageReceived>();
+
+        public NWReceivedWallMessageList() { }
+    }
+}

@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace NinjaWarriorClassLib
+{
+    public class NWRefAvatarColorList : ReplyBase
+    {
+        public List<NWRefAvatarColor> colorRefs = new List<NWRefAvatarColor>();
+
+        public NWRefAvatarColorList() { }
+    }
+}

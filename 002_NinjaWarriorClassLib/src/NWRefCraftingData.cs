@@ -1,0 +1,9 @@
+namespace NinjaWarriorClassLib
+{
+    public class NWRefCraftingData : NWRefItemBase
+    {
+        public int sellAmount;
+
+        public NWRefCraftingData() { }
+    }
+}

@@ -1,0 +1,7 @@
+namespace NinjaWarriorClassLib
+{
+    public class NWRefCraftingSetData : ReplyBase
+    {
+        public NWRefCraftingSetData() { }
+    }
+}

@@ -1,0 +1,7 @@
+namespace NinjaWarriorClassLib
+{
+    public class NWRefCraftingSetDataList : ReplyBase
+    {
+        public NWRefCraftingSetDataList() { }
+    }
+}

@@ -1,0 +1,10 @@
+namespace NinjaWarriorClassLib
+{
+    public class NWRefHashData
+    {
+        public string collection;
+        public string crc;
+
+        public NWRefHashData() { }
+    }
+}

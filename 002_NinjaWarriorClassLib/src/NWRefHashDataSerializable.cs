@@ -1,0 +1,9 @@
+namespace NinjaWarriorClassLib
+{
+    public class NWRefHashDataSerializable
+    {
+        public NWRefHashData[] data;
+
+        public NWRefHashDataSerializable() { }
+    }
+}

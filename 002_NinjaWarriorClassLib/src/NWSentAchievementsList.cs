@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace NinjaWarriorClassLib
+{
+    public class NWSentAchievementsList : SentBase
+    {
+        public List<NWSentAchievements> achievementList = new List<NWSentAchievements>();
+
+        public NWSentAchievementsList() { }
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace NinjaWarriorClassLib
+{
+    public class NWServerTime : ReplyBase
+    {
+        public DateTime serverTime;
+
+        public NWServerTime() { }
+    }
+}

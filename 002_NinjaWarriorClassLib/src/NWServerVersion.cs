@@ -1,0 +1,9 @@
+namespace NinjaWarriorClassLib
+{
+    public class NWServerVersion : ReplyBase
+    {
+        public string serverVersion;
+
+        public NWServerVersion() { }
+    }
+}

@@ -1,0 +1,9 @@
+namespace NinjaWarriorClassLib
+{
+    public class NWSetProfilePicParams : SentBase
+    {
+        public byte[] compressedPicData;
+
+        public NWSetProfilePicParams() { }
+    }
+}

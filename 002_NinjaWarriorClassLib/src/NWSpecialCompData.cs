@@ -1,0 +1,9 @@
+namespace NinjaWarriorClassLib
+{
+    public class NWSpecialCompData : ReplyBase
+    {
+        public int specialCompParticipants;
+
+        public NWSpecialCompData() { }
+    }
+}

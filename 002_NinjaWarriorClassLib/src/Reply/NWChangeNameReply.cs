@@ -1,0 +1,9 @@
+namespace NinjaWarriorClassLib.Reply
+{
+    public class NWChangeNameReply : ReplyBase
+    {
+        public string nameChangedTo;
+
+        public NWChangeNameReply() { }
+    }
+}

@@ -1,0 +1,10 @@
+namespace NinjaWarriorClassLib.Reply
+{
+    public class NWCheckWallReply : ReplyBase
+    {
+        public int messageCount;
+        public bool showBattleLog;
+
+        public NWCheckWallReply() { }
+    }
+}

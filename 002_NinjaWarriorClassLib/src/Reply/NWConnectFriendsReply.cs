@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace NinjaWarriorClassLib.Reply
+{
+    public class NWConnectFriendsReply : ReplyBase
+    {
+        public List<NWFriendData> friendIDs;
+
+        public NWConnectFriendsReply() { }
+    }
+}

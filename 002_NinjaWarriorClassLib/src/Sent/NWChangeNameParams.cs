@@ -1,0 +1,9 @@
+namespace NinjaWarriorClassLib.Sent
+{
+    public class NWChangeNameParams : SentBase
+    {
+        public string nameToChangeTo;
+
+        public NWChangeNameParams() { }
+    }
+}

@@ -1,0 +1,9 @@
+namespace NinjaWarriorClassLib.Sent
+{
+    public class NWClaimAchievementParams : SentBase
+    {
+        public string achievementID;
+
+        public NWClaimAchievementParams() { }
+    }
+}

@@ -1,0 +1,322 @@
+// Stand-in game server: reference data, runs and leaderboards, opponents, Midoriyama loot,
+// the special competition and achievements.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Security.Cryptography;
+using MongoDB.Bson;
+using NinjaWarriorClassLib;
+using NinjaWarriorClassLib.Achievements;
+using NinjaWarriorClassLib.Reply;
+using NinjaWarriorClassLib.Sent;
+using NinjaRequest = NinjaWarriorClassLib.Sent.NWGetNinjaPointEntryData.NinjaLeaderBoardRequest;
+
+namespace GameServer
+{
+    internal partial class Game
+    {
+        private void RegisterPlay()
+        {
+            On<SentBase>("NWGETREFHASHES", s => new NWRefHashDataList(hashes));
+            On<SentBase>("NWGETGLOBALS", s => refs.globals);
+            On<SentBase>("NWGETITEMREFDATA", s => refs.items);
+            On<SentBase>("NWGETCOLORREFS", s => refs.colors);
+            On<SentBase>("NWGETTHEMEREFS", s => refs.themes);
+            On<SentBase>("NWGETSPECIALCOMPREF", s => refs.specialComp);
+            On<SentBase>("NWGETPLAYERLEVELREFS", s => refs.playerLevels);
+            On<SentBase>("NWGETPURCHASABLEITEMREFS", s => refs.purchasables);
+            On<SentBase>("NWGETCRAFTINGSETREF", s => new NWRefCraftingSetDataList());
+            On<SentBase>("NWGETBANNERS", s => refs.banner ?? new ReplyBase { errorCode = ErrorCode.SUCCESS_NO_RESPONSE });
+            // sentAt is the time of the client's copy: only what changed since comes back.
+            On<SentBase>("NWGETACHIEVEMENTREFS", s => new NWUpdatedAchievements { updatedAchievements = refs.achievements.FindAll(x => x.lastUpdated > s.sentAt) });
+            On<SentBase>("NWGETSERVERTIME", s => new NWServerTime { serverTime = Now() });
+            On<SentBase>("NWGETSERVERVERSION", s => new NWServerVersion { serverVersion = refs.serverVersion });
+            // The bundles are the file store's <platform>/<category>/<name>.<ext> files.
+            On<NWAssetBundleHashParams>("NWGETASSETBUNDLEHASHES", s =>
+            {
+                Check(!string.IsNullOrEmpty(s.platform) && s.platform.IndexOfAny(new[] { '/', '\\', '.' }) < 0, ErrorCode.ERROR_ARGUMENTS);
+                string dir = Path.Combine(filesDir, s.platform);
+                List<NWAssetBundleHashData> bundles = new List<NWAssetBundleHashData>();
+                if (Directory.Exists(dir))
+                    foreach (string file in Directory.GetFiles(dir, "*", SearchOption.AllDirectories).OrderBy(f => f, StringComparer.Ordinal))
+                        bundles.Add(new NWAssetBundleHashData
+                        {
+                            platform = s.platform,
+                            category = Path.GetRelativePath(dir, Path.GetDirectoryName(file)).Replace('\\', '/'),
+                            resourceName = Path.GetFileNameWithoutExtension(file),
+                            crc = Convert.ToHexString(MD5.HashData(File.ReadAllBytes(file))).ToLowerInvariant()
+                        });
+                return new NWAssetBundleHashList(bundles) { URL = filesURL };
+            });
+            On<NWAddLeaderboardEntryPracticeData>("NWADDLEADERBOARDENTRY", AddEntry);
+            On<NWGetLeaderboardEntryData>("NWGETLEADERBOARDENTRIES", s =>
+            {
+                Account a = Acc(s.accountID);
+                Check(s.count > 0, ErrorCode.ERROR_ARGUMENTS);
+                IEnumerable<Entry> pool = entries.Where(e => e.data.challengeID == s.challengeID);
+                if (s.rank == RankType.TimesDailyTop || s.rank == RankType.TimesDailyPersonal)
+                    pool = pool.Where(e => e.at.Date == Now().Date);
+                else if (s.rank == RankType.TimesFriendsPersonal)
+                    pool = pool.Where(e => e.data.accountID == a.data._id || (a.friends.ContainsKey(e.data.accountID) && a.friends[e.data.accountID] == NWRelationshipData.RelationStatus.FRIENDS));
+                else if (s.rank == RankType.TimesDojoPersonal)
+                    pool = pool.Where(e => e.data.accountID == a.data._id || (DojoOf(a) != null && DojoOf(a).members.Contains(e.data.accountID)));
+                List<Entry> sorted = pool.OrderBy(e => e.data.courseTime).ThenBy(e => e.at).ToList();
+                bool top = s.rank == RankType.TimesDailyTop || s.rank == RankType.TimesGlobalTop || s.rank == RankType.PointsDojoGlobalTop || s.rank == RankType.PointsPlayerGlobalTop;
+                int mine = top ? 0 : Math.Max(0, sorted.FindIndex(e => e.data.accountID == a.data._id));
+                return new NWLeaderboardDisplayDataList { displayList = Around(sorted, mine, s.count).Select(e => Display(e, sorted.IndexOf(e) + 1)).ToList() };
+            });
+            On<SentBase>("NWGETPLAYERLEADERBOARDENTRIES", s =>
+            {
+                Account a = Acc(s.accountID);
+                return new NWLeaderboardDisplayDataList { displayList = entries.Where(e => e.data.accountID == a.data._id).Select(e => Display(e, Ranked(e).data.courseRank)).ToList() };
+            });
+            On<NWGetNinjaPointEntryData>("NWGETNINJAPOINTLEADERBOARD", s =>
+            {
+                Account a = Acc(s.accountID);
+                Check(s.displayCount > 0, ErrorCode.ERROR_ARGUMENTS);
+                NWNinjaPointLeaderBoardEntryList reply = new NWNinjaPointLeaderBoardEntryList();
+                if (s.requestType == NinjaRequest.TopDojo || s.requestType == NinjaRequest.NearbyDojo)
+                {
+                    List<Dojo> sorted = DojosByNinjaPoints();
+                    int mine = s.requestType == NinjaRequest.TopDojo ? 0 : Math.Max(0, sorted.IndexOf(DojoOf(a)));
+                    reply.leaderboardList = Around(sorted, mine, s.displayCount).Select(d => new NWNinjaPointLeaderBoardEntry
+                    {
+                        _id = d.data._id, boardPosition = sorted.IndexOf(d) + 1, displayName = d.data.name, dojoDisplayName = d.data.name,
+                        dojoIcon = d.data.imageURL, dojoMemberCount = d.members.Count, ninjaPoints = d.data.countNinjaPoints
+                    }).ToList();
+                }
+                else
+                {
+                    List<Account> sorted = ByNinjaPoints();
+                    DojosByNinjaPoints();
+                    int mine = s.requestType == NinjaRequest.TopPlayer ? 0 : sorted.IndexOf(a);
+                    reply.leaderboardList = Around(sorted, mine, s.displayCount).Select(x => new NWNinjaPointLeaderBoardEntry
+                    {
+                        _id = x.data._id, boardPosition = sorted.IndexOf(x) + 1, displayName = x.data.name, dojoDisplayName = DojoOf(x) == null ? "" : DojoOf(x).data.name,
+                        dojoIcon = DojoOf(x) == null ? "" : DojoOf(x).data.imageURL, dojoMemberCount = DojoOf(x) == null ? 0 : DojoOf(x).members.Count,
+                        ninjaPoints = x.data.countNinjaPoints, playerLevel = x.data.countLevel
+                    }).ToList();
+                }
+                return reply;
+            });
+            On<NWPlayerNinjaPointData>("NWGETSOLORANK", s =>
+            {
+                Account a = Acc(s._id);
+                Dojo dojo = DojoOf(a);
+                return new NWPlayerNinjaPointData
+                {
+                    _id = a.data._id,
+                    dojoID = a.data.dojoID,
+                    isInDojo = dojo != null,
+                    rank = ByNinjaPoints().IndexOf(a) + 1,
+                    playerDojoRank = dojo == null ? 0 : dojo.members.OrderByDescending(id => accounts[id].data.countNinjaPoints).ToList().IndexOf(a.data._id) + 1,
+                    dojoRank = dojo == null ? 0 : DojosByNinjaPoints().IndexOf(dojo) + 1
+                };
+            });
+            // Another player's best run on a single-player level, not ignored and not shielded.
+            On<NWOpponentRequestData>("NWGETRANDOMOPPONENT", s =>
+            {
+                Account a = Acc(s.playerData._id);
+                List<NWIgnoreOpponentData> ignore = s.ignoreList == null ? new List<NWIgnoreOpponentData>() : s.ignoreList.ignoreOpponentDataList;
+                HashSet<ObjectId> levels = new HashSet<ObjectId>(refs.themes.data.SelectMany(t => t.levels).Select(l => l.levelID));
+                List<Entry> candidates = entries.FindAll(e => e.data.accountID != a.data._id && levels.Contains(e.data.challengeID)
+                    && !Shielded(accounts[e.data.accountID]) && !ignore.Exists(i => i._id == e.data.accountID && i.challengeID == e.data.challengeID));
+                Check(candidates.Count > 0);
+                Pay(a, refs.randomOpponentCost, 0);
+                return Opponent(Pick(candidates));
+            });
+            On<NWGetRetaliateOppSent>("NWGETRETALIATEOPPONENT", s =>
+            {
+                Acc(s.oppID);
+                Entry entry = entries.Find(e => e.data.accountID == s.oppID && e.data.challengeID == s.challengeID);
+                Check(entry != null);
+                return Opponent(entry);
+            });
+            // Answering a battle message uses it up and drops the player's own shield.
+            On<NWRetaliateData>(ServerConnSettings.NWRetaliate, s =>
+            {
+                Account a = Acc(s.accountID);
+                NWWallMessage message = Wall(s.messageWallID).Find(m => m._id == s.messageID);
+                Check(message != null && message.receiverID == a.data._id, ErrorCode.ERROR_ARGUMENTS);
+                Check(message.type == WallMessageType.Battle && !message.hasRetaliated);
+                message.hasRetaliated = true;
+                a.data.dateShieldOver = Now();
+                return new NWGenericReply { message = "retaliating" };
+            });
+            On<NWForfeitSent>("NWFORFEIT", s =>
+            {
+                Account a = Acc(s.accountID);
+                int loss = Math.Min(refs.forfeitNPLoss, a.data.countNinjaPoints);
+                a.data.countNinjaPoints -= loss;
+                return new NWForfeitReply { npLoss = -loss };
+            });
+            On<SentBase>("NWJOINSPECIALCOMP", s =>
+            {
+                Account a = Acc(s.accountID);
+                Check(!a.data.inSpecialComp);
+                Pay(a, 0, refs.specialComp.specialCompGemBuyIn);
+                a.data.inSpecialComp = true;
+                return new NWGenericReply { message = "joined" };
+            });
+            On<NWPlayerData>("NWGETSPECIALCOMPDATA", s =>
+            {
+                Acc(s._id);
+                return new NWSpecialCompData { specialCompParticipants = accounts.Values.Count(x => x.data.inSpecialComp) };
+            });
+            On<SentBase>("NWGETLOOTFOUND", s => new NWMidoriyamaLootDataList { data = Acc(s.accountID).loot });
+            On<NWSaveMidoriyamaRewardsSent>("NWSAVEMIDORIYAMAREWARDS", SaveMidoriyama);
+            On<SentBase>("NWGETPLAYERACHIEVEMENTS", s => new NWStoredAchievements { storedAchievements = Acc(s.accountID).achievements });
+            On<NWSentAchievementsList>("NWSAVEPLAYERACHIEVEMENTS", s =>
+            {
+                Account a = Acc(s.accountID);
+                Check(s.achievementList.TrueForAll(x => refs.achievements.Exists(r => r._id == x._id)), ErrorCode.ERROR_ARGUMENTS);
+                foreach (NWSentAchievements sent in s.achievementList)
+                {
+                    a.achievements.RemoveAll(x => x._id == sent._id);
+                    a.achievements.Add(sent);
+                }
+                return new ReplyBase();
+            });
+            // Pays the current tier's rewards, then moves to the next tier or completes.
+            On<NWClaimAchievementParams>("NWCLAIMACHIEVEMENT", s =>
+            {
+                Account a = Acc(s.accountID);
+                NWSentAchievements progress = a.achievements.Find(x => x._id == s.achievementID);
+                Achievement achievement = refs.achievements.Find(x => x._id == s.achievementID);
+                Check(progress != null && achievement != null && progress.currentTier < achievement.tiers.Count, ErrorCode.ERROR_ARGUMENTS);
+                Check(progress.status == AchievementStatus.PendingClaim);
+                AchievementTier tier = achievement.tiers[progress.currentTier];
+                NWClaimedRewardReply reply = new NWClaimedRewardReply { achievementID = s.achievementID, claimedXP = tier.experience, claimedCoins = tier.coins, claimedGems = tier.gems };
+                if (!string.IsNullOrEmpty(tier.rewardAvatarID))
+                    reply.claimedAvatarPart = Give(a, ObjectId.Parse(tier.rewardAvatarID), ItemType.AvatarPart, 1, true)._id;
+                if (!string.IsNullOrEmpty(tier.rewardBoostID))
+                    reply.claimedBoost = Give(a, ObjectId.Parse(tier.rewardBoostID), ItemType.Boost, 1, true)._id;
+                if (!string.IsNullOrEmpty(tier.rewardCraftingID))
+                    reply.claimedCrafting = Give(a, ObjectId.Parse(tier.rewardCraftingID), ItemType.Crafting, 1, true)._id;
+                a.data.countCoins += tier.coins;
+                a.data.countGems += tier.gems;
+                AddXp(a, tier.experience, new List<ObjectId>());
+                if (progress.currentTier < achievement.tiers.Count - 1)
+                {
+                    progress.currentTier++;
+                    progress.status = AchievementStatus.InProgress;
+                }
+                else
+                    progress.status = AchievementStatus.Completed;
+                return reply;
+            });
+        }
+
+        // Keeps the player's best time per level; pays the run (times one plus its stars) and,
+        // beating an opponent, the multiplayer bonuses, and posts a battle message on their wall.
+        private ReplyBase AddEntry(NWAddLeaderboardEntryPracticeData s)
+        {
+            NWLeaderboardEntryData run = s.leaderboardEntry;
+            Account a = Acc(run.accountID);
+            NWRefLevelData level = Level(run.challengeID);
+            Check(level != null && run.courseTime > 0, ErrorCode.ERROR_ARGUMENTS);
+            Entry best = entries.Find(e => e.data.accountID == a.data._id && e.data.challengeID == run.challengeID);
+            NWRewardDataList reply = new NWRewardDataList { oldBestCourseTime = best == null ? -1 : best.data.courseTime };
+            if (best == null || run.courseTime < best.data.courseTime)
+            {
+                if (best == null)
+                    entries.Add(best = new Entry());
+                run.isFemale = a.data.isFemale;
+                run.avatarSkinColor = a.data.skinColor;
+                run.equippedParts = a.data.equippedAvatarItems.Where(id => id != ObjectId.Empty).Select(id =>
+                {
+                    NWAvatarPartsData part = a.inv.avatarParts.Find(p => p._id == id);
+                    return new NWEquippedAvatarPart { partRefId = part == null ? id : part.refID, partLevel = part == null ? 1 : part.levelOrCount };
+                }).ToList();
+                best.data = run;
+                best.at = Now();
+            }
+            reply.courseRanking = Ranked(best).data.courseRank;
+            bool versus = run.opponentID != ObjectId.Empty;
+            bool won = !versus || run.courseTime < run.opponentCourseTime;
+            int stars = level.targetTimes.Count(t => run.courseTime <= t);
+            reply.rewards = refs.runRewards.Select(r => won ? r * (1 + stars) : 0).ToList();
+            if (versus && won)
+            {
+                List<int> diffs = refs.globals.mpNPStatDiff;
+                int step = diffs.FindIndex(d => run.opponentLevel - a.data.countLevel <= d);
+                reply.mpNPStatDiffReward = (int)refs.globals.mpNPStatDiffReward[step < 0 ? diffs.Count - 1 : step];
+                reply.mpNPTimeDiffReward = (int)((run.opponentCourseTime - run.courseTime) / TimeSpan.TicksPerSecond);
+                if (accounts.ContainsKey(run.opponentID))
+                    Wall(run.opponentID).Add(new NWWallMessage
+                    {
+                        _id = ObjectId.GenerateNewId(), type = WallMessageType.Battle, senderID = a.data._id, receiverID = run.opponentID, message = "",
+                        oppID = a.data._id, challengeID = run.challengeID, dateSent = Now(), oppIsRetaliating = run.isRetaliation,
+                        oppDojoName = DojoOf(a) == null ? "" : DojoOf(a).data.name, oppDojoRank = a.data.dojoRank
+                    });
+            }
+            a.data.countCoins += reply.rewards[0];
+            a.data.countGems += reply.rewards[1];
+            a.data.countNinjaPoints += reply.rewards[2] + reply.mpNPStatDiffReward + reply.mpNPTimeDiffReward;
+            AddXp(a, reply.rewards[3], reply.levelUpRewardIDs);
+            return reply;
+        }
+
+        // New coin and loot-box spots found since the level's lockout began pay coins and boxes.
+        private ReplyBase SaveMidoriyama(NWSaveMidoriyamaRewardsSent s)
+        {
+            Account a = Acc(s.accountID);
+            NWRefLevelData level = Level(s.levelID);
+            Check(level != null && level.midoriyama, ErrorCode.ERROR_ARGUMENTS);
+            NWMidoriyamaLootData found = a.loot.Find(l => l.levelID == s.levelID);
+            if (found == null)
+                a.loot.Add(found = new NWMidoriyamaLootData { levelID = s.levelID });
+            else if (Now() - found.timeLastPlayed >= new TimeSpan(refs.globals.midoriyamaLockOutTime))
+            {
+                found.coinPosIDsFound.Clear();
+                found.itemPosIDsFound.Clear();
+            }
+            List<int> coins = (s.coinPosIDsFound ?? new List<int>()).Distinct().Where(p => p >= 0 && p < level.totalCoinPickups && !found.coinPosIDsFound.Contains(p)).ToList();
+            List<int> boxes = (s.itemPosIDsFound ?? new List<int>()).Distinct().Where(p => p >= 0 && p < level.totalLootBoxes && !found.itemPosIDsFound.Contains(p)).ToList();
+            found.coinPosIDsFound.AddRange(coins);
+            found.itemPosIDsFound.AddRange(boxes);
+            found.timeLastPlayed = Now();
+            NWSaveMidoriyamaRewardsReply reply = new NWSaveMidoriyamaRewardsReply { coinPickupValue = coins.Count * refs.midoriyamaCoinValue, xp = refs.midoriyamaXP };
+            reply.lootChests = boxes.Select(b => Loot(a, Pick(refs.lootBoxLoot))).ToList();
+            a.data.countCoins += reply.coinPickupValue;
+            AddXp(a, reply.xp, new List<ObjectId>());
+            return reply;
+        }
+
+        private NWRefLevelData Level(ObjectId id)
+        {
+            return refs.themes.data.Concat(refs.themes.specialCompThemes).SelectMany(t => t.levels).FirstOrDefault(l => l.levelID == id);
+        }
+
+        // Sets the entry's rank among all times on its level.
+        private Entry Ranked(Entry entry)
+        {
+            entry.data.courseRank = entries.Where(e => e.data.challengeID == entry.data.challengeID)
+                .OrderBy(e => e.data.courseTime).ThenBy(e => e.at).ToList().IndexOf(entry) + 1;
+            return entry;
+        }
+
+        private NWLeaderboardDisplayData Display(Entry entry, int rank)
+        {
+            return new NWLeaderboardDisplayData { rank = rank, username = accounts[entry.data.accountID].data.name, leaderboardData = entry.data };
+        }
+
+        private static bool Shielded(Account a)
+        {
+            return a.data.dateShieldOver > Now();
+        }
+
+        private NWRandomOpponent Opponent(Entry entry)
+        {
+            Account o = accounts[entry.data.accountID];
+            Dojo dojo = DojoOf(o);
+            return new NWRandomOpponent
+            {
+                oppName = o.data.name, oppLevel = o.data.countLevel, oppLevelRank = Ranked(entry).data.courseRank, oppNinjaPoints = o.data.countNinjaPoints,
+                oppDojoName = dojo == null ? "" : dojo.data.name, oppDojoIcon = dojo == null ? "" : dojo.data.imageURL, dojoRank = o.data.dojoRank,
+                isShielded = Shielded(o), oppStageData = entry.data
+            };
+        }
+    }
+}

@@ -1,0 +1,105 @@
+// Stand-in for NGUI 2.x Localization and UILocalize: the dictionary is a TextAsset of "key = value" lines, found by language name in languages or else through Resources.Load(name); a key with no entry answers itself.
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+
+public class Localization : MonoBehaviour
+{
+	static Localization mInstance;
+
+	public static Localization instance
+	{
+		get
+		{
+			if (mInstance == null)
+			{
+				mInstance = (Localization)Object.FindObjectOfType(typeof(Localization));
+				if (mInstance == null)
+				{
+					GameObject go = new GameObject("_Localization");
+					DontDestroyOnLoad(go);
+					mInstance = go.AddComponent<Localization>();
+				}
+			}
+			return mInstance;
+		}
+	}
+
+	public string startingLanguage = "English";
+	public TextAsset[] languages;
+	string mLanguage;
+	TextAsset[] mFrom;
+	Dictionary<string, string> mDictionary;
+
+	// Setting it loads that language's dictionary; Get loads startingLanguage again when it or languages changed. Without an asset, keys answer themselves.
+	public string currentLanguage
+	{
+		get { return mLanguage; }
+		set
+		{
+			startingLanguage = value;
+			mLanguage = value;
+			mFrom = languages;
+			mDictionary = null;
+			TextAsset asset = null;
+			if (languages != null)
+				foreach (TextAsset a in languages)
+					if (a != null && a.name == value) asset = a;
+			if (asset == null && !string.IsNullOrEmpty(value)) asset = Resources.Load(value, typeof(TextAsset)) as TextAsset;
+			if (asset != null) mDictionary = Read(asset.text);
+		}
+	}
+
+	void Awake()
+	{
+		if (mInstance == null) mInstance = this;
+	}
+
+	void OnDestroy()
+	{
+		if (mInstance == this) mInstance = null;
+	}
+
+	public string Get(string key)
+	{
+		if (mLanguage != startingLanguage || mFrom != languages) currentLanguage = startingLanguage;
+		string val;
+		return mDictionary != null && key != null && mDictionary.TryGetValue(key, out val) ? val : key;
+	}
+
+	public string Localize(string key) { return Get(key); }
+
+	// "key = value" per line; blank lines and lines starting with "//" are skipped; "\n" in a value is a line break.
+	static Dictionary<string, string> Read(string text)
+	{
+		Dictionary<string, string> dict = new Dictionary<string, string>();
+		StringReader reader = new StringReader(text);
+		string line;
+		while ((line = reader.ReadLine()) != null)
+		{
+			if (line.StartsWith("//")) continue;
+			int eq = line.IndexOf('=');
+			if (eq < 0) continue;
+			dict[line.Substring(0, eq).Trim()] = line.Substring(eq + 1).Trim().Replace("\\n", "\n");
+		}
+		return dict;
+	}
+}
+
+public class UILocalize : MonoBehaviour
+{
+	public string key;
+
+	void Start() { Localize(); }
+
+	public void Localize()
+	{
+		UIWidget w = GetComponent<UIWidget>();
+		UILabel lbl = w as UILabel;
+		UISprite sp = w as UISprite;
+		if (string.IsNullOrEmpty(key) && lbl != null) key = lbl.text;
+		string val = string.IsNullOrEmpty(key) ? "" : Localization.instance.Get(key);
+		if (lbl != null) lbl.text = val;
+		else if (sp != null) sp.spriteName = val;
+	}
+}

@@ -1,0 +1,173 @@
+// Stand-in for Unity's built-in components (rendering, physics, animation, audio): they hold what is set and compute nothing.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+	public class Renderer : Component
+	{
+		public bool enabled = true;
+		public Material[] sharedMaterials = new Material[0];
+		public Bounds bounds;
+		public Material[] materials { get { return sharedMaterials; } set { sharedMaterials = value; } }
+		public Material material
+		{
+			get { if (sharedMaterials.Length == 0) sharedMaterials = new[] { new Material((Shader)null) }; return sharedMaterials[0]; }
+			set { if (sharedMaterials.Length == 0) sharedMaterials = new[] { value }; else sharedMaterials[0] = value; }
+		}
+	}
+	public class MeshRenderer : Renderer { }
+	public class SkinnedMeshRenderer : Renderer
+	{
+		public Mesh sharedMesh;
+		public Transform[] bones = new Transform[0];
+		public Transform rootBone;
+		public SkinQuality quality;
+		public bool updateWhenOffscreen;
+	}
+	public class MeshFilter : Component
+	{
+		Mesh m;
+		public Mesh mesh { get { return m ?? (m = new Mesh()); } set { m = value; } }
+	}
+
+	public class Collider : Component
+	{
+		public bool enabled = true, isTrigger;
+		public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
+	}
+	public class BoxCollider : Collider
+	{
+		public Vector3 center, size = Vector3.one;
+		public Vector3 extents { get { return size / 2; } set { size = value * 2; } }
+		public override Bounds bounds { get { return new Bounds(transform.TransformPoint(center), Vector3.Scale(size, transform.lossyScale)); } }
+	}
+	public class CapsuleCollider : Collider
+	{
+		public float radius = 0.5f, height = 2;
+	}
+	public class CharacterController : Collider
+	{
+		public Vector3 center, velocity;
+		public float height = 2;
+		public bool isGrounded, detectCollisions = true;
+		public void Move(Vector3 motion)
+		{
+			transform.position += motion;
+			velocity = Time.deltaTime > 0 ? motion / Time.deltaTime : Vector3.zero;
+		}
+	}
+	public class ControllerColliderHit
+	{
+		public Collider collider;
+		public Vector3 point, normal;
+		public GameObject gameObject { get { return collider.gameObject; } }
+		public Transform transform { get { return collider.transform; } }
+	}
+	public class Rigidbody : Component
+	{
+		public bool useGravity = true, isKinematic, detectCollisions = true;
+		public Vector3 velocity, angularVelocity, inertiaTensor;
+		public Quaternion inertiaTensorRotation = Quaternion.identity;
+		public float drag, angularDrag = 0.05f;
+	}
+
+	public class Camera : Behaviour
+	{
+		public Color backgroundColor;
+		public int cullingMask = -1;
+		public Vector3 WorldToViewportPoint(Vector3 p) { return new Vector3(0.5f, 0.5f, p.z); }
+		public Vector3 ViewportToWorldPoint(Vector3 p) { return transform.position; }
+		public Vector3 WorldToScreenPoint(Vector3 p) { return new Vector3(Screen.width / 2, Screen.height / 2, p.z); }
+		public Ray ScreenPointToRay(Vector3 p) { return new Ray(transform.position, transform.forward); }
+	}
+	public class Light : Behaviour
+	{
+		public Color color = Color.white;
+		public float intensity = 1;
+	}
+	public class Projector : Behaviour { public float orthoGraphicSize = 10; }
+	public class AudioListener : Behaviour { }
+	public class AudioSource : Behaviour
+	{
+		public bool isPlaying;
+		public void Play() { isPlaying = true; }
+	}
+	public class Terrain : Component { }
+
+	public class AnimationState
+	{
+		public AnimationClip clip;
+		public string name;
+		public bool enabled;
+		public float speed = 1, normalizedTime;
+		internal float time;
+		internal WrapMode wrapMode;
+	}
+
+	// Clips play in time only: the playing state's time advances each frame, its events are sent as messages,
+	// and a clip that does not loop ends (then the next queued one plays).
+	public class Animation : Behaviour, IEnumerable
+	{
+		public WrapMode wrapMode;
+		List<AnimationState> states = new List<AnimationState>();
+		List<string> queue = new List<string>();
+		internal string playing;
+
+		internal void Tick()
+		{
+			AnimationState s = playing == null ? null : this[playing];
+			if (s == null) { playing = null; return; }
+			float from = s.time, len = Mathf.Max(s.clip.length, 1e-4f);
+			s.time += Time.deltaTime * s.speed;
+			foreach (AnimationEvent e in s.clip.events.ToList())
+				if (e.time >= from && e.time < s.time || e.time == 0 && from == 0)
+					gameObject.SendMessage(e.functionName, null, e.messageOptions);
+			WrapMode mode = s.wrapMode == WrapMode.Default ? wrapMode : s.wrapMode;
+			if (s.time >= len && (mode == WrapMode.Loop || mode == WrapMode.PingPong)) s.time %= len;
+			s.normalizedTime = s.time / len;
+			if (s.time >= len && mode != WrapMode.ClampForever && mode != WrapMode.Loop && mode != WrapMode.PingPong)
+			{
+				List<string> next = queue.ToList();
+				Stop();
+				if (next.Count > 0) { Play(next[0]); queue.AddRange(next.Skip(1)); }
+			}
+		}
+
+		public AnimationState this[string name] { get { return states.FirstOrDefault(s => s.name == name); } }
+		public bool isPlaying { get { return playing != null; } }
+		public bool IsPlaying(string name) { return playing == name; }
+		public void AddClip(AnimationClip clip, string newName) { RemoveClip(newName); states.Add(new AnimationState { clip = clip, name = newName, wrapMode = clip.wrapMode }); }
+		public void RemoveClip(string name) { states.RemoveAll(s => s.name == name); }
+		public void RemoveClip(AnimationClip clip) { states.RemoveAll(s => s.clip == clip); }
+		public AnimationClip GetClip(string name) { return this[name]?.clip; }
+		public int GetClipCount() { return states.Count; }
+		public IEnumerator GetEnumerator() { return states.ToList().GetEnumerator(); }
+		public bool Play(string name)
+		{
+			AnimationState s = this[name];
+			if (s == null) return false;
+			foreach (AnimationState o in states) o.enabled = o == s;
+			s.time = s.normalizedTime = 0;
+			playing = name;
+			queue.Clear();
+			return true;
+		}
+		public void CrossFade(string name, float fadeLength) { Play(name); }
+		public AnimationState PlayQueued(string name, QueueMode mode = QueueMode.CompleteOthers)
+		{
+			if (mode == QueueMode.PlayNow || playing == null) Play(name); else queue.Add(name);
+			return this[name];
+		}
+		public AnimationState CrossFadeQueued(string name, float fadeLength, QueueMode mode = QueueMode.CompleteOthers) { return PlayQueued(name, mode); }
+		void Stop() { playing = null; queue.Clear(); foreach (AnimationState s in states) s.enabled = false; }
+	}
+
+	public class AndroidJavaClass
+	{
+		public AndroidJavaClass(string className) { }
+		public T CallStatic<T>(string method, params object[] args) { return default(T); }
+	}
+}
