@@ -8,10 +8,6 @@ namespace NinjaWarriorClassLib.Sent
             GetNearbyDojoRanking,
             GetPlayerRanking,
             GetNearbyPlayerRanking,
-            TopDojo = GetDojoRanking,
-            NearbyDojo = GetNearbyDojoRanking,
-            TopPlayer = GetPlayerRanking,
-            Nearby = GetNearbyPlayerRanking,
         }
 
         public int displayCount;

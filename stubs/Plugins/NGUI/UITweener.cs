@@ -4,14 +4,10 @@ using UnityEngine;
 public abstract class UITweener : MonoBehaviour
 {
 	public enum Style { Once, Loop, PingPong }
-	public delegate void OnFinished(UITweener tween);
 
 	public Style style;
 	public float delay;
 	public float duration = 1f;
-	public OnFinished onFinished;
-	public GameObject eventReceiver;
-	public string callWhenFinished;
 
 	bool mStarted;
 	float mTime;
@@ -42,8 +38,6 @@ public abstract class UITweener : MonoBehaviour
 			mFactor = Mathf.Clamp01(mFactor);
 			OnUpdate(mFactor);
 			enabled = false;
-			if (onFinished != null) onFinished(this);
-			if (eventReceiver != null && !string.IsNullOrEmpty(callWhenFinished)) eventReceiver.SendMessage(callWhenFinished, this, SendMessageOptions.DontRequireReceiver);
 		}
 		else OnUpdate(mFactor);
 	}
@@ -63,18 +57,6 @@ public abstract class UITweener : MonoBehaviour
 
 	protected abstract void OnUpdate(float factor);
 
-	public static T Begin<T>(GameObject go, float duration) where T : UITweener
-	{
-		T comp = go.GetComponent<T>();
-		if (comp == null) comp = go.AddComponent<T>();
-		comp.mStarted = false;
-		comp.mFactor = 0f;
-		comp.mDirection = 1f;
-		comp.duration = duration;
-		comp.style = Style.Once;
-		comp.enabled = true;
-		return comp;
-	}
 }
 
 public class TweenPosition : UITweener
@@ -83,14 +65,6 @@ public class TweenPosition : UITweener
 	public Vector3 to;
 
 	protected override void OnUpdate(float factor) { transform.localPosition = from * (1f - factor) + to * factor; }
-
-	public static TweenPosition Begin(GameObject go, float duration, Vector3 pos)
-	{
-		TweenPosition comp = Begin<TweenPosition>(go, duration);
-		comp.from = go.transform.localPosition;
-		comp.to = pos;
-		return comp;
-	}
 }
 
 public class TweenColor : UITweener
@@ -102,14 +76,5 @@ public class TweenColor : UITweener
 	{
 		UIWidget w = GetComponent<UIWidget>();
 		if (w != null) w.color = Color.Lerp(from, to, factor);
-	}
-
-	public static TweenColor Begin(GameObject go, float duration, Color color)
-	{
-		TweenColor comp = Begin<TweenColor>(go, duration);
-		UIWidget w = go.GetComponent<UIWidget>();
-		comp.from = w != null ? w.color : Color.white;
-		comp.to = color;
-		return comp;
 	}
 }
