@@ -1,5 +1,4 @@
-// Stand-in game server: reference data, runs and leaderboards, opponents, Midoriyama loot,
-// the special competition and achievements.
+// Stand-in game server: reference data, runs, leaderboards, opponents, loot, special competition, achievements.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -76,10 +75,10 @@ namespace GameServer
                 Account a = Acc(s.accountID);
                 Check(s.displayCount > 0, ErrorCode.ERROR_ARGUMENTS);
                 NWNinjaPointLeaderBoardEntryList reply = new NWNinjaPointLeaderBoardEntryList();
-                if (s.requestType == NinjaRequest.TopDojo || s.requestType == NinjaRequest.NearbyDojo)
+                if (s.requestType == NinjaRequest.GetDojoRanking || s.requestType == NinjaRequest.GetNearbyDojoRanking)
                 {
                     List<Dojo> sorted = DojosByNinjaPoints();
-                    int mine = s.requestType == NinjaRequest.TopDojo ? 0 : Math.Max(0, sorted.IndexOf(DojoOf(a)));
+                    int mine = s.requestType == NinjaRequest.GetDojoRanking ? 0 : Math.Max(0, sorted.IndexOf(DojoOf(a)));
                     reply.leaderboardList = Around(sorted, mine, s.displayCount).Select(d => new NWNinjaPointLeaderBoardEntry
                     {
                         _id = d.data._id, boardPosition = sorted.IndexOf(d) + 1, displayName = d.data.name, dojoDisplayName = d.data.name,
@@ -90,7 +89,7 @@ namespace GameServer
                 {
                     List<Account> sorted = ByNinjaPoints();
                     DojosByNinjaPoints();
-                    int mine = s.requestType == NinjaRequest.TopPlayer ? 0 : sorted.IndexOf(a);
+                    int mine = s.requestType == NinjaRequest.GetPlayerRanking ? 0 : sorted.IndexOf(a);
                     reply.leaderboardList = Around(sorted, mine, s.displayCount).Select(x => new NWNinjaPointLeaderBoardEntry
                     {
                         _id = x.data._id, boardPosition = sorted.IndexOf(x) + 1, displayName = x.data.name, dojoDisplayName = DojoOf(x) == null ? "" : DojoOf(x).data.name,

@@ -321,6 +321,7 @@ namespace GameServer
             foreach (NWAcquireItemData d in items)
             {
                 NWRefItemBase r = Ref(d.itemRefID, d.itemType);
+                Check(d.levelOrCount > 0, ErrorCode.ERROR_ARGUMENTS);
                 if (d.itemType != ItemType.Crafting && d.purchase == PurchaseType.Coins)
                     coins += r.costCoin;
                 else if (d.itemType != ItemType.Crafting && d.purchase == PurchaseType.Cash)

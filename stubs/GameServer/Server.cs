@@ -15,23 +15,20 @@ namespace GameServer
     // answered with TripleDES(JSON of the reply), then closed. Files: GET, PUT and POST under filesDir.
     public class Server
     {
-        private static bool jsonReady;
         private TcpListener listener;
         private HttpListener files;
         private Game game;
         private string filesDir;
 
+        // ObjectId crosses as its 24-hex-digit string (an unreadable one as ObjectId.Empty), as at the client.
+        static Server()
+        {
+            JsonMapper.RegisterExporter<ObjectId>((id, writer) => writer.Write(id.ToString()));
+            JsonMapper.RegisterImporter<string, ObjectId>(text => { ObjectId id; ObjectId.TryParse(text, out id); return id; });
+        }
+
         public void Start(int port, int filesPort, string filesDir)
         {
-            lock (typeof(Server))
-            {
-                if (!jsonReady)
-                {
-                    JsonMapper.RegisterExporter<ObjectId>((id, writer) => writer.Write(id.ToString()));
-                    JsonMapper.RegisterImporter<string, ObjectId>(text => { ObjectId id; ObjectId.TryParse(text, out id); return id; });
-                    jsonReady = true;
-                }
-            }
             this.filesDir = Path.GetFullPath(filesDir);
             Directory.CreateDirectory(this.filesDir);
             // The bundle zip that a client with an empty cache downloads: the PC folder's bundles.
@@ -93,9 +90,13 @@ namespace GameServer
                     client.Client.Shutdown(SocketShutdown.Send);
                     stream.ReadTimeout = 2000;
                     byte[] rest = new byte[64];
-                    while (stream.Read(rest, 0, rest.Length) > 0) { }
+                    try { while (stream.Read(rest, 0, rest.Length) > 0) { } }
+                    catch (IOException) { }
                 }
-                catch (Exception e) when (e is IOException || e is SocketException || e is FormatException) { }
+                catch (Exception e)
+                {
+                    Console.WriteLine("bad request: " + e.GetType().Name + ": " + e.Message);
+                }
             }
         }
 
@@ -136,7 +137,10 @@ namespace GameServer
                 Console.WriteLine("FILES " + context.Request.HttpMethod + " " + context.Request.Url.AbsolutePath + " " + response.StatusCode);
                 response.Close();
             }
-            catch (Exception e) when (e is IOException || e is HttpListenerException) { }
+            catch (Exception e)
+            {
+                Console.WriteLine("FILES " + context.Request.Url.AbsolutePath + " failed: " + e.Message);
+            }
         }
     }
 }

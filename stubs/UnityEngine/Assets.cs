@@ -104,7 +104,7 @@ namespace UnityEngine
 	public class AssetBundle : Object
 	{
 		public Object mainAsset;
-		public AssetBundleRequest LoadAsync(string name, Type type) { return new AssetBundleRequest { asset = Resources.Placeholder(name, type), done = true }; }
+		public AssetBundleRequest LoadAsync(string name, Type type) { return new AssetBundleRequest { asset = Resources.Load("AssetBundles/" + name, type) ?? Resources.Placeholder(name, type), done = true }; }
 		public void Unload(bool unloadAllLoadedObjects) { }
 	}
 
@@ -118,8 +118,12 @@ namespace UnityEngine
 		{
 			string key = path + "|" + type.FullName;
 			if (cache.TryGetValue(key, out Object cached)) return cached;
-			string dir = Path.Combine(EngineHost.ResourcesRoot, Path.GetDirectoryName(path) ?? "");
-			string file = Directory.Exists(dir) ? Directory.GetFiles(dir, Path.GetFileName(path) + ".*").Where(f => !f.EndsWith(".meta")).OrderBy(f => f).FirstOrDefault() : null;
+			// names match regardless of case, as in Unity
+			string file = EngineHost.ResourcesRoot;
+			string[] parts = path.Split('/');
+			foreach (string dir in parts.Take(parts.Length - 1))
+				if ((file = Directory.Exists(file) ? Directory.GetDirectories(file).FirstOrDefault(d => string.Equals(Path.GetFileName(d), dir, StringComparison.OrdinalIgnoreCase)) : null) == null) return null;
+			file = Directory.Exists(file) ? Directory.GetFiles(file).OrderBy(f => f).FirstOrDefault(f => !f.EndsWith(".meta") && string.Equals(Path.GetFileNameWithoutExtension(f), parts.Last(), StringComparison.OrdinalIgnoreCase)) : null;
 			if (file == null) return null;
 			Object o;
 			string ext = Path.GetExtension(file).ToLowerInvariant();
@@ -131,14 +135,14 @@ namespace UnityEngine
 			return cache[key] = o;
 		}
 
-		// a blank asset of the asked kind (textures for the generic Object), named after the asset
+		// a blank asset of the asked kind (textures for the generic Object, materials with a blank texture), named after the asset
 		internal static Object Placeholder(string name, Type type)
 		{
 			Object o;
 			if (type == typeof(Object) || type == typeof(Texture) || type == typeof(Texture2D)) o = new Texture2D(1, 1);
 			else if (type == typeof(GameObject)) o = new GameObject(name, true);
 			else if (typeof(Component).IsAssignableFrom(type)) o = new GameObject(name, true).Add(type);
-			else if (type == typeof(Material)) o = new Material((Shader)null);
+			else if (type == typeof(Material)) o = new Material((Shader)null) { mainTexture = new Texture2D(1, 1) { name = Path.GetFileName(name) } };
 			else o = (Object)Activator.CreateInstance(type, true);
 			o.name = Path.GetFileName(name);
 			return o;

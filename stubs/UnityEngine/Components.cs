@@ -97,7 +97,7 @@ namespace UnityEngine
 	}
 	public class Terrain : Component { }
 
-	public class AnimationState
+	[Serializable] public class AnimationState
 	{
 		public AnimationClip clip;
 		public string name;
@@ -165,9 +165,10 @@ namespace UnityEngine
 		void Stop() { playing = null; queue.Clear(); foreach (AnimationState s in states) s.enabled = false; }
 	}
 
-	public class AndroidJavaClass
+	public class AndroidJavaClass : IDisposable
 	{
 		public AndroidJavaClass(string className) { }
 		public T CallStatic<T>(string method, params object[] args) { return default(T); }
+		public void Dispose() { }
 	}
 }

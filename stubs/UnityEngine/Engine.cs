@@ -127,9 +127,10 @@ namespace UnityEngine
 			foreach (Transform t in go.transform.children.ToList()) Refresh(t.go);
 		}
 
-		// ---- coroutines and invokes ----
+		// ---- coroutines ----
 		internal static Coroutine StartCoroutine(MonoBehaviour mb, IEnumerator routine, string method)
 		{
+			if (routine == null) return null;
 			if (!mb.gameObject.activeInHierarchy)
 			{
 				Debug.LogError("Coroutine couldn't be started because the game object '" + mb.name + "' is inactive!");
@@ -194,7 +195,7 @@ namespace UnityEngine
 		internal static void Step()
 		{
 			Time.frameCount++;
-			Time.deltaTime = EngineHost.FrameStep * Time.timeScale;
+			Time.deltaTime = EngineHost.FrameStep;
 			Time.time += Time.deltaTime;
 			Time.realtimeSinceStartup += EngineHost.FrameStep;
 			Each(null);
@@ -228,9 +229,8 @@ namespace UnityEngine
 				List<GameObject> tree = go.Tree(true).ToList();
 				foreach (GameObject g in tree)
 					foreach (Component c in g.comps.ToList()) Kill(c);
-				foreach (GameObject g in tree) { g.destroyed = true; objects.Remove(g); }
+				foreach (GameObject g in tree) { g.destroyed = g.transform.destroyed = true; objects.Remove(g); }
 				go.transform.parentT?.children.Remove(go.transform);
-				go.transform.destroyed = true;
 			}
 			else if (o is Transform) { }
 			else if (o is Component c)
@@ -317,7 +317,7 @@ namespace UnityEngine
 				}
 		}
 
-		static bool Copied(Type t) { return t.Assembly == typeof(Object).Assembly || t.IsDefined(typeof(SerializableAttribute), false) && !(t.Namespace ?? "").StartsWith("System"); }
+		static bool Copied(Type t) { return t.IsDefined(typeof(SerializableAttribute), false) && !(t.Namespace ?? "").StartsWith("System"); }
 
 		static bool Serialized(Type t)
 		{
@@ -375,7 +375,7 @@ namespace UnityEngine
 			foreach (GameObject g in objects.Where(g => g.transform.parentT == null).ToList()) Kill(g);
 			objects.Clear(); coroutines.Clear(); scenes.Clear(); doomed.Clear();
 			level = -1; levelName = ""; pendingLevel = null;
-			Time.time = Time.deltaTime = Time.realtimeSinceStartup = 0; Time.timeScale = 1; Time.frameCount = 0;
+			Time.time = Time.deltaTime = Time.realtimeSinceStartup = 0; Time.frameCount = 0;
 			EngineHost.SetTouches();
 			Resources.Forget();
 			PlayerPrefs.Forget();

@@ -10,6 +10,13 @@ namespace LitJson
     /// </summary>
     class CustomConvert
     {
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void Register()
+        {
+            JsonMapper.RegisterExporter<ObjectId>((id, writer) => writer.Write(ToString(id)));
+            JsonMapper.RegisterImporter<string, ObjectId>(ToObjectId);
+        }
+
         /// <summary>
         /// On text that fails to parse, TryParse leaves the default ObjectId, which is returned
         /// instead of throwing.

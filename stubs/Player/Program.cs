@@ -1,0 +1,63 @@
+// Stand-in for Unity's player: dotnet run --project stubs/Player -- [--server HOST] [--data DIR]; typed lines on standard input stand in for touches and the screen.
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using UnityEngine;
+
+public static class Program
+{
+	public static void Main(string[] args)
+	{
+		string server = "127.0.0.1", data = Path.Combine(Path.GetTempPath(), "NinjaWarriorPlayer");
+		for (int i = 0; i + 1 < args.Length; i += 2)
+			if (args[i] == "--server") server = args[i + 1];
+			else if (args[i] == "--data") data = args[i + 1];
+		EngineHost.ResourcesRoot = Path.Combine(AppContext.BaseDirectory, "Resources");
+		EngineHost.PersistentDataPath = data;
+		if (Environment.GetEnvironmentVariable("PLAYER_TRACE") != null) AppDomain.CurrentDomain.FirstChanceException += (o, e) => Console.WriteLine("[TRACE] " + e.Exception.GetType().Name + ": " + e.Exception.Message + "\n" + string.Join("\n", new System.Diagnostics.StackTrace(1, true).ToString().Split('\n').Where(f => !f.Contains(" System.") && !f.Contains(" LitJson.") && !f.Contains("Microsoft.")).Take(4))); // TEMP
+		Scenes.Register(server);
+		EngineHost.LoadFirstScene();
+
+		var lines = new BlockingCollection<string>();
+		new Thread(() => { string l; while ((l = Console.ReadLine()) != null) lines.Add(l); lines.CompleteAdding(); }) { IsBackground = true }.Start();
+		while (true)
+		{
+			if (!lines.TryTake(out string line, TimeSpan.FromSeconds(EngineHost.FrameStep)))
+			{
+				if (lines.IsCompleted) return;
+				EngineHost.Step();
+				continue;
+			}
+			Console.WriteLine("> " + line);
+			if (!Command(line.Trim())) return;
+			EngineHost.Step();
+		}
+	}
+
+	// runs one typed line; false on quit
+	static bool Command(string line)
+	{
+		string[] words = line.Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+		if (words.Length == 0) return true;
+		GameObject go = words.Length > 1 ? GameObject.Find(words[1]) : null;
+		switch (words[0])
+		{
+			case "quit": return false;
+			case "wait": EngineHost.Run(float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture)); break;
+			case "screen":
+				foreach (UILabel label in UnityEngine.Object.FindObjectsOfType(typeof(UILabel)).Cast<UILabel>().Where(l => l.enabled))
+					Console.WriteLine(PathOf(label.transform) + ": " + label.text.Replace("\n", "\\n"));
+				break;
+			case "alert": EtceteraAndroid.AnswerAlert(line.Substring(6).Trim()); break;
+			case "tap" when go != null: UICamera.Tap(go); break;
+			case "type" when go != null && words.Length == 3: UIInput.Type(go, words[2]); break;
+			case "tap": case "type": Console.WriteLine("no active object " + (words.Length > 1 ? words[1] : "")); break;
+			default: Console.WriteLine("commands: tap PATH, type PATH TEXT, wait SECONDS, screen, alert BUTTON, quit"); break;
+		}
+		return true;
+	}
+
+	static string PathOf(Transform t) { return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name; }
+}

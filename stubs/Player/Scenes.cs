@@ -1,0 +1,69 @@
+// Stand-in for the game's Unity scenes: builders that make only the objects each scene's code finds by name or type.
+using System.Linq;
+using Ixnonex.NinjaWarrior;
+using NinjaWarriorClassLib;
+using UnityEngine;
+
+public static class Scenes
+{
+	// Registers the boot scene (0), the main menu (1) and, once the theme refs are known, the courses; server is the game server's host.
+	public static void Register(string server)
+	{
+		courses = false;
+		EngineHost.RegisterScene(0, "NinjaWarrior_Boot", () =>
+		{
+			new GameObject("StateManager").AddComponent<StateManagerUnity>();
+			new GameObject("UpdateAvailableHosts").AddComponent<UpdateAvailableHosts>().overrideIP = server;
+			Object.Instantiate(Resources.Load("UI/NW_LOADING_UI")).name = "NW_LOADING_UI";
+		});
+		EngineHost.RegisterScene(1, "ninjawarrior_mainmenu", () =>
+		{
+			RegisterCourses();
+			new GameObject("StateManager").AddComponent<StateManagerUnity>();
+			GameObject stage = new GameObject("AvatarStage");
+			Child(stage, "StageCollider").AddComponent<BoxCollider>();
+			GameObject platform = Child(stage, "NW_Avatar_Platform");
+			foreach (string cam in new[] { "MirrorCamera", "MirrorOpponentCamera" })
+			{
+				GameObject mirror = Child(stage, cam);
+				mirror.AddComponent<Camera>();
+				mirror.AddComponent<UICamera>();
+				mirror.AddComponent<UIViewport>();
+			}
+			AvatarStageController controller = stage.AddComponent<AvatarStageController>();
+			controller.stagePlatform = platform;
+			controller.stageLight = Child(stage, "StageLight").AddComponent<Light>();
+			controller.stageCamera = Child(stage, "StageCamera").AddComponent<Camera>();
+		});
+	}
+
+	// A course scene for each level of the theme refs, at the index that BaseState.SwitchLevel computes and the name that SceneManager loads.
+	static bool courses;
+	static void RegisterCourses()
+	{
+		if (courses || Globals.ThemeRefs == null) return;
+		courses = true;
+		foreach (var themes in new[] { Globals.GetSinglePlayerThemeRefs(), Globals.GetSpecialCompThemeRefs() })
+			for (int t = 0; themes != null && t < themes.Count; t++)
+				for (int l = 0; l < themes[t].levels.Count; l++)
+					EngineHost.RegisterScene(2 + 10 * t + l, themes[t].levels[l].name, Course);
+	}
+
+	static void Course()
+	{
+		new GameObject("StateManager").AddComponent<StateManagerUnity>();
+		GameObject art = new GameObject("Art");
+		for (int i = 1; i <= 5; i++) Child(art, "Lane_" + i);
+		new GameObject("Camera").AddComponent<Camera>();
+		GameObject challengeCamera = new GameObject("ChallengeCamera");
+		challengeCamera.AddComponent<Camera>();
+		challengeCamera.AddComponent<AudioListener>();
+	}
+
+	static GameObject Child(GameObject parent, string name)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		return go;
+	}
+}
