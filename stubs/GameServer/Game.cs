@@ -37,6 +37,22 @@ namespace GameServer
             refs = JsonMapper.ToObject<RefData>(File.ReadAllText(dataFile));
             this.filesDir = filesDir;
             this.filesURL = filesURL;
+            // The file store's bundles, blank (with some content: the client counts an empty bundle as missing):
+            // the avatar base, both forms of each avatar part, each level and its theme.
+            List<string> bundles = new List<string> { "Avatar/nw_rig_001-characterbase.assetbundle" };
+            foreach (NWRefAvatarPartData part in refs.items.avatarParts)
+                foreach (string asset in new[] { part.assetName, part.assetNameFemale })
+                    bundles.Add("Avatar/" + (asset.IndexOf("generic", StringComparison.OrdinalIgnoreCase) >= 0 ? "none-" : "nw_rig_001-") + asset + ".assetbundle");
+            foreach (NWRefThemeData theme in refs.themes.data.Concat(refs.themes.specialCompThemes))
+                foreach (NWRefLevelData level in theme.levels)
+                    bundles.AddRange(new[] { "Levels/" + level.name + ".levelbundle", "Themes/" + level.name.Split('_')[0] + "_theme.assetbundle" });
+            foreach (string bundle in bundles)
+            {
+                string file = Path.Combine(filesDir, "Android", bundle);
+                Directory.CreateDirectory(Path.GetDirectoryName(file));
+                if (!File.Exists(file))
+                    File.WriteAllText(file, bundle);
+            }
             DateTime changed = Second(File.GetLastWriteTimeUtc(dataFile));
             foreach (Achievement achievement in refs.achievements)
                 achievement.lastUpdated = changed;

@@ -31,16 +31,15 @@ namespace GameServer
         {
             this.filesDir = Path.GetFullPath(filesDir);
             Directory.CreateDirectory(this.filesDir);
-            // The bundle zip that a client with an empty cache downloads: the PC folder's bundles.
-            string zip = Path.Combine(this.filesDir, "PC.zip");
+            game = new Game(Path.Combine(AppContext.BaseDirectory, "GameData.json"), this.filesDir, "http://127.0.0.1:" + filesPort);
+            // The bundle zip that a client with an empty cache downloads: the Android folder's bundles.
+            string zip = Path.Combine(this.filesDir, "Android.zip");
             if (!File.Exists(zip))
             {
                 using (ZipArchive archive = ZipFile.Open(zip, ZipArchiveMode.Create))
-                    if (Directory.Exists(Path.Combine(this.filesDir, "PC")))
-                        foreach (string file in Directory.GetFiles(Path.Combine(this.filesDir, "PC"), "*", SearchOption.AllDirectories))
-                            archive.CreateEntryFromFile(file, Path.GetRelativePath(this.filesDir, file).Replace('\\', '/'));
+                    foreach (string file in Directory.GetFiles(Path.Combine(this.filesDir, "Android"), "*", SearchOption.AllDirectories))
+                        archive.CreateEntryFromFile(file, Path.GetRelativePath(this.filesDir, file).Replace('\\', '/'));
             }
-            game = new Game(Path.Combine(AppContext.BaseDirectory, "GameData.json"), this.filesDir, "http://127.0.0.1:" + filesPort);
             listener = new TcpListener(IPAddress.Loopback, port);
             listener.Start();
             files = new HttpListener();

@@ -16,7 +16,6 @@ public static class Program
 			else if (args[i] == "--data") data = args[i + 1];
 		EngineHost.ResourcesRoot = Path.Combine(AppContext.BaseDirectory, "Resources");
 		EngineHost.PersistentDataPath = data;
-		if (Environment.GetEnvironmentVariable("PLAYER_TRACE") != null) AppDomain.CurrentDomain.FirstChanceException += (o, e) => Console.WriteLine("[TRACE] " + e.Exception.GetType().Name + ": " + e.Exception.Message + "\n" + string.Join("\n", new System.Diagnostics.StackTrace(1, true).ToString().Split('\n').Where(f => !f.Contains(" System.") && !f.Contains(" LitJson.") && !f.Contains("Microsoft.")).Take(4))); // TEMP
 		Scenes.Register(server);
 		EngineHost.LoadFirstScene();
 
@@ -50,7 +49,7 @@ public static class Program
 				foreach (UILabel label in UnityEngine.Object.FindObjectsOfType(typeof(UILabel)).Cast<UILabel>().Where(l => l.enabled))
 					Console.WriteLine(PathOf(label.transform) + ": " + label.text.Replace("\n", "\\n"));
 				break;
-			case "alert": EtceteraAndroid.AnswerAlert(line.Substring(6).Trim()); break;
+			case "alert": EtceteraAndroid.AnswerAlert(line.Substring(5).Trim()); break;
 			case "tap" when go != null: UICamera.Tap(go); break;
 			case "type" when go != null && words.Length == 3: UIInput.Type(go, words[2]); break;
 			case "tap": case "type": Console.WriteLine("no active object " + (words.Length > 1 ? words[1] : "")); break;

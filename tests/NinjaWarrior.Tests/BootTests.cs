@@ -1,0 +1,55 @@
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace NinjaWarrior.Tests
+{
+    // The first job: start the game and reach the home menu as a new player.
+    public class BootTests
+    {
+        [Fact]
+        public void NewPlayerReachesTheHomeMenuWithTheServersValues()
+        {
+            using (Game game = new Game())
+            {
+                string shown = game.Play("wait 15", "screen", "quit");
+
+                Assert.Contains("NWLOGIN Ninja1 SUCCESS", game.ServerLog);
+                Assert.Contains("NW_UI_HOME", shown);
+                Assert.Contains("top_bar/lbl_player_firstname: Ninja1", shown);
+                Assert.Contains("level_bar/lbl_countLevel: 1", shown);
+                Assert.Contains("coin_and_gems/lbl_countCoin: 1,000", shown);
+                Assert.Contains("coin_and_gems/lbl_countGem: 50", shown);
+                Assert.DoesNotContain("NW_LOADING_UI/lbl_loading", shown);
+            }
+        }
+
+        [Fact]
+        public void ASecondStartUsesTheCacheUntilAHashGoesStale()
+        {
+            using (Game game = new Game())
+            {
+                game.Play("wait 15", "quit");
+                int first = game.ServerLog.Length;
+                string shown = game.Play("wait 15", "screen", "quit");
+                string second = game.ServerLog.Substring(first);
+
+                Assert.Contains("NWLOGIN Ninja1 SUCCESS", second);
+                Assert.Contains("NWGETREFHASHES", second);
+                Assert.DoesNotContain("NWGETITEMREFDATA", second);
+                Assert.DoesNotContain("NWGETTHEMEREFS", second);
+                Assert.DoesNotContain("Android.zip", second);
+                Assert.Contains("top_bar/lbl_player_firstname: Ninja1", shown);
+
+                string hashes = Path.Combine(game.Dir, "device", "RefHashes.data");
+                File.WriteAllText(hashes, File.ReadAllText(hashes).Replace("\"nw_ref_boosts\",\"crc\":\"", "\"nw_ref_boosts\",\"crc\":\"stale"));
+                int third = game.ServerLog.Length;
+                shown = game.Play("wait 15", "screen", "quit");
+
+                Assert.Contains("NWGETITEMREFDATA", game.ServerLog.Substring(third));
+                Assert.DoesNotContain("NWGETTHEMEREFS", game.ServerLog.Substring(third));
+                Assert.Contains("top_bar/lbl_player_firstname: Ninja1", shown);
+            }
+        }
+    }
+}

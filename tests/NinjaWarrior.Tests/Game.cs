@@ -1,0 +1,71 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using Xunit;
+
+// The server and the game share port 3150 and the console: one test at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace NinjaWarrior.Tests
+{
+    // The stand-in server in-process on loopback, and the game started as a player starts it
+    // (stubs/Player): typed lines in, what it shows out. Each Play is a fresh start of the game
+    // on the same device (the same data folder).
+    public sealed class Game : IDisposable
+    {
+        public readonly string Dir = Path.Combine(Path.GetTempPath(), "nw-test-" + Guid.NewGuid().ToString("N"));
+        private readonly GameServer.Server server = new GameServer.Server();
+        private readonly StringWriter log = new StringWriter();
+        private readonly TextWriter console = Console.Out;
+
+        public Game()
+        {
+            Console.SetOut(TextWriter.Synchronized(log));
+            server.Start(3150, FreePort(), Path.Combine(Dir, "files"));
+        }
+
+        // The server's log: one line per command ("COMMAND player errorCode").
+        public string ServerLog { get { return log.ToString(); } }
+
+        public string Play(params string[] lines)
+        {
+            ProcessStartInfo start = new ProcessStartInfo("dotnet")
+            {
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+            };
+            foreach (string arg in new[] { Path.Combine(AppContext.BaseDirectory, "Player.dll"), "--server", "127.0.0.1", "--data", Path.Combine(Dir, "device") })
+                start.ArgumentList.Add(arg);
+            using (Process player = Process.Start(start))
+            {
+                player.ErrorDataReceived += (o, e) => { };
+                player.BeginErrorReadLine();
+                foreach (string line in lines)
+                    player.StandardInput.WriteLine(line);
+                player.StandardInput.Close();
+                string shown = player.StandardOutput.ReadToEnd();
+                Assert.True(player.WaitForExit(120000));
+                return shown;
+            }
+        }
+
+        public void Dispose()
+        {
+            server.Stop();
+            Console.SetOut(console);
+            Directory.Delete(Dir, true);
+        }
+
+        private static int FreePort()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
+        }
+    }
+}
