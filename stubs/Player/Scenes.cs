@@ -14,6 +14,7 @@ public static class Scenes
 		{
 			new GameObject("StateManager").AddComponent<StateManagerUnity>();
 			new GameObject("UpdateAvailableHosts").AddComponent<UpdateAvailableHosts>().overrideIP = server;
+			new GameObject("SystemDialogManager").AddComponent<SystemDialogManager>();
 			Object.Instantiate(Resources.Load("UI/NW_LOADING_UI")).name = "NW_LOADING_UI";
 		});
 		EngineHost.RegisterScene(1, "ninjawarrior_mainmenu", () =>

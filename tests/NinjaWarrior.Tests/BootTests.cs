@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace NinjaWarrior.Tests
@@ -48,6 +49,21 @@ namespace NinjaWarrior.Tests
 
                 Assert.Contains("NWGETITEMREFDATA", game.ServerLog.Substring(third));
                 Assert.DoesNotContain("NWGETTHEMEREFS", game.ServerLog.Substring(third));
+                Assert.Contains("top_bar/lbl_player_firstname: Ninja1", shown);
+            }
+        }
+
+        [Fact]
+        public void WithoutTheServerTheGameOffersARetryThatThenLogsIn()
+        {
+            using (Game game = new Game(serverUp: false))
+            {
+                Task later = Task.Delay(4000).ContinueWith(t => game.StartServer());
+                string shown = game.Play("wait 6", "alert Retry", "wait 15", "screen", "quit");
+                later.Wait();
+
+                Assert.Contains("Connection error", shown);
+                Assert.Contains("NWLOGIN Ninja1 SUCCESS", game.ServerLog);
                 Assert.Contains("top_bar/lbl_player_firstname: Ninja1", shown);
             }
         }

@@ -20,9 +20,15 @@ namespace NinjaWarrior.Tests
         private readonly StringWriter log = new StringWriter();
         private readonly TextWriter console = Console.Out;
 
-        public Game()
+        public Game(bool serverUp = true)
         {
             Console.SetOut(TextWriter.Synchronized(log));
+            if (serverUp)
+                StartServer();
+        }
+
+        public void StartServer()
+        {
             server.Start(3150, FreePort(), Path.Combine(Dir, "files"));
         }
 
