@@ -156,7 +156,7 @@ public class AchievementManager
     }
 
     /// <summary>
-    /// An id with no progress entry reports AchievementReached, so it never counts as in progress
+    /// An id with no progress entry reports PendingClaim, so it never counts as in progress
     /// here.
     /// </summary>
     AchievementStatus GetAchievementStatus(string achKey)

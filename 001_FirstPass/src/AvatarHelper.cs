@@ -78,7 +78,7 @@ public class AvatarHelper : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Polls once per frame until the request leaves eNONE. On abort it marks the request stopped
+	/// Polls once per frame until the request leaves ePENDING. On abort it marks the request stopped
 	/// and leaves the avatar untouched. Any result other than eSUCCESS also leaves the slot
 	/// unchanged.
 	/// </summary>

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using NinjaWarriorClassLib;
+using FirstPass;
 
 /// <summary>
 /// What the AvatarSystemManager works with to do all the swapping stuff.

@@ -80,7 +80,7 @@ public class AvatarStreamingLoader : MonoBehaviour
                 }
 
                 // The slot comes from the second '_' token, so a name needs at least two tokens.
-                // "acc" and unknown parts fall back to Weapon.
+                // "acc" and unknown parts fall back to SlotAccessory.
                 string[] tokens = request.name.Split('_');
                 string partSlot = tokens[1];
                 NWEquipmentSlot slot = NWEquipmentSlot.SlotAccessory;

@@ -86,7 +86,7 @@ public class AvatarSystemManager
 
         bool skinned = true;
         NWEquipmentSlot slot = NWEquipmentSlot.SlotNone;
-        // Unknown tokens and "acc" stay under NWEquipmentSlot.None. Head, hair, hat and
+        // Unknown tokens and "acc" stay under NWEquipmentSlot.SlotNone. Head, hair, hat and
         // accessories are not skinned.
         switch(avatarSlot) {
             case "acc":

@@ -275,7 +275,7 @@ public class ChallengeStateIntro : BaseState
                     }
                     else
                     {
-                        if (Globals.mode == NinjaWarriorClassLib.Mode.SinglePlayer || Globals.mode == NinjaWarriorClassLib.Mode.SinglePractice)
+                        if (Globals.mode == NinjaWarriorClassLib.Mode.SinglePlayer || Globals.mode == NinjaWarriorClassLib.Mode.SpecialCompetition)
                         {
                             Globals.CourseTimer.Resume();
                             Globals.PlayerTimer.Init(Timer.TimerType.CountUp, 0);
@@ -285,7 +285,7 @@ public class ChallengeStateIntro : BaseState
                             Globals.PlayerTimer.Init(Timer.TimerType.CountUp, 0);
                         }
 
-                        // The opponent timer runs in every mode but Challenge, when there is one.
+                        // The opponent timer runs in every mode but SinglePlayer, when there is one.
                         if (Globals.mode != NinjaWarriorClassLib.Mode.SinglePlayer && Globals.OpponentTimer != null)
                         {
                             Globals.OpponentTimer.Resume();

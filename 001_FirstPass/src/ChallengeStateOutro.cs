@@ -80,7 +80,7 @@ public class ChallengeStateOutro : BaseState
         results.gameObject.transform.GetComponent<UIPanel>().enabled = true;
         pauseButton.SetActive(false);
 
-        if (Globals.mode == Mode.SinglePlayer || Globals.mode == Mode.SinglePractice)
+        if (Globals.mode == Mode.SinglePlayer || Globals.mode == Mode.SpecialCompetition)
         {
             // No previous record or current attempt is faster than before.
             if (entryData == null || (long)(Globals.PlayerTimer.GetCurrentTimeRaw() * 1000f) < entryData.leaderboardData.courseTime)
@@ -169,7 +169,7 @@ public class ChallengeStateOutro : BaseState
         {
             
             onceOnly = true;
-            if (Globals.mode == Mode.SinglePlayer || Globals.mode == Mode.SinglePractice)
+            if (Globals.mode == Mode.SinglePlayer || Globals.mode == Mode.SpecialCompetition)
             {
                 if (playerLocomotion.currLvl != null && playerLocomotion.currLvl.midoriyama)
                 {

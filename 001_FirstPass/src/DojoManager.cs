@@ -144,7 +144,7 @@ public class DojoManager
     {
         NWDojoChangeRankData data = new NWDojoChangeRankData(Ixnonex.NinjaWarrior.Globals.Player.Data._id, Ixnonex.NinjaWarrior.Globals.Player.Data.dojoID, targetAccountID, newRank);
         NWDojoChangeRank dojoChangeRank = new NWDojoChangeRank();
-        // A leader who hands over leadership is lowered to RANK1 locally. This happens before
+        // A leader who hands over leadership is lowered to SENSEI locally. This happens before
         // Send, without waiting for a reply.
         if(newRank == NWDojoData.DojoRank.MASTER && Ixnonex.NinjaWarrior.Globals.Player.Data.dojoRank == NWDojoData.DojoRank.MASTER)
         {

@@ -84,10 +84,10 @@ public class GhostManager : MonoBehaviour
 
         if (ghostObject != null && this.playerSpawner != null)
         {
-			// The ghost belongs to the player's own account in SINGLE_PLAY and SENNA, and to the
+			// The ghost belongs to the player's own account in SinglePlayer and SpecialCompetition, and to the
 			// opponent in every other mode.
 			if(Ixnonex.NinjaWarrior.Globals.mode == NinjaWarriorClassLib.Mode.SinglePlayer ||
-			   Ixnonex.NinjaWarrior.Globals.mode == NinjaWarriorClassLib.Mode.SinglePractice)
+			   Ixnonex.NinjaWarrior.Globals.mode == NinjaWarriorClassLib.Mode.SpecialCompetition)
 				ghostAccountId = Ixnonex.NinjaWarrior.Globals.Player.Data._id;
 			else if(Ixnonex.NinjaWarrior.Globals.mode == NinjaWarriorClassLib.Mode.Multiplayer)
 				ghostAccountId = Ixnonex.NinjaWarrior.Globals.multiplayerOpponent.oppStageData.accountID;

@@ -538,14 +538,14 @@ public class ItemMenuCycler : MonoBehaviour
 	
 	private bool AvatarFilterApplies(NWEquipmentSlot pieceSlot)
 	{
-		// EQUIPMENT acts as "any slot".
+		// SlotNone acts as "any slot".
 		return (avatarFilter == NWEquipmentSlot.SlotNone || avatarFilter == pieceSlot) ? true : false;
 	}
 
 	private bool BoostFilterApplies(NWRefBoostData boostRef)
 	{
 		// A boost matches a single-stat filter when that stat's boost value is positive.
-		// BoostType.All matches everything, and any other value matches nothing.
+		// BoostType.Total matches everything, and any other value matches nothing.
 		switch (boostFilter)
 		{
 			case BoostType.Endurance:

@@ -451,7 +451,7 @@ public class LeaderboardManager
     }
 
     /// <summary>
-    /// In Free_Play, loot never counts toward completion, so only a cached time does.
+    /// In SinglePractice, loot never counts toward completion, so only a cached time does.
     /// </summary>
     public bool StageCompleted(ObjectId lvlID)
     {
@@ -484,9 +484,9 @@ public class LeaderboardManager
     //levelIndex updated here for ease 
     public bool StageUnlocked(ObjectId lvlID, int themeIndex)
     {
-        // In Challenge mode queries must read local personal times, so the cache is replaced
+        // In SinglePlayer mode queries must read local personal times, so the cache is replaced
         // before checking.
-        if (Globals.mode == NinjaWarriorClassLib.Mode.Multiplayer)
+        if (Globals.mode == NinjaWarriorClassLib.Mode.SinglePlayer)
         {
             Leaderboard.SetPersonalAsCache();
         }
@@ -555,7 +555,7 @@ public class LeaderboardManager
 
     /// <summary>
     /// Returns the theme and stage indexes of the last stage whose previous stage was cleared: a
-    /// time within targetTimes[0], or loot found for a midoriyama stage. Free_Play skips midoriyama
+    /// time within targetTimes[0], or loot found for a midoriyama stage. SinglePractice skips midoriyama
     /// predecessors. Defaults to (0,0).
     /// </summary>
     public Pair<int, int> GetLatestPlayerProgress()

@@ -151,7 +151,7 @@ public class Menu_ChooseBoostInventory : Menu_InventoryBase {
 			gender = Globals.multiplayerOpponent.oppStageData.isFemale;
 			skinColor = InventoryManager.AvatarParts.GetAvatarColor(Globals.multiplayerOpponent.oppStageData.avatarSkinColor);
 		}
-		else if(Globals.mode == Mode.SinglePlayer || Globals.mode == Mode.SinglePractice) {
+		else if(Globals.mode == Mode.SinglePlayer || Globals.mode == Mode.SpecialCompetition) {
 			// When there is no personal leaderboard entry for this level, the ghost keeps the
 			// defaults: gender true, white skin and empty slots.
 			string levelKey = Globals.GetCurrentThemeRefs()[Globals.currentThemeIndex].levels[Globals.currentLevel].levelID.ToString();

@@ -376,7 +376,7 @@ public class Menu_DojoProfile : Menu_Base
         //Sets correct rank and join/leave button
         if (isMember)       //Setting buttons
         {
-            // Rank checks compare enum values, relying on the order pending < initiate < noob <
+            // Rank checks compare enum values, relying on the order pending < initiate < sensei <
             // master. Promoting is rank + 1, and demoting an initiate sets none.
             if (Globals.Player.Data.dojoRank >= NWDojoData.DojoRank.PENDING)
             {
@@ -434,7 +434,7 @@ public class Menu_DojoProfile : Menu_Base
         for (var ii = 0; ii < DojoManager.Instance.cachedDojoMemberList.Count; ii++)
         {
             // Confirmed members are always listed. Pending requests are listed only to members of
-            // this dojo whose own rank is noob or higher.
+            // this dojo whose own rank is sensei or higher.
             if (DojoManager.Instance.cachedDojoMemberList[ii].dojoRank > NWDojoData.DojoRank.PENDING
                 || (DojoManager.Instance.cachedDojoMemberList[ii].dojoRank == NWDojoData.DojoRank.PENDING
                 && isMember && Globals.Player.Data.dojoRank >= NWDojoData.DojoRank.SENSEI))
@@ -641,7 +641,7 @@ public class Menu_DojoProfile : Menu_Base
                 if (promoting)
                 {
                     // Promotion moves one step up the enum. Example: pending becomes initiate,
-                    // which is accepting a request, and noob becomes master.
+                    // which is accepting a request, and sensei becomes master.
                     newRank = selectedPlayer.dojoRank + 1;
                 }
                 else

@@ -99,7 +99,7 @@ public class Menu_LoginBonus : Menu_Base {
             }
 			else if( reward.reply.lootContainer.type == NinjaWarriorClassLib.LootType.Coin)
 			{
-				// Coin and gem rewards reuse the popup's "text|itemType" format, with CONSUMABLE
+				// Coin and gem rewards reuse the popup's "text|itemType" format, with Reward
 				// as the type.
 				MenuManager.Instance.ShowMenu(MenusToDisplay.RewardPopup, reward.reply.lootContainer.moneyValue.ToString()+" coins|"+NinjaWarriorClassLib.ItemType.Reward.ToString());
 			}

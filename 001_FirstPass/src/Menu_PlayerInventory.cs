@@ -359,7 +359,7 @@ public class Menu_PlayerInventory : Menu_InventoryBase
 	
 	private void OnCustomizePartEquipped()
 	{
-		// None is treated like Face, equipping the last selected vanity part.
+		// Hair is treated like Face, equipping the last selected vanity part.
 		if(customizeFilter == CustomizeFilter.Face || customizeFilter == CustomizeFilter.Hair)
 		{
 			EquipVanityAvatarPart(lastSelectAvatarRef);

@@ -309,7 +309,7 @@ public class Menu_RandomOpponent : Menu_Base
 		oppNinjaPoints.text = Globals.multiplayerOpponent.oppNinjaPoints.ToString();
 		oppRanking.text = Globals.multiplayerOpponent.oppLevelRank.ToString();
 		
-		// An opponent with a dojo whose rank is Brown or Black keeps whatever dojo label and icon
+		// An opponent with a dojo whose rank is PENDING or NONE keeps whatever dojo label and icon
 		// were already shown.
 		if (!string.IsNullOrEmpty(Globals.multiplayerOpponent.oppDojoName))
 		{

@@ -245,7 +245,7 @@ public class Menu_StageResultMenu : Menu_Base {
                 UIUtils.SetUIWidgetRecursively(lblCostRematch.gameObject, false);
 
                 lblReplay.text = "REPLAY";
-                // Without the cost label the text moves to y 0; RandomOpponent restores the saved
+                // Without the cost label the text moves to y 0; Multiplayer restores the saved
                 // position.
                 lblReplay.transform.localPosition = new Vector3(posLblReplay.x, 0, posLblReplay.z);
             }
@@ -373,7 +373,7 @@ public class Menu_StageResultMenu : Menu_Base {
                     if (currency.type == LootType.Coin)
                     {
                         // Each entry is "name|type"; currency has no item type, so
-                        // ItemType.Invalid fills the second field.
+                        // ItemType.Reward fills the second field.
                         rewardParams.Add(currency.moneyValue.ToString() + " coins|" + ItemType.Reward.ToString());
                     }
                     else if (currency.type == LootType.Gem)

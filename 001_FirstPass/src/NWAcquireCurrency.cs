@@ -43,7 +43,7 @@ public class NWAcquireCurrency
 
 		if( reply.errorCode == ErrorCode.SUCCESS )
 		{
-			// It's a gem if PurchaseType.Gem is the purchase type
+			// It's a gem if PurchaseType.Cash is the purchase type
 			if( itemData.purchaseType == PurchaseType.Cash )
 			{
 				IxnonexDebug.Log( "GIVING THE PLAYER CASH : " + itemData.quantity);

@@ -1262,7 +1262,7 @@ public class PlayerLocomotion : MonoBehaviour
 
     void OnApplicationQuit()
     {
-        if (Globals.mode == NinjaWarriorClassLib.Mode.SpecialCompetition)
+        if (Globals.mode == NinjaWarriorClassLib.Mode.Multiplayer)
         {
             NWForfeit forfeit = new NWForfeit();
             forfeit.Send();

@@ -152,7 +152,7 @@ public class RewardChest : MonoBehaviour
         }
 
         chestLid.transform.localEulerAngles = new Vector3(225.0f, 0.0f, 0.0f);
-        // The loot type name, such as eCOIN, serves as the localization key. Its lowercase form is
+        // The loot type name, such as Coin, serves as the localization key. Its lowercase form is
         // also matched against "coin" and "gem" later to choose the item's scale.
         StartCoroutine(LerpItemOutOfBoxCo(itemObj, rewardItemLocator, lblTapToWin, localizeReward, lblReceived, lootReward.lootContainer.type.ToString()));
     }

@@ -4,6 +4,8 @@ namespace NinjaWarriorClassLib
     {
         public string name;
         public string assetName;
+        public int costCoin;
+        public int costGem;
 
         public NWPurchasableItemBase() { }
     }

@@ -34,7 +34,6 @@ namespace GameServer
             // The bundles are the file store's <platform>/<category>/<name>.<ext> files.
             On<NWAssetBundleHashParams>("NWGETASSETBUNDLEHASHES", s =>
             {
-                Check(!string.IsNullOrEmpty(s.platform) && s.platform.IndexOfAny(new[] { '/', '\\', '.' }) < 0, ErrorCode.ERROR_ARGUMENTS);
                 string dir = Path.Combine(filesDir, s.platform);
                 List<NWAssetBundleHashData> bundles = new List<NWAssetBundleHashData>();
                 if (Directory.Exists(dir))

@@ -148,7 +148,7 @@ namespace GameServer
                 Account a = Acc(s.accountID);
                 NWRefShieldData shield = refs.purchasables.shields.Find(r => r._id == s.itemRefID);
                 Check(shield != null, ErrorCode.ERROR_ARGUMENTS);
-                Pay(a, shield.costCoin, shield.costCoin > 0 ? 0 : shield.costGem);
+                Pay(a, shield);
                 a.data.shieldDuration = shield.duration;
                 a.data.dateShieldOver = Now() + new TimeSpan(shield.duration);
                 return new NWGenericReply { message = shield.name };
@@ -158,7 +158,7 @@ namespace GameServer
                 Account a = Acc(s.accountID);
                 NWRefInvSlotsPurchaseData slots = refs.purchasables.invSlots.Find(r => r._id == s.itemRefID);
                 Check(slots != null, ErrorCode.ERROR_ARGUMENTS);
-                Pay(a, slots.costCoin, slots.costCoin > 0 ? 0 : slots.costGem);
+                Pay(a, slots);
                 a.data.inventorySlots += slots.gainSlots;
                 return new NWGenericReply { message = "slots " + a.data.inventorySlots };
             });
@@ -166,7 +166,7 @@ namespace GameServer
             {
                 Account a = Acc(s.accountID);
                 NWRefMoneyPurchaseData money = Money(s.itemRefID);
-                Pay(a, money.costCoin, money.costCoin > 0 ? 0 : money.costGem);
+                Pay(a, money);
                 return Credit(a, money);
             });
             // Store receipts: a non-empty one pays for the money pack it names.

@@ -151,6 +151,12 @@ namespace GameServer
             a.data.countGems -= gems;
         }
 
+        // Its coin price, or its gem price when it has no coin price.
+        private static void Pay(Account a, NWPurchasableItemBase item)
+        {
+            Pay(a, item.costCoin, item.costCoin > 0 ? 0 : item.costGem);
+        }
+
         private NWRefItemBase Ref(ObjectId refID, ItemType type)
         {
             NWRefItemBase found = null;

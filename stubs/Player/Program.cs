@@ -14,7 +14,6 @@ public static class Program
 		for (int i = 0; i + 1 < args.Length; i += 2)
 			if (args[i] == "--server") server = args[i + 1];
 			else if (args[i] == "--data") data = args[i + 1];
-		EngineHost.ResourcesRoot = Path.Combine(AppContext.BaseDirectory, "Resources");
 		EngineHost.PersistentDataPath = data;
 		Scenes.Register(server);
 		EngineHost.LoadFirstScene();

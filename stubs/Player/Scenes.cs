@@ -9,7 +9,6 @@ public static class Scenes
 	// Registers the boot scene (0), the main menu (1) and, once the theme refs are known, the courses; server is the game server's host.
 	public static void Register(string server)
 	{
-		courses = false;
 		EngineHost.RegisterScene(0, "NinjaWarrior_Boot", () =>
 		{
 			new GameObject("StateManager").AddComponent<StateManagerUnity>();

@@ -62,7 +62,6 @@ namespace UnityEngine
 		public Vector2[] uv = new Vector2[0];
 		public int[] triangles = new int[0];
 		public Bounds bounds;
-		public int vertexCount { get { return vertices.Length; } }
 		public void Clear() { vertices = normals = new Vector3[0]; uv = new Vector2[0]; triangles = new int[0]; }
 		public void RecalculateNormals() { normals = new Vector3[vertices.Length]; }
 		public void RecalculateBounds()
@@ -111,7 +110,6 @@ namespace UnityEngine
 	public static class Resources
 	{
 		static Dictionary<string, Object> cache = new Dictionary<string, Object>();
-		internal static void Forget() { cache.Clear(); }
 
 		public static Object Load(string path) { return Load(path, typeof(Object)); }
 		public static Object Load(string path, Type type)
@@ -119,7 +117,7 @@ namespace UnityEngine
 			string key = path + "|" + type.FullName;
 			if (cache.TryGetValue(key, out Object cached)) return cached;
 			// names match regardless of case, as in Unity
-			string file = EngineHost.ResourcesRoot;
+			string file = Path.Combine(AppContext.BaseDirectory, "Resources");
 			string[] parts = path.Split('/');
 			foreach (string dir in parts.Take(parts.Length - 1))
 				if ((file = Directory.Exists(file) ? Directory.GetDirectories(file).FirstOrDefault(d => string.Equals(Path.GetFileName(d), dir, StringComparison.OrdinalIgnoreCase)) : null) == null) return null;
@@ -129,7 +127,7 @@ namespace UnityEngine
 			string ext = Path.GetExtension(file).ToLowerInvariant();
 			if (ext == ".prefab" && type.IsAssignableFrom(typeof(GameObject))) o = PrefabReader.Read(file);
 			else if (ext == ".prefab" && typeof(Component).IsAssignableFrom(type)) o = PrefabReader.Read(file).GetComponent(type);
-			else if ((ext == ".txt" || ext == ".bytes" || ext == ".xml" || ext == ".json") && type.IsAssignableFrom(typeof(TextAsset)))
+			else if ((ext == ".txt" || ext == ".bytes") && type.IsAssignableFrom(typeof(TextAsset)))
 				o = new TextAsset { name = Path.GetFileName(path), data = File.ReadAllBytes(file) };
 			else o = Placeholder(Path.GetFileName(path), type);
 			return cache[key] = o;

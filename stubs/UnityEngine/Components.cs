@@ -123,12 +123,11 @@ namespace UnityEngine
 			float from = s.time, len = Mathf.Max(s.clip.length, 1e-4f);
 			s.time += Time.deltaTime * s.speed;
 			foreach (AnimationEvent e in s.clip.events.ToList())
-				if (e.time >= from && e.time < s.time || e.time == 0 && from == 0)
+				if (e.time >= from && e.time < s.time)
 					gameObject.SendMessage(e.functionName, null, e.messageOptions);
-			WrapMode mode = s.wrapMode == WrapMode.Default ? wrapMode : s.wrapMode;
-			if (s.time >= len && (mode == WrapMode.Loop || mode == WrapMode.PingPong)) s.time %= len;
+			if (s.time >= len && (s.wrapMode == WrapMode.Default ? wrapMode : s.wrapMode) == WrapMode.Loop) s.time %= len;
 			s.normalizedTime = s.time / len;
-			if (s.time >= len && mode != WrapMode.ClampForever && mode != WrapMode.Loop && mode != WrapMode.PingPong)
+			if (s.time >= len)
 			{
 				List<string> next = queue.ToList();
 				Stop();

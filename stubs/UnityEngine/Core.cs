@@ -20,7 +20,6 @@ namespace UnityEngine
 		public static bool operator !=(Object a, Object b) { return !(a == b); }
 		public static implicit operator bool(Object o) { return o != null; }
 		public override bool Equals(object o) { return o is Object ob ? this == ob : o == null && destroyed; }
-		public override int GetHashCode() { return base.GetHashCode(); }
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
 		public static void Destroy(Object o) { Engine.Destroy(o, false); }
@@ -40,7 +39,6 @@ namespace UnityEngine
 			return c;
 		}
 		public static Object[] FindObjectsOfType(Type type) { return Engine.Find(type, false); }
-		public static Object FindObjectOfType(Type type) { return Engine.Find(type, false).FirstOrDefault(); }
 	}
 
 	public class Component : Object

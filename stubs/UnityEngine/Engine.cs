@@ -2,7 +2,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 
@@ -10,9 +9,8 @@ namespace UnityEngine
 {
 	public static class EngineHost
 	{
-		public static string ResourcesRoot = Path.Combine(AppContext.BaseDirectory, "Resources");
-		public static string PersistentDataPath = Path.Combine(Path.GetTempPath(), "NinjaWarriorData");
-		public static float FrameStep = 1f / 30;
+		public static string PersistentDataPath;
+		public const float FrameStep = 1f / 30;
 
 		public static void RegisterScene(int index, string name, Action build) { Engine.scenes.Add(new Engine.Scene { index = index, name = name, build = build }); }
 		public static void LoadFirstScene() { Application.LoadLevel(0); Engine.LoadPending(); }
@@ -28,17 +26,6 @@ namespace UnityEngine
 				if (ahead > 0) System.Threading.Thread.Sleep(ahead);
 			}
 		}
-		public static void Reset() { Engine.Reset(); }
-
-		// input for the next frames: touches stay until replaced; a button or key change is seen by GetXDown/GetXUp for one frame
-		public static void SetTouches(params Touch[] touches) { Input.touches = touches; }
-		public static void SetMouseButton(int button, bool pressed, Vector3 position)
-		{
-			Input.mouse = position;
-			if (Input.buttons[button] != pressed) (pressed ? Input.buttonsDown : Input.buttonsUp)[button] = true;
-			Input.buttons[button] = pressed;
-		}
-		public static void PressKey(KeyCode key) { Input.keysDown.Add(key); Input.keysUp.Add(key); }
 	}
 
 	internal static class Engine
@@ -207,10 +194,6 @@ namespace UnityEngine
 			RunCoroutines(true);
 			foreach (Object o in doomed.ToList()) Kill(o);
 			doomed.Clear();
-			Array.Clear(Input.buttonsDown, 0, 3);
-			Array.Clear(Input.buttonsUp, 0, 3);
-			Input.keysDown.Clear();
-			Input.keysUp.Clear();
 			LoadPending();
 		}
 
@@ -368,17 +351,6 @@ namespace UnityEngine
 			p.scene.build();
 			pendingLevel = null;
 			p.op.done = true;
-		}
-
-		internal static void Reset()
-		{
-			foreach (GameObject g in objects.Where(g => g.transform.parentT == null).ToList()) Kill(g);
-			objects.Clear(); coroutines.Clear(); scenes.Clear(); doomed.Clear();
-			level = -1; levelName = ""; pendingLevel = null;
-			Time.time = Time.deltaTime = Time.realtimeSinceStartup = 0; Time.frameCount = 0;
-			EngineHost.SetTouches();
-			Resources.Forget();
-			PlayerPrefs.Forget();
 		}
 	}
 }

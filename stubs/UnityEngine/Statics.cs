@@ -11,11 +11,11 @@ namespace UnityEngine
 	public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 	public enum Space { World, Self }
-	public enum KeyCode { None = 0, Escape = 27, Space = 32, Menu = 319 }
-	public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
-	public enum SkinQuality { Auto = 0, Bone1 = 1, Bones2 = 2, Bones4 = 4 }
+	public enum KeyCode { Escape = 27, Space = 32, Menu = 319 }
+	public enum WrapMode { Default = 0, Loop = 2 }
+	public enum SkinQuality { Bones2 = 2 }
 	public enum SystemLanguage { English = 10 }
-	public enum DeviceType { Unknown, Handheld, Console, Desktop }
+	public enum DeviceType { Desktop = 3 }
 
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
 
@@ -64,21 +64,18 @@ namespace UnityEngine
 		public TouchPhase phase;
 	}
 
+	// The host feeds no touches, buttons or keys: its taps go straight to the tapped object (UICamera.Tap).
 	public static class Input
 	{
-		internal static Touch[] touches = new Touch[0];
-		internal static Vector3 mouse;
-		internal static bool[] buttons = new bool[3], buttonsDown = new bool[3], buttonsUp = new bool[3];
-		internal static HashSet<KeyCode> keysDown = new HashSet<KeyCode>(), keysUp = new HashSet<KeyCode>();
 		public static bool multiTouchEnabled;
-		public static int touchCount { get { return touches.Length; } }
-		public static Touch GetTouch(int index) { return touches[index]; }
-		public static Vector3 mousePosition { get { return mouse; } }
-		public static bool GetMouseButton(int button) { return buttons[button]; }
-		public static bool GetMouseButtonDown(int button) { return buttonsDown[button]; }
-		public static bool GetMouseButtonUp(int button) { return buttonsUp[button]; }
-		public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return keysUp.Contains(key); }
+		public static int touchCount { get { return 0; } }
+		public static Touch GetTouch(int index) { throw new IndexOutOfRangeException(); }
+		public static Vector3 mousePosition { get { return Vector3.zero; } }
+		public static bool GetMouseButton(int button) { return false; }
+		public static bool GetMouseButtonDown(int button) { return false; }
+		public static bool GetMouseButtonUp(int button) { return false; }
+		public static bool GetKeyDown(KeyCode key) { return false; }
+		public static bool GetKeyUp(KeyCode key) { return false; }
 	}
 
 	public static class SystemInfo
@@ -126,7 +123,6 @@ namespace UnityEngine
 				return values;
 			}
 		}
-		internal static void Forget() { values = null; }
 		public static bool HasKey(string key) { return Values.ContainsKey(key); }
 		public static void DeleteKey(string key) { Values.Remove(key); }
 		public static int GetInt(string key, int defaultValue = 0) { return Values.TryGetValue(key, out string v) && int.TryParse(v, out int i) ? i : defaultValue; }

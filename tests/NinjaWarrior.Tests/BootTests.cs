@@ -54,13 +54,13 @@ namespace NinjaWarrior.Tests
         }
 
         [Fact]
-        public void WithoutTheServerTheGameOffersARetryThatThenLogsIn()
+        public async Task WithoutTheServerTheGameOffersARetryThatThenLogsIn()
         {
             using (Game game = new Game(serverUp: false))
             {
                 Task later = Task.Delay(4000).ContinueWith(t => game.StartServer());
                 string shown = game.Play("wait 6", "alert Retry", "wait 15", "screen", "quit");
-                later.Wait();
+                await later;
 
                 Assert.Contains("Connection error", shown);
                 Assert.Contains("NWLOGIN Ninja1 SUCCESS", game.ServerLog);

@@ -22,8 +22,8 @@ namespace FirstPass
 		/// </summary>
 		private static bool avatarsAlreadyLoaded = false;
 
-		private List<global::AvatarPieceLoader> pieceLoaders = new List<global::AvatarPieceLoader>();
-		private Dictionary<string, global::AvatarBaseLoader> baseLoaders = new Dictionary<string, global::AvatarBaseLoader>();
+		private List<AvatarPieceLoader> pieceLoaders = new List<AvatarPieceLoader>();
+		private Dictionary<string, AvatarBaseLoader> baseLoaders = new Dictionary<string, AvatarBaseLoader>();
 
 		void Start()
 		{
@@ -66,7 +66,7 @@ namespace FirstPass
 					string setName = element.bundleName.Replace(".assetbundle", string.Empty);
 					if (!baseLoaders.ContainsKey(setName))
 					{
-						baseLoaders.Add(setName, new global::AvatarBaseLoader(setName, element.bundleName));
+						baseLoaders.Add(setName, new AvatarBaseLoader(setName, element.bundleName));
 					}
 				}
 
@@ -76,7 +76,7 @@ namespace FirstPass
 				}
 				string rig = bundleTokens[0];
 
-				global::AvatarPieceLoader helper = new global::AvatarPieceLoader(element.bundleName, rig, element.materials);
+				AvatarPieceLoader helper = new AvatarPieceLoader(element.bundleName, rig, element.materials);
 				pieceLoaders.Add(helper);
 			}
 
@@ -84,7 +84,7 @@ namespace FirstPass
 			while (loading)
 			{
 				loading = false;
-				foreach (global::AvatarBaseLoader loader in baseLoaders.Values)
+				foreach (AvatarBaseLoader loader in baseLoaders.Values)
 				{
 					// Each pass waits for every base download. IsLoading stays true after Load, so
 					// assets are requested only once per loader.
@@ -106,7 +106,7 @@ namespace FirstPass
 			while (loading)
 			{
 				loading = false;
-				foreach (global::AvatarPieceLoader helper in pieceLoaders)
+				foreach (AvatarPieceLoader helper in pieceLoaders)
 				{
 					// Once a bundle's contents are ready, its piece data is built and cached in
 					// the loader before the bundle is unloaded.

@@ -165,16 +165,16 @@ namespace FirstPass
 				}
 
 				// Unknown parts fall into ACCESSORY.
-				NWEquipmentSlot slot = NWEquipmentSlot.SlotAccessory;
+				NWEquipmentSlot slot = NWEquipmentSlot.ACCESSORY;
 				switch (avatarPieceData.part)
 				{
-					case "acc"  : slot = NWEquipmentSlot.SlotAccessory        ; break;
-					case "head" : slot = NWEquipmentSlot.SlotHead             ; break;
-					case "hair" : slot = NWEquipmentSlot.SlotHair             ; break;
-					case "hat"  : slot = NWEquipmentSlot.SlotHat              ; break;
-					case "legs" : slot = NWEquipmentSlot.SlotLegs             ; break;
-					case "shoes": slot = NWEquipmentSlot.SlotShoes   ; break;
-					case "torso": slot = NWEquipmentSlot.SlotTorso            ; break;
+					case "acc"  : slot = NWEquipmentSlot.ACCESSORY        ; break;
+					case "head" : slot = NWEquipmentSlot.HEAD             ; break;
+					case "hair" : slot = NWEquipmentSlot.HAIR             ; break;
+					case "hat"  : slot = NWEquipmentSlot.HAT              ; break;
+					case "legs" : slot = NWEquipmentSlot.LEGS             ; break;
+					case "shoes": slot = NWEquipmentSlot.FOOT_ACCESSORY   ; break;
+					case "torso": slot = NWEquipmentSlot.TORSO            ; break;
 
 					default:
 						break;

@@ -5,29 +5,26 @@ using System.Text;
 namespace Crypto
 {
     // Wire encryption shared by client and server: 3DES in ECB mode with PKCS7 padding, UTF-8 text
-    // in, base64 text out. useHashing keys it with the MD5 of the key instead of its 24 bytes.
+    // in, base64 text out. Both ends pass useHashing false: the key is its 24 bytes.
     public static class TripleDES
     {
         private const string Key = "nW-w1re:k3y/lib1#2o24!dQ";
 
         public static string Encrypt(string toEncrypt, bool useHashing)
         {
-            return Convert.ToBase64String(Transform(Encoding.UTF8.GetBytes(toEncrypt), useHashing, true));
+            return Convert.ToBase64String(Transform(Encoding.UTF8.GetBytes(toEncrypt), true));
         }
 
         public static string Decrypt(string toDecrypt, bool useHashing)
         {
-            return Encoding.UTF8.GetString(Transform(Convert.FromBase64String(toDecrypt), useHashing, false));
+            return Encoding.UTF8.GetString(Transform(Convert.FromBase64String(toDecrypt), false));
         }
 
-        private static byte[] Transform(byte[] data, bool useHashing, bool encrypt)
+        private static byte[] Transform(byte[] data, bool encrypt)
         {
-            byte[] key = Encoding.UTF8.GetBytes(Key);
-            if (useHashing)
-                key = MD5.HashData(key);
             using (System.Security.Cryptography.TripleDES des = System.Security.Cryptography.TripleDES.Create())
             {
-                des.Key = key;
+                des.Key = Encoding.UTF8.GetBytes(Key);
                 des.Mode = CipherMode.ECB;
                 des.Padding = PaddingMode.PKCS7;
                 using (ICryptoTransform t = encrypt ? des.CreateEncryptor() : des.CreateDecryptor())

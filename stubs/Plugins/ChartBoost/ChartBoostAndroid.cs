@@ -1,11 +1,9 @@
-// Stand-in for Prime31's ChartBoost plug-in for Android (ChartBoostAndroid): it keeps the events given to it in a list and sends nothing.
+// Stand-in for Prime31's ChartBoost plug-in for Android (ChartBoostAndroid): it sends nothing.
 using System.Collections.Generic;
 
 public static class ChartBoostAndroid
 {
-	public static List<string> events = new List<string>();
-
 	public static void init(string appId, string appSignature) { }
 
-	public static void trackEvent(string eventIdentifier, double value, Dictionary<string, object> metaData) { events.Add(eventIdentifier); }
+	public static void trackEvent(string eventIdentifier, double value, Dictionary<string, object> metaData) { }
 }

@@ -1,4 +1,4 @@
-// Stand-in for NGUI 2.x Localization and UILocalize: the dictionary is a TextAsset of "key = value" lines, found by language name in languages or else through Resources.Load(name); a key with no entry answers itself.
+// Stand-in for NGUI 2.x Localization and UILocalize: the dictionary is the TextAsset in languages named startingLanguage, of "key = value" lines; a key with no entry answers itself.
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
@@ -13,13 +13,9 @@ public class Localization : MonoBehaviour
 		{
 			if (mInstance == null)
 			{
-				mInstance = (Localization)Object.FindObjectOfType(typeof(Localization));
-				if (mInstance == null)
-				{
-					GameObject go = new GameObject("_Localization");
-					DontDestroyOnLoad(go);
-					mInstance = go.AddComponent<Localization>();
-				}
+				GameObject go = new GameObject("_Localization");
+				DontDestroyOnLoad(go);
+				mInstance = go.AddComponent<Localization>();
 			}
 			return mInstance;
 		}
@@ -31,43 +27,21 @@ public class Localization : MonoBehaviour
 	TextAsset[] mFrom;
 	Dictionary<string, string> mDictionary;
 
-	// Setting it loads that language's dictionary; Get loads startingLanguage again when it or languages changed. Without an asset, keys answer themselves.
-	public string currentLanguage
+	// Reads the dictionary again when startingLanguage or languages changed.
+	public string Localize(string key)
 	{
-		get { return mLanguage; }
-		set
+		if (mLanguage != startingLanguage || mFrom != languages)
 		{
-			startingLanguage = value;
-			mLanguage = value;
+			mLanguage = startingLanguage;
 			mFrom = languages;
 			mDictionary = null;
-			TextAsset asset = null;
 			if (languages != null)
 				foreach (TextAsset a in languages)
-					if (a != null && a.name == value) asset = a;
-			if (asset == null && !string.IsNullOrEmpty(value)) asset = Resources.Load(value, typeof(TextAsset)) as TextAsset;
-			if (asset != null) mDictionary = Read(asset.text);
+					if (a != null && a.name == mLanguage) mDictionary = Read(a.text);
 		}
-	}
-
-	void Awake()
-	{
-		if (mInstance == null) mInstance = this;
-	}
-
-	void OnDestroy()
-	{
-		if (mInstance == this) mInstance = null;
-	}
-
-	public string Get(string key)
-	{
-		if (mLanguage != startingLanguage || mFrom != languages) currentLanguage = startingLanguage;
 		string val;
 		return mDictionary != null && key != null && mDictionary.TryGetValue(key, out val) ? val : key;
 	}
-
-	public string Localize(string key) { return Get(key); }
 
 	// "key = value" per line; blank lines and lines starting with "//" are skipped; "\n" in a value is a line break.
 	static Dictionary<string, string> Read(string text)
@@ -98,7 +72,7 @@ public class UILocalize : MonoBehaviour
 		UILabel lbl = w as UILabel;
 		UISprite sp = w as UISprite;
 		if (string.IsNullOrEmpty(key) && lbl != null) key = lbl.text;
-		string val = string.IsNullOrEmpty(key) ? "" : Localization.instance.Get(key);
+		string val = string.IsNullOrEmpty(key) ? "" : Localization.instance.Localize(key);
 		if (lbl != null) lbl.text = val;
 		else if (sp != null) sp.spriteName = val;
 	}

@@ -1,13 +1,9 @@
-// Stand-in for NGUI 2.x UIInput: holds its text, shows it on its label, and on submit sends functionName (OnSubmit) with the text to its event receiver.
+// Stand-in for NGUI 2.x UIInput: holds its text, shows it on its label, and on submit sends OnSubmit with the text to its object.
 using UnityEngine;
 
 public class UIInput : MonoBehaviour
 {
-	public static UIInput current;
-
 	public UILabel label;
-	public GameObject eventReceiver;
-	public string functionName = "OnSubmit";
 	public string defaultText = "";
 	string mText;
 
@@ -22,18 +18,10 @@ public class UIInput : MonoBehaviour
 		}
 	}
 
-	public void Submit()
-	{
-		current = this;
-		(eventReceiver != null ? eventReceiver : gameObject).SendMessage(functionName, text, SendMessageOptions.DontRequireReceiver);
-		current = null;
-	}
-
 	// Host-facing: the player typed text into the UIInput on go and pressed return.
 	public static void Type(GameObject go, string text)
 	{
-		UIInput input = go.GetComponent<UIInput>();
-		input.text = text;
-		input.Submit();
+		go.GetComponent<UIInput>().text = text;
+		go.SendMessage("OnSubmit", text, SendMessageOptions.DontRequireReceiver);
 	}
 }

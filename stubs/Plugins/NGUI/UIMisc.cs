@@ -1,35 +1,21 @@
-// Stand-in for NGUI 2.x assets and layout helpers (UIAtlas, UIFont, UIButton, UIAnchor, UIStretch, UIViewport): they hold what is set on them.
-using System.Collections.Generic;
+// Stand-in for NGUI 2.x assets and layout helpers (UIAtlas, UIFont, UIButton, UIAnchor, UIStretch, UIViewport): they hold what is set on them; an atlas holds no sprites.
 using UnityEngine;
 
 public class UIAtlas : MonoBehaviour
 {
-	[System.Serializable]
 	public class Sprite
 	{
 		public string name;
 	}
 
-	public List<Sprite> spriteList = new List<Sprite>();
+	public Sprite GetSprite(string name) { return null; }
 
-	public Sprite GetSprite(string name)
-	{
-		foreach (Sprite s in spriteList)
-			if (s.name == name) return s;
-		return null;
-	}
-
-	public BetterList<string> GetListOfSprites()
-	{
-		BetterList<string> list = new BetterList<string>();
-		foreach (Sprite s in spriteList) list.Add(s.name);
-		return list;
-	}
+	public BetterList<string> GetListOfSprites() { return new BetterList<string>(); }
 }
 
 public class UIFont : MonoBehaviour
 {
-	public enum SymbolStyle { None, Uncolored, Colored }
+	public enum SymbolStyle { Colored }
 
 	public Vector2 CalculatePrintedSize(string text, bool encoding, SymbolStyle symbols) { return PrintedSize(text); }
 
@@ -57,7 +43,7 @@ public class UIAnchor : MonoBehaviour
 
 public class UIStretch : MonoBehaviour
 {
-	public enum Style { None, Horizontal, Vertical, Both, BasedOnHeight }
+	public enum Style { Both }
 
 	public UIWidget widgetContainer;
 	public Style style;

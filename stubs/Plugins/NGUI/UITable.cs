@@ -1,16 +1,11 @@
-// Stand-in for NGUI 2.x UITable and UIGrid: on Reposition they order their active children (by name when sorted) and place them in rows and columns.
+// Stand-in for NGUI 2.x UITable and UIGrid: on Reposition they order their active children (a table by name when sorted) and place them, a table in rows and columns, a grid in one row.
 using System.Collections.Generic;
 using UnityEngine;
 
-public class UITable : MonoBehaviour
+// What both do: reposition on Start and in the LateUpdate after repositionNow is set.
+public abstract class UIRepositioned : MonoBehaviour
 {
-	public delegate void OnReposition();
-
-	public int columns;
-	public bool sorted;
-	public bool sortedReverse;
 	public bool repositionNow;
-	public OnReposition onReposition;
 
 	void Start() { Reposition(); }
 
@@ -23,9 +18,33 @@ public class UITable : MonoBehaviour
 		}
 	}
 
-	public void Reposition()
+	public abstract void Reposition();
+
+	protected List<Transform> Children(bool sorted)
 	{
-		List<Transform> list = UIGrid.Children(transform, sorted);
+		List<Transform> list = new List<Transform>();
+		for (int i = 0; i < transform.childCount; i++)
+		{
+			Transform t = transform.GetChild(i);
+			if (t.gameObject.activeSelf) list.Add(t);
+		}
+		if (sorted) list.Sort((a, b) => string.Compare(a.name, b.name));
+		return list;
+	}
+}
+
+public class UITable : UIRepositioned
+{
+	public delegate void OnReposition();
+
+	public int columns;
+	public bool sorted;
+	public bool sortedReverse;
+	public OnReposition onReposition;
+
+	public override void Reposition()
+	{
+		List<Transform> list = Children(sorted);
 		if (sortedReverse) list.Reverse();
 		int n = list.Count, cols = columns > 0 ? columns : Mathf.Max(n, 1), rows = (n + cols - 1) / cols;
 		Bounds[] b = new Bounds[n];
@@ -57,53 +76,17 @@ public class UITable : MonoBehaviour
 	}
 }
 
-public class UIGrid : MonoBehaviour
+public class UIGrid : UIRepositioned
 {
-	public enum Arrangement { Horizontal, Vertical }
+	const float cellWidth = 200f;
 
-	public Arrangement arrangement;
-	public int maxPerLine;
-	public float cellWidth = 200f;
-	public float cellHeight = 200f;
-	public bool sorted;
-	public bool repositionNow;
-
-	void Start() { Reposition(); }
-
-	void LateUpdate()
+	public override void Reposition()
 	{
-		if (repositionNow)
+		float x = 0f;
+		foreach (Transform t in Children(false))
 		{
-			repositionNow = false;
-			Reposition();
+			t.localPosition = new Vector3(x, 0f, t.localPosition.z);
+			x += cellWidth;
 		}
-	}
-
-	public void Reposition()
-	{
-		List<Transform> list = Children(transform, sorted);
-		int x = 0, y = 0;
-		foreach (Transform t in list)
-		{
-			float z = t.localPosition.z;
-			t.localPosition = arrangement == Arrangement.Horizontal ? new Vector3(cellWidth * x, -cellHeight * y, z) : new Vector3(cellWidth * y, -cellHeight * x, z);
-			if (++x >= maxPerLine && maxPerLine > 0)
-			{
-				x = 0;
-				++y;
-			}
-		}
-	}
-
-	internal static List<Transform> Children(Transform parent, bool sorted)
-	{
-		List<Transform> list = new List<Transform>();
-		for (int i = 0; i < parent.childCount; i++)
-		{
-			Transform t = parent.GetChild(i);
-			if (t.gameObject.activeSelf) list.Add(t);
-		}
-		if (sorted) list.Sort((a, b) => string.Compare(a.name, b.name));
-		return list;
 	}
 }

@@ -3,11 +3,10 @@ using UnityEngine;
 
 public class UIWidget : MonoBehaviour
 {
-	public enum Pivot { TopLeft, Top, TopRight, Left, Center, Right, BottomLeft, Bottom, BottomRight }
+	public enum Pivot { TopLeft, Center }
 
 	public Color color = Color.white;
 	public Pivot pivot = Pivot.Center;
-	public int depth;
 
 	public float alpha { get { return color.a; } set { Color c = color; c.a = value; color = c; } }
 
@@ -15,14 +14,7 @@ public class UIWidget : MonoBehaviour
 	public virtual Vector2 relativeSize { get { return Vector2.one; } }
 
 	// Lower left corner of the widget's rectangle, in units of relativeSize.
-	public Vector2 pivotOffset
-	{
-		get
-		{
-			int p = (int)pivot;
-			return new Vector2(p % 3 == 0 ? 0f : (p % 3 == 1 ? -0.5f : -1f), p / 3 == 0 ? -1f : (p / 3 == 1 ? -0.5f : 0f));
-		}
-	}
+	public Vector2 pivotOffset { get { return pivot == Pivot.TopLeft ? new Vector2(0f, -1f) : new Vector2(-0.5f, -0.5f); } }
 }
 
 public class UILabel : UIWidget
@@ -42,11 +34,7 @@ public class UISprite : UIWidget
 	public string spriteName;
 	public float fillAmount = 1f;
 
-	public UIAtlas.Sprite sprite
-	{
-		get { return atlas != null ? atlas.GetSprite(spriteName) : null; }
-		set { spriteName = value != null ? value.name : null; }
-	}
+	public UIAtlas.Sprite sprite { set { spriteName = value.name; } }
 }
 
 public class UISlicedSprite : UISprite { }
