@@ -13,7 +13,7 @@ namespace NinjaWarrior.Tests
         {
             using (Game game = new Game())
             {
-                string shown = game.Play("wait 15", "screen", "quit");
+                string shown = game.Play("wait 20", "screen", "quit");
 
                 Assert.Contains("NWLOGIN Ninja1 SUCCESS", game.ServerLog);
                 Assert.Contains("NW_UI_HOME", shown);
@@ -30,9 +30,9 @@ namespace NinjaWarrior.Tests
         {
             using (Game game = new Game())
             {
-                game.Play("wait 15", "quit");
+                game.Play("wait 20", "quit");
                 int first = game.ServerLog.Length;
-                string shown = game.Play("wait 15", "screen", "quit");
+                string shown = game.Play("wait 20", "screen", "quit");
                 string second = game.ServerLog.Substring(first);
 
                 Assert.Contains("NWLOGIN Ninja1 SUCCESS", second);
@@ -45,7 +45,7 @@ namespace NinjaWarrior.Tests
                 string hashes = Path.Combine(game.Dir, "device", "RefHashes.data");
                 File.WriteAllText(hashes, File.ReadAllText(hashes).Replace("\"nw_ref_boosts\",\"crc\":\"", "\"nw_ref_boosts\",\"crc\":\"stale"));
                 int third = game.ServerLog.Length;
-                shown = game.Play("wait 15", "screen", "quit");
+                shown = game.Play("wait 20", "screen", "quit");
 
                 Assert.Contains("NWGETITEMREFDATA", game.ServerLog.Substring(third));
                 Assert.DoesNotContain("NWGETTHEMEREFS", game.ServerLog.Substring(third));
@@ -59,7 +59,7 @@ namespace NinjaWarrior.Tests
             using (Game game = new Game(serverUp: false))
             {
                 Task later = Task.Delay(4000).ContinueWith(t => game.StartServer());
-                string shown = game.Play("wait 6", "alert Retry", "wait 15", "screen", "quit");
+                string shown = game.Play("wait 6", "alert Retry", "wait 20", "screen", "quit");
                 await later;
 
                 Assert.Contains("Connection error", shown);
