@@ -26,7 +26,7 @@ namespace NinjaWarrior.Tests
         }
 
         [Fact]
-        public void ASecondStartUsesTheCacheUntilAHashGoesStale()
+        public void ASecondStartUsesTheCacheUntilAHashOrTheClientVersionChanges()
         {
             using (Game game = new Game())
             {
@@ -50,6 +50,13 @@ namespace NinjaWarrior.Tests
                 Assert.Contains("NWGETITEMREFDATA", game.ServerLog.Substring(third));
                 Assert.DoesNotContain("NWGETTHEMEREFS", game.ServerLog.Substring(third));
                 Assert.Contains("top_bar/lbl_player_firstname: Ninja1", shown);
+
+                // A cache written by another client version is not trusted, whatever the hashes say.
+                File.WriteAllText(Path.Combine(game.Dir, "device", "version.bytes"), "0.9\n");
+                int fourth = game.ServerLog.Length;
+                game.Play("wait 20", "quit");
+
+                Assert.Contains("NWGETTHEMEREFS", game.ServerLog.Substring(fourth));
             }
         }
 
