@@ -49,12 +49,28 @@ public static class Program
 					Console.WriteLine(PathOf(label.transform) + ": " + label.text.Replace("\n", "\\n"));
 				break;
 			case "alert": EtceteraAndroid.AnswerAlert(line.Substring(5).Trim()); break;
+			case "tap" when words.Length == 1: Touch(Vector2.zero); break;
+			case "swipe" when words.Length == 2 && swipes.ContainsKey(words[1]): Touch(swipes[words[1]]); break;
 			case "tap" when go != null: UICamera.Tap(go); break;
 			case "type" when go != null && words.Length == 3: UIInput.Type(go, words[2]); break;
 			case "tap": case "type": Console.WriteLine("no active object " + (words.Length > 1 ? words[1] : "")); break;
-			default: Console.WriteLine("commands: tap PATH, type PATH TEXT, wait SECONDS, screen, alert BUTTON, quit"); break;
+			default: Console.WriteLine("commands: tap [PATH], swipe up|down|left|right, type PATH TEXT, wait SECONDS, screen, alert BUTTON, quit"); break;
 		}
 		return true;
+	}
+
+	static readonly System.Collections.Generic.Dictionary<string, Vector2> swipes = new System.Collections.Generic.Dictionary<string, Vector2>
+	{
+		{ "up", new Vector2(0, 200) }, { "down", new Vector2(0, -200) }, { "left", new Vector2(-200, 0) }, { "right", new Vector2(200, 0) },
+	};
+
+	// a finger on the middle of the screen, moved by that much and lifted, over the frames a swipe takes (none: a tap)
+	static void Touch(Vector2 move)
+	{
+		Vector2 start = new Vector2(Screen.width / 2, Screen.height / 2);
+		EngineHost.Touch(TouchPhase.Began, start);
+		if (move != Vector2.zero) EngineHost.Touch(TouchPhase.Moved, start + move);
+		EngineHost.Touch(TouchPhase.Ended, start + move);
 	}
 
 	static string PathOf(Transform t) { return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name; }

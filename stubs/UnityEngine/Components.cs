@@ -48,15 +48,32 @@ namespace UnityEngine
 	{
 		public float radius = 0.5f, height = 2;
 	}
+	// Move moves the transform (its position is the feet) and stops it on the top of a solid box it comes down on:
+	// then it is grounded and its object hears OnControllerColliderHit. Nothing else collides.
 	public class CharacterController : Collider
 	{
 		public Vector3 center, velocity;
-		public float height = 2;
+		public float height = 2, radius = 0.5f;
 		public bool isGrounded, detectCollisions = true;
+		public override Bounds bounds { get { return new Bounds(transform.position + center, new Vector3(radius * 2, height, radius * 2)); } }
 		public void Move(Vector3 motion)
 		{
-			transform.position += motion;
-			velocity = Time.deltaTime > 0 ? motion / Time.deltaTime : Vector3.zero;
+			Vector3 from = transform.position, to = from + motion;
+			BoxCollider floor = null;
+			if (motion.y <= 0)
+				foreach (BoxCollider b in FindObjectsOfType(typeof(BoxCollider)))
+				{
+					Bounds f = b.bounds;
+					if (b.enabled && !b.isTrigger && b.gameObject != gameObject && from.y >= f.max.y - 0.01f && to.y <= f.max.y
+						&& to.x >= f.min.x && to.x <= f.max.x && to.z >= f.min.z && to.z <= f.max.z && (floor == null || f.max.y > floor.bounds.max.y))
+						floor = b;
+				}
+			if (floor != null) to.y = floor.bounds.max.y;
+			isGrounded = floor != null;
+			transform.position = to;
+			velocity = Time.deltaTime > 0 ? (to - from) / Time.deltaTime : Vector3.zero;
+			if (floor != null)
+				gameObject.SendMessage("OnControllerColliderHit", new ControllerColliderHit { collider = floor, point = to, normal = Vector3.up }, SendMessageOptions.DontRequireReceiver);
 		}
 	}
 	public class ControllerColliderHit

@@ -15,6 +15,13 @@ namespace UnityEngine
 		public static void RegisterScene(int index, string name, Action build) { Engine.scenes.Add(new Engine.Scene { index = index, name = name, build = build }); }
 		public static void LoadFirstScene() { Application.LoadLevel(0); Engine.LoadPending(); }
 		public static void Step() { Engine.Step(); }
+		// one frame with the finger in that phase at that screen point: Input answers it during the frame
+		public static void Touch(TouchPhase phase, Vector2 position)
+		{
+			Input.touch = new UnityEngine.Touch { phase = phase, position = position };
+			Engine.Step();
+			Input.touch = null;
+		}
 		// steps the frames of that many seconds, paced in real time so that network replies and downloads keep up
 		public static void Run(float seconds)
 		{
@@ -187,6 +194,7 @@ namespace UnityEngine
 			Time.realtimeSinceStartup += EngineHost.FrameStep;
 			Each(null);
 			Each("FixedUpdate");
+			Triggers();
 			Each("Update");
 			RunCoroutines(false);
 			foreach (Animation a in Find(typeof(Animation), false)) if (a.enabled) a.Tick();
@@ -195,6 +203,25 @@ namespace UnityEngine
 			foreach (Object o in doomed.ToList()) Kill(o);
 			doomed.Clear();
 			LoadPending();
+		}
+
+		// ---- triggers: a character controller's object hears OnTriggerEnter, Stay and Exit of the trigger boxes it overlaps ----
+		static HashSet<(CharacterController, BoxCollider)> inside = new HashSet<(CharacterController, BoxCollider)>();
+
+		static void Triggers()
+		{
+			var boxes = Find(typeof(BoxCollider), false).Cast<BoxCollider>().Where(b => b.enabled && b.isTrigger).ToList();
+			var now = new HashSet<(CharacterController, BoxCollider)>();
+			foreach (CharacterController cc in Find(typeof(CharacterController), false))
+				if (cc.enabled)
+					foreach (BoxCollider b in boxes)
+						if (b.gameObject != cc.gameObject && b.bounds.Intersects(cc.bounds)) now.Add((cc, b));
+			foreach (var p in inside.ToList())
+				if (!now.Contains(p) && !p.Item1.destroyed) Send(new[] { p.Item1.gameObject }, "OnTriggerExit", p.Item2, SendMessageOptions.DontRequireReceiver);
+			foreach (var p in now.ToList())
+				if (!p.Item2.destroyed && !p.Item1.destroyed)
+					Send(new[] { p.Item1.gameObject }, inside.Contains(p) ? "OnTriggerStay" : "OnTriggerEnter", p.Item2, SendMessageOptions.DontRequireReceiver);
+			inside = now;
 		}
 
 		// ---- destruction ----

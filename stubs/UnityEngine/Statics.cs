@@ -64,16 +64,18 @@ namespace UnityEngine
 		public TouchPhase phase;
 	}
 
-	// The host feeds no touches, buttons or keys: its taps go straight to the tapped object (UICamera.Tap).
+	// Touches and the mouse are what the host fed for this frame (EngineHost.Touch): one finger, the mouse button following it.
+	// The host's taps on widgets go straight to the tapped object (UICamera.Tap).
 	public static class Input
 	{
+		internal static Touch? touch;
 		public static bool multiTouchEnabled;
-		public static int touchCount { get { return 0; } }
-		public static Touch GetTouch(int index) { throw new IndexOutOfRangeException(); }
-		public static Vector3 mousePosition { get { return Vector3.zero; } }
-		public static bool GetMouseButton(int button) { return false; }
-		public static bool GetMouseButtonDown(int button) { return false; }
-		public static bool GetMouseButtonUp(int button) { return false; }
+		public static int touchCount { get { return touch == null ? 0 : 1; } }
+		public static Touch GetTouch(int index) { if (touch == null || index != 0) throw new IndexOutOfRangeException(); return touch.Value; }
+		public static Vector3 mousePosition { get { return touch == null ? Vector3.zero : (Vector3)touch.Value.position; } }
+		public static bool GetMouseButton(int button) { return button == 0 && touch != null && touch.Value.phase != TouchPhase.Ended && touch.Value.phase != TouchPhase.Canceled; }
+		public static bool GetMouseButtonDown(int button) { return button == 0 && touch != null && touch.Value.phase == TouchPhase.Began; }
+		public static bool GetMouseButtonUp(int button) { return button == 0 && touch != null && touch.Value.phase == TouchPhase.Ended; }
 		public static bool GetKeyDown(KeyCode key) { return false; }
 		public static bool GetKeyUp(KeyCode key) { return false; }
 	}
