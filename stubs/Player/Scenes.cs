@@ -49,6 +49,8 @@ public static class Scenes
 					EngineHost.RegisterScene(2 + 10 * t + l, themes[t].levels[l].name, Course);
 	}
 
+	// The plainest straight course, run along +z from the spawn at z 0 on one floor: the swipe tutorial's stops (jump, vault,
+	// slide, drop, climb), then coins, a chest, one obstacle of each kind the locomotion states handle, a hazard, the finish.
 	static void Course()
 	{
 		new GameObject("StateManager").AddComponent<StateManagerUnity>();
@@ -58,6 +60,81 @@ public static class Scenes
 		GameObject challengeCamera = new GameObject("ChallengeCamera");
 		challengeCamera.AddComponent<Camera>();
 		challengeCamera.AddComponent<AudioListener>();
+		GameObject view = Child(Child(challengeCamera, "Control"), "Camera");
+		view.AddComponent<Camera>();
+		view.AddComponent<Occlusion2DRuntime>();
+		new GameObject("UITutorialCamera").AddComponent<Camera>();
+
+		GameObject player = EngineHost.Prefab("Player");
+		player.AddComponent<CharacterController>().center = new Vector3(0, 1, 0);
+		player.AddComponent<Rigidbody>();
+		player.AddComponent<TouchInput>();
+		player.AddComponent<PlayerLocomotion>();
+		GameObject ghost = EngineHost.Prefab("Ghost");
+		ghost.AddComponent<GhostLocomotion>();
+		GameObject spawn = new GameObject("Spawn");
+		PlayerSpawner spawner = Child(spawn, "PlayerSpawner").AddComponent<PlayerSpawner>();
+		Serialized(spawner, "playerPrefab", player);
+		Serialized(spawner, "ghostPrefab", ghost);
+		Serialized(spawner, "ghostManager", new GameObject("GhostManager").AddComponent<GhostManager>());
+
+		Box("Floor", "Untagged", new Vector3(0, -0.5f, 200), new Vector3(10, 1, 440), false);
+		GameObject course = new GameObject("Course");
+		float z = 20;
+		foreach (string stop in new[] { "Jump", "Vault", "Slide", "Drop", "Climb" })
+		{
+			Box("Tutorial_" + stop, "TriggerTutorial", new Vector3(0, 1, z), new Vector3(4, 2, 1), true).transform.parent = course.transform;
+			z += 20;
+		}
+		Obstacle<GameDataVault>(course, "GameplayVault", 130);
+		Box("Crouch", "GameplayCrouch", new Vector3(0, 1, 140), new Vector3(4, 2, 4), true).transform.parent = course.transform;
+		Obstacle<GameDataWallJump>(course, "GameplayWalljump", 150);
+		Obstacle<GameDataWallClimb>(course, "GameplayWallClimb", 160);
+		Obstacle<GameDataLedgeGrab>(course, "GameplayLedgeGrab", 170);
+		Obstacle<GameDataRopeSwing>(course, "GameplayRopeSwing", 180);
+		Obstacle<GameDataRopeSlide>(course, "GameplayRopeSlide", 190);
+		Obstacle<GameDataRopeClimb>(course, "GameplayRopeClimb", 200);
+		Obstacle<GameDataBalanceLog>(course, "GameplayBalanceLog", 210);
+		Obstacle<GameDataTrampoline>(course, "GameplayTrampoline", 220);
+		Box("BarSwing", "GameplayBarSwing", new Vector3(0, 4, 230), new Vector3(4, 1, 1), true).transform.parent = course.transform;
+		Box("Surf_Trigger", "TriggerSurf", new Vector3(0, 1, 240), new Vector3(4, 2, 4), true).transform.parent = course.transform;
+		GameObject hazard = Box("Hazard", "TriggerRagdoll", new Vector3(0, 1, 250), new Vector3(4, 2, 1), true);
+		hazard.transform.parent = course.transform;
+		hazard.AddComponent<GameDataRespawn>().respawnPosition = new Vector3(0, 0, 245);
+
+		GameObject loot = new GameObject("Loot");
+		GameObject coins = Child(loot, "Coins");
+		for (int i = 0; i < 5; i++) Box("Coin_" + i, "TriggerCoin", new Vector3(0, 1, 260 + 4 * i), Vector3.one, true).transform.parent = coins.transform;
+		GameObject chest = Child(Child(loot, "Boxes"), "Chest");
+		chest.transform.position = new Vector3(0, 0, 285);
+		GameObject lid = Box("Chest_Trigger", "TriggerLoot", new Vector3(0, 1, 285), Vector3.one, true);
+		lid.transform.parent = chest.transform;
+		lid.AddComponent<Loot>().lootTableName = "chest";
+		Box("Finish", "TriggerFinish", new Vector3(0, 0, 300), new Vector3(10, 4, 1), true);
+	}
+
+	// a box collider of that tag at that place (world centre and size), solid or a trigger
+	static GameObject Box(string name, string tag, Vector3 center, Vector3 size, bool trigger)
+	{
+		GameObject go = new GameObject(name) { tag = tag };
+		go.transform.position = center;
+		BoxCollider box = go.AddComponent<BoxCollider>();
+		box.size = size;
+		box.isTrigger = trigger;
+		return go;
+	}
+
+	static void Obstacle<T>(GameObject course, string tag, float z) where T : Component
+	{
+		GameObject go = Box(typeof(T).Name.Substring("GameData".Length), tag, new Vector3(0, 1, z), new Vector3(4, 2, 1), true);
+		go.transform.parent = course.transform;
+		go.AddComponent<T>();
+	}
+
+	// a field that the scene sets as the editor saved it (private ones marked SerializeField included)
+	static void Serialized(Object target, string field, object value)
+	{
+		target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
 	}
 
 	static GameObject Child(GameObject parent, string name)

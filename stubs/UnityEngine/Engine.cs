@@ -15,6 +15,8 @@ namespace UnityEngine
 		public static void RegisterScene(int index, string name, Action build) { Engine.scenes.Add(new Engine.Scene { index = index, name = name, build = build }); }
 		public static void LoadFirstScene() { Application.LoadLevel(0); Engine.LoadPending(); }
 		public static void Step() { Engine.Step(); }
+		// an object kept out of the scene, as a prefab that a scene refers to: its behaviours wake only in its copies
+		public static GameObject Prefab(string name) { return new GameObject(name, true); }
 		// one frame with the finger in that phase at that screen point: Input answers it during the frame
 		public static void Touch(TouchPhase phase, Vector2 position)
 		{
