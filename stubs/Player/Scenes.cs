@@ -78,39 +78,27 @@ public static class Scenes
 		Serialized(spawner, "ghostPrefab", ghost);
 		Serialized(spawner, "ghostManager", new GameObject("GhostManager").AddComponent<GhostManager>());
 
-		Box("Floor", "Untagged", new Vector3(0, -0.5f, 200), new Vector3(10, 1, 440), false);
+		Box("Floor", "Untagged", new Vector3(0, -0.5f, 240), new Vector3(10, 1, 520), false);
 		GameObject course = new GameObject("Course");
-		float z = 20;
-		foreach (string stop in new[] { "Jump", "Vault", "Slide", "Drop", "Climb" })
-		{
-			Box("Tutorial_" + stop, "TriggerTutorial", new Vector3(0, 1, z), new Vector3(4, 2, 1), true).transform.parent = course.transform;
-			z += 20;
-		}
-		Obstacle<GameDataVault>(course, "GameplayVault", 130);
-		Box("Crouch", "GameplayCrouch", new Vector3(0, 1, 140), new Vector3(4, 2, 4), true).transform.parent = course.transform;
-		Obstacle<GameDataWallJump>(course, "GameplayWalljump", 150);
-		Obstacle<GameDataWallClimb>(course, "GameplayWallClimb", 160);
-		Obstacle<GameDataLedgeGrab>(course, "GameplayLedgeGrab", 170);
-		Obstacle<GameDataRopeSwing>(course, "GameplayRopeSwing", 180);
-		Obstacle<GameDataRopeSlide>(course, "GameplayRopeSlide", 190);
-		Obstacle<GameDataRopeClimb>(course, "GameplayRopeClimb", 200);
-		Obstacle<GameDataBalanceLog>(course, "GameplayBalanceLog", 210);
-		Obstacle<GameDataTrampoline>(course, "GameplayTrampoline", 220);
-		Box("BarSwing", "GameplayBarSwing", new Vector3(0, 4, 230), new Vector3(4, 1, 1), true).transform.parent = course.transform;
-		Box("Surf_Trigger", "TriggerSurf", new Vector3(0, 1, 240), new Vector3(4, 2, 4), true).transform.parent = course.transform;
-		GameObject hazard = Box("Hazard", "TriggerRagdoll", new Vector3(0, 1, 250), new Vector3(4, 2, 1), true);
+		float[] stops = { 20, 170, 220, 270, 320 };
+		string[] names = { "Jump", "Vault", "Slide", "Drop", "Climb" };
+		for (int i = 0; i < stops.Length; i++)
+			Box("Tutorial_" + names[i], "TriggerTutorial", new Vector3(0, 1, stops[i]), new Vector3(4, 2, 8), true).transform.parent = course.transform;
+		Obstacle<GameDataVault>(course, "GameplayVault", 175);
+		Box("Crouch", "GameplayCrouch", new Vector3(0, 1, 225), new Vector3(4, 2, 8), true).transform.parent = course.transform;
+		GameObject hazard = Box("Hazard", "TriggerRagdoll", new Vector3(0, 1, 370), new Vector3(4, 2, 4), true);
 		hazard.transform.parent = course.transform;
-		hazard.AddComponent<GameDataRespawn>().respawnPosition = new Vector3(0, 0, 245);
+		hazard.AddComponent<GameDataRespawn>().respawnPosition = new Vector3(0, 0, 375);
 
 		GameObject loot = new GameObject("Loot");
 		GameObject coins = Child(loot, "Coins");
-		for (int i = 0; i < 5; i++) Box("Coin_" + i, "TriggerCoin", new Vector3(0, 1, 260 + 4 * i), Vector3.one, true).transform.parent = coins.transform;
+		for (int i = 0; i < 5; i++) Box("Coin_" + i, "TriggerCoin", new Vector3(0, 1, 400 + 4 * i), new Vector3(1, 2, 2), true).transform.parent = coins.transform;
 		GameObject chest = Child(Child(loot, "Boxes"), "Chest");
-		chest.transform.position = new Vector3(0, 0, 285);
-		GameObject lid = Box("Chest_Trigger", "TriggerLoot", new Vector3(0, 1, 285), Vector3.one, true);
+		chest.transform.position = new Vector3(0, 0, 430);
+		GameObject lid = Box("Chest_Trigger", "TriggerLoot", new Vector3(0, 1, 430), new Vector3(1, 2, 2), true);
 		lid.transform.parent = chest.transform;
 		lid.AddComponent<Loot>().lootTableName = "chest";
-		Box("Finish", "TriggerFinish", new Vector3(0, 0, 300), new Vector3(10, 4, 1), true);
+		Box("Finish", "TriggerFinish", new Vector3(0, 0, 460), new Vector3(10, 4, 4), true);
 	}
 
 	// a box collider of that tag at that place (world centre and size), solid or a trigger
@@ -126,7 +114,7 @@ public static class Scenes
 
 	static void Obstacle<T>(GameObject course, string tag, float z) where T : Component
 	{
-		GameObject go = Box(typeof(T).Name.Substring("GameData".Length), tag, new Vector3(0, 1, z), new Vector3(4, 2, 1), true);
+		GameObject go = Box(typeof(T).Name.Substring("GameData".Length), tag, new Vector3(0, 1, z), new Vector3(4, 2, 8), true);
 		go.transform.parent = course.transform;
 		go.AddComponent<T>();
 	}
