@@ -61,7 +61,8 @@ namespace GameServer
             });
             On<NWTutorialProgressData>("NWSAVETUTORIALPROGRESS", s =>
             {
-                Acc(s.accountID).data.tutorialProgress = s.tutorialProgress;
+                // the step sent is the one just completed (the client counts on locally after it)
+                Acc(s.accountID).data.tutorialProgress = s.tutorialProgress + 1;
                 return new NWGenericReply { message = "tutorial step " + s.tutorialProgress };
             });
             On<NWAcquireCurrencyData>("NWACQUIRECURRENCY", s =>

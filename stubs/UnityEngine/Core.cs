@@ -28,7 +28,7 @@ namespace UnityEngine
 		public static void DontDestroyOnLoad(Object o)
 		{
 			GameObject go = o as GameObject ?? (o as Component)?.gameObject;
-			if (go != null) go.transform.root.gameObject.keep = true;
+			if (go != null) go.keep = true;
 		}
 		public static Object Instantiate(Object o) { return Engine.Clone(o); }
 		public static Object Instantiate(Object o, Vector3 position, Quaternion rotation)
