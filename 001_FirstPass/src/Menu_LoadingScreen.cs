@@ -30,7 +30,7 @@ public class Menu_LoadingScreen : Menu_Base
 
 	public void ShowHideLoadingScreen(bool show)
 	{
-		gameObject.SetActive(show);
+		UIUtils.SetUIWidgetRecursively(gameObject, show);
 	}
 
 	public void RandomizeTip()

@@ -374,12 +374,8 @@ namespace UnityEngine
 		{
 			PendingLevel p = pendingLevel;
 			if (p == null) return;
-			// a kept object inside a tree that goes leaves it and stays as a root of its own
-			foreach (GameObject g in objects.Where(g => g.transform.parentT == null && !g.keep).ToList())
-			{
-				foreach (GameObject k in g.Tree(true).Where(k => k.keep).ToList()) k.transform.parent = null;
-				Kill(g);
-			}
+			// a root that is not kept goes with all its children, kept ones too
+			foreach (GameObject g in objects.Where(g => g.transform.parentT == null && !g.keep).ToList()) Kill(g);
 			level = p.scene.index;
 			levelName = p.scene.name;
 			p.scene.build();
