@@ -34,6 +34,14 @@ namespace GameServer
         public int midoriyamaCoinValue;
         public int midoriyamaXP;
         public int giftClaimDays;
+        // Players who have already played, each logged in by its mobile id (stubs/Player --login),
+        // with who sees whom as a friend, their dojos (members by the players' dojoID), wall
+        // messages (a player's or dojo's wall by receiverID) and best runs.
+        public List<Account> seedPlayers;
+        public List<NWRelationshipData> seedFriends;
+        public List<NWDojoData> seedDojos;
+        public List<NWWallMessage> seedWallMessages;
+        public List<NWLeaderboardEntryData> seedRuns;
     }
 
     internal class Account

@@ -220,14 +220,7 @@ namespace GameServer
             {
                 if (best == null)
                     entries.Add(best = new Entry());
-                run.isFemale = a.data.isFemale;
-                run.avatarSkinColor = a.data.skinColor;
-                run.equippedParts = a.data.equippedAvatarItems.Where(id => id != ObjectId.Empty).Select(id =>
-                {
-                    NWAvatarPartsData part = a.inv.avatarParts.Find(p => p._id == id);
-                    return new NWEquippedAvatarPart { partRefId = part == null ? id : part.refID, partLevel = part == null ? 1 : part.levelOrCount };
-                }).ToList();
-                best.data = run;
+                best.data = Stamp(a, run);
                 best.at = Now();
             }
             reply.courseRanking = Ranked(best).data.courseRank;
@@ -254,6 +247,19 @@ namespace GameServer
             a.data.countNinjaPoints += reply.rewards[2] + reply.mpNPStatDiffReward + reply.mpNPTimeDiffReward;
             AddXp(a, reply.rewards[3], reply.levelUpRewardIDs);
             return reply;
+        }
+
+        // A run carries the runner's look as it is now.
+        private static NWLeaderboardEntryData Stamp(Account a, NWLeaderboardEntryData run)
+        {
+            run.isFemale = a.data.isFemale;
+            run.avatarSkinColor = a.data.skinColor;
+            run.equippedParts = a.data.equippedAvatarItems.Where(id => id != ObjectId.Empty).Select(id =>
+            {
+                NWAvatarPartsData part = a.inv.avatarParts.Find(p => p._id == id);
+                return new NWEquippedAvatarPart { partRefId = part == null ? id : part.refID, partLevel = part == null ? 1 : part.levelOrCount };
+            }).ToList();
+            return run;
         }
 
         // New coin and loot-box spots found since the level's lockout began pay coins and boxes.

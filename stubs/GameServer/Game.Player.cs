@@ -291,7 +291,7 @@ namespace GameServer
         {
             Account a = new Account { data = JsonMapper.ToObject<NWPlayerData>(JsonMapper.ToJson(refs.newPlayer)) };
             a.data._id = ObjectId.GenerateNewId();
-            a.data.name = refs.newPlayer.name + (accounts.Count + 1);
+            a.data.name = refs.newPlayer.name + (accounts.Count + 1 - refs.seedPlayers.Count);
             a.data.mobileIDs = new List<string> { mobileID };
             a.data.countXPToNextLevel = (uint)refs.playerLevels.data[a.data.countLevel].xp;
             accounts.Add(a.data._id, a);

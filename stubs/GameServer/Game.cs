@@ -73,6 +73,41 @@ namespace GameServer
             RegisterPlayer();
             RegisterSocial();
             RegisterPlay();
+            Seed();
+        }
+
+        private void Seed()
+        {
+            foreach (NWDojoData dojo in refs.seedDojos)
+            {
+                dojo.dateCreate = Now();
+                dojos.Add(dojo._id, new Dojo { data = dojo });
+            }
+            foreach (Account a in refs.seedPlayers)
+            {
+                a.data.countXPToNextLevel = (uint)refs.playerLevels.data[a.data.countLevel].xp;
+                accounts.Add(a.data._id, a);
+                if (dojos.ContainsKey(a.data.dojoID))
+                    dojos[a.data.dojoID].members.Add(a.data._id);
+                foreach (NWInvItemBase item in a.inv.avatarParts.Concat<NWInvItemBase>(a.inv.boosts).Concat(a.inv.craftingItems))
+                {
+                    item.accountID = a.data._id;
+                    item.claimBy = Now().AddDays(refs.giftClaimDays);
+                    item.repliedAt = Now();
+                    if (!a.collected.Contains(item.refID))
+                        a.collected.Add(item.refID);
+                }
+            }
+            foreach (NWRelationshipData friend in refs.seedFriends)
+                accounts[friend.accountID].friends[friend.friendID] = friend.status;
+            foreach (NWWallMessage message in refs.seedWallMessages)
+            {
+                message._id = ObjectId.GenerateNewId();
+                message.dateSent = Now();
+                Wall(message.receiverID).Add(message);
+            }
+            foreach (NWLeaderboardEntryData run in refs.seedRuns)
+                entries.Add(new Entry { data = Stamp(accounts[run.accountID], run), at = Now() });
         }
 
         private void Hash(string collection, object data)

@@ -1,4 +1,4 @@
-// Stand-in for Unity's player: dotnet run --project stubs/Player -- [--server HOST] [--data DIR]; typed lines on standard input stand in for touches and the screen.
+// Stand-in for Unity's player: dotnet run --project stubs/Player -- [--server HOST] [--data DIR] [--login DEVICE]; typed lines on standard input stand in for touches and the screen.
 using System;
 using System.Collections.Concurrent;
 using System.IO;
@@ -10,12 +10,13 @@ public static class Program
 {
 	public static void Main(string[] args)
 	{
-		string server = "127.0.0.1", data = Path.Combine(Path.GetTempPath(), "NinjaWarriorPlayer");
+		string server = "127.0.0.1", data = Path.Combine(Path.GetTempPath(), "NinjaWarriorPlayer"), login = null;
 		for (int i = 0; i + 1 < args.Length; i += 2)
 			if (args[i] == "--server") server = args[i + 1];
 			else if (args[i] == "--data") data = args[i + 1];
+			else if (args[i] == "--login") login = args[i + 1];
 		EngineHost.PersistentDataPath = data;
-		Scenes.Register(server);
+		Scenes.Register(server, login);
 		EngineHost.LoadFirstScene();
 
 		var lines = new BlockingCollection<string>();

@@ -6,11 +6,13 @@ using UnityEngine;
 
 public static class Scenes
 {
-	// Registers the boot scene (0), the main menu (1) and, once the theme refs are known, the courses; server is the game server's host.
-	public static void Register(string server)
+	// Registers the boot scene (0), the main menu (1) and, once the theme refs are known, the courses; server is the game server's host,
+	// login the device to log in as (AnyUserLogin's deviceId as set in the scene) or null.
+	public static void Register(string server, string login)
 	{
 		EngineHost.RegisterScene(0, "NinjaWarrior_Boot", () =>
 		{
+			new GameObject("AnyUserLogin").AddComponent<AnyUserLogin>().deviceId = login;
 			new GameObject("StateManager").AddComponent<StateManagerUnity>();
 			new GameObject("UpdateAvailableHosts").AddComponent<UpdateAvailableHosts>().overrideIP = server;
 			new GameObject("SystemDialogManager").AddComponent<SystemDialogManager>();

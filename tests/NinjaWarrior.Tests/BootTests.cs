@@ -26,6 +26,23 @@ namespace NinjaWarrior.Tests
         }
 
         [Fact]
+        public void ASeededPlayerLogsInAsAnotherDevice()
+        {
+            using (Game game = new Game { Login = "seed-hana" })
+            {
+                string shown = game.Play("wait 20", "screen", "quit");
+
+                Assert.Contains("NWLOGIN Hana SUCCESS", game.ServerLog);
+                Assert.DoesNotContain("Ninja1", game.ServerLog);
+                Assert.Contains("top_bar/lbl_player_firstname: Hana", shown);
+                Assert.Contains("level_bar/lbl_countLevel: 6", shown);
+                Assert.Contains("ninja_point/lbl_countNinjaPoint: 340", shown);
+                Assert.Contains("coin_and_gems/lbl_countCoin: 5,200", shown);
+                Assert.DoesNotContain("NW_UI_TUTORIAL_GIRL", shown);
+            }
+        }
+
+        [Fact]
         public void ASecondStartUsesTheCacheUntilAHashOrTheClientVersionChanges()
         {
             using (Game game = new Game())

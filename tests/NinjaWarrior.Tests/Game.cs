@@ -35,6 +35,9 @@ namespace NinjaWarrior.Tests
         // The server's log: one line per command ("COMMAND player errorCode").
         public string ServerLog { get { return log.ToString(); } }
 
+        // The device to log in as (stubs/Player --login, one of GameData.json's seeded players), or null for this device's own player.
+        public string Login;
+
         public string Play(params string[] lines)
         {
             ProcessStartInfo start = new ProcessStartInfo("dotnet")
@@ -45,6 +48,11 @@ namespace NinjaWarrior.Tests
             };
             foreach (string arg in new[] { Path.Combine(AppContext.BaseDirectory, "Player.dll"), "--server", "127.0.0.1", "--data", Path.Combine(Dir, "device") })
                 start.ArgumentList.Add(arg);
+            if (Login != null)
+            {
+                start.ArgumentList.Add("--login");
+                start.ArgumentList.Add(Login);
+            }
             using (Process player = Process.Start(start))
             {
                 player.ErrorDataReceived += (o, e) => { };
