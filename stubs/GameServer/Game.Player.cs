@@ -251,7 +251,8 @@ namespace GameServer
                 Account a = Acc(s._id);
                 Check(a.data.dateLastLoginBonus.Date < Now().Date);
                 a.data.dateLastLoginBonus = Now();
-                return Loot(a, refs.loginBonusLoot[(int)((a.data.countLogin - 1) % refs.loginBonusLoot.Count)]);
+                // The day's reward is that of the calendar box the client lights: box countLogin.
+                return Loot(a, refs.loginBonusLoot[(int)(a.data.countLogin % refs.loginBonusLoot.Count)]);
             });
             // The claim names only the item: its owner is whoever holds it.
             On<NWInvItemBase>("NWCLAIMGIFTITEM", s =>

@@ -188,6 +188,8 @@ namespace UnityEngine
 			get { return parentT; }
 			set
 			{
+				// as in Unity, a transform is never made the child of itself or of its own child
+				for (Transform t = value; t != null; t = t.parentT) if (t == this) return;
 				Vector3 p = position; Quaternion r = rotation; Vector3 s = lossyScale;
 				parentT?.children.Remove(this);
 				parentT = value;

@@ -2,7 +2,8 @@
 //
 // Prefab view format (UTF-8, one item per line; blank lines and lines starting with '#' are skipped):
 //   Root                              a node: its path from the root, at the start of the line; the first node is the
-//   Root/Panel active=false           root, and a node's parent is written before it; active=false makes it inactive.
+//   Root/Panel active=false           root, and a node's parent is written before it; active=false makes it inactive,
+//   Root/Back tag=Background          tag=NAME gives it that tag (before active=false when both are written).
 //     + UILabel                       a component added to the last node (the component type by its simple name).
 //       text = Hello                  an indented "name = value" sets a public field of the last component.
 // Values are parsed by the field's type: string, enum by name, @Root/Panel (that node, or its component of the
@@ -40,8 +41,11 @@ namespace UnityEngine
 				{
 					bool active = !line.EndsWith(" active=false");
 					string path = active ? line : line.Substring(0, line.Length - " active=false".Length);
+					int tagAt = path.IndexOf(" tag=");
+					string tag = tagAt < 0 ? "Untagged" : path.Substring(tagAt + 5);
+					if (tagAt >= 0) path = path.Substring(0, tagAt);
 					int slash = path.LastIndexOf('/');
-					node = new GameObject(path.Substring(slash + 1), true) { self = active };
+					node = new GameObject(path.Substring(slash + 1), true) { self = active, tag = tag };
 					if (slash < 0) root = node;
 					else
 					{
