@@ -50,7 +50,8 @@ public static class Program
 					Console.WriteLine(PathOf(label.transform) + ": " + label.text.Replace("\n", "\\n"));
 				break;
 			case "alert": EtceteraAndroid.AnswerAlert(line.Substring(5).Trim()); break;
-			case "tap" when go != null: UICamera.Tap(go); break;
+			// as NGUI's camera, a tap reaches no object whose collider is disabled (a hidden button)
+			case "tap" when go != null && go.GetComponent<Collider>()?.enabled != false: UICamera.Tap(go); break;
 			case "type" when go != null && words.Length == 3: UIInput.Type(go, words[2]); break;
 			case "tap": case "type": Console.WriteLine("no active object " + (words.Length > 1 ? words[1] : "")); break;
 			default: Console.WriteLine("commands: tap PATH, type PATH TEXT, wait SECONDS, screen, alert BUTTON, quit"); break;

@@ -36,6 +36,12 @@ public static class Scenes
 			controller.stagePlatform = platform;
 			controller.stageLight = Child(stage, "StageLight").AddComponent<Light>();
 			controller.stageCamera = Child(stage, "StageCamera").AddComponent<Camera>();
+			// the toast that AchievementManager shows when an achievement is unlocked
+			GameObject popup = new GameObject("AchievementPopup"), parent = Child(popup, "achievementParent");
+			Child(parent, "lbl_achievement_desc").AddComponent<UILabel>();
+			foreach (string badge in new[] { "spr_badge_bronze", "spr_badge_silver", "spr_badge_gold" })
+				Child(parent, badge).AddComponent<UISprite>();
+			popup.AddComponent<AchievementPopup>();
 		});
 	}
 

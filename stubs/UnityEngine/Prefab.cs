@@ -7,7 +7,7 @@
 //     + UILabel                       a component added to the last node (the component type by its simple name).
 //       text = Hello                  an indented "name = value" sets a public field of the last component.
 // Values are parsed by the field's type: string, enum by name, @Root/Panel (that node, or its component of the
-// field's type), @Root/Panel:UIButton (that component); arrays and List<T>: elements separated by ';'.
+// field's type), @Root/Panel:UIButton (that component); arrays and List<T>: elements separated by ';' (none: empty).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -89,7 +89,7 @@ namespace UnityEngine
 			{
 				Type et = t.IsArray ? t.GetElementType() : t.GetGenericArguments()[0];
 				var list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(et));
-				foreach (string e in v.Split(';')) list.Add(Parse(e.Trim(), et, nodes));
+				foreach (string e in v.Split(';', StringSplitOptions.RemoveEmptyEntries)) list.Add(Parse(e.Trim(), et, nodes));
 				if (!t.IsArray) return list;
 				Array a = Array.CreateInstance(et, list.Count);
 				list.CopyTo(a, 0);

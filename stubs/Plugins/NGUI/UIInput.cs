@@ -1,10 +1,11 @@
-// Stand-in for NGUI 2.x UIInput: holds its text, shows it on its label, and on submit sends OnSubmit with the text to its object.
+// Stand-in for NGUI 2.x UIInput: holds its text, shows it on its label, and on submit sends OnSubmit with the text to its event receiver (else its own object).
 using UnityEngine;
 
 public class UIInput : MonoBehaviour
 {
 	public UILabel label;
 	public string defaultText = "";
+	public GameObject eventReceiver;
 	string mText;
 
 	public string text
@@ -21,7 +22,8 @@ public class UIInput : MonoBehaviour
 	// Host-facing: the player typed text into the UIInput on go and pressed return.
 	public static void Type(GameObject go, string text)
 	{
-		go.GetComponent<UIInput>().text = text;
-		go.SendMessage("OnSubmit", text, SendMessageOptions.DontRequireReceiver);
+		UIInput input = go.GetComponent<UIInput>();
+		input.text = text;
+		(input.eventReceiver ?? go).SendMessage("OnSubmit", text, SendMessageOptions.DontRequireReceiver);
 	}
 }
