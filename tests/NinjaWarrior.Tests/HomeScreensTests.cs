@@ -1,3 +1,5 @@
+using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace NinjaWarrior.Tests
@@ -6,6 +8,18 @@ namespace NinjaWarrior.Tests
     public class HomeScreensTests
     {
         const string Box = "GameUI_BASE/Menus/NW_UI_LOGIN_BONUS/center_box/scrn_login_bonus_screen/tbl_calendar_boxes/NW_UI_LOGIN_BONUS_BOX_";
+        const string Home = "GameUI_BASE/Menus/NW_UI_HOME/tbl_mainmenutable/tbl_draggable_panel/";
+        const string Top = "GameUI_BASE/NW_UI_TOP_BANNER/top_bar/";
+
+        // Hana's first start of the day: the login bonus, then on to the home menu, then the lines.
+        static string[] FromHome(params string[] lines)
+        {
+            return new[] { "wait 20", "tap " + Box + "13", "wait 2",
+                "tap GameUI_BASE/Menus/NW_UI_REWARD_POPUP/btn_ok", "wait 1",
+                "tap GameUI_BASE/Menus/NW_UI_CHANCE_REMINDER/btn_home", "wait 2",
+                "tap GameUI_BASE/Menus/NW_UI_EVENT_MENU/Container/go_home/NW_EVENT_BUTTON(Clone)", "wait 2" }
+                .Concat(lines).Concat(new[] { "quit" }).ToArray();
+        }
 
         // Hana's bonus is due: the calendar, today's box (her 13th login), the reward, the chance
         // reminder, the event banner, then the home menu; a second start that day goes straight home.
@@ -29,7 +43,68 @@ namespace NinjaWarrior.Tests
 
                 Assert.DoesNotContain("NW_UI_EVENT_MENU", shown);
                 Assert.Contains("NW_UI_HOME/prnt_bars_rankings/ranking/lbl_countDojoRanking: 1", shown);
-                Assert.Single(System.Text.RegularExpressions.Regex.Matches(game.ServerLog, "NWAWARDLOGINITEM"));
+                Assert.Single(Regex.Matches(game.ServerLog, "NWAWARDLOGINITEM"));
+            }
+        }
+
+        // The profile and its links to the achievements and the collection, and the leaderboards:
+        // each shows what the server holds for Hana and goes back. A done achievement is claimed
+        // and pays its reward; one not done shows no claim button to tap.
+        [Fact]
+        public void ProfileAchievementsCollectionAndLeaderboardsShowTheServersValues()
+        {
+            const string P = "GameUI_BASE/Menus/NW_UI_PROFILE/profile_box/";
+            const string A = "GameUI_BASE/Menus/NW_UI_ACHIEVEMENT/pnl_achievement_drag/tbl_achievements_table/";
+            using (Game game = new Game { Login = "seed-hana" })
+            {
+                string shown = game.Play(FromHome("tap " + Home + "btn_e_profile", "wait 3", "screen",
+                    "tap " + P + "btn_achievements", "wait 3", "screen",
+                    "tap " + A + "ach_jump/achievement_box/btn_claim", "tap " + A + "ach_coins/achievement_box/btn_claim", "wait 2", "screen",
+                    "tap " + Top + "btn_back", "wait 2", "tap " + P + "btn_collection", "wait 3", "screen",
+                    "tap " + Top + "btn_home", "wait 2", "tap " + Home + "btn_d_leaderboard", "wait 3", "screen"));
+
+                Assert.Contains("NW_UI_PROFILE/profile_box/lbl_username: Hana", shown);
+                Assert.Contains("NW_UI_PROFILE/profile_box/lbl_user_lvl: 6", shown);
+                Assert.Contains("NW_UI_PROFILE/profile_box/NW_UI_STATS_BARS/bar_a_jmp/lbl_difference_numb: 400", shown);
+                Assert.Contains("ach_jump/achievement_box/lbl_progress_number: 35/50", shown);
+                Assert.Contains("no active object " + A + "ach_jump/achievement_box/btn_claim", shown);
+                Assert.Single(Regex.Matches(game.ServerLog, "NWCLAIMACHIEVEMENT Hana SUCCESS"));
+                Assert.Contains("ach_coins/achievement_box/lbl_achievement_name: Savings", shown);
+                Assert.Contains("coin_and_gems/lbl_countGem: 131", shown);
+                Assert.Contains("NW_UI_PLAYER_COLLECTION/table_box/box_1/lbl_avatar_parts_name: Headband", shown);
+                Assert.Contains("NW_UI_PLAYER_COLLECTION/footer_page/lbl_page_number: 1/2", shown);
+                Assert.Contains("NW_UI_LEADERBOARD_RANKING_BOX_2/lbl_menu_header: Forest - 1", shown);
+                Assert.Contains("tbl_rankings_main/02/lbl_player1_firstname: Hana", shown);
+            }
+        }
+
+        // Settings: a rude name is changed by the swear-word filter, a one-letter name and a wrong
+        // friend code are refused with the game's messages; music off and the new name are kept
+        // at the next start.
+        [Fact]
+        public void SettingsChangeTheNameAndMusicAndRefuseShortNamesAndWrongCodes()
+        {
+            const string S = "GameUI_BASE/Menus/NW_UI_SETTING/";
+            const string U = S + "setting_box/setting_buttons/";
+            const string Ok = "tap NW_UI_POPUP(Clone)/center_box/btn_choice_1";
+            using (Game game = new Game { Login = "seed-hana" })
+            {
+                string shown = game.Play(FromHome("tap " + Home + "btn_l_setting", "wait 2",
+                    "tap " + U + "btn_music_off", "type " + U + "lbl_player_username x", "wait 1", "screen", Ok,
+                    "type " + U + "lbl_player_username damn", "wait 1", "screen", Ok,
+                    "tap " + U + "btn_redeem_friendcode", "type " + S + "pnl_redeem_friendcode/input_friendcode_field nope0000",
+                    "tap " + S + "pnl_redeem_friendcode/btn_ok", "wait 1", "screen"));
+
+                Assert.Contains("lbl_body_message: A name needs at least two characters.", shown);
+                Assert.Contains("lbl_body_message: Your name is now kittens.", shown);
+                Assert.Contains("NWREDEEMINVITEREWARDS kittens ERROR_ARGUMENTS", game.ServerLog);
+                Assert.Contains("lbl_body_message: That friend code is not valid.", shown);
+
+                shown = game.Play("wait 20", "tap " + Home + "btn_l_setting", "wait 2", "screen", "quit");
+
+                Assert.Contains("top_bar/lbl_player_firstname: kittens", shown);
+                Assert.Contains("btn_music_off/btn_on: OFF", shown);
+                Assert.Contains("btn_sound_effect_on/btn_on: ON", shown);
             }
         }
     }
