@@ -129,6 +129,7 @@ public class Menu_Setting : Menu_Base
 			    // turning music back on starts "Menu" again from the start.
 			    if (AudioController.GetCurrentMusic() != null)
 				    Destroy(AudioController.GetCurrentMusic().gameObject);
+			    AudioController.EnableMusic(false);
 			    Globals.gameMusic = false;
                 PlayerPrefs.SetInt("music", 0);
                 PlayerPrefs.Save();

@@ -68,6 +68,7 @@ public class NWLogin
 			{
 				Globals.gameMusic = false;
 			}
+			AudioController.EnableMusic(Globals.gameMusic);
 			
 			if (PlayerPrefs.GetInt("soundEffect", 1) == 1) {
 				Globals.soundEffect = true;

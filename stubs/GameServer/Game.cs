@@ -32,9 +32,10 @@ namespace GameServer
         private readonly Random random = new Random();
         private string who;
 
-        public Game(string dataFile, string filesDir, string filesURL)
+        public Game(string dataFile, string filesDir, string filesURL, string serverVersion)
         {
             refs = JsonMapper.ToObject<RefData>(File.ReadAllText(dataFile));
+            refs.serverVersion = serverVersion ?? refs.serverVersion;
             this.filesDir = filesDir;
             this.filesURL = filesURL;
             // The file store's bundles, blank (with some content: the client counts an empty bundle as missing):

@@ -13,7 +13,8 @@ namespace GameServer
 {
     // One request per connection: "COMMAND <TripleDES(JSON)>\n" (the client then writes CR LF),
     // answered with TripleDES(JSON of the reply), then closed. Files: GET and POST under filesDir.
-    public class Server
+    // Bark's events: the event host on port 3152 (Events.cs). serverVersion, if given, replaces GameData.json's.
+    public partial class Server
     {
         private TcpListener listener;
         private HttpListener files;
@@ -27,11 +28,11 @@ namespace GameServer
             JsonMapper.RegisterImporter<string, ObjectId>(text => { ObjectId id; ObjectId.TryParse(text, out id); return id; });
         }
 
-        public void Start(int port, int filesPort, string filesDir)
+        public void Start(int port, int filesPort, string filesDir, string serverVersion = null)
         {
             this.filesDir = Path.GetFullPath(filesDir);
             Directory.CreateDirectory(this.filesDir);
-            game = new Game(Path.Combine(AppContext.BaseDirectory, "GameData.json"), this.filesDir, "http://127.0.0.1:" + filesPort);
+            game = new Game(Path.Combine(AppContext.BaseDirectory, "GameData.json"), this.filesDir, "http://127.0.0.1:" + filesPort, serverVersion);
             // The bundle zip that a client with an empty cache downloads: the Android folder's bundles.
             string zip = Path.Combine(this.filesDir, "Android.zip");
             if (!File.Exists(zip))
@@ -44,6 +45,7 @@ namespace GameServer
             listener.Start();
             files = new HttpListener();
             files.Prefixes.Add("http://127.0.0.1:" + filesPort + "/");
+            files.Prefixes.Add("http://127.0.0.1:3152/");
             files.Start();
             new Thread(AcceptLoop) { IsBackground = true }.Start();
             new Thread(FilesLoop) { IsBackground = true }.Start();
@@ -105,7 +107,7 @@ namespace GameServer
                 HttpListenerContext context;
                 try { context = own.GetContext(); }
                 catch (Exception) { return; }
-                ThreadPool.QueueUserWorkItem(_ => ServeFile(context));
+                ThreadPool.QueueUserWorkItem(_ => { if (context.Request.Url.AbsolutePath == "/event.aspx") ServeEvent(context); else ServeFile(context); });
             }
         }
 

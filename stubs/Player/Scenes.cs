@@ -1,5 +1,7 @@
 // Stand-in for the game's Unity scenes: builders that make only the objects each scene's code finds by name or type.
 using System.Linq;
+using System.Reflection;
+using System.Security.Cryptography;
 using Ixnonex.NinjaWarrior;
 using NinjaWarriorClassLib;
 using UnityEngine;
@@ -9,6 +11,7 @@ public static class Scenes
 	// Registers the boot scene (0), the main menu (1) and, once the theme refs are known, the courses; server is the game server's host.
 	public static void Register(string server)
 	{
+		PointBark(server);
 		EngineHost.RegisterScene(0, "NinjaWarrior_Boot", () =>
 		{
 			new GameObject("StateManager").AddComponent<StateManagerUnity>();
@@ -58,6 +61,15 @@ public static class Scenes
 		GameObject challengeCamera = new GameObject("ChallengeCamera");
 		challengeCamera.AddComponent<Camera>();
 		challengeCamera.AddComponent<AudioListener>();
+	}
+
+	// Bark's event host (an outside server) is the stand-in server's on the same host (port 3152), and Bark encrypts with that host's key.
+	static void PointBark(string server)
+	{
+		RSACryptoServiceProvider rsa = new RSACryptoServiceProvider();
+		rsa.FromXmlString(GameServer.EventKey.Public);
+		typeof(Bark).GetField("rsaCryptoServiceProvider", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, rsa);
+		typeof(Bark).GetField("externalServer", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, "http://" + server + ":3152/event.aspx?");
 	}
 
 	static GameObject Child(GameObject parent, string name)

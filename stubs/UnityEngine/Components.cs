@@ -164,10 +164,12 @@ namespace UnityEngine
 		void Stop() { playing = null; queue.Clear(); foreach (AnimationState s in states) s.enabled = false; }
 	}
 
+	// The Java class stands in as a C# class of the same full name (stubs/Plugins); its static methods are called by name.
 	public class AndroidJavaClass : IDisposable
 	{
-		public AndroidJavaClass(string className) { }
-		public T CallStatic<T>(string method, params object[] args) { return default(T); }
+		readonly Type type;
+		public AndroidJavaClass(string className) { type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(className)).FirstOrDefault(t => t != null); }
+		public T CallStatic<T>(string method, params object[] args) { return type == null ? default(T) : (T)type.GetMethod(method).Invoke(null, args); }
 		public void Dispose() { }
 	}
 }
