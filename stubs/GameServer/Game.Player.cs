@@ -169,7 +169,7 @@ namespace GameServer
                 Pay(a, money);
                 return Credit(a, money);
             });
-            // Store receipts: a non-empty one pays for the money pack it names.
+            // Store receipts: one the store was paid for pays for the money pack it names, once.
             On<NWReceiptData>("NWVALIDATERECEIPT", s => Credit(Receipt(s.accountID, s.receipt), Money(s.moneyPurchaseID)));
             On<NWGoogleReceiptData>("NWVALIDATEGOOGLERECEIPT", s => Credit(Receipt(s.accountID, s.purchaseData), Money(s.moneyPurchaseID)));
             On<NWAmazonReceiptData>("NWVALIDATEAMAZONRECEIPT", s => Credit(Receipt(s.accountID, s.receipt), Money(s.moneyPurchaseID)));
@@ -339,10 +339,14 @@ namespace GameServer
             return money;
         }
 
+        // The store's paid orders, by receipt: the billing stand-in answers unpaid, so there are none.
+        private readonly HashSet<string> paidReceipts = new HashSet<string>();
+
         private Account Receipt(ObjectId accountID, string receipt)
         {
             Account a = Acc(accountID);
             Check(!string.IsNullOrEmpty(receipt), ErrorCode.ERROR_ARGUMENTS);
+            Check(paidReceipts.Remove(receipt));
             return a;
         }
 

@@ -25,7 +25,29 @@ namespace UnityEngine
 		public void SetPixel(int x, int y, Color color) { }
 		public void Apply() { }
 		public bool LoadImage(byte[] data) { return data != null && data.Length > 0; }
-		public byte[] EncodeToPNG() { return new byte[0]; }
+		// a PNG of the texture's size; the stand-in keeps no pixels, so they are blank
+		public byte[] EncodeToPNG()
+		{
+			MemoryStream rows = new MemoryStream();
+			using (var z = new System.IO.Compression.ZLibStream(rows, System.IO.Compression.CompressionLevel.Optimal, true))
+				for (int y = 0; y < height; y++) z.Write(new byte[1 + width * 4]);
+			MemoryStream png = new MemoryStream();
+			png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 });
+			Chunk(png, "IHDR", BigEndian(width).Concat(BigEndian(height)).Concat(new byte[] { 8, 6, 0, 0, 0 }).ToArray());
+			Chunk(png, "IDAT", rows.ToArray());
+			Chunk(png, "IEND", new byte[0]);
+			return png.ToArray();
+		}
+		static void Chunk(Stream s, string type, byte[] data)
+		{
+			byte[] body = Encoding.ASCII.GetBytes(type).Concat(data).ToArray();
+			uint crc = 0xFFFFFFFF;
+			foreach (byte b in body) { crc ^= b; for (int k = 0; k < 8; k++) crc = (crc >> 1) ^ ((crc & 1) * 0xEDB88320); }
+			s.Write(BigEndian(data.Length));
+			s.Write(body);
+			s.Write(BigEndian((int)~crc));
+		}
+		static byte[] BigEndian(int v) { return new[] { (byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v }; }
 	}
 
 	public class RenderTexture : Texture

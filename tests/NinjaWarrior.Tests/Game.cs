@@ -19,9 +19,11 @@ namespace NinjaWarrior.Tests
         private readonly GameServer.Server server = new GameServer.Server();
         private readonly StringWriter log = new StringWriter();
         private readonly TextWriter console = Console.Out;
+        private readonly string serverVersion;
 
-        public Game(bool serverUp = true)
+        public Game(bool serverUp = true, string serverVersion = null)
         {
+            this.serverVersion = serverVersion;
             Console.SetOut(TextWriter.Synchronized(log));
             if (serverUp)
                 StartServer();
@@ -29,7 +31,7 @@ namespace NinjaWarrior.Tests
 
         public void StartServer()
         {
-            server.Start(3150, FreePort(), Path.Combine(Dir, "files"));
+            server.Start(3150, FreePort(), Path.Combine(Dir, "files"), serverVersion);
         }
 
         // The server's log: one line per command ("COMMAND player errorCode").
