@@ -58,7 +58,7 @@ namespace NinjaWarrior.Tests
             using (Game game = new Game())
             {
                 EngineHost.PersistentDataPath = Path.Combine(game.Dir, "device");
-                Scenes.Register("127.0.0.1");
+                Scenes.Register("127.0.0.1", null);
                 EngineHost.LoadFirstScene();
                 Until(() => MainMenu.loadFinished, 30);
                 NWPlayerData me = Globals.Player.Data;
