@@ -170,7 +170,7 @@ namespace GameServer
                 Pay(a, money);
                 return Credit(a, money);
             });
-            // Store receipts: a non-empty one pays for the money pack it names.
+            // Store receipts: one the store was paid for pays for the money pack it names, once.
             On<NWReceiptData>("NWVALIDATERECEIPT", s => Credit(Receipt(s.accountID, s.receipt), Money(s.moneyPurchaseID)));
             On<NWGoogleReceiptData>("NWVALIDATEGOOGLERECEIPT", s => Credit(Receipt(s.accountID, s.purchaseData), Money(s.moneyPurchaseID)));
             On<NWAmazonReceiptData>("NWVALIDATEAMAZONRECEIPT", s => Credit(Receipt(s.accountID, s.receipt), Money(s.moneyPurchaseID)));
@@ -252,7 +252,8 @@ namespace GameServer
                 Account a = Acc(s._id);
                 Check(a.data.dateLastLoginBonus.Date < Now().Date);
                 a.data.dateLastLoginBonus = Now();
-                return Loot(a, refs.loginBonusLoot[(int)((a.data.countLogin - 1) % refs.loginBonusLoot.Count)]);
+                // The day's reward is that of the calendar box the client lights: box countLogin.
+                return Loot(a, refs.loginBonusLoot[(int)(a.data.countLogin % refs.loginBonusLoot.Count)]);
             });
             // The claim names only the item: its owner is whoever holds it.
             On<NWInvItemBase>("NWCLAIMGIFTITEM", s =>
@@ -292,7 +293,7 @@ namespace GameServer
         {
             Account a = new Account { data = JsonMapper.ToObject<NWPlayerData>(JsonMapper.ToJson(refs.newPlayer)) };
             a.data._id = ObjectId.GenerateNewId();
-            a.data.name = refs.newPlayer.name + (accounts.Count + 1);
+            a.data.name = refs.newPlayer.name + (accounts.Count + 1 - refs.seedPlayers.Count);
             a.data.mobileIDs = new List<string> { mobileID };
             a.data.countXPToNextLevel = (uint)refs.playerLevels.data[a.data.countLevel].xp;
             accounts.Add(a.data._id, a);
@@ -340,10 +341,14 @@ namespace GameServer
             return money;
         }
 
+        // The store's paid orders, by receipt: the billing stand-in answers unpaid, so there are none.
+        private readonly HashSet<string> paidReceipts = new HashSet<string>();
+
         private Account Receipt(ObjectId accountID, string receipt)
         {
             Account a = Acc(accountID);
             Check(!string.IsNullOrEmpty(receipt), ErrorCode.ERROR_ARGUMENTS);
+            Check(paidReceipts.Remove(receipt));
             return a;
         }
 

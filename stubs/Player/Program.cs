@@ -1,4 +1,4 @@
-// Stand-in for Unity's player: dotnet run --project stubs/Player -- [--server HOST] [--data DIR]; typed lines on standard input stand in for touches and the screen.
+// Stand-in for Unity's player: dotnet run --project stubs/Player -- [--server HOST] [--data DIR] [--login DEVICE]; typed lines on standard input stand in for touches and the screen.
 using System;
 using System.Collections.Concurrent;
 using System.IO;
@@ -10,12 +10,13 @@ public static class Program
 {
 	public static void Main(string[] args)
 	{
-		string server = "127.0.0.1", data = Path.Combine(Path.GetTempPath(), "NinjaWarriorPlayer");
+		string server = "127.0.0.1", data = Path.Combine(Path.GetTempPath(), "NinjaWarriorPlayer"), login = null;
 		for (int i = 0; i + 1 < args.Length; i += 2)
 			if (args[i] == "--server") server = args[i + 1];
 			else if (args[i] == "--data") data = args[i + 1];
+			else if (args[i] == "--login") login = args[i + 1];
 		EngineHost.PersistentDataPath = data;
-		Scenes.Register(server);
+		Scenes.Register(server, login);
 		EngineHost.LoadFirstScene();
 
 		var lines = new BlockingCollection<string>();
@@ -51,7 +52,8 @@ public static class Program
 			case "alert": EtceteraAndroid.AnswerAlert(line.Substring(5).Trim()); break;
 			case "tap" when words.Length == 1: Touch(Vector2.zero); break;
 			case "swipe" when words.Length == 2 && swipes.ContainsKey(words[1]): Touch(swipes[words[1]]); break;
-			case "tap" when go != null: UICamera.Tap(go); break;
+			// as NGUI's camera, a tap reaches no object whose collider is disabled (a hidden button)
+			case "tap" when go != null && go.GetComponent<Collider>()?.enabled != false: UICamera.Tap(go); break;
 			case "type" when go != null && words.Length == 3: UIInput.Type(go, words[2]); break;
 			case "tap": case "type": Console.WriteLine("no active object " + (words.Length > 1 ? words[1] : "")); break;
 			default: Console.WriteLine("commands: tap [PATH], swipe up|down|left|right, type PATH TEXT, wait SECONDS, screen, alert BUTTON, quit"); break;

@@ -1,16 +1,21 @@
 // Stand-in for the game's Unity scenes: builders that make only the objects each scene's code finds by name or type.
 using System.Linq;
+using System.Reflection;
+using System.Security.Cryptography;
 using Ixnonex.NinjaWarrior;
 using NinjaWarriorClassLib;
 using UnityEngine;
 
 public static class Scenes
 {
-	// Registers the boot scene (0), the main menu (1) and, once the theme refs are known, the courses; server is the game server's host.
-	public static void Register(string server)
+	// Registers the boot scene (0), the main menu (1) and, once the theme refs are known, the courses; server is the game server's host,
+	// login the device to log in as (AnyUserLogin's deviceId as set in the scene) or null.
+	public static void Register(string server, string login)
 	{
+		PointBark(server);
 		EngineHost.RegisterScene(0, "NinjaWarrior_Boot", () =>
 		{
+			new GameObject("AnyUserLogin").AddComponent<AnyUserLogin>().deviceId = login;
 			new GameObject("StateManager").AddComponent<StateManagerUnity>();
 			new GameObject("UpdateAvailableHosts").AddComponent<UpdateAvailableHosts>().overrideIP = server;
 			new GameObject("SystemDialogManager").AddComponent<SystemDialogManager>();
@@ -34,6 +39,12 @@ public static class Scenes
 			controller.stagePlatform = platform;
 			controller.stageLight = Child(stage, "StageLight").AddComponent<Light>();
 			controller.stageCamera = Child(stage, "StageCamera").AddComponent<Camera>();
+			// the toast that AchievementManager shows when an achievement is unlocked
+			GameObject popup = new GameObject("AchievementPopup"), parent = Child(popup, "achievementParent");
+			Child(parent, "lbl_achievement_desc").AddComponent<UILabel>();
+			foreach (string badge in new[] { "spr_badge_bronze", "spr_badge_silver", "spr_badge_gold" })
+				Child(parent, badge).AddComponent<UISprite>();
+			popup.AddComponent<AchievementPopup>();
 		});
 	}
 
@@ -123,6 +134,15 @@ public static class Scenes
 	static void Serialized(Object target, string field, object value)
 	{
 		target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
+	}
+
+	// Bark's event host (an outside server) is the stand-in server's on the same host (port 3152), and Bark encrypts with that host's key.
+	static void PointBark(string server)
+	{
+		RSACryptoServiceProvider rsa = new RSACryptoServiceProvider();
+		rsa.FromXmlString(GameServer.EventKey.Public);
+		typeof(Bark).GetField("rsaCryptoServiceProvider", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, rsa);
+		typeof(Bark).GetField("externalServer", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, "http://" + server + ":3152/event.aspx?");
 	}
 
 	static GameObject Child(GameObject parent, string name)

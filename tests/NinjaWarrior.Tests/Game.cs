@@ -19,9 +19,11 @@ namespace NinjaWarrior.Tests
         private readonly GameServer.Server server = new GameServer.Server();
         private readonly StringWriter log = new StringWriter();
         private readonly TextWriter console = Console.Out;
+        private readonly string serverVersion;
 
-        public Game(bool serverUp = true)
+        public Game(bool serverUp = true, string serverVersion = null)
         {
+            this.serverVersion = serverVersion;
             Console.SetOut(TextWriter.Synchronized(log));
             if (serverUp)
                 StartServer();
@@ -29,11 +31,14 @@ namespace NinjaWarrior.Tests
 
         public void StartServer()
         {
-            server.Start(3150, FreePort(), Path.Combine(Dir, "files"));
+            server.Start(3150, FreePort(), Path.Combine(Dir, "files"), serverVersion);
         }
 
         // The server's log: one line per command ("COMMAND player errorCode").
         public string ServerLog { get { return log.ToString(); } }
+
+        // The device to log in as (stubs/Player --login, one of GameData.json's seeded players), or null for this device's own player.
+        public string Login;
 
         public string Play(params string[] lines)
         {
@@ -45,6 +50,11 @@ namespace NinjaWarrior.Tests
             };
             foreach (string arg in new[] { Path.Combine(AppContext.BaseDirectory, "Player.dll"), "--server", "127.0.0.1", "--data", Path.Combine(Dir, "device") })
                 start.ArgumentList.Add(arg);
+            if (Login != null)
+            {
+                start.ArgumentList.Add("--login");
+                start.ArgumentList.Add(Login);
+            }
             using (Process player = Process.Start(start))
             {
                 player.ErrorDataReceived += (o, e) => { };
