@@ -1,0 +1,92 @@
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace NinjaWarrior.Tests
+{
+    // A single-player course from the stage select to its results, its pause, and the swipe tutorial's course.
+    public class CourseTests
+    {
+        const string Menus = "GameUI_BASE/Menus/";
+        const string Stage = Menus + "NW_UI_MAP/tbl_stage_selection/tbl_parent/tbl_moveable_table/NW_UI_STAGE_SELECT_STAGE_";
+        const string Go = "tap " + Menus + "NW_UI_ITEM_INVENTORY/NW_UI_ITEM_MENU_LEFT_BOX/left_box/btn_red_big";
+        const string Results = Menus + "NW_UI_INGAME_STAGE_RESULT_2/";
+        const string Pause = "tap " + Menus + "NW_UI_INGAME_ALLINONE/NW_UI_INGAME_TOP/btn_pause";
+
+        // Hana's start of the day (login bonus and its screens), then her stage select, then the lines.
+        static string[] AsHana(params string[] lines)
+        {
+            return new[] { "wait 20", "tap " + Menus + "NW_UI_LOGIN_BONUS/center_box/scrn_login_bonus_screen/tbl_calendar_boxes/NW_UI_LOGIN_BONUS_BOX_13", "wait 2",
+                "tap " + Menus + "NW_UI_REWARD_POPUP/btn_ok", "wait 1", "tap " + Menus + "NW_UI_CHANCE_REMINDER/btn_home", "wait 2",
+                "tap " + Menus + "NW_UI_EVENT_MENU/Container/go_home/NW_EVENT_BUTTON(Clone)", "wait 2",
+                "tap " + Menus + "NW_UI_HOME/tbl_mainmenutable/tbl_draggable_panel/btn_a_single_player", "wait 3" }
+                .Concat(lines).Concat(new[] { "quit" }).ToArray();
+        }
+
+        [Fact]
+        public void AFinishedRunIsReadOnTheResultsAndThenOnTheStageSelect()
+        {
+            using (Game game = new Game { Login = "seed-hana" })
+            {
+                // the run: off at a right swipe, down at the hazard, back at the respawn, a right swipe on to the finish
+                string shown = game.Play(AsHana("tap " + Stage + "01/btn_stage", "wait 3", Go, "wait 10", "swipe right",
+                    "wait 9", "swipe right", "wait 5", "screen",
+                    "tap " + Results + "btn_bottom/btn_select_stage", "wait 15", "screen"));
+
+                Assert.Contains("NWUSEBOOST", game.ServerLog);
+                Assert.Contains("PLAYER,DEATH,SinglePlayer", game.ServerLog);
+                Assert.Contains("NWADDLEADERBOARDENTRY Hana SUCCESS", game.ServerLog);
+                string time = Regex.Match(shown, Results + @"center_box/lbl_countTimepassed: (\S+)").Groups[1].Value;
+                Assert.Matches(@"^0:[01]\d:\d{3}$", time);
+                Assert.Contains(Results + "center_box/lbl_best_time: 0:55:000", shown);
+                Assert.Contains(Results + "center_box/spr_stamp_new_record: NEW RECORD", shown);
+                Assert.Contains(Results + "center_box/sp_stars/star_3/spr_star: STAR", shown);
+                Assert.Contains(Results + "sp_rewards/bar_coins/lbl_countCoin: 80", shown);
+                Assert.Contains(Stage + "01/btn_stage/lbl_countBestScore: " + time, shown);
+                Assert.Contains(Stage + "00/btn_stage/lbl_countBestScore: 0:44:000", shown);
+            }
+        }
+
+        [Fact]
+        public void APausedRunResumesAndIsLeftForTheMenusWithoutAResult()
+        {
+            using (Game game = new Game { Login = "seed-hana" })
+            {
+                string shown = game.Play(AsHana("tap " + Stage + "00/btn_stage", "wait 3", Go, "wait 10", "swipe right", "wait 1",
+                    Pause, "wait 1", "screen", "tap " + Menus + "NW_UI_INGAME_PAUSE/pause_menu/btn_resume", "wait 1", "screen",
+                    Pause, "wait 1", "tap " + Menus + "NW_UI_INGAME_PAUSE/pause_menu/btn_go_back_to_home", "wait 15", "screen"));
+
+                Assert.Contains(Menus + "NW_UI_INGAME_PAUSE/pause_menu/btn_go_back_to_home/lbl_go_back_to_home: GO BACK TO HOME", shown);
+                Assert.DoesNotContain("NWADDLEADERBOARDENTRY", game.ServerLog);
+                Assert.DoesNotContain(Results, shown);
+                string home = shown.Substring(shown.LastIndexOf("> screen"));
+                Assert.Contains(Menus + "NW_UI_HOME/prnt_bars_rankings/ranking/lbl_countGlobalRanking", home);
+                Assert.DoesNotContain("NW_UI_INGAME_PAUSE", home);
+            }
+        }
+
+        [Fact]
+        public void ANewPlayersFirstCourseIsTheSwipeTutorialPlayedToItsEnd()
+        {
+            using (Game game = new Game())
+            {
+                string shown = game.Play("wait 25", "tap " + Menus + "NW_UI_HOME/tbl_mainmenutable/tbl_draggable_panel/btn_a_single_player", "wait 3",
+                    "tap", "wait 1", "tap " + Stage + "00/btn_stage", "wait 3", "tap", "wait 1", Go, "wait 10",
+                    "screen", "swipe right", "wait 2", "screen", "swipe up", "wait 5", "screen", "swipe right", "wait 3", "screen",
+                    "swipe down", "wait 3", "screen", "swipe down", "wait 8",
+                    "tap " + Menus + "NW_UI_LEVEL_UP_POPUP/center_box/btn_ok", "wait 2", "screen",
+                    "tap " + Results + "btn_bottom/btn_home", "wait 20", "screen", "quit");
+
+                foreach (string step in new[] { "Swipe right to run.", "Swipe up to jump.", "Swipe right to vault over.", "Swipe down to slide.", "Swipe down as you land to tuck and roll." })
+                    Assert.Contains("tutorial_girl/spr_txt_lbl: " + step, shown);
+                Assert.Contains("NWSAVETUTORIALPROGRESS Ninja1 SUCCESS", game.ServerLog);
+                Assert.Contains("NWADDLEADERBOARDENTRY Ninja1 SUCCESS", game.ServerLog);
+                Assert.Matches(Results.Replace("(", @"\(") + @"center_box/lbl_countTimepassed: 0:\d\d:\d{3}", shown);
+                // home again, as the course's home button leads
+                string home = shown.Substring(shown.LastIndexOf("> screen"));
+                Assert.Contains(Menus + "NW_UI_HOME/prnt_bars_rankings/ranking/lbl_countGlobalRanking", home);
+                Assert.Contains("level_bar/lbl_countLevel: 2", home);
+            }
+        }
+    }
+}
