@@ -301,7 +301,7 @@ public class Menu_PlayerInventory : Menu_InventoryBase
 				{
 					// Avatar part sell price is indexed by the part's level, while a boost has one
 					// flat price.
-					sellConfirmMsg = string.Format(sellConfirmMsg, Localization.instance.Localize(refItem.name), (refItem as NWRefAvatarPartData).sellAmount[itemToSell.levelOrCount]);
+					sellConfirmMsg = string.Format(sellConfirmMsg, Localization.instance.Localize(refItem.name), (refItem as NWRefAvatarPartData).sellAmount[itemToSell.levelOrCount - 1]);
 				}
 				else if(itemToSell.itemType == ItemType.Boost)
 				{ 
