@@ -6,7 +6,7 @@
 //   Root/Back tag=Background          tag=NAME gives it that tag (before active=false when both are written).
 //     + UILabel                       a component added to the last node (the component type by its simple name).
 //       text = Hello                  an indented "name = value" sets a public field of the last component.
-// Values are parsed by the field's type: string, enum by name, @Root/Panel (that node, or its component of the
+// Values are parsed by the field's type: string, enum by name, number or bool, @Root/Panel (that node, or its component of the
 // field's type), @Root/Panel:UIButton (that component); arrays and List<T>: elements separated by ';' (none: empty).
 using System;
 using System.Collections;
@@ -97,6 +97,7 @@ namespace UnityEngine
 			}
 			if (t == typeof(string)) return v;
 			if (t.IsEnum) return Enum.Parse(t, v);
+			if (t.IsPrimitive) return Convert.ChangeType(v, t, System.Globalization.CultureInfo.InvariantCulture);
 			string[] r = v.Substring(1).Split(':');
 			GameObject g = nodes[r[0]];
 			if (r.Length == 2) return g.comps.First(c => c.GetType().Name == r[1]);
