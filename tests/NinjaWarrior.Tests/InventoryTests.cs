@@ -57,6 +57,24 @@ namespace NinjaWarrior.Tests
             }
         }
 
+        // Customize: the skin colours and genders listed from the reference data; choosing another
+        // and equipping it sends both to the server.
+        [Fact]
+        public void SkinAndGenderAreSetFromCustomize()
+        {
+            const string Tabs = Inv + "NW_UI_ITEM_MENU_BASE/top_bar/";
+            using (Game game = new Game { Login = "seed-hana" })
+            {
+                string shown = game.Play(FromHome("tap " + Home + "btn_g_inventory", "wait 2", "tap " + Tabs + "top_tabs/btn_customize", "wait 2",
+                    "tap " + Tabs + "tabs_customize/btn_b_skin", "wait 2", "screen", "tap " + Item + "3", "wait 2", "tap " + Left + "btn_red_big", "wait 2",
+                    "tap " + Tabs + "tabs_customize/btn_d_gender", "wait 2", "screen", "tap " + Item + "0", "wait 3", "tap " + Left + "btn_red_big", "wait 2"));
+
+                Assert.Contains(Item + "3/btn_item/lbl_item_name: Dark", shown);
+                Assert.Contains(Item + "0/btn_item/lbl_item_name: Male", shown);
+                Assert.Equal(2, game.ServerLog.Split('\n').Count(l => l.StartsWith("NWSETGENDERANDSKIN Hana SUCCESS")));
+            }
+        }
+
         // The hat costs 800 coins; the gi 150 gems, more than Hana has: the game's own refusal,
         // whose yes leads to the money shop, where nothing is bought (billing answers unpaid).
         [Fact]
