@@ -12,7 +12,7 @@ public class UpdateAvailableHosts : MonoBehaviour
 
 	/// <summary>
 	/// An empty overrideIP keeps the default hosts; otherwise it becomes the only host and maps to
-	/// itself in DNS.
+	/// itself in DNS, and profile pictures come from the file store that the server names.
 	/// </summary>
 	private void Start()
 	{
@@ -24,6 +24,7 @@ public class UpdateAvailableHosts : MonoBehaviour
 					overrideIP
 			});
 			DNS.Add(overrideIP, overrideIP);
+			DevOrAlive.ProfilePicURL = null;
 		}
 	}
 }

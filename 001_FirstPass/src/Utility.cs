@@ -6,9 +6,12 @@ public static class DevOrAlive
 	/// </summary>
 	private static string[] AvailableHosts = new string[] { "livegame.example" };
 
+	// The live picture host; UpdateAvailableHosts.overrideIP sets it to null: the file store's profilepics bucket.
+	public static string ProfilePicURL = "http://profilepics.example/";
+
 	public static string GetProfilePicURL()
     {
-		return "http://profilepics.example/";
+		return ProfilePicURL ?? Ixnonex.NinjaWarrior.Globals.S3DownloadURL + "/" + Ixnonex.NinjaWarrior.Globals.BUCKET_PROFILEPICS + "/";
     }
 
 	public static string[] GetAvailableHosts()

@@ -36,12 +36,13 @@ namespace GameServer
         public int giftClaimDays;
         // Players who have already played, each logged in by its mobile id (stubs/Player --login),
         // with who sees whom as a friend, their dojos (members by the players' dojoID), wall
-        // messages (a player's or dojo's wall by receiverID) and best runs.
+        // messages (a player's or dojo's wall by receiverID), best runs and who has a profile picture.
         public List<Account> seedPlayers;
         public List<NWRelationshipData> seedFriends;
         public List<NWDojoData> seedDojos;
         public List<NWWallMessage> seedWallMessages;
         public List<NWLeaderboardEntryData> seedRuns;
+        public List<ObjectId> seedProfilePics;
     }
 
     internal class Account

@@ -53,6 +53,10 @@ namespace GameServer
                 if (!File.Exists(file))
                     File.WriteAllText(file, bundle);
             }
+            // Seeded profile pictures (blank) in the profilepics bucket, named by player id.
+            Directory.CreateDirectory(Path.Combine(filesDir, "profilepics"));
+            foreach (ObjectId id in refs.seedProfilePics)
+                File.WriteAllText(Path.Combine(filesDir, "profilepics", id.ToString()), "profile picture");
             DateTime changed = Second(File.GetLastWriteTimeUtc(dataFile));
             foreach (Achievement achievement in refs.achievements)
                 achievement.lastUpdated = changed;
