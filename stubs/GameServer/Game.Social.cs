@@ -180,7 +180,11 @@ namespace GameServer
             {
                 Acc(s.accountID);
                 Check(dojos.ContainsKey(s.dojoID), ErrorCode.ERROR_ARGUMENTS);
-                return new NWDojoMemberListReply { memberList = dojos[s.dojoID].members.Select(id => Public(accounts[id])).ToList() };
+                // By ninja points, each with its zero-based place in the dojo.
+                List<NWPlayerData> members = dojos[s.dojoID].members.Select(id => Public(accounts[id])).OrderByDescending(p => p.countNinjaPoints).ToList();
+                for (int i = 0; i < members.Count; i++)
+                    members[i].dojoPosition = i;
+                return new NWDojoMemberListReply { memberList = members };
             });
             On<NWDojoFindData>("NWDOJOSEARCH", s =>
             {
