@@ -4,7 +4,7 @@ namespace NinjaWarriorClassLib
 {
     public class NWPlayerProfileData : ReplyBase
     {
-        public NWPlayerData playerData;
+        public NWPlayerData playerData = new NWPlayerData();
         public NWDojoData dojoData;
         public NWInvAllItems inventoryData;
         public NWLeaderboardEntryDataList leaderboardTimesList;

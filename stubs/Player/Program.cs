@@ -40,7 +40,8 @@ public static class Program
 	{
 		string[] words = line.Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
 		if (words.Length == 0) return true;
-		GameObject go = words.Length > 1 ? GameObject.Find(words[1]) : null;
+		// a tapped path is the rest of the line (object names may hold spaces)
+		GameObject go = words.Length > 1 ? GameObject.Find(words[0] == "tap" ? line.Substring(4).Trim() : words[1]) : null;
 		switch (words[0])
 		{
 			case "quit": return false;
