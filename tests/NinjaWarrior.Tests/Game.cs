@@ -35,7 +35,7 @@ namespace NinjaWarrior.Tests
         // The server's log: one line per command ("COMMAND player errorCode").
         public string ServerLog { get { return log.ToString(); } }
 
-        // The device to log in as (stubs/Player --login, one of GameData.json's seeded players), or null for this device's own player.
+        // The device to log in as (stubs/Player --login, one of GameData.json's seeded players; each its own data folder), or null for this device's own player.
         public string Login;
 
         public string Play(params string[] lines)
@@ -46,7 +46,7 @@ namespace NinjaWarrior.Tests
                 RedirectStandardOutput = true,
                 RedirectStandardError = true,
             };
-            foreach (string arg in new[] { Path.Combine(AppContext.BaseDirectory, "Player.dll"), "--server", "127.0.0.1", "--data", Path.Combine(Dir, "device") })
+            foreach (string arg in new[] { Path.Combine(AppContext.BaseDirectory, "Player.dll"), "--server", "127.0.0.1", "--data", Path.Combine(Dir, "device" + Login) })
                 start.ArgumentList.Add(arg);
             if (Login != null)
             {
