@@ -149,7 +149,7 @@ namespace NinjaWarrior.Tests
                     "type " + Social.DojoForm + "description_input_box Fly high", "tap " + Social.DojoForm + "btn_create_edit", "wait 2", "screen",
                     "tap " + Social.Dojo + "tabs_dojo/btn_tab_edit_dojo_info", "type " + Social.DojoForm + "description_input_box Fly higher",
                     "tap " + Social.DojoForm + "btn_create_edit", "wait 1", "screen", Social.Yes, "wait 2", "screen", "quit");
-                Assert.Contains("lbl_body_message: A dojo name needs at least three letters.", yuki);
+                Assert.Contains("lbl_body_message: A dojo name needs at least two characters.", yuki);
                 Assert.Contains("NWDOJOCREATE Yuki ERROR", game.ServerLog);
                 Assert.Contains("pnl_dojo_info_box/lbl_dojo_title: Crane Dojo", yuki);
                 Assert.Contains(Social.Members + "00/lbl_dojo_title: Master", yuki);
