@@ -12,7 +12,7 @@ namespace NinjaWarriorClassLib
         public int themeIndex;
         public bool isFemale;
         public ObjectId avatarSkinColor;
-        public List<ObjectId> equippedBoosts;
+        public List<ObjectId> equippedBoosts = new List<ObjectId>();
         public List<NWEquippedAvatarPart> equippedParts = new List<NWEquippedAvatarPart>();
         public bool isRetaliation;
         public ObjectId opponentID;

@@ -206,14 +206,21 @@ namespace GameServer
             });
         }
 
-        // Keeps the player's best time per level; pays the run (times one plus its stars) and,
-        // beating an opponent, the multiplayer bonuses, and posts a battle message on their wall.
+        // Keeps the player's best time per level and pays the run (times one plus its stars; a lost
+        // race pays nothing). A race against another player's best (multiplayer mode) moves ninja
+        // points by the stat gap as the random opponent screen prices it: the winner gains, the
+        // loser pays, and a battle message on the opponent's wall tells them their side.
         private ReplyBase AddEntry(NWAddLeaderboardEntryPracticeData s)
         {
             NWLeaderboardEntryData run = s.leaderboardEntry;
             Account a = Acc(run.accountID);
             NWRefLevelData level = Level(run.challengeID);
             Check(level != null && run.courseTime > 0, ErrorCode.ERROR_ARGUMENTS);
+            Check(!refs.themes.specialCompThemes.Exists(t => t.levels.Contains(level)) || a.data.inSpecialComp);
+            bool versus = s.mode == Mode.Multiplayer && run.opponentID != ObjectId.Empty;
+            Entry theirs = versus ? entries.Find(e => e.data.accountID == run.opponentID && e.data.challengeID == run.challengeID) : null;
+            NWLeaderboardEntryData opponent = theirs == null ? new NWLeaderboardEntryData { courseTime = run.opponentCourseTime,
+                equippedBoosts = run.opponentEquippedBoostRefs, equippedParts = run.opponentEquippedParts } : theirs.data;
             Entry best = entries.Find(e => e.data.accountID == a.data._id && e.data.challengeID == run.challengeID);
             NWRewardDataList reply = new NWRewardDataList { oldBestCourseTime = best == null ? -1 : best.data.courseTime };
             if (best == null || run.courseTime < best.data.courseTime)
@@ -224,29 +231,59 @@ namespace GameServer
                 best.at = Now();
             }
             reply.courseRanking = Ranked(best).data.courseRank;
-            bool versus = run.opponentID != ObjectId.Empty;
-            bool won = !versus || run.courseTime < run.opponentCourseTime;
+            // Equal to the millisecond is a win, as the result screen shows it.
+            bool won = !versus || run.courseTime / TimeSpan.TicksPerMillisecond <= opponent.courseTime / TimeSpan.TicksPerMillisecond;
             int stars = level.targetTimes.Count(t => run.courseTime <= t);
             reply.rewards = refs.runRewards.Select(r => won ? r * (1 + stars) : 0).ToList();
-            if (versus && won)
+            if (versus)
             {
-                List<int> diffs = refs.globals.mpNPStatDiff;
-                int step = diffs.FindIndex(d => run.opponentLevel - a.data.countLevel <= d);
-                reply.mpNPStatDiffReward = (int)refs.globals.mpNPStatDiffReward[step < 0 ? diffs.Count - 1 : step];
-                reply.mpNPTimeDiffReward = (int)((run.opponentCourseTime - run.courseTime) / TimeSpan.TicksPerSecond);
-                if (accounts.ContainsKey(run.opponentID))
+                List<NWEquippedAvatarPart> mine = a.data.equippedAvatarItems.Select(id => a.inv.avatarParts.Find(p => p._id == id)).Where(p => p != null)
+                    .Select(p => new NWEquippedAvatarPart { partRefId = p.refID, partLevel = p.levelOrCount }).ToList();
+                double gap = (Bonus(run.equippedBoosts, mine) - Bonus(opponent.equippedBoosts, opponent.equippedParts)) * 100;
+                reply.mpNPStatDiffReward = won ? StatReward(gap) : -Math.Min(StatReward(-gap), a.data.countNinjaPoints);
+                if (won)
+                    reply.mpNPTimeDiffReward = (int)((opponent.courseTime - run.courseTime) / TimeSpan.TicksPerSecond);
+                Account o;
+                if (accounts.TryGetValue(run.opponentID, out o))
+                {
+                    int theirChange = won ? -Math.Min(reply.mpNPStatDiffReward, o.data.countNinjaPoints) : -reply.mpNPStatDiffReward;
+                    o.data.countNinjaPoints += theirChange;
                     Wall(run.opponentID).Add(new NWWallMessage
                     {
-                        _id = ObjectId.GenerateNewId(), type = WallMessageType.Battle, senderID = a.data._id, receiverID = run.opponentID, message = "",
-                        oppID = a.data._id, challengeID = run.challengeID, dateSent = Now(), oppIsRetaliating = run.isRetaliation,
-                        oppDojoName = DojoOf(a) == null ? "" : DojoOf(a).data.name, oppDojoRank = a.data.dojoRank
+                        _id = ObjectId.GenerateNewId(), type = WallMessageType.Battle, senderID = a.data._id, receiverID = run.opponentID,
+                        message = (theirChange > 0 ? "win|" : "lose|") + theirChange, oppID = a.data._id, challengeID = run.challengeID,
+                        dateSent = Now(), oppIsRetaliating = run.isRetaliation, oppDojoName = DojoOf(a) == null ? "" : DojoOf(a).data.name, oppDojoRank = a.data.dojoRank
                     });
+                }
             }
             a.data.countCoins += reply.rewards[0];
             a.data.countGems += reply.rewards[1];
             a.data.countNinjaPoints += reply.rewards[2] + reply.mpNPStatDiffReward + reply.mpNPTimeDiffReward;
             AddXp(a, reply.rewards[3], reply.levelUpRewardIDs);
             return reply;
+        }
+
+        // As the random opponent screen adds it up: every stat value of each boost, and the five
+        // stats of each part at its level.
+        private double Bonus(List<ObjectId> boosts, List<NWEquippedAvatarPart> parts)
+        {
+            double bonus = 0;
+            foreach (NWRefBoostData boost in (boosts ?? new List<ObjectId>()).Select(id => refs.items.boosts.Find(b => b._id == id)).Where(b => b != null))
+                bonus += boost.statBoostValue.Sum();
+            foreach (NWEquippedAvatarPart part in parts ?? new List<NWEquippedAvatarPart>())
+            {
+                NWRefAvatarPartData r = refs.items.avatarParts.Find(p => p._id == part.partRefId);
+                if (r != null)
+                    bonus += r.dexterity[part.partLevel - 1] + r.endurance[part.partLevel - 1] + r.jump[part.partLevel - 1] + r.speed[part.partLevel - 1] + r.strength[part.partLevel - 1];
+            }
+            return bonus;
+        }
+
+        // The reward of the first stat-gap step at or above the gap, else of the last step.
+        private int StatReward(double gap)
+        {
+            int step = refs.globals.mpNPStatDiff.FindIndex(d => gap <= d);
+            return (int)refs.globals.mpNPStatDiffReward[step < 0 ? refs.globals.mpNPStatDiffReward.Count - 1 : step];
         }
 
         // A run carries the runner's look as it is now.
