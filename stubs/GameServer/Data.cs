@@ -42,6 +42,10 @@ namespace GameServer
         public List<NWDojoData> seedDojos;
         public List<NWWallMessage> seedWallMessages;
         public List<NWLeaderboardEntryData> seedRuns;
+        // Each seeded run's ghost (the file store's replays/<accountID><challengeID>, as the game
+        // saves a run's keys) runs straight along +z from the spawn this far, the course scene's
+        // finish line, in the run's course time.
+        public float seedGhostLength;
         public List<ObjectId> seedProfilePics;
     }
 

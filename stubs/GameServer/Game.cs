@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
@@ -111,7 +112,46 @@ namespace GameServer
                 Wall(message.receiverID).Add(message);
             }
             foreach (NWLeaderboardEntryData run in refs.seedRuns)
+            {
                 entries.Add(new Entry { data = Stamp(accounts[run.accountID], run), at = Now() });
+                string ghost = Path.Combine(filesDir, "replays", run.accountID.ToString() + run.challengeID.ToString());
+                Directory.CreateDirectory(Path.GetDirectoryName(ghost));
+                if (!File.Exists(ghost))
+                    File.WriteAllBytes(ghost, Ghost(run.courseTime / (float)TimeSpan.TicksPerSecond));
+            }
+        }
+
+        // A ghost in ReplayManager.ToBytes's layout, deflated as the game's CLZF2 stand-in does it:
+        // the sample rate; the key streams y, z and roty sampled at that rate; the "anim" events
+        // (play type, clip, time, queue mode, start). This one runs from the spawn to the finish.
+        private byte[] Ghost(float seconds)
+        {
+            const byte rate = 20;
+            MemoryStream raw = new MemoryStream();
+            BinaryWriter w = new BinaryWriter(raw);
+            int count = 1 + (int)(seconds * rate);
+            w.Write(rate);
+            w.Write((byte)3);
+            foreach (string stream in new[] { "y", "z", "roty" })
+            {
+                w.Write(stream);
+                w.Write(count);
+                for (int i = 0; i < count; i++)
+                    w.Write(stream == "z" ? Math.Min(i / (float)rate / seconds, 1) * refs.seedGhostLength : 0f);
+            }
+            w.Write((byte)1);
+            w.Write("anim");
+            w.Write(1);
+            w.Write((byte)0);
+            w.Write("NW_run_001");
+            w.Write(0f);
+            w.Write((byte)0);
+            w.Write(0f);
+            w.Flush();
+            MemoryStream packed = new MemoryStream();
+            using (DeflateStream deflate = new DeflateStream(packed, CompressionMode.Compress))
+                raw.WriteTo(deflate);
+            return packed.ToArray();
         }
 
         private void Hash(string collection, object data)
