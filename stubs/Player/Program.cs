@@ -52,7 +52,8 @@ public static class Program
 			case "alert": EtceteraAndroid.AnswerAlert(line.Substring(5).Trim()); break;
 			case "tap" when words.Length == 1: Touch(Vector2.zero); break;
 			case "swipe" when words.Length == 2 && swipes.ContainsKey(words[1]): Touch(swipes[words[1]]); break;
-			case "tap" when go != null: UICamera.Tap(go); break;
+			// as NGUI's camera, a tap reaches no object whose collider is disabled (a hidden button)
+			case "tap" when go != null && go.GetComponent<Collider>()?.enabled != false: UICamera.Tap(go); break;
 			case "type" when go != null && words.Length == 3: UIInput.Type(go, words[2]); break;
 			case "tap": case "type": Console.WriteLine("no active object " + (words.Length > 1 ? words[1] : "")); break;
 			default: Console.WriteLine("commands: tap [PATH], swipe up|down|left|right, type PATH TEXT, wait SECONDS, screen, alert BUTTON, quit"); break;
