@@ -154,6 +154,7 @@ public class Menu_FriendDojoRanking : Menu_Base
                     cachedEntries[menuFilter][int.Parse(param.sender.parent.name)].leaderboardData.accountID;
 
                 Globals.multiplayerOpponent.oppName = cachedEntries[menuFilter][int.Parse(param.sender.parent.name)].username;
+                Globals.multiplayerOpponent.oppStageData = cachedEntries[menuFilter][int.Parse(param.sender.parent.name)].leaderboardData;
 
                 MenuManager.Instance.ShowMenu(MenusToDisplay.BoostAvatarEditor, string.Empty);
             }
