@@ -618,9 +618,9 @@ public class Menu_SinglePlayerStageSelect : Menu_Base {
         var eventBtn = stageBtn.GetComponent<EventButton>();
         eventBtn.SetEventMessage(levelId.ToString());
 
-        // A stage is playable when it is unlocked in single player, completed on both the cached
+        // A stage is playable when it is unlocked in single player or the special competition, completed on both the cached
         // and personal boards and not midoriyama in a multiplayer race, or always in practice.
-        if ((LeaderboardManager.Leaderboard.StageUnlocked(levelId, Globals.currentThemeIndex) && Globals.mode == Mode.SinglePlayer)
+        if ((LeaderboardManager.Leaderboard.StageUnlocked(levelId, Globals.currentThemeIndex) && (Globals.mode == Mode.SinglePlayer || Globals.mode == Mode.SpecialCompetition))
             || (Globals.mode == Mode.Multiplayer
             && LeaderboardManager.Leaderboard.StageCompleted(LeaderboardManager.Leaderboard.cachedLeaderBoard, levelId)
             && LeaderboardManager.Leaderboard.StageCompleted(LeaderboardManager.Leaderboard.personalLeaderBoard, levelId)
