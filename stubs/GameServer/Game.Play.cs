@@ -313,8 +313,9 @@ namespace GameServer
                 found.coinPosIDsFound.Clear();
                 found.itemPosIDsFound.Clear();
             }
-            List<int> coins = (s.coinPosIDsFound ?? new List<int>()).Distinct().Where(p => p >= 0 && p < level.totalCoinPickups && !found.coinPosIDsFound.Contains(p)).ToList();
-            List<int> boxes = (s.itemPosIDsFound ?? new List<int>()).Distinct().Where(p => p >= 0 && p < level.totalLootBoxes && !found.itemPosIDsFound.Contains(p)).ToList();
+            // A spot's id is the hash of its place (LootManager.GenerateLootID); a level has only so many.
+            List<int> coins = (s.coinPosIDsFound ?? new List<int>()).Distinct().Where(p => !found.coinPosIDsFound.Contains(p)).Take(level.totalCoinPickups - found.coinPosIDsFound.Count).ToList();
+            List<int> boxes = (s.itemPosIDsFound ?? new List<int>()).Distinct().Where(p => !found.itemPosIDsFound.Contains(p)).Take(level.totalLootBoxes - found.itemPosIDsFound.Count).ToList();
             found.coinPosIDsFound.AddRange(coins);
             found.itemPosIDsFound.AddRange(boxes);
             found.timeLastPlayed = Now();
