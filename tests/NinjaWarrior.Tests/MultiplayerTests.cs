@@ -1,0 +1,162 @@
+using System;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace NinjaWarrior.Tests
+{
+    // Races against the seeded players' ghosts, each from the menus as Hana (seed-hana) plays it.
+    public class MultiplayerTests
+    {
+        const string Home = "GameUI_BASE/Menus/NW_UI_HOME/tbl_mainmenutable/tbl_draggable_panel/";
+        const string Go = "GameUI_BASE/Menus/NW_UI_ITEM_INVENTORY/NW_UI_ITEM_MENU_LEFT_BOX/left_box/btn_red_big";
+        const string Wall = "GameUI_BASE/Menus/NW_UI_HOME/NW_UI_MESSAGE_WALL/tbl_message_wall";
+        const string Result = "GameUI_BASE/Menus/NW_UI_INGAME_STAGE_RESULT_2/";
+
+        // Today's login bonus taken, then home.
+        static readonly string[] Start =
+        {
+            "wait 22",
+            "tap GameUI_BASE/Menus/NW_UI_LOGIN_BONUS/center_box/scrn_login_bonus_screen/tbl_calendar_boxes/NW_UI_LOGIN_BONUS_BOX_12", "wait 2",
+            "tap GameUI_BASE/Menus/NW_UI_REWARD_POPUP/btn_ok", "wait 2",
+            "tap GameUI_BASE/Menus/NW_UI_CHANCE_REMINDER/btn_home", "wait 2",
+            "tap GameUI_BASE/Menus/NW_UI_EVENT_MENU/Container/go_home/NW_EVENT_BUTTON(Clone)", "wait 2",
+        };
+
+        // The course from the boost screen's Go: the intro, the run, up again after the hazard, the finish.
+        static readonly string[] Run =
+        {
+            "tap " + Go, "wait 12", "tap", "wait 1", "swipe right", "wait 5",
+            "tap", "wait 1", "swipe right", "wait 1", "tap", "wait 3", "swipe right", "wait 4", "screen",
+        };
+
+        static string Play(Game game, params string[][] parts)
+        {
+            return game.Play(parts.SelectMany(p => p).Concat(new[] { "quit" }).ToArray());
+        }
+
+        static string Label(string shown, string path)
+        {
+            Match m = Regex.Match(shown, Regex.Escape(path) + ": (.*)");
+            Assert.True(m.Success, path + " not shown");
+            return m.Groups[1].Value;
+        }
+
+        static long Ms(string time)
+        {
+            string[] p = time.Split(':');
+            return (long.Parse(p[0]) * 60 + long.Parse(p[1])) * 1000 + long.Parse(p[2]);
+        }
+
+        [Fact]
+        public void ARandomOpponentsGhostIsRacedAndThePointsComeFromBothTimes()
+        {
+            using (Game game = new Game { Login = "seed-hana" })
+            {
+                string shown = Play(game, Start, new[]
+                {
+                    "tap " + Home + "btn_b_multiplayer", "wait 2",
+                    "tap GameUI_BASE/Menus/NW_UI_MULTIPLAYER/center_box/btn_random_opp", "wait 3",
+                    "tap GameUI_BASE/Menus/NW_UI_RANDOM_OPPONENT/opponent_box/right_box/btn_another_opp", "wait 3", "screen",
+                    "tap GameUI_BASE/Menus/NW_UI_RANDOM_OPPONENT/opponent_box/right_box/btn_challenge", "wait 3",
+                }, Run);
+
+                Assert.Contains("NWGETRANDOMOPPONENT Hana SUCCESS", game.ServerLog);
+                Assert.Matches("FILES GET /replays/10000000000000000000000[2-5]f1000000000000000000000[1-3] 200", game.ServerLog);
+                Assert.Contains("NWADDLEADERBOARDENTRY Hana SUCCESS", game.ServerLog);
+                Assert.Contains("mp_youwin_lose/lbl_you_win: YOU WIN", shown);
+                // The opponent's best against this run: the stat step's points and a point per second ahead.
+                long mine = Ms(Label(shown, Result + "center_box/lbl_countTimepassed"));
+                long theirs = Ms(Label(shown, Result + "center_box/lbl_best_time"));
+                string win = Label(shown, "opponent_box/right_box/lbl_np_win_#");
+                Assert.Equal(win + " (+" + (theirs - mine) / 1000 + " Time Bonus)", Label(shown, Result + "mp_rewards/bar_ninja_points/lbl_countNinjaPoint"));
+            }
+        }
+
+        [Fact]
+        public void ABattleOnTheWallIsRetaliatedAndThatRaceTellsTaro()
+        {
+            using (Game game = new Game { Login = "seed-hana" })
+            {
+                string wall = Play(game, Start, new[] { "tap " + Wall, "wait 3", "tap " + Wall + "/btn_tab_battle_log", "wait 3", "screen" });
+                string row = Regex.Match(wall, @"tbl_messages/(\d+)/btn_challenge/lbl_stage_name: Forest 2").Groups[1].Value;
+                Assert.NotEqual("", row);
+
+                string shown = Play(game, new[]
+                {
+                    "wait 15", "tap " + Wall, "wait 3", "tap " + Wall + "/btn_tab_battle_log", "wait 3",
+                    "tap " + Wall + "/pnl_wall_messages/tbl_messages/" + row + "/btn_challenge", "wait 3", "screen",
+                    "tap GameUI_BASE/Menus/NW_UI_RANDOM_OPPONENT/opponent_box/right_box/btn_challenge", "wait 3",
+                }, Run);
+
+                Assert.Contains("NW_UI_RANDOM_OPPONENT/opponent_box/left_box/btn_profile/lbl_opp_name: Taro", shown);
+                Assert.Contains("NWGETRETALIATEOPPONENT", game.ServerLog);
+                Assert.Contains("NWRETALIATE Hana SUCCESS", game.ServerLog);
+                Assert.Contains("FILES GET /replays/100000000000000000000004f10000000000000000000002 200", game.ServerLog);
+                Assert.Contains("lbl_best_time: 0:52:000", shown);
+                Assert.Contains("mp_youwin_lose/lbl_you_win: YOU WIN", shown);
+            }
+        }
+
+        [Fact]
+        public void AFriendsGhostIsPractisedFromTheFriendRanking()
+        {
+            using (Game game = new Game { Login = "seed-hana" })
+            {
+                string shown = Play(game, Start, new[]
+                {
+                    "tap " + Home + "btn_a_single_player", "wait 3",
+                    "tap GameUI_BASE/Menus/NW_UI_MAP/tbl_stage_selection/tbl_parent/tbl_moveable_table/NW_UI_STAGE_SELECT_STAGE_01/btn_stage/btn_friends_dojo_ranking", "wait 3", "screen",
+                    "tap GameUI_BASE/Menus/NW_UI_FRIENDS_DOJO_RANKING_2/parent_rankings/pnl_rankings/tbl_rankings/01/btn_practice", "wait 3",
+                }, Run);
+
+                Assert.Contains("tbl_rankings/01/lbl_player1_firstname: Kenji", shown);
+                Assert.Contains("FILES GET /replays/100000000000000000000002f10000000000000000000002 200", game.ServerLog);
+                Assert.Contains("lbl_best_time: 0:58:000", shown);
+                Assert.Contains("NWADDLEADERBOARDENTRY Hana SUCCESS", game.ServerLog);
+            }
+        }
+
+        [Fact]
+        public void TheSpecialCompetitionIsJoinedAndARunIsRanked()
+        {
+            using (Game game = new Game { Login = "seed-hana" })
+            {
+                string shown = Play(game, Start, new[]
+                {
+                    "tap " + Home + "btn_o_special", "wait 1",
+                    "tap NW_UI_POPUP(Clone)/center_box/btn_choice_1", "wait 2",
+                    "tap NW_UI_POPUP(Clone)/center_box/btn_choice_1", "wait 2",
+                    "tap GameUI_BASE/Menus/NW_UI_MAP_SPECIAL_COMP/tbl_stage_selection/tbl_parent/tbl_moveable_table/NW_UI_STAGE_SELECT_STAGE_00/btn_stage", "wait 3",
+                }, Run);
+
+                Assert.Contains("NWJOINSPECIALCOMP Hana SUCCESS", game.ServerLog);
+                Assert.Contains("NWADDLEADERBOARDENTRY Hana SUCCESS", game.ServerLog);
+                // One participant's buy-in of 10 gems; first place takes half the pool.
+                Assert.Contains("sc_rewards/bar_gem_pool/lbl_countGem: 10", shown);
+                Assert.Contains("sc_rewards/bar_total_participants/lbl_countTotalParticipants: 1", shown);
+                Assert.Contains("sc_current_rank/lbl_your_current_rank_number: 1", shown);
+                Assert.Contains("sc_rewards/bar_potential_winning/lbl_countGem: 5", shown);
+            }
+        }
+
+        [Fact]
+        public void MidoriyamaOpensAtItsStarLockAndItsLootIsSaved()
+        {
+            using (Game game = new Game { Login = "seed-hana" })
+            {
+                string shown = Play(game, Start, new[]
+                {
+                    "tap " + Home + "btn_a_single_player", "wait 3",
+                    "tap GameUI_BASE/Menus/NW_UI_MAP/tbl_stage_selection/tbl_parent/tbl_moveable_table/NW_UI_STAGE_SELECT_STAGE_04/btn_stage", "wait 3",
+                }, Run);
+
+                Assert.Contains("NWSAVEMIDORIYAMAREWARDS Hana SUCCESS", game.ServerLog);
+                // The course's chest of three and its five coins at 5 each.
+                Assert.Contains("NW_UI_INGAME_MIDORIYAMA_RESULT/center_box/bar_loot/lbl_countLootBox: 1/3", shown);
+                Assert.Contains("NW_UI_INGAME_MIDORIYAMA_RESULT/center_box/bar_coins/lbl_countCoin: 25", shown);
+                Assert.Contains("NW_UI_INGAME_MIDORIYAMA_RESULT_LOOT(Clone)/lbl_item_name", shown);
+            }
+        }
+    }
+}
