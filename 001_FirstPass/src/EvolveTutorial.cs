@@ -398,6 +398,7 @@ public class EvolveTutorial {
 				// isDone is raised only after the saved tutorial reports done, so the owner keeps
 				// calling Update until then.
 				if (TutorialManager.Instance.saveTutorial.isDone) {
+					TutorialSteps.IncTutorialProgress();
 					isDone = true;
 				}
 				break;

@@ -214,6 +214,8 @@ namespace GameServer
             Account a = Acc(run.accountID);
             NWRefLevelData level = Level(run.challengeID);
             Check(level != null && run.courseTime > 0, ErrorCode.ERROR_ARGUMENTS);
+            // A run carries the runner's tutorial step: the steps done only on the device are kept with it.
+            a.data.tutorialProgress = Math.Max(a.data.tutorialProgress, s.tutorialStep);
             Entry best = entries.Find(e => e.data.accountID == a.data._id && e.data.challengeID == run.challengeID);
             NWRewardDataList reply = new NWRewardDataList { oldBestCourseTime = best == null ? -1 : best.data.courseTime };
             if (best == null || run.courseTime < best.data.courseTime)

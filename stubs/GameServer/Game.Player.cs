@@ -61,8 +61,9 @@ namespace GameServer
             });
             On<NWTutorialProgressData>("NWSAVETUTORIALPROGRESS", s =>
             {
-                Acc(s.accountID).data.tutorialProgress = s.tutorialProgress;
-                return new NWGenericReply { message = "tutorial step " + s.tutorialProgress };
+                // The client sends the step it has just finished, then counts on to the next one itself.
+                Acc(s.accountID).data.tutorialProgress = s.tutorialProgress + 1;
+                return new NWGenericReply { message = "tutorial step " + s.tutorialProgress + " done" };
             });
             On<NWAcquireCurrencyData>("NWACQUIRECURRENCY", s =>
             {

@@ -48,9 +48,13 @@ public static class Program
 			case "screen":
 				foreach (UILabel label in UnityEngine.Object.FindObjectsOfType(typeof(UILabel)).Cast<UILabel>().Where(l => l.enabled))
 					Console.WriteLine(PathOf(label.transform) + ": " + label.text.Replace("\n", "\\n"));
+				// the tutorial's pointing hand and arrow, where shown
+				foreach (UISprite sprite in UnityEngine.Object.FindObjectsOfType(typeof(UISprite)).Cast<UISprite>().Where(s => s.enabled && PathOf(s.transform).StartsWith("NW_UI_TUTORIAL_")))
+					if (!(sprite is UISlicedSprite)) Console.WriteLine(PathOf(sprite.transform) + ": (pointer)");
 				break;
 			case "alert": EtceteraAndroid.AnswerAlert(line.Substring(5).Trim()); break;
-			case "tap" when go != null: UICamera.Tap(go); break;
+			// NGUI's raycast hits only an enabled collider: a button whose collider is off does not take the tap
+			case "tap" when go != null && (go.GetComponent<Collider>() == null || go.GetComponent<Collider>().enabled): UICamera.Tap(go); break;
 			case "type" when go != null && words.Length == 3: UIInput.Type(go, words[2]); break;
 			case "tap": case "type": Console.WriteLine("no active object " + (words.Length > 1 ? words[1] : "")); break;
 			default: Console.WriteLine("commands: tap PATH, type PATH TEXT, wait SECONDS, screen, alert BUTTON, quit"); break;
