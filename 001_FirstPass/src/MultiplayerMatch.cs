@@ -344,7 +344,7 @@ public class MultiplayerMatch
 			// that is 80 units.
 			TutorialManager.Instance.tutorialHand.transform.position = multiplayerButton.transform.position 
 				+ new Vector3(multiplayerButtonSize.x / 2.5f, 0f, 0f);
-			step = Steps.SelectRandomPlayer;
+			step = Steps.SelectMultiplayer;
 			break;
 		case Steps.SelectMultiplayer:
 			// Waits for the multiplayer select menu, then for its draw animation to finish, before
