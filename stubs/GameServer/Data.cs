@@ -36,12 +36,17 @@ namespace GameServer
         public int giftClaimDays;
         // Players who have already played, each logged in by its mobile id (stubs/Player --login),
         // with who sees whom as a friend, their dojos (members by the players' dojoID), wall
-        // messages (a player's or dojo's wall by receiverID) and best runs.
+        // messages (a player's or dojo's wall by receiverID), best runs and who has a profile picture.
         public List<Account> seedPlayers;
         public List<NWRelationshipData> seedFriends;
         public List<NWDojoData> seedDojos;
         public List<NWWallMessage> seedWallMessages;
         public List<NWLeaderboardEntryData> seedRuns;
+        // Each seeded run's ghost (the file store's replays/<accountID><challengeID>, as the game
+        // saves a run's keys) runs straight along +z from the spawn this far, the course scene's
+        // finish line, in the run's course time.
+        public float seedGhostLength;
+        public List<ObjectId> seedProfilePics;
     }
 
     internal class Account
