@@ -58,6 +58,7 @@ namespace NinjaWarrior.Tests
                     "tap " + Home + "btn_b_multiplayer", "wait 3", "screen",
                     "tap GameUI_BASE/Menus/NW_UI_MULTIPLAYER/center_box/btn_random_opp", "wait 3", "screen", "tap", "wait 1", "screen",
                     "tap GameUI_BASE/Menus/NW_UI_RANDOM_OPPONENT/opponent_box/right_box/btn_challenge", "wait 3", "screen",
+                    "tap GameUI_BASE/Menus/NW_UI_ITEM_INVENTORY/NW_UI_ITEM_MENU_LEFT_BOX/left_box/btn_red_big", "wait 20", "screen", "swipe right", "wait 30", "screen", "wait 30", "screen",
                     "quit");
                 System.Console.Error.WriteLine(shown);
                 System.Console.Error.WriteLine(game.ServerLog);
