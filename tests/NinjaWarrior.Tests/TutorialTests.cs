@@ -48,20 +48,108 @@ namespace NinjaWarrior.Tests
             }
         }
 
+        // The saved step is where a new start resumes: the enhance walkthrough opens on the home
+        // menu with the other buttons locked, saves its step at its end, and the next start shows
+        // no walkthrough until the dojo's stage is cleared.
         [Fact]
-        public void MultiplayerMatch()
+        public void ANewStartResumesAtTheSavedStep()
+        {
+            using (Game game = new Game())
+            {
+                Reach(game, 5, 5, 5);
+                string shown = game.Play("wait 20", "screen", "tap " + Home + "btn_j_dojo", "tap " + Home + "btn_h_enhance", "wait 3", "screen",
+                    "tap", "wait 1", "screen", "tap", "wait 1", "screen", "tap", "wait 1", "quit");
+
+                Assert.Contains(Girl + "Tap Enhance.", shown);
+                Assert.Contains("NW_UI_TUTORIAL_HAND(Clone)/spr_img_hand", shown);
+                Assert.Contains("no active object " + Home + "btn_j_dojo", shown);
+                Assert.Contains(Girl + "Enhancing feeds spare parts to a part to raise its level.", shown);
+                Assert.Contains(Girl + "Higher levels mean better stats. Enhance away!", shown);
+                Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(game.ServerLog, "NWSAVETUTORIALPROGRESS Ninja1 SUCCESS").Count);
+
+                shown = game.Play("wait 20", "screen", "quit");
+
+                Assert.Contains("NW_UI_HOME/prnt_bars_rankings", shown);
+                Assert.DoesNotContain("NW_UI_TUTORIAL_GIRL", shown);
+            }
+        }
+
+        // After the first course: the free rare chance, the only button open on the home menu and
+        // then on the chance selection, draws from the server.
+        [Fact]
+        public void FirstChanceLeadsToTheFreeRareChance()
+        {
+            using (Game game = new Game())
+            {
+                Reach(game, 1, 1, 1);
+                string shown = game.Play("wait 20", "screen", "tap " + Home + "btn_f_chance", "wait 3", "screen",
+                    "tap GameUI_BASE/Menus/NW_UI_CHANCE/btn_daily", "tap GameUI_BASE/Menus/NW_UI_CHANCE/btn_rare", "wait 3", "screen", "quit");
+
+                Assert.Contains(Girl + "Your first chance is on us! Tap Chance.", shown);
+                Assert.Contains(Girl + "Tap Rare Chance for a free rare prize.", shown);
+                Assert.Contains("no active object GameUI_BASE/Menus/NW_UI_CHANCE/btn_daily", shown);
+                Assert.Contains("NW_UI_CHANCE_DAILY/center_box/lbl_tap_any_box_to_win", shown);
+                Assert.Contains("NWGETGACHAREWARD Ninja1 SUCCESS", game.ServerLog);
+                Assert.Contains("coin_and_gems/lbl_countGem: 50", shown);
+            }
+        }
+
+        // After the third stage: multiplayer, random opponent (the tutorial's slow guy), challenge
+        // and the race against the tutorial ghost.
+        [Fact]
+        public void MultiplayerMatchRacesTheTutorialGhost()
         {
             using (Game game = new Game())
             {
                 Reach(game, 3, 4);
-                string shown = game.Play("wait 20", "screen",
-                    "tap " + Home + "btn_b_multiplayer", "wait 3", "screen",
-                    "tap GameUI_BASE/Menus/NW_UI_MULTIPLAYER/center_box/btn_random_opp", "wait 3", "screen", "tap", "wait 1", "screen",
-                    "tap GameUI_BASE/Menus/NW_UI_RANDOM_OPPONENT/opponent_box/right_box/btn_challenge", "wait 3", "screen",
-                    "tap GameUI_BASE/Menus/NW_UI_ITEM_INVENTORY/NW_UI_ITEM_MENU_LEFT_BOX/left_box/btn_red_big", "wait 20", "screen", "swipe right", "wait 30", "screen", "wait 30", "screen",
-                    "quit");
-                System.Console.Error.WriteLine(shown);
-                System.Console.Error.WriteLine(game.ServerLog);
+                string shown = game.Play("wait 20", "screen", "tap " + Home + "btn_b_multiplayer", "wait 3", "screen",
+                    "tap GameUI_BASE/Menus/NW_UI_MULTIPLAYER/center_box/btn_random_opp", "wait 3", "screen", "tap", "wait 1",
+                    "tap GameUI_BASE/Menus/NW_UI_RANDOM_OPPONENT/opponent_box/right_box/btn_challenge", "wait 3",
+                    "tap GameUI_BASE/Menus/NW_UI_ITEM_INVENTORY/NW_UI_ITEM_MENU_LEFT_BOX/left_box/btn_red_big", "wait 20", "screen", "quit");
+
+                Assert.Contains(Girl + "Tap Multiplayer to race another ninja.", shown);
+                Assert.Contains(Girl + "Tap Random Opponent.", shown);
+                Assert.Contains("btn_profile/lbl_opp_name: Slow Guy", shown);
+                Assert.Contains("FromBytes: After  - 2226 bytes", shown);
+                Assert.Contains("mp_opponents_time/lbl_opponents_time: 3:00:000", shown);
+            }
+        }
+
+        // After the eighth stage: the dojo walkthrough from the home menu to the dojo screen.
+        [Fact]
+        public void DojoTutorialLeadsToTheDojoScreen()
+        {
+            using (Game game = new Game())
+            {
+                Reach(game, 7, 6, 6);
+                string shown = game.Play("wait 20", "screen", "tap " + Home + "btn_j_dojo", "wait 3", "screen", "tap", "wait 1", "quit");
+
+                Assert.Contains(Girl + "Tap Dojo.", shown);
+                Assert.Contains(Girl + "Join a dojo or make your own, and race for your dojo's glory.", shown);
+                Assert.Contains("NW_UI_DOJO_PROFILE/pnl_search_dojo", shown);
+                Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(game.ServerLog, "NWSAVETUTORIALPROGRESS Ninja1 SUCCESS").Count);
+            }
+        }
+
+        // After the ninth stage: the evolve walkthrough's pages on the evolve screen, then its
+        // step saved and counted on: the next start is at the desert stage's tip, not here.
+        [Fact]
+        public void EvolveTutorialSavesItsStep()
+        {
+            using (Game game = new Game())
+            {
+                Reach(game, 9, 7, 7);
+                string shown = game.Play("wait 20", "screen", "tap " + Home + "btn_i_evolve", "wait 3", "screen",
+                    "tap", "wait 1", "screen", "tap", "wait 1", "screen", "tap", "wait 1", "quit");
+
+                Assert.Contains(Girl + "Tap Evolve.", shown);
+                Assert.Contains(Girl + "A part at its top level can evolve into a stronger part.", shown);
+                Assert.Contains(Girl + "Pay gems to finish at once, or come back when it is done.", shown);
+
+                shown = game.Play("wait 20", "screen", "quit");
+
+                Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(game.ServerLog, "NWSAVETUTORIALPROGRESS Ninja1 SUCCESS").Count);
+                Assert.DoesNotContain("NW_UI_TUTORIAL_GIRL", shown);
             }
         }
     }
