@@ -61,9 +61,9 @@ namespace GameServer
             });
             On<NWTutorialProgressData>("NWSAVETUTORIALPROGRESS", s =>
             {
-                // The client sends the step it has just finished, then counts on to the next one itself.
+                // the step sent is the one just completed (the client counts on locally after it)
                 Acc(s.accountID).data.tutorialProgress = s.tutorialProgress + 1;
-                return new NWGenericReply { message = "tutorial step " + s.tutorialProgress + " done" };
+                return new NWGenericReply { message = "tutorial step " + s.tutorialProgress };
             });
             On<NWAcquireCurrencyData>("NWACQUIRECURRENCY", s =>
             {
@@ -170,7 +170,7 @@ namespace GameServer
                 Pay(a, money);
                 return Credit(a, money);
             });
-            // Store receipts: a non-empty one pays for the money pack it names.
+            // Store receipts: one the store was paid for pays for the money pack it names, once.
             On<NWReceiptData>("NWVALIDATERECEIPT", s => Credit(Receipt(s.accountID, s.receipt), Money(s.moneyPurchaseID)));
             On<NWGoogleReceiptData>("NWVALIDATEGOOGLERECEIPT", s => Credit(Receipt(s.accountID, s.purchaseData), Money(s.moneyPurchaseID)));
             On<NWAmazonReceiptData>("NWVALIDATEAMAZONRECEIPT", s => Credit(Receipt(s.accountID, s.receipt), Money(s.moneyPurchaseID)));
@@ -341,10 +341,14 @@ namespace GameServer
             return money;
         }
 
+        // The store's paid orders, by receipt: the billing stand-in answers unpaid, so there are none.
+        private readonly HashSet<string> paidReceipts = new HashSet<string>();
+
         private Account Receipt(ObjectId accountID, string receipt)
         {
             Account a = Acc(accountID);
             Check(!string.IsNullOrEmpty(receipt), ErrorCode.ERROR_ARGUMENTS);
+            Check(paidReceipts.Remove(receipt));
             return a;
         }
 

@@ -374,6 +374,7 @@ namespace UnityEngine
 		{
 			PendingLevel p = pendingLevel;
 			if (p == null) return;
+			// a root that is not kept goes with all its children, kept ones too
 			foreach (GameObject g in objects.Where(g => g.transform.parentT == null && !g.keep).ToList()) Kill(g);
 			level = p.scene.index;
 			levelName = p.scene.name;
