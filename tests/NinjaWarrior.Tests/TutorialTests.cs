@@ -63,8 +63,8 @@ namespace NinjaWarrior.Tests
                 Assert.Contains(Girl + "Tap Enhance.", shown);
                 Assert.Contains("NW_UI_TUTORIAL_HAND(Clone)/spr_img_hand", shown);
                 Assert.Contains("no active object " + Home + "btn_j_dojo", shown);
-                Assert.Contains(Girl + "Enhancing feeds spare parts to a part to raise its level.", shown);
-                Assert.Contains(Girl + "Higher levels mean better stats. Enhance away!", shown);
+                Assert.Contains(Girl + "Pick the item you want to make stronger.", shown);
+                Assert.Contains(Girl + "The materials are used up and the item levels up.", shown);
                 Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(game.ServerLog, "NWSAVETUTORIALPROGRESS Ninja1 SUCCESS").Count);
 
                 shown = game.Play("wait 20", "screen", "quit");
@@ -85,8 +85,8 @@ namespace NinjaWarrior.Tests
                 string shown = game.Play("wait 20", "screen", "tap " + Home + "btn_f_chance", "wait 3", "screen",
                     "tap GameUI_BASE/Menus/NW_UI_CHANCE/btn_daily", "tap GameUI_BASE/Menus/NW_UI_CHANCE/btn_rare", "wait 3", "screen", "quit");
 
-                Assert.Contains(Girl + "Your first chance is on us! Tap Chance.", shown);
-                Assert.Contains(Girl + "Tap Rare Chance for a free rare prize.", shown);
+                Assert.Contains(Girl + "Tap Chance to try your luck.", shown);
+                Assert.Contains(Girl + "Your first premium chance is free. Tap it!", shown);
                 Assert.Contains("no active object GameUI_BASE/Menus/NW_UI_CHANCE/btn_daily", shown);
                 Assert.Contains("NW_UI_CHANCE_DAILY/center_box/lbl_tap_any_box_to_win", shown);
                 Assert.Contains("NWGETGACHAREWARD Ninja1 SUCCESS", game.ServerLog);
@@ -107,8 +107,8 @@ namespace NinjaWarrior.Tests
                     "tap GameUI_BASE/Menus/NW_UI_RANDOM_OPPONENT/opponent_box/right_box/btn_challenge", "wait 3",
                     "tap GameUI_BASE/Menus/NW_UI_ITEM_INVENTORY/NW_UI_ITEM_MENU_LEFT_BOX/left_box/btn_red_big", "wait 20", "screen", "quit");
 
-                Assert.Contains(Girl + "Tap Multiplayer to race another ninja.", shown);
-                Assert.Contains(Girl + "Tap Random Opponent.", shown);
+                Assert.Contains(Girl + "Tap Multiplayer.", shown);
+                Assert.Contains(Girl + "Tap Random Opponent to find a rival.", shown);
                 Assert.Contains("btn_profile/lbl_opp_name: Slow Guy", shown);
                 Assert.Contains("FromBytes: After  - 2226 bytes", shown);
                 Assert.Contains("mp_opponents_time/lbl_opponents_time: 3:00:000", shown);
@@ -125,7 +125,7 @@ namespace NinjaWarrior.Tests
                 string shown = game.Play("wait 20", "screen", "tap " + Home + "btn_j_dojo", "wait 3", "screen", "tap", "wait 1", "quit");
 
                 Assert.Contains(Girl + "Tap Dojo.", shown);
-                Assert.Contains(Girl + "Join a dojo or make your own, and race for your dojo's glory.", shown);
+                Assert.Contains(Girl + "Join a dojo or create your own, and train together.", shown);
                 Assert.Contains("NW_UI_DOJO_PROFILE/pnl_search_dojo", shown);
                 Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(game.ServerLog, "NWSAVETUTORIALPROGRESS Ninja1 SUCCESS").Count);
             }
@@ -143,8 +143,8 @@ namespace NinjaWarrior.Tests
                     "tap", "wait 1", "screen", "tap", "wait 1", "screen", "tap", "wait 1", "quit");
 
                 Assert.Contains(Girl + "Tap Evolve.", shown);
-                Assert.Contains(Girl + "A part at its top level can evolve into a stronger part.", shown);
-                Assert.Contains(Girl + "Pay gems to finish at once, or come back when it is done.", shown);
+                Assert.Contains(Girl + "Pick a fully enhanced item to evolve.", shown);
+                Assert.Contains(Girl + "An evolved item is much stronger.", shown);
 
                 shown = game.Play("wait 20", "screen", "quit");
 
