@@ -77,7 +77,7 @@ namespace NinjaWarrior.Tests
                     "tap " + Menus + "NW_UI_LEVEL_UP_POPUP/center_box/btn_ok", "wait 2", "screen",
                     "tap " + Results + "btn_bottom/btn_home", "wait 20", "screen", "quit");
 
-                foreach (string step in new[] { "Swipe right to run.", "Swipe up to jump.", "Swipe right to vault over.", "Swipe down to slide.", "Swipe down as you land to tuck and roll." })
+                foreach (string step in new[] { "Run! The course starts as soon as you move.", "Swipe up to jump.", "Swipe up to vault over the obstacle.", "Swipe down to slide.", "Swipe down to tuck and roll." })
                     Assert.Contains("tutorial_girl/spr_txt_lbl: " + step, shown);
                 Assert.Contains("NWSAVETUTORIALPROGRESS Ninja1 SUCCESS", game.ServerLog);
                 Assert.Contains("NWADDLEADERBOARDENTRY Ninja1 SUCCESS", game.ServerLog);
