@@ -216,6 +216,8 @@ namespace GameServer
             Account a = Acc(run.accountID);
             NWRefLevelData level = Level(run.challengeID);
             Check(level != null && run.courseTime > 0, ErrorCode.ERROR_ARGUMENTS);
+            // A run carries the runner's tutorial step: the steps done only on the device are kept with it.
+            a.data.tutorialProgress = Math.Max(a.data.tutorialProgress, s.tutorialStep);
             Check(!refs.themes.specialCompThemes.Exists(t => t.levels.Contains(level)) || a.data.inSpecialComp);
             bool versus = s.mode == Mode.Multiplayer && run.opponentID != ObjectId.Empty;
             Entry theirs = versus ? entries.Find(e => e.data.accountID == run.opponentID && e.data.challengeID == run.challengeID) : null;

@@ -49,6 +49,9 @@ public static class Program
 			case "screen":
 				foreach (UILabel label in UnityEngine.Object.FindObjectsOfType(typeof(UILabel)).Cast<UILabel>().Where(l => l.enabled))
 					Console.WriteLine(PathOf(label.transform) + ": " + label.text.Replace("\n", "\\n"));
+				// the tutorial's pointing hand and arrow, where shown
+				foreach (UISprite sprite in UnityEngine.Object.FindObjectsOfType(typeof(UISprite)).Cast<UISprite>().Where(s => s.enabled && PathOf(s.transform).StartsWith("NW_UI_TUTORIAL_")))
+					if (!(sprite is UISlicedSprite)) Console.WriteLine(PathOf(sprite.transform) + ": (pointer)");
 				break;
 			case "alert": EtceteraAndroid.AnswerAlert(line.Substring(5).Trim()); break;
 			case "tap" when words.Length == 1: Touch(Vector2.zero); break;

@@ -1,0 +1,156 @@
+using System.IO;
+using System.Net.Sockets;
+using System.Text;
+using LitJson;
+using MongoDB.Bson;
+using NinjaWarriorClassLib;
+using Xunit;
+
+namespace NinjaWarrior.Tests
+{
+    // The new player's walkthrough after the first course (TutorialManager's parts), each part
+    // started from the server's state as the game leaves it after the parts before it.
+    public class TutorialTests
+    {
+        const string Girl = "NW_UI_TUTORIAL_GIRL(Clone)/tutorial_girl/spr_txt_lbl: ";
+        const string Home = "GameUI_BASE/Menus/NW_UI_HOME/tbl_mainmenutable/tbl_draggable_panel/";
+
+        // The device's player as the game has left it: a first start, then the runs of the first
+        // stages of the forest (each carrying the tutorial step), the day's login bonus taken and
+        // the steps saved since, as the game sends them.
+        static void Reach(Game game, int runs, int step, params int[] saved)
+        {
+            game.Play("wait 20", "quit");
+            NWPlayerData player = Send<NWPlayerData>("NWLOGIN", new NWLoginData { mobileID = Crypto.Hash.Encrypt(UnityEngine.SystemInfo.deviceUniqueIdentifier) });
+            for (int i = 1; i <= runs; i++)
+            {
+                NWAddLeaderboardEntryPracticeData run = new NWAddLeaderboardEntryPracticeData { accountID = player._id, tutorialStep = step, mode = Mode.SinglePlayer };
+                run.leaderboardEntry.accountID = player._id;
+                run.leaderboardEntry.challengeID = ObjectId.Parse("f1000000000000000000000" + i);
+                run.leaderboardEntry.courseTime = 600000000;
+                Send<ReplyBase>("NWADDLEADERBOARDENTRY", run);
+            }
+            Send<ReplyBase>(ServerConnSettings.NWAwardLoginItem, player);
+            foreach (int done in saved)
+                Send<ReplyBase>("NWSAVETUTORIALPROGRESS", new NWTutorialProgressData(player._id, done));
+        }
+
+        // One request on the wire, as ClientConnection sends it.
+        static T Send<T>(string command, object sent)
+        {
+            using (TcpClient client = new TcpClient("127.0.0.1", 3150))
+            {
+                NetworkStream stream = client.GetStream();
+                byte[] request = Encoding.UTF8.GetBytes(command + " " + Crypto.TripleDES.Encrypt(JsonMapper.ToJson(sent), false) + "\r\n");
+                stream.Write(request, 0, request.Length);
+                string reply = new StreamReader(stream).ReadToEnd();
+                return JsonMapper.ToObject<T>(Crypto.TripleDES.Decrypt(reply, false));
+            }
+        }
+
+        // The saved step is where a new start resumes: the enhance walkthrough opens on the home
+        // menu with the other buttons locked, saves its step at its end, and the next start shows
+        // no walkthrough until the dojo's stage is cleared.
+        [Fact]
+        public void ANewStartResumesAtTheSavedStep()
+        {
+            using (Game game = new Game())
+            {
+                Reach(game, 5, 5, 5);
+                string shown = game.Play("wait 20", "screen", "tap " + Home + "btn_j_dojo", "tap " + Home + "btn_h_enhance", "wait 3", "screen",
+                    "tap", "wait 1", "screen", "tap", "wait 1", "screen", "tap", "wait 1", "quit");
+
+                Assert.Contains(Girl + "Tap Enhance.", shown);
+                Assert.Contains("NW_UI_TUTORIAL_HAND(Clone)/spr_img_hand", shown);
+                Assert.Contains("no active object " + Home + "btn_j_dojo", shown);
+                Assert.Contains(Girl + "Pick the item you want to make stronger.", shown);
+                Assert.Contains(Girl + "The materials are used up and the item levels up.", shown);
+                Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(game.ServerLog, "NWSAVETUTORIALPROGRESS Ninja1 SUCCESS").Count);
+
+                shown = game.Play("wait 20", "screen", "quit");
+
+                Assert.Contains("NW_UI_HOME/prnt_bars_rankings", shown);
+                Assert.DoesNotContain("NW_UI_TUTORIAL_GIRL", shown);
+            }
+        }
+
+        // After the first course: the free rare chance, the only button open on the home menu and
+        // then on the chance selection, draws from the server.
+        [Fact]
+        public void FirstChanceLeadsToTheFreeRareChance()
+        {
+            using (Game game = new Game())
+            {
+                Reach(game, 1, 1, 1);
+                string shown = game.Play("wait 20", "screen", "tap " + Home + "btn_f_chance", "wait 3", "screen",
+                    "tap GameUI_BASE/Menus/NW_UI_CHANCE/btn_daily", "tap GameUI_BASE/Menus/NW_UI_CHANCE/btn_rare", "wait 3", "screen", "quit");
+
+                Assert.Contains(Girl + "Tap Chance to try your luck.", shown);
+                Assert.Contains(Girl + "Your first premium chance is free. Tap it!", shown);
+                Assert.Contains("no active object GameUI_BASE/Menus/NW_UI_CHANCE/btn_daily", shown);
+                Assert.Contains("NW_UI_CHANCE_DAILY/center_box/lbl_tap_any_box_to_win", shown);
+                Assert.Contains("NWGETGACHAREWARD Ninja1 SUCCESS", game.ServerLog);
+                Assert.Contains("coin_and_gems/lbl_countGem: 50", shown);
+            }
+        }
+
+        // After the third stage: multiplayer, random opponent (the tutorial's slow guy), challenge
+        // and the race against the tutorial ghost.
+        [Fact]
+        public void MultiplayerMatchRacesTheTutorialGhost()
+        {
+            using (Game game = new Game())
+            {
+                Reach(game, 3, 4);
+                string shown = game.Play("wait 20", "screen", "tap " + Home + "btn_b_multiplayer", "wait 3", "screen",
+                    "tap GameUI_BASE/Menus/NW_UI_MULTIPLAYER/center_box/btn_random_opp", "wait 3", "screen", "tap", "wait 1",
+                    "tap GameUI_BASE/Menus/NW_UI_RANDOM_OPPONENT/opponent_box/right_box/btn_challenge", "wait 3",
+                    "tap GameUI_BASE/Menus/NW_UI_ITEM_INVENTORY/NW_UI_ITEM_MENU_LEFT_BOX/left_box/btn_red_big", "wait 20", "screen", "quit");
+
+                Assert.Contains(Girl + "Tap Multiplayer.", shown);
+                Assert.Contains(Girl + "Tap Random Opponent to find a rival.", shown);
+                Assert.Contains("btn_profile/lbl_opp_name: Slow Guy", shown);
+                Assert.Contains("FromBytes: After  - 2226 bytes", shown);
+                Assert.Contains("mp_opponents_time/lbl_opponents_time: 3:00:000", shown);
+            }
+        }
+
+        // After the eighth stage: the dojo walkthrough from the home menu to the dojo screen.
+        [Fact]
+        public void DojoTutorialLeadsToTheDojoScreen()
+        {
+            using (Game game = new Game())
+            {
+                Reach(game, 7, 6, 6);
+                string shown = game.Play("wait 20", "screen", "tap " + Home + "btn_j_dojo", "wait 3", "screen", "tap", "wait 1", "quit");
+
+                Assert.Contains(Girl + "Tap Dojo.", shown);
+                Assert.Contains(Girl + "Join a dojo or create your own, and train together.", shown);
+                Assert.Contains("NW_UI_DOJO_PROFILE/pnl_search_dojo", shown);
+                Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(game.ServerLog, "NWSAVETUTORIALPROGRESS Ninja1 SUCCESS").Count);
+            }
+        }
+
+        // After the ninth stage: the evolve walkthrough's pages on the evolve screen, then its
+        // step saved and counted on: the next start is at the desert stage's tip, not here.
+        [Fact]
+        public void EvolveTutorialSavesItsStep()
+        {
+            using (Game game = new Game())
+            {
+                Reach(game, 9, 7, 7);
+                string shown = game.Play("wait 20", "screen", "tap " + Home + "btn_i_evolve", "wait 3", "screen",
+                    "tap", "wait 1", "screen", "tap", "wait 1", "screen", "tap", "wait 1", "quit");
+
+                Assert.Contains(Girl + "Tap Evolve.", shown);
+                Assert.Contains(Girl + "Pick a fully enhanced item to evolve.", shown);
+                Assert.Contains(Girl + "An evolved item is much stronger.", shown);
+
+                shown = game.Play("wait 20", "screen", "quit");
+
+                Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(game.ServerLog, "NWSAVETUTORIALPROGRESS Ninja1 SUCCESS").Count);
+                Assert.DoesNotContain("NW_UI_TUTORIAL_GIRL", shown);
+            }
+        }
+    }
+}
