@@ -12,7 +12,7 @@ namespace NinjaWarrior.Tests
         const string Home = "GameUI_BASE/Menus/NW_UI_HOME/tbl_mainmenutable/tbl_draggable_panel/";
         const string Top = "GameUI_BASE/NW_UI_TOP_BANNER/top_bar/coin_and_gems/";
         const string Inv = "GameUI_BASE/Menus/NW_UI_ITEM_INVENTORY/";
-        const string Item = Inv + "NW_UI_ITEM_MENU_BASE/parent_Cycler/pnl_cycler/tbl_cycler/NW_UI_ITEM_BOX_0";
+        const string Item = Inv + "NW_UI_ITEM_MENU_BASE/parent_Cycler/pnl_Cycler/tbl_Cycler/NW_UI_ITEM_BOX_0";
         const string Left = Inv + "NW_UI_ITEM_MENU_LEFT_BOX/left_box/";
         const string Yes = "NW_UI_POPUP(Clone)/center_box/btn_choice_1";
         const string No = "NW_UI_POPUP(Clone)/center_box/btn_choice_2";
@@ -66,10 +66,10 @@ namespace NinjaWarrior.Tests
             using (Game game = new Game { Login = "seed-hana" })
             {
                 string shown = game.Play(FromHome("tap " + Home + "btn_g_inventory", "wait 2", "tap " + Tabs + "top_tabs/btn_customize", "wait 2",
-                    "tap " + Tabs + "tabs_customize/btn_b_skin", "wait 2", "screen", "tap " + Item + "3", "wait 2", "tap " + Left + "btn_red_big", "wait 2",
+                    "tap " + Tabs + "tabs_customize/btn_b_skin", "wait 2", "screen", "tap " + Item + "4", "wait 2", "tap " + Left + "btn_red_big", "wait 2",
                     "tap " + Tabs + "tabs_customize/btn_d_gender", "wait 2", "screen", "tap " + Item + "0", "wait 3", "tap " + Left + "btn_red_big", "wait 2"));
 
-                Assert.Contains(Item + "3/btn_item/lbl_item_name: Dark", shown);
+                Assert.Contains(Item + "4/btn_item/lbl_item_name: Dark", shown);
                 Assert.Contains(Item + "0/btn_item/lbl_item_name: Male", shown);
                 Assert.Equal(2, game.ServerLog.Split('\n').Count(l => l.StartsWith("NWSETGENDERANDSKIN Hana SUCCESS")));
             }
