@@ -96,6 +96,7 @@ namespace GameServer
                 {
                     Check(accounts.ContainsKey(s.receiverID), ErrorCode.ERROR_ARGUMENTS);
                     Gift(sender, Item(sender, s.giftID), accounts[s.receiverID], true);
+                    s.type = WallMessageType.Gift;
                 }
                 s._id = ObjectId.GenerateNewId();
                 s.dateSent = Now();
