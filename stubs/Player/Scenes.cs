@@ -57,12 +57,16 @@ public static class Scenes
 		foreach (var themes in new[] { Globals.GetSinglePlayerThemeRefs(), Globals.GetSpecialCompThemeRefs() })
 			for (int t = 0; themes != null && t < themes.Count; t++)
 				for (int l = 0; l < themes[t].levels.Count; l++)
-					EngineHost.RegisterScene(2 + 10 * t + l, themes[t].levels[l].name, Course);
+				{
+					bool obstacles = t > 0 || l >= 3;
+					EngineHost.RegisterScene(2 + 10 * t + l, themes[t].levels[l].name, () => Course(obstacles));
+				}
 	}
 
 	// The plainest straight course, run along +z from the spawn at z 0 on one floor: the swipe tutorial's stops (jump, vault,
-	// slide, drop, climb), then coins, a chest, one obstacle of each kind the locomotion states handle, a hazard, the finish.
-	static void Course()
+	// slide, drop, climb), a vault, a crouch area, a hazard, coins, a chest; from the fourth stage on (where the course tips begin)
+	// one obstacle of each further kind the locomotion states handle; then the finish.
+	static void Course(bool obstacles)
 	{
 		new GameObject("StateManager").AddComponent<StateManagerUnity>();
 		GameObject art = new GameObject("Art");
@@ -109,7 +113,50 @@ public static class Scenes
 		GameObject lid = Box("Chest_Trigger", "TriggerLoot", new Vector3(0, 1, 430), new Vector3(1, 2, 2), true);
 		lid.transform.parent = chest.transform;
 		lid.AddComponent<Loot>().lootTableName = "chest";
-		Box("Finish", "TriggerFinish", new Vector3(0, 0, 460), new Vector3(10, 4, 4), true);
+		Box("Finish", "TriggerFinish", new Vector3(0, 0, obstacles ? Obstacles(course) : 460), new Vector3(10, 4, 4), true);
+	}
+
+	// Each obstacle's object stands where its state reads it (a wall's or ledge's top, a rope's or bar's pivot, facing +z) with its
+	// box reaching down and back from there; the z after the last one is returned.
+	static float Obstacles(GameObject course)
+	{
+		Box("ObstacleFloor", "Untagged", new Vector3(0, -0.5f, 1425), new Vector3(10, 1, 1950), false);
+		// a wall 6 high: climbed by itself to a step, one up swipe to the top
+		Pivot<GameDataWallClimb>(course, "GameplayWallClimb", new Vector3(0, 6, 600), new Vector3(0, -3, -5), new Vector3(4, 6, 10));
+		// a pad in the floor that bounces to its low target
+		GameObject pad = Pivot<GameDataTrampoline>(course, "GameplayTrampoline", new Vector3(0, 0, 800), new Vector3(0, -0.245f, 0), new Vector3(4, 0.5f, 12));
+		pad.GetComponent<BoxCollider>().isTrigger = false;
+		pad.GetComponent<GameDataTrampoline>().lowTarget = pad.GetComponent<GameDataTrampoline>().highTarget = new Vector3(0, 2, 900);
+		// a surf stretch entered running: an up swipe jumps off
+		Pivot<Transform>(course, "TriggerSurf", new Vector3(0, 1, 1010), Vector3.zero, new Vector3(4, 2, 40));
+		// a ledge 5 high, grabbed by a jump (up swipe) in its reach, pulled up by an up swipe
+		Pivot<GameDataLedgeGrab>(course, "GameplayLedgeGrab", new Vector3(0, 5, 1300), new Vector3(0, -2.5f, -50), new Vector3(4, 5, 100));
+		// a bar 4.5 high, caught by a jump (up swipe) into its reach, left by a right swipe
+		Pivot<Transform>(course, "GameplayBarSwing", new Vector3(0, 4.5f, 1600), new Vector3(0, 1.5f, -5), new Vector3(4, 12, 10));
+		// a rope hung at 8, caught running: a tap lets the swing die to a climb, up swipes climb, a right swipe swings again, a right swipe lets go
+		GameObject rope = new GameObject("RopeSwing") { tag = "GameplayRopeSwing" };
+		rope.transform.parent = course.transform;
+		rope.transform.position = new Vector3(0, 8, 1800);
+		rope.AddComponent<CapsuleCollider>().height = 8;
+		BoxCollider reach = rope.AddComponent<BoxCollider>();
+		reach.center = new Vector3(0, -4, -5);
+		reach.size = new Vector3(4, 8, 10);
+		reach.isTrigger = true;
+		rope.AddComponent<GameDataRopeSwing>();
+		rope.AddComponent<GameDataRopeClimb>().autoLedgeGrab = false;
+		// a wall facing back down the run, reached by a jump (up swipe) before it: the player plants on it, an up swipe jumps
+		// back off it, a right swipe turns to run on
+		Pivot<GameDataWallJump>(course, "GameplayWalljump", new Vector3(0, 14, 2100), new Vector3(0, -7, 25), new Vector3(4, 14, 50)).transform.eulerAngles = new Vector3(0, 180, 0);
+		return 2300;
+	}
+
+	static GameObject Pivot<T>(GameObject course, string tag, Vector3 pivot, Vector3 center, Vector3 size) where T : Component
+	{
+		GameObject go = Box(tag.Substring(tag.StartsWith("Trigger") ? 7 : 8), tag, pivot, size, true);
+		go.GetComponent<BoxCollider>().center = center;
+		go.transform.parent = course.transform;
+		if (typeof(T) != typeof(Transform)) go.AddComponent<T>();
+		return go;
 	}
 
 	// a box collider of that tag at that place (world centre and size), solid or a trigger
