@@ -48,6 +48,28 @@ namespace NinjaWarrior.Tests
         }
 
         [Fact]
+        public void TheFourthStagesObstaclesAreCrossedWithTheSwipesTheyAsk()
+        {
+            using (Game game = new Game { Login = "seed-hana" })
+            {
+                // off, down at the hazard, on again; then the wall (climb up), the trampoline and the surf stretch (by themselves), a jump
+                // to the ledge and up over it, a jump to the bar and off it, the rope (a tap to climb, up, back to swinging, let go),
+                // a jump to the wall, off it backwards and turned round to the finish
+                string shown = game.Play(AsHana("tap " + Stage + "03/btn_stage", "wait 3", Go, "wait 10", "swipe right", "wait 9", "swipe right",
+                    "wait 7.3", "swipe up", "wait 7.6", "swipe up", "wait 1.5", "swipe up", "wait 2.3", "swipe up", "wait 2", "swipe right",
+                    "wait 4.8", "tap", "wait 2", "swipe up", "wait 1.5", "swipe right", "wait 2.5", "swipe right",
+                    "wait 2", "swipe up", "wait 1.6", "swipe up", "wait 4", "swipe right", "wait 5", "screen"));
+
+                Assert.Contains("NWADDLEADERBOARDENTRY Hana SUCCESS", game.ServerLog);
+                // the jumps to the ledge, the bar and the wall
+                Assert.Contains("ACHIEVEMENT,OUT,ach_jump,38", game.ServerLog);
+                string time = Regex.Match(shown, Results + @"center_box/lbl_countTimepassed: 0:(\d\d):").Groups[1].Value;
+                // the holds on the wall, ledge, bar, rope and wall jump take half a minute beyond the plain run
+                Assert.InRange(int.Parse(time), 45, 59);
+            }
+        }
+
+        [Fact]
         public void APausedRunResumesAndIsLeftForTheMenusWithoutAResult()
         {
             using (Game game = new Game { Login = "seed-hana" })
