@@ -7,7 +7,7 @@ namespace NinjaWarrior.Tests
     internal static class Leftover
     {
         public const string Inv = "GameUI_BASE/Menus/NW_UI_ITEM_INVENTORY/";
-        public const string Item = Inv + "NW_UI_ITEM_MENU_BASE/parent_Cycler/pnl_cycler/tbl_cycler/NW_UI_ITEM_BOX_0";
+        public const string Item = Inv + "NW_UI_ITEM_MENU_BASE/parent_Cycler/pnl_Cycler/tbl_Cycler/NW_UI_ITEM_BOX_0";
         public const string Big = "tap " + Inv + "NW_UI_ITEM_MENU_LEFT_BOX/left_box/btn_red_big";
     }
 
