@@ -73,8 +73,10 @@ namespace NinjaWarrior.Tests
             }
         }
 
+        // Retaliated and lost (the player waits at the respawn): the points taken are those the
+        // opponent screen priced for a loss, and Taro's battle log shows his win of them.
         [Fact]
-        public void ABattleOnTheWallIsRetaliatedAndThatRaceTellsTaro()
+        public void ABattleOnTheWallIsRetaliatedAndALostRaceTellsTaro()
         {
             using (Game game = new Game { Login = "seed-hana" })
             {
@@ -87,14 +89,24 @@ namespace NinjaWarrior.Tests
                     "wait 15", "tap " + Wall, "wait 3", "tap " + Wall + "/btn_tab_battle_log", "wait 3",
                     "tap " + Wall + "/pnl_wall_messages/tbl_messages/" + row + "/btn_challenge", "wait 3", "screen",
                     "tap GameUI_BASE/Menus/NW_UI_RANDOM_OPPONENT/opponent_box/right_box/btn_challenge", "wait 3",
-                }, Run);
+                    "tap " + Go, "wait 12", "tap", "wait 1", "swipe right", "wait 5", "tap", "wait 48", "swipe right", "wait 1", "tap", "wait 3", "screen",
+                });
 
                 Assert.Contains("NW_UI_RANDOM_OPPONENT/opponent_box/left_box/btn_profile/lbl_opp_name: Taro", shown);
                 Assert.Contains("NWGETRETALIATEOPPONENT", game.ServerLog);
                 Assert.Contains("NWRETALIATE Hana SUCCESS", game.ServerLog);
                 Assert.Contains("FILES GET /replays/100000000000000000000004f10000000000000000000002 200", game.ServerLog);
                 Assert.Contains("lbl_best_time: 0:52:000", shown);
-                Assert.Contains("mp_youwin_lose/lbl_you_win: YOU WIN", shown);
+                Assert.Contains("mp_youwin_lose/lbl_you_lose: YOU LOSE", shown);
+                string lose = Label(shown, "opponent_box/right_box/lbl_np_lose_#");
+                Assert.Equal("-" + lose, Label(shown, Result + "mp_rewards/bar_ninja_points/lbl_countNinjaPoint"));
+                Assert.Contains("ninja_point/lbl_countNinjaPoint: " + (340 - int.Parse(lose)), shown.Substring(shown.LastIndexOf("> screen")));
+
+                game.Login = "seed-taro";
+                string taro = Play(game, Start, new[] { "tap " + Wall, "wait 3", "tap " + Wall + "/btn_tab_battle_log", "wait 3", "screen" });
+                string hana = Regex.Match(taro, @"tbl_messages/(\d+)/lbl_name: Hana").Groups[1].Value;
+                Assert.Contains("tbl_messages/" + hana + "/lbl_np#_win: +" + lose, taro);
+                Assert.Contains("ninja_point/lbl_countNinjaPoint: " + (210 + int.Parse(lose)), taro);
             }
         }
 
