@@ -35,6 +35,14 @@ namespace NinjaWarrior.Tests
                 Send<ReplyBase>("NWSAVETUTORIALPROGRESS", new NWTutorialProgressData(player._id, done));
         }
 
+        // What the server keeps for the device's player: coins, gems, avatar parts, boosts.
+        static string Held()
+        {
+            NWPlayerData player = Send<NWPlayerData>("NWLOGIN", new NWLoginData { mobileID = Crypto.Hash.Encrypt(UnityEngine.SystemInfo.deviceUniqueIdentifier) });
+            NWInvAllItems inv = Send<NWInvAllItems>("NWGETPLAYERINVENTORY", new SentBase { accountID = player._id });
+            return player.countCoins + "/" + player.countGems + "/" + inv.avatarParts.Count + "/" + System.Linq.Enumerable.Sum(inv.boosts, b => b.levelOrCount);
+        }
+
         // One request on the wire, as ClientConnection sends it.
         static T Send<T>(string command, object sent)
         {
@@ -112,6 +120,69 @@ namespace NinjaWarrior.Tests
                 Assert.Contains("btn_profile/lbl_opp_name: Slow Guy", shown);
                 Assert.Contains("FromBytes: After  - 2226 bytes", shown);
                 Assert.Contains("mp_opponents_time/lbl_opponents_time: 3:00:000", shown);
+            }
+        }
+
+        // The free draw: a chest opened shows its reward, and closing it takes the walkthrough on
+        // to the avatar part.
+        [Fact]
+        public void FirstChanceShowsAndKeepsItsReward()
+        {
+            using (Game game = new Game())
+            {
+                Reach(game, 1, 1, 1);
+                string before = Held();
+                string chest = "GameUI_BASE/Menus/NW_UI_CHANCE_DAILY/center_box";
+                string shown = game.Play("wait 20", "tap " + Home + "btn_f_chance", "wait 3", "tap GameUI_BASE/Menus/NW_UI_CHANCE/btn_rare", "wait 3",
+                    "tap " + chest + "/btn_chance_1", "wait 4", "screen", "tap " + chest, "wait 1", "tap " + chest, "wait 3", "screen", "quit");
+
+                Assert.Matches(chest + @"/result/lbl_reward: \S", shown);
+                Assert.NotEqual(before, Held());
+                Assert.Contains(Girl + "Tap Customize to change your ninja's look.", shown.Substring(shown.LastIndexOf("> screen")));
+            }
+        }
+
+        // Gender and skin stay as they are; the walkthrough leads to the first part and its
+        // equip button, and its last text waits for a tap.
+        [Fact]
+        public void SettingAvatarEquipsAFirstPart()
+        {
+            using (Game game = new Game())
+            {
+                Reach(game, 1, 1, 1, 2);
+                string inv = "GameUI_BASE/Menus/NW_UI_ITEM_INVENTORY/";
+                string shown = game.Play("wait 20", "screen", "tap " + Home + "btn_g_inventory", "wait 3", "screen",
+                    "tap " + inv + "NW_UI_ITEM_MENU_BASE/parent_Cycler/pnl_Cycler/tbl_Cycler/NW_UI_ITEM_BOX_00", "wait 2", "screen",
+                    "tap " + inv + "NW_UI_ITEM_MENU_LEFT_BOX/left_box/btn_red_small_right", "wait 3", "screen", "tap", "wait 1", "screen", "quit");
+
+                Assert.Contains(Girl + "Tap Customize to change your ninja's look.", shown);
+                Assert.Contains(Girl + "Pick a category.", shown);
+                Assert.Contains("NWSETAVATARPART Ninja1 SUCCESS", game.ServerLog);
+                Assert.Contains(Girl + "Looking good! Better gear makes your ninja stronger.", shown);
+                Assert.DoesNotContain("NW_UI_TUTORIAL", shown.Substring(shown.LastIndexOf("> screen")));
+            }
+        }
+
+        // The race against the tutorial ghost played to its finish: the step saved at the finish
+        // line, the multiplayer result, then home and the walkthrough's last text.
+        [Fact]
+        public void MultiplayerMatchIsRacedToItsResult()
+        {
+            using (Game game = new Game())
+            {
+                Reach(game, 3, 4);
+                string shown = game.Play("wait 20", "tap " + Home + "btn_b_multiplayer", "wait 3",
+                    "tap GameUI_BASE/Menus/NW_UI_MULTIPLAYER/center_box/btn_random_opp", "wait 3", "tap", "wait 1",
+                    "tap GameUI_BASE/Menus/NW_UI_RANDOM_OPPONENT/opponent_box/right_box/btn_challenge", "wait 3",
+                    "tap GameUI_BASE/Menus/NW_UI_ITEM_INVENTORY/NW_UI_ITEM_MENU_LEFT_BOX/left_box/btn_red_big", "wait 12", "tap", "wait 1", "swipe right", "wait 5",
+                    "tap", "wait 1", "swipe right", "wait 1", "tap", "wait 3", "swipe right", "wait 4",
+                    "tap GameUI_BASE/Menus/NW_UI_LEVEL_UP_POPUP/center_box/btn_ok", "wait 2", "screen", "tap", "wait 1",
+                    "tap GameUI_BASE/Menus/NW_UI_INGAME_STAGE_RESULT_2/btn_bottom/btn_home", "wait 15", "screen", "quit");
+
+                Assert.Contains("NWSAVETUTORIALPROGRESS Ninja1 SUCCESS", game.ServerLog);
+                Assert.Contains("NW_UI_INGAME_STAGE_RESULT_2/mp_youwin_lose/lbl_you_win: YOU WIN", shown);
+                Assert.Contains("NW_UI_INGAME_STAGE_RESULT_2/center_box/lbl_best_time: 3:00:000", shown);
+                Assert.Contains(Girl + "Well done! Keep winning to climb the rankings.", shown);
             }
         }
 
