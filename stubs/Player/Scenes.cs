@@ -58,13 +58,13 @@ public static class Scenes
 			for (int t = 0; themes != null && t < themes.Count; t++)
 				for (int l = 0; l < themes[t].levels.Count; l++)
 				{
-					bool obstacles = t > 0 || l >= 3;
+					bool obstacles = (t > 0 || l >= 3) && !themes[t].levels[l].midoriyama;
 					EngineHost.RegisterScene(2 + 10 * t + l, themes[t].levels[l].name, () => Course(obstacles));
 				}
 	}
 
 	// The plainest straight course, run along +z from the spawn at z 0 on one floor: the swipe tutorial's stops (jump, vault,
-	// slide, drop, climb), a vault, a crouch area, a hazard, coins, a chest; from the fourth stage on (where the course tips begin)
+	// slide, drop, climb), a vault, a crouch area, a hazard, coins, a chest; from the fourth stage on (where the course tips begin), Midoriyama's loot runs aside,
 	// one obstacle of each further kind the locomotion states handle; then the finish.
 	static void Course(bool obstacles)
 	{
