@@ -120,7 +120,7 @@ public static class Scenes
 	// box reaching down and back from there; the z after the last one is returned.
 	static float Obstacles(GameObject course)
 	{
-		Box("ObstacleFloor", "Untagged", new Vector3(0, -0.5f, 1425), new Vector3(10, 1, 1950), false);
+		Box("ObstacleFloor", "Untagged", new Vector3(0, -0.5f, 1875), new Vector3(10, 1, 2850), false);
 		// a wall 6 high: climbed by itself to a step, one up swipe to the top
 		Pivot<GameDataWallClimb>(course, "GameplayWallClimb", new Vector3(0, 6, 600), new Vector3(0, -3, -5), new Vector3(4, 6, 10));
 		// a pad in the floor that bounces to its low target
@@ -147,7 +147,30 @@ public static class Scenes
 		// a wall facing back down the run, reached by a jump (up swipe) before it: the player plants on it, an up swipe jumps
 		// back off it, a right swipe turns to run on
 		Pivot<GameDataWallJump>(course, "GameplayWalljump", new Vector3(0, 14, 2100), new Vector3(0, -7, 25), new Vector3(4, 14, 50)).transform.eulerAngles = new Vector3(0, 180, 0);
-		return 2300;
+		// a second bar, as the one before
+		Pivot<Transform>(course, "GameplayBarSwing", new Vector3(0, 4.5f, 2250), new Vector3(0, 1.5f, -5), new Vector3(4, 12, 10));
+		// a rope 40 long hung along the run at 4.4, reached by a jump (up swipe): the player slides down it to its end
+		GameObject slide = new GameObject("RopeSlide") { tag = "GameplayRopeSlide" };
+		slide.transform.parent = course.transform;
+		slide.transform.position = new Vector3(0, 4.3f, 2650);
+		CapsuleCollider line = slide.AddComponent<CapsuleCollider>();
+		line.height = 40;
+		line.radius = 1;
+		line.direction = 2;
+		line.center = new Vector3(0, 0, 20);
+		slide.AddComponent<GameDataRopeSlide>();
+		// a beam 20 long in the floor (a lip before its start), run onto: its balance is kept with right and left swipes along the path of its nodes
+		GameObject beam = Pivot<GameDataBalanceLog>(course, "GameplayBalanceLog", new Vector3(0, 0.01f, 2900), new Vector3(0, -0.21f, 7), new Vector3(4, 0.41f, 26));
+		beam.GetComponent<BoxCollider>().isTrigger = false;
+		beam.GetComponent<GameDataBalanceLog>().balanceSpeedMin = 0.2f;
+		beam.GetComponent<GameDataBalanceLog>().playerSpeedMod = 2;
+		beam.AddComponent<UniSplineComponent>();
+		Child(beam, "Node_0").transform.localPosition = Vector3.zero;
+		Child(beam, "Node_1").transform.localPosition = new Vector3(0, 0, 20);
+		// the course tips' areas, each just before the obstacle it tells of
+		foreach (float z in new float[] { 1780, 2232, 2430, 2870 })
+			Box("Tip", "TriggerTutorial", new Vector3(0, 1, z + 6), new Vector3(4, 2, 12), true).transform.parent = course.transform;
+		return 3100;
 	}
 
 	static GameObject Pivot<T>(GameObject course, string tag, Vector3 pivot, Vector3 center, Vector3 size) where T : Component

@@ -44,12 +44,16 @@ namespace UnityEngine
 		public Vector3 extents { get { return size / 2; } set { size = value * 2; } }
 		public override Bounds bounds { get { return new Bounds(transform.TransformPoint(center), Vector3.Scale(size, transform.lossyScale)); } }
 	}
+	// its box: the height along the axis of direction (0 x, 1 y, 2 z), the diameter across
 	public class CapsuleCollider : Collider
 	{
 		public float radius = 0.5f, height = 2;
+		public int direction = 1;
+		public Vector3 center;
+		public override Bounds bounds { get { float d = radius * 2; return new Bounds(transform.TransformPoint(center), Vector3.Scale(new Vector3(direction == 0 ? height : d, direction == 1 ? height : d, direction == 2 ? height : d), transform.lossyScale)); } }
 	}
 	// Move moves the transform (its position is the feet) and stops it on the top of a solid box it comes down on:
-	// then it is grounded and its object hears OnControllerColliderHit. Nothing else collides.
+	// then it is grounded and its object hears OnControllerColliderHit; so it does, unstopped, on coming into a solid capsule's box.
 	public class CharacterController : Collider
 	{
 		public Vector3 center, velocity;
@@ -74,6 +78,10 @@ namespace UnityEngine
 			velocity = Time.deltaTime > 0 ? (to - from) / Time.deltaTime : Vector3.zero;
 			if (floor != null)
 				gameObject.SendMessage("OnControllerColliderHit", new ControllerColliderHit { collider = floor, point = to, normal = Vector3.up }, SendMessageOptions.DontRequireReceiver);
+			Bounds was = new Bounds(from + center, new Vector3(radius * 2, height, radius * 2)), now = bounds;
+			foreach (CapsuleCollider c in FindObjectsOfType(typeof(CapsuleCollider)))
+				if (c.enabled && !c.isTrigger && c.gameObject != gameObject && now.Intersects(c.bounds) && !was.Intersects(c.bounds))
+					gameObject.SendMessage("OnControllerColliderHit", new ControllerColliderHit { collider = c, point = Vector3.Max(c.bounds.min, Vector3.Min(c.bounds.max, now.center)), normal = -motion.normalized }, SendMessageOptions.DontRequireReceiver);
 		}
 	}
 	public class ControllerColliderHit
