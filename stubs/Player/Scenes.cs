@@ -113,7 +113,7 @@ public static class Scenes
 		GameObject lid = Box("Chest_Trigger", "TriggerLoot", new Vector3(0, 1, 430), new Vector3(1, 2, 2), true);
 		lid.transform.parent = chest.transform;
 		lid.AddComponent<Loot>().lootTableName = "chest";
-		Box("Finish", "TriggerFinish", new Vector3(0, 0, obstacles ? Obstacles(course) : 460), new Vector3(10, 4, 4), true);
+		Box("Finish", "TriggerFinish", new Vector3(0, 0, obstacles ? Obstacles(course) : 460), new Vector3(10, 4, obstacles ? 20 : 4), true);
 	}
 
 	// Each obstacle's object stands where its state reads it (a wall's or ledge's top, a rope's or bar's pivot, facing +z) with its

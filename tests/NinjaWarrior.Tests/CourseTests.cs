@@ -1,5 +1,11 @@
+using System.IO;
 using System.Linq;
+using System.Net.Sockets;
+using System.Text;
 using System.Text.RegularExpressions;
+using LitJson;
+using MongoDB.Bson;
+using NinjaWarriorClassLib;
 using Xunit;
 
 namespace NinjaWarrior.Tests
@@ -54,18 +60,21 @@ namespace NinjaWarrior.Tests
             {
                 // off, down at the hazard, on again; then the wall (climb up), the trampoline and the surf stretch (by themselves), a jump
                 // to the ledge and up over it, a jump to the bar and off it, the rope (a tap to climb, up, back to swinging, let go),
-                // a jump to the wall, off it backwards and turned round to the finish
+                // a jump to the wall, off it backwards and turned round; a jump to a bar and off it, a jump to the rope slide, the beam kept
+                // in balance with a right swipe, to the finish
                 string shown = game.Play(AsHana("tap " + Stage + "03/btn_stage", "wait 3", Go, "wait 10", "swipe right", "wait 9", "swipe right",
                     "wait 7.3", "swipe up", "wait 7.6", "swipe up", "wait 1.5", "swipe up", "wait 2.3", "swipe up", "wait 2", "swipe right",
                     "wait 4.8", "tap", "wait 2", "swipe up", "wait 1.5", "swipe right", "wait 2.5", "swipe right",
-                    "wait 2", "swipe up", "wait 1.6", "swipe up", "wait 4", "swipe right", "wait 5", "screen"));
+                    "wait 2", "swipe up", "wait 1.6", "swipe up", "wait 4", "swipe right",
+                    "wait 2.2", "swipe up", "wait 1.5", "swipe right", "wait 3.7", "swipe up", "wait 6", "swipe right", "wait 12", "screen"));
 
                 Assert.Contains("NWADDLEADERBOARDENTRY Hana SUCCESS", game.ServerLog);
-                // the jumps to the ledge, the bar and the wall
-                Assert.Contains("ACHIEVEMENT,OUT,ach_jump,38", game.ServerLog);
-                string time = Regex.Match(shown, Results + @"center_box/lbl_countTimepassed: 0:(\d\d):").Groups[1].Value;
-                // the holds on the wall, ledge, bar, rope and wall jump take half a minute beyond the plain run
-                Assert.InRange(int.Parse(time), 45, 59);
+                // the jumps to the ledge, the bars, the wall and the rope slide; the beam crossed without a fall
+                Assert.Contains("ACHIEVEMENT,OUT,ach_jump,40", game.ServerLog);
+                Assert.Single(Regex.Matches(game.ServerLog, "PLAYER,DEATH"));
+                Match time = Regex.Match(shown, Results + @"center_box/lbl_countTimepassed: (\d):(\d\d):");
+                // the holds on the wall, ledge, bars, ropes, wall jump and beam take about a minute beyond the plain run
+                Assert.InRange(60 * int.Parse(time.Groups[1].Value) + int.Parse(time.Groups[2].Value), 65, 85);
             }
         }
 
@@ -108,6 +117,48 @@ namespace NinjaWarrior.Tests
                 string home = shown.Substring(shown.LastIndexOf("> screen"));
                 Assert.Contains(Menus + "NW_UI_HOME/prnt_bars_rankings/ranking/lbl_countGlobalRanking", home);
                 Assert.Contains("level_bar/lbl_countLevel: 2", home);
+            }
+        }
+
+        // A new player whose walkthrough has reached forest 4's tip (three stages run, as the game sends them): the course's
+        // tip areas stop the run at the rope swing until the swipe it asks.
+        [Fact]
+        public void TheForestFourTipStopsTheRunAtTheRope()
+        {
+            using (Game game = new Game())
+            {
+                game.Play("wait 20", "quit");
+                NWPlayerData player = Send<NWPlayerData>("NWLOGIN", new NWLoginData { mobileID = Crypto.Hash.Encrypt(UnityEngine.SystemInfo.deviceUniqueIdentifier) });
+                for (int i = 1; i <= 3; i++)
+                {
+                    NWAddLeaderboardEntryPracticeData run = new NWAddLeaderboardEntryPracticeData { accountID = player._id, tutorialStep = 5, mode = Mode.SinglePlayer };
+                    run.leaderboardEntry.accountID = player._id;
+                    run.leaderboardEntry.challengeID = ObjectId.Parse("f1000000000000000000000" + i);
+                    run.leaderboardEntry.courseTime = 600000000;
+                    Send<ReplyBase>("NWADDLEADERBOARDENTRY", run);
+                }
+                Send<ReplyBase>(ServerConnSettings.NWAwardLoginItem, player);
+                string shown = game.Play("wait 20", "screen", "tap " + Menus + "NW_UI_HOME/tbl_mainmenutable/tbl_draggable_panel/btn_a_single_player", "wait 3", "screen",
+                    "tap " + Stage + "03/btn_stage", "wait 3", Go, "wait 10", "swipe right", "wait 9", "swipe right",
+                    "wait 7.3", "swipe up", "wait 7.6", "swipe up", "wait 1.5", "swipe up", "wait 2.3", "swipe up", "wait 2", "swipe right",
+                    "wait 4.8", "tap", "wait 2", "screen", "swipe right", "wait 1", "screen", "quit");
+
+                string tip = "tutorial_girl/spr_txt_lbl: Swipe right to let go of the rope at the right moment.";
+                int answered = shown.LastIndexOf("> screen");
+                Assert.Contains(tip, shown.Substring(0, answered));
+                Assert.DoesNotContain(tip, shown.Substring(answered));
+            }
+        }
+
+        // One request on the wire, as ClientConnection sends it.
+        static T Send<T>(string command, object sent)
+        {
+            using (TcpClient client = new TcpClient("127.0.0.1", 3150))
+            {
+                NetworkStream stream = client.GetStream();
+                byte[] request = Encoding.UTF8.GetBytes(command + " " + Crypto.TripleDES.Encrypt(JsonMapper.ToJson(sent), false) + "\r\n");
+                stream.Write(request, 0, request.Length);
+                return JsonMapper.ToObject<T>(Crypto.TripleDES.Decrypt(new StreamReader(stream).ReadToEnd(), false));
             }
         }
     }
