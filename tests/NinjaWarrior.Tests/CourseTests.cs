@@ -22,10 +22,7 @@ namespace NinjaWarrior.Tests
         // Hana's start of the day (login bonus and its screens), then her stage select, then the lines.
         static string[] AsHana(params string[] lines)
         {
-            return new[] { "wait 20", "tap " + Menus + "NW_UI_LOGIN_BONUS/center_box/scrn_login_bonus_screen/tbl_calendar_boxes/NW_UI_LOGIN_BONUS_BOX_13", "wait 2",
-                "tap " + Menus + "NW_UI_REWARD_POPUP/btn_ok", "wait 1", "tap " + Menus + "NW_UI_CHANCE_REMINDER/btn_home", "wait 2",
-                "tap " + Menus + "NW_UI_EVENT_MENU/Container/go_home/NW_EVENT_BUTTON(Clone)", "wait 2",
-                "tap " + Menus + "NW_UI_HOME/tbl_mainmenutable/tbl_draggable_panel/btn_a_single_player", "wait 3" }
+            return Game.ToHome.Concat(new[] { "tap " + Menus + "NW_UI_HOME/tbl_mainmenutable/tbl_draggable_panel/btn_a_single_player", "wait 3" })
                 .Concat(lines).Concat(new[] { "quit" }).ToArray();
         }
 

@@ -37,6 +37,15 @@ namespace NinjaWarrior.Tests
         // The server's log: one line per command ("COMMAND player errorCode").
         public string ServerLog { get { return log.ToString(); } }
 
+        // A seeded player's first start of the day, to the home menu: today's box on the login bonus
+        // calendar, its reward, the chance reminder, the event banner.
+        public static readonly string[] ToHome =
+        {
+            "wait 22", "tap GameUI_BASE/Menus/NW_UI_LOGIN_BONUS/center_box/scrn_login_bonus_screen/tbl_calendar_boxes/NW_UI_LOGIN_BONUS_BOX_13", "wait 2",
+            "tap GameUI_BASE/Menus/NW_UI_REWARD_POPUP/btn_ok", "wait 2", "tap GameUI_BASE/Menus/NW_UI_CHANCE_REMINDER/btn_home", "wait 2",
+            "tap GameUI_BASE/Menus/NW_UI_EVENT_MENU/Container/go_home/NW_EVENT_BUTTON(Clone)", "wait 2"
+        };
+
         // The device to log in as (stubs/Player --login, one of GameData.json's seeded players; each its own data folder), or null for this device's own player.
         public string Login;
 

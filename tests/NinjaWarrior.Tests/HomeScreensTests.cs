@@ -14,11 +14,7 @@ namespace NinjaWarrior.Tests
         // Hana's first start of the day: the login bonus, then on to the home menu, then the lines.
         static string[] FromHome(params string[] lines)
         {
-            return new[] { "wait 20", "tap " + Box + "13", "wait 2",
-                "tap GameUI_BASE/Menus/NW_UI_REWARD_POPUP/btn_ok", "wait 1",
-                "tap GameUI_BASE/Menus/NW_UI_CHANCE_REMINDER/btn_home", "wait 2",
-                "tap GameUI_BASE/Menus/NW_UI_EVENT_MENU/Container/go_home/NW_EVENT_BUTTON(Clone)", "wait 2" }
-                .Concat(lines).Concat(new[] { "quit" }).ToArray();
+            return Game.ToHome.Concat(lines).Concat(new[] { "quit" }).ToArray();
         }
 
         // Hana's bonus is due: the calendar, today's box (her 13th login), the reward, the chance

@@ -21,10 +21,7 @@ namespace NinjaWarrior.Tests
         // The day's first start: the login bonus, its reward, the chance reminder, the event banner, then home.
         static string[] FromHome(params string[] lines)
         {
-            return new[] { "wait 20", "tap " + Box, "wait 2", "tap GameUI_BASE/Menus/NW_UI_REWARD_POPUP/btn_ok", "wait 1",
-                "tap GameUI_BASE/Menus/NW_UI_CHANCE_REMINDER/btn_home", "wait 2",
-                "tap GameUI_BASE/Menus/NW_UI_EVENT_MENU/Container/go_home/NW_EVENT_BUTTON(Clone)", "wait 2" }
-                .Concat(lines).Concat(new[] { "quit" }).ToArray();
+            return Game.ToHome.Concat(lines).Concat(new[] { "quit" }).ToArray();
         }
 
         // Hana's items in inventory order: 0 Headband, 1 Training Shirt (worn), 2 Training Pants,

@@ -13,16 +13,6 @@ namespace NinjaWarrior.Tests
         const string Wall = "GameUI_BASE/Menus/NW_UI_HOME/NW_UI_MESSAGE_WALL/tbl_message_wall";
         const string Result = "GameUI_BASE/Menus/NW_UI_INGAME_STAGE_RESULT_2/";
 
-        // Today's login bonus taken, then home.
-        static readonly string[] Start =
-        {
-            "wait 22",
-            "tap GameUI_BASE/Menus/NW_UI_LOGIN_BONUS/center_box/scrn_login_bonus_screen/tbl_calendar_boxes/NW_UI_LOGIN_BONUS_BOX_12", "wait 2",
-            "tap GameUI_BASE/Menus/NW_UI_REWARD_POPUP/btn_ok", "wait 2",
-            "tap GameUI_BASE/Menus/NW_UI_CHANCE_REMINDER/btn_home", "wait 2",
-            "tap GameUI_BASE/Menus/NW_UI_EVENT_MENU/Container/go_home/NW_EVENT_BUTTON(Clone)", "wait 2",
-        };
-
         // The course from the boost screen's Go: the intro, the run, up again after the hazard, the finish.
         static readonly string[] Run =
         {
@@ -53,7 +43,7 @@ namespace NinjaWarrior.Tests
         {
             using (Game game = new Game { Login = "seed-hana" })
             {
-                string shown = Play(game, Start, new[]
+                string shown = Play(game, Game.ToHome, new[]
                 {
                     "tap " + Home + "btn_b_multiplayer", "wait 2",
                     "tap GameUI_BASE/Menus/NW_UI_MULTIPLAYER/center_box/btn_random_opp", "wait 3",
@@ -80,7 +70,7 @@ namespace NinjaWarrior.Tests
         {
             using (Game game = new Game { Login = "seed-hana" })
             {
-                string wall = Play(game, Start, new[] { "tap " + Wall, "wait 3", "tap " + Wall + "/btn_tab_battle_log", "wait 3", "screen" });
+                string wall = Play(game, Game.ToHome, new[] { "tap " + Wall, "wait 3", "tap " + Wall + "/btn_tab_battle_log", "wait 3", "screen" });
                 string row = Regex.Match(wall, @"tbl_messages/(\d+)/btn_challenge/lbl_stage_name: Forest 2").Groups[1].Value;
                 Assert.NotEqual("", row);
 
@@ -103,7 +93,7 @@ namespace NinjaWarrior.Tests
                 Assert.Contains("ninja_point/lbl_countNinjaPoint: " + (340 - int.Parse(lose)), shown.Substring(shown.LastIndexOf("> screen")));
 
                 game.Login = "seed-taro";
-                string taro = Play(game, Start, new[] { "tap " + Wall, "wait 3", "tap " + Wall + "/btn_tab_battle_log", "wait 3", "screen" });
+                string taro = Play(game, Game.ToHome, new[] { "tap " + Wall, "wait 3", "tap " + Wall + "/btn_tab_battle_log", "wait 3", "screen" });
                 string hana = Regex.Match(taro, @"tbl_messages/(\d+)/lbl_name: Hana").Groups[1].Value;
                 Assert.Contains("tbl_messages/" + hana + "/lbl_np#_win: +" + lose, taro);
                 Assert.Contains("ninja_point/lbl_countNinjaPoint: " + (210 + int.Parse(lose)), taro);
@@ -115,7 +105,7 @@ namespace NinjaWarrior.Tests
         {
             using (Game game = new Game { Login = "seed-hana" })
             {
-                string shown = Play(game, Start, new[]
+                string shown = Play(game, Game.ToHome, new[]
                 {
                     "tap " + Home + "btn_a_single_player", "wait 3",
                     "tap GameUI_BASE/Menus/NW_UI_MAP/tbl_stage_selection/tbl_parent/tbl_moveable_table/NW_UI_STAGE_SELECT_STAGE_01/btn_stage/btn_friends_dojo_ranking", "wait 3", "screen",
@@ -134,7 +124,7 @@ namespace NinjaWarrior.Tests
         {
             using (Game game = new Game { Login = "seed-hana" })
             {
-                string shown = Play(game, Start, new[]
+                string shown = Play(game, Game.ToHome, new[]
                 {
                     "tap " + Home + "btn_o_special", "wait 1",
                     "tap NW_UI_POPUP(Clone)/center_box/btn_choice_1", "wait 2",
@@ -157,7 +147,7 @@ namespace NinjaWarrior.Tests
         {
             using (Game game = new Game { Login = "seed-hana" })
             {
-                string shown = Play(game, Start, new[]
+                string shown = Play(game, Game.ToHome, new[]
                 {
                     "tap " + Home + "btn_a_single_player", "wait 3",
                     "tap GameUI_BASE/Menus/NW_UI_MAP/tbl_stage_selection/tbl_parent/tbl_moveable_table/NW_UI_STAGE_SELECT_STAGE_04/btn_stage", "wait 3",
