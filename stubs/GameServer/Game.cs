@@ -30,7 +30,8 @@ namespace GameServer
         private readonly Dictionary<ObjectId, Dojo> dojos = new Dictionary<ObjectId, Dojo>();
         private readonly Dictionary<ObjectId, List<NWWallMessage>> walls = new Dictionary<ObjectId, List<NWWallMessage>>();
         private readonly List<Entry> entries = new List<Entry>();
-        private readonly Random random = new Random();
+        // Seeded: each start of the server draws the same sequence, so that runs repeat.
+        private readonly Random random = new Random(1);
         private string who;
 
         public Game(string dataFile, string filesDir, string filesURL, string serverVersion)
