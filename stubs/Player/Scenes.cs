@@ -103,7 +103,10 @@ public static class Scenes
 		Box("Crouch", "GameplayCrouch", new Vector3(0, 1, 225), new Vector3(4, 2, 8), true).transform.parent = course.transform;
 		GameObject hazard = Box("Hazard", "TriggerRagdoll", new Vector3(0, 1, 370), new Vector3(4, 2, 4), true);
 		hazard.transform.parent = course.transform;
-		hazard.AddComponent<GameDataRespawn>().respawnPosition = new Vector3(0, 0, 375);
+		GameDataRespawn respawn = hazard.AddComponent<GameDataRespawn>();
+		respawn.respawnPosition = new Vector3(0, 0, 375);
+		// before the course tips: a respawn here starts them from the first (the value a tipped stage's respawns carry)
+		respawn.tutorialAreaCount = 0;
 
 		GameObject loot = new GameObject("Loot");
 		GameObject coins = Child(loot, "Coins");

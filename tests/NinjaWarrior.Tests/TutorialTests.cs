@@ -223,5 +223,46 @@ namespace NinjaWarrior.Tests
                 Assert.DoesNotContain("NW_UI_TUTORIAL_GIRL", shown);
             }
         }
+
+        // Before the desert's sixth stage (the forest and desert 1 to 5 run, forest 9's loot found): the stage select paged on
+        // to the desert, its sixth stage run to the beam, where the tip stops the run until the swipe it asks; the finish
+        // saves the last step, and the next start shows no walkthrough.
+        [Fact]
+        public void DesertSixTipKeepsTheBalanceAndEndsTheWalkthrough()
+        {
+            using (Game game = new Game())
+            {
+                Reach(game, 9, 9);
+                NWPlayerData player = Send<NWPlayerData>("NWLOGIN", new NWLoginData { mobileID = Crypto.Hash.Encrypt(UnityEngine.SystemInfo.deviceUniqueIdentifier) });
+                Send<ReplyBase>("NWSAVEMIDORIYAMAREWARDS", new NWSaveMidoriyamaRewardsSent { accountID = player._id, levelID = ObjectId.Parse("f10000000000000000000009") });
+                for (int i = 1; i <= 5; i++)
+                {
+                    NWAddLeaderboardEntryPracticeData run = new NWAddLeaderboardEntryPracticeData { accountID = player._id, tutorialStep = 9, mode = Mode.SinglePlayer };
+                    run.leaderboardEntry.accountID = player._id;
+                    run.leaderboardEntry.challengeID = ObjectId.Parse("f2000000000000000000000" + i);
+                    run.leaderboardEntry.courseTime = 600000000;
+                    Send<ReplyBase>("NWADDLEADERBOARDENTRY", run);
+                }
+                // the course's swipes as the fourth stage's test has them, to the beam
+                string shown = game.Play("wait 20", "tap " + Home + "btn_a_single_player", "wait 3", "swipe left", "wait 2",
+                    "tap GameUI_BASE/Menus/NW_UI_MAP/tbl_stage_selection/tbl_parent/tbl_moveable_table/NW_UI_STAGE_SELECT_STAGE_05/btn_stage", "wait 3",
+                    "tap GameUI_BASE/Menus/NW_UI_ITEM_INVENTORY/NW_UI_ITEM_MENU_LEFT_BOX/left_box/btn_red_big", "wait 10", "swipe right", "wait 9", "swipe right",
+                    "wait 7.3", "swipe up", "wait 7.6", "swipe up", "wait 1.5", "swipe up", "wait 2.3", "swipe up", "wait 2", "swipe right",
+                    "wait 4.8", "tap", "wait 2", "swipe up", "wait 1.5", "swipe right", "wait 2.5", "swipe right",
+                    "wait 2", "swipe up", "wait 1.6", "swipe up", "wait 4", "swipe right",
+                    "wait 2.2", "swipe up", "wait 1.5", "swipe right", "wait 3.7", "swipe up", "wait 7", "screen", "swipe right", "wait 1", "screen", "wait 6", "quit");
+
+                int answered = shown.LastIndexOf("> screen");
+                Assert.Contains(Girl + "Swipe right to keep your balance on the log.", shown.Substring(0, answered));
+                Assert.Contains("NW_UI_TUTORIAL_ARROW(Clone)/spr_img_arrow", shown.Substring(0, answered));
+                Assert.DoesNotContain("NW_UI_TUTORIAL", shown.Substring(answered));
+                Assert.Single(System.Text.RegularExpressions.Regex.Matches(game.ServerLog, "NWSAVETUTORIALPROGRESS Ninja1 SUCCESS"));
+
+                shown = game.Play("wait 20", "screen", "quit");
+
+                Assert.Contains("NW_UI_HOME/prnt_bars_rankings", shown);
+                Assert.DoesNotContain("NW_UI_TUTORIAL_GIRL", shown);
+            }
+        }
     }
 }
