@@ -103,7 +103,10 @@ public static class Scenes
 		Box("Crouch", "GameplayCrouch", new Vector3(0, 1, 225), new Vector3(4, 2, 8), true).transform.parent = course.transform;
 		GameObject hazard = Box("Hazard", "TriggerRagdoll", new Vector3(0, 1, 370), new Vector3(4, 2, 4), true);
 		hazard.transform.parent = course.transform;
-		hazard.AddComponent<GameDataRespawn>().respawnPosition = new Vector3(0, 0, 375);
+		GameDataRespawn respawn = hazard.AddComponent<GameDataRespawn>();
+		respawn.respawnPosition = new Vector3(0, 0, 375);
+		// a respawn before the course tips starts them from the first
+		respawn.tutorialAreaCount = 0;
 
 		GameObject loot = new GameObject("Loot");
 		GameObject coins = Child(loot, "Coins");
@@ -167,8 +170,8 @@ public static class Scenes
 		beam.AddComponent<UniSplineComponent>();
 		Child(beam, "Node_0").transform.localPosition = Vector3.zero;
 		Child(beam, "Node_1").transform.localPosition = new Vector3(0, 0, 20);
-		// the course tips' areas, each just before the obstacle it tells of
-		foreach (float z in new float[] { 1780, 2232, 2430, 2870 })
+		// the course tips' areas, each where its swipe meets the obstacle it tells of: the rope's run-up, the second bar's hold, the jump to the rope slide, the beam
+		foreach (float z in new float[] { 1780, 2244, 2600, 2870 })
 			Box("Tip", "TriggerTutorial", new Vector3(0, 1, z + 6), new Vector3(4, 2, 12), true).transform.parent = course.transform;
 		return 3100;
 	}

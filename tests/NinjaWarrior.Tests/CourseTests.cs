@@ -117,10 +117,11 @@ namespace NinjaWarrior.Tests
             }
         }
 
-        // A new player whose walkthrough has reached forest 4's tip (three stages run, as the game sends them): the course's
-        // tip areas stop the run at the rope swing until the swipe it asks.
+        // A new player whose walkthrough has reached forest 4's tips (three stages run, as the game sends them): each tip stops
+        // the run at its obstacle (the rope, the bar, the run-up to the rope slide) until the swipe it asks, which then does
+        // that move; the finish saves the step.
         [Fact]
-        public void TheForestFourTipStopsTheRunAtTheRope()
+        public void TheForestFourTipsStopTheRunAtTheirObstaclesAndTheFinishSavesTheStep()
         {
             using (Game game = new Game())
             {
@@ -135,15 +136,24 @@ namespace NinjaWarrior.Tests
                     Send<ReplyBase>("NWADDLEADERBOARDENTRY", run);
                 }
                 Send<ReplyBase>(ServerConnSettings.NWAwardLoginItem, player);
-                string shown = game.Play("wait 20", "screen", "tap " + Menus + "NW_UI_HOME/tbl_mainmenutable/tbl_draggable_panel/btn_a_single_player", "wait 3", "screen",
+                // as the fourth stage's run up to the rope; then a jump to the bar past the wall jump, and a run to the rope slide
+                string shown = game.Play("wait 20", "tap " + Menus + "NW_UI_HOME/tbl_mainmenutable/tbl_draggable_panel/btn_a_single_player", "wait 3",
                     "tap " + Stage + "03/btn_stage", "wait 3", Go, "wait 10", "swipe right", "wait 9", "swipe right",
                     "wait 7.3", "swipe up", "wait 7.6", "swipe up", "wait 1.5", "swipe up", "wait 2.3", "swipe up", "wait 2", "swipe right",
-                    "wait 4.8", "tap", "wait 2", "screen", "swipe right", "wait 1", "screen", "quit");
+                    "wait 6", "screen", "swipe right", "wait 3.3", "swipe up", "wait 1.5", "screen", "swipe right", "wait 6", "screen", "swipe up", "wait 16", "screen", "quit");
 
-                string tip = "tutorial_girl/spr_txt_lbl: Swipe right to let go of the rope at the right moment.";
-                int answered = shown.LastIndexOf("> screen");
-                Assert.Contains(tip, shown.Substring(0, answered));
-                Assert.DoesNotContain(tip, shown.Substring(answered));
+                string[] tips = { "Swipe right to let go of the rope at the right moment.", "Swipe right to swing from bar to bar.", "Swipe up to jump off the rope slide." };
+                string[] screens = shown.Split("> screen").Skip(1).ToArray();
+                for (int i = 0; i < tips.Length; i++)
+                {
+                    Assert.Contains("tutorial_girl/spr_txt_lbl: " + tips[i], screens[i]);
+                    Assert.Contains("NW_UI_TUTORIAL_ARROW(Clone)/spr_img_arrow: (pointer)", screens[i]);
+                    Assert.Contains("NW_UI_TUTORIAL_HAND(Clone)/spr_img_hand_tap: (pointer)", screens[i]);
+                    Assert.DoesNotContain(tips[i], screens[i + 1]);
+                }
+                Assert.Single(Regex.Matches(game.ServerLog, "NWSAVETUTORIALPROGRESS Ninja1 SUCCESS"));
+                // the next start's step: the enhance walkthrough's, which waits for forest 5
+                Assert.Equal(6, Send<NWPlayerData>("NWLOGIN", new NWLoginData { mobileID = Crypto.Hash.Encrypt(UnityEngine.SystemInfo.deviceUniqueIdentifier) }).tutorialProgress);
             }
         }
 
