@@ -170,8 +170,8 @@ public static class Scenes
 		beam.AddComponent<UniSplineComponent>();
 		Child(beam, "Node_0").transform.localPosition = Vector3.zero;
 		Child(beam, "Node_1").transform.localPosition = new Vector3(0, 0, 20);
-		// the course tips' areas, each just before the obstacle it tells of
-		foreach (float z in new float[] { 1780, 2232, 2430, 2870 })
+		// the course tips' areas, each where its swipe meets the obstacle it tells of: the rope's run-up, the second bar's hold, the jump to the rope slide, the beam
+		foreach (float z in new float[] { 1780, 2244, 2600, 2870 })
 			Box("Tip", "TriggerTutorial", new Vector3(0, 1, z + 6), new Vector3(4, 2, 12), true).transform.parent = course.transform;
 		return 3100;
 	}
