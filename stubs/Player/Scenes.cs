@@ -58,7 +58,7 @@ public static class Scenes
 			for (int t = 0; themes != null && t < themes.Count; t++)
 				for (int l = 0; l < themes[t].levels.Count; l++)
 				{
-					bool obstacles = (t > 0 || l >= 3) && !themes[t].levels[l].midoriyama;
+					bool obstacles = l >= 3 && !themes[t].levels[l].midoriyama;
 					EngineHost.RegisterScene(2 + 10 * t + l, themes[t].levels[l].name, () => Course(obstacles));
 				}
 	}
