@@ -1,11 +1,5 @@
-using System.IO;
 using System.Linq;
-using System.Net.Sockets;
-using System.Text;
 using System.Text.RegularExpressions;
-using LitJson;
-using MongoDB.Bson;
-using NinjaWarriorClassLib;
 using Xunit;
 
 namespace NinjaWarrior.Tests
@@ -114,58 +108,6 @@ namespace NinjaWarrior.Tests
                 string home = shown.Substring(shown.LastIndexOf("> screen"));
                 Assert.Contains(Menus + "NW_UI_HOME/prnt_bars_rankings/ranking/lbl_countGlobalRanking", home);
                 Assert.Contains("level_bar/lbl_countLevel: 2", home);
-            }
-        }
-
-        // A new player whose walkthrough has reached forest 4's tips (three stages run, as the game sends them): each tip stops
-        // the run at its obstacle (the rope, the bar, the run-up to the rope slide) until the swipe it asks, which then does
-        // that move; the finish saves the step.
-        [Fact]
-        public void TheForestFourTipsStopTheRunAtTheirObstaclesAndTheFinishSavesTheStep()
-        {
-            using (Game game = new Game())
-            {
-                game.Play("wait 20", "quit");
-                NWPlayerData player = Send<NWPlayerData>("NWLOGIN", new NWLoginData { mobileID = Crypto.Hash.Encrypt(UnityEngine.SystemInfo.deviceUniqueIdentifier) });
-                for (int i = 1; i <= 3; i++)
-                {
-                    NWAddLeaderboardEntryPracticeData run = new NWAddLeaderboardEntryPracticeData { accountID = player._id, tutorialStep = 5, mode = Mode.SinglePlayer };
-                    run.leaderboardEntry.accountID = player._id;
-                    run.leaderboardEntry.challengeID = ObjectId.Parse("f1000000000000000000000" + i);
-                    run.leaderboardEntry.courseTime = 600000000;
-                    Send<ReplyBase>("NWADDLEADERBOARDENTRY", run);
-                }
-                Send<ReplyBase>(ServerConnSettings.NWAwardLoginItem, player);
-                // as the fourth stage's run up to the rope; then a jump to the bar past the wall jump, and a run to the rope slide
-                string shown = game.Play("wait 20", "tap " + Menus + "NW_UI_HOME/tbl_mainmenutable/tbl_draggable_panel/btn_a_single_player", "wait 3",
-                    "tap " + Stage + "03/btn_stage", "wait 3", Go, "wait 10", "swipe right", "wait 9", "swipe right",
-                    "wait 7.3", "swipe up", "wait 7.6", "swipe up", "wait 1.5", "swipe up", "wait 2.3", "swipe up", "wait 2", "swipe right",
-                    "wait 6", "screen", "swipe right", "wait 3.3", "swipe up", "wait 1.5", "screen", "swipe right", "wait 6", "screen", "swipe up", "wait 16", "screen", "quit");
-
-                string[] tips = { "Swipe right to let go of the rope at the right moment.", "Swipe right to swing from bar to bar.", "Swipe up to jump onto the rope slide." };
-                string[] screens = shown.Split("> screen").Skip(1).ToArray();
-                for (int i = 0; i < tips.Length; i++)
-                {
-                    Assert.Contains("tutorial_girl/spr_txt_lbl: " + tips[i], screens[i]);
-                    Assert.Contains("NW_UI_TUTORIAL_ARROW(Clone)/spr_img_arrow: (pointer)", screens[i]);
-                    Assert.Contains("NW_UI_TUTORIAL_HAND(Clone)/spr_img_hand_tap: (pointer)", screens[i]);
-                    Assert.DoesNotContain(tips[i], screens[i + 1]);
-                }
-                Assert.Single(Regex.Matches(game.ServerLog, "NWSAVETUTORIALPROGRESS Ninja1 SUCCESS"));
-                // the next start's step: the enhance walkthrough's, which waits for forest 5
-                Assert.Equal(6, Send<NWPlayerData>("NWLOGIN", new NWLoginData { mobileID = Crypto.Hash.Encrypt(UnityEngine.SystemInfo.deviceUniqueIdentifier) }).tutorialProgress);
-            }
-        }
-
-        // One request on the wire, as ClientConnection sends it.
-        static T Send<T>(string command, object sent)
-        {
-            using (TcpClient client = new TcpClient("127.0.0.1", 3150))
-            {
-                NetworkStream stream = client.GetStream();
-                byte[] request = Encoding.UTF8.GetBytes(command + " " + Crypto.TripleDES.Encrypt(JsonMapper.ToJson(sent), false) + "\r\n");
-                stream.Write(request, 0, request.Length);
-                return JsonMapper.ToObject<T>(Crypto.TripleDES.Decrypt(new StreamReader(stream).ReadToEnd(), false));
             }
         }
     }

@@ -22,17 +22,24 @@ namespace NinjaWarrior.Tests
         {
             game.Play("wait 20", "quit");
             NWPlayerData player = Send<NWPlayerData>("NWLOGIN", new NWLoginData { mobileID = Crypto.Hash.Encrypt(UnityEngine.SystemInfo.deviceUniqueIdentifier) });
-            for (int i = 1; i <= runs; i++)
-            {
-                NWAddLeaderboardEntryPracticeData run = new NWAddLeaderboardEntryPracticeData { accountID = player._id, tutorialStep = step, mode = Mode.SinglePlayer };
-                run.leaderboardEntry.accountID = player._id;
-                run.leaderboardEntry.challengeID = ObjectId.Parse("f1000000000000000000000" + i);
-                run.leaderboardEntry.courseTime = 600000000;
-                Send<ReplyBase>("NWADDLEADERBOARDENTRY", run);
-            }
+            Runs(player, "f1", runs, step);
             Send<ReplyBase>(ServerConnSettings.NWAwardLoginItem, player);
             foreach (int done in saved)
                 Send<ReplyBase>("NWSAVETUTORIALPROGRESS", new NWTutorialProgressData(player._id, done));
+        }
+
+        // That many runs of a theme's first stages (its level ids begin with the theme's two characters), each carrying the
+        // tutorial step, as the game sends them.
+        static void Runs(NWPlayerData player, string theme, int count, int step)
+        {
+            for (int i = 1; i <= count; i++)
+            {
+                NWAddLeaderboardEntryPracticeData run = new NWAddLeaderboardEntryPracticeData { accountID = player._id, tutorialStep = step, mode = Mode.SinglePlayer };
+                run.leaderboardEntry.accountID = player._id;
+                run.leaderboardEntry.challengeID = ObjectId.Parse(theme + "000000000000000000000" + i);
+                run.leaderboardEntry.courseTime = 600000000;
+                Send<ReplyBase>("NWADDLEADERBOARDENTRY", run);
+            }
         }
 
         // What the server keeps for the device's player: coins, gems, avatar parts, boosts.
@@ -224,6 +231,37 @@ namespace NinjaWarrior.Tests
             }
         }
 
+        // A new player whose walkthrough has reached forest 4's tips (three stages run, as the game sends them): each tip stops
+        // the run at its obstacle (the rope, the bar, the run-up to the rope slide) until the swipe it asks, which then does
+        // that move; the finish saves the step.
+        [Fact]
+        public void TheForestFourTipsStopTheRunAtTheirObstaclesAndTheFinishSavesTheStep()
+        {
+            using (Game game = new Game())
+            {
+                Reach(game, 3, 5);
+                // as the fourth stage's run up to the rope; then a jump to the bar past the wall jump, and a run to the rope slide
+                string shown = game.Play("wait 20", "tap " + Home + "btn_a_single_player", "wait 3",
+                    "tap GameUI_BASE/Menus/NW_UI_MAP/tbl_stage_selection/tbl_parent/tbl_moveable_table/NW_UI_STAGE_SELECT_STAGE_03/btn_stage", "wait 3",
+                    "tap GameUI_BASE/Menus/NW_UI_ITEM_INVENTORY/NW_UI_ITEM_MENU_LEFT_BOX/left_box/btn_red_big", "wait 10", "swipe right", "wait 9", "swipe right",
+                    "wait 7.3", "swipe up", "wait 7.6", "swipe up", "wait 1.5", "swipe up", "wait 2.3", "swipe up", "wait 2", "swipe right",
+                    "wait 6", "screen", "swipe right", "wait 3.3", "swipe up", "wait 1.5", "screen", "swipe right", "wait 6", "screen", "swipe up", "wait 16", "screen", "quit");
+
+                string[] tips = { "Swipe right to let go of the rope at the right moment.", "Swipe right to swing from bar to bar.", "Swipe up to jump onto the rope slide." };
+                string[] screens = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Skip(shown.Split("> screen"), 1));
+                for (int i = 0; i < tips.Length; i++)
+                {
+                    Assert.Contains(Girl + tips[i], screens[i]);
+                    Assert.Contains("NW_UI_TUTORIAL_ARROW(Clone)/spr_img_arrow: (pointer)", screens[i]);
+                    Assert.Contains("NW_UI_TUTORIAL_HAND(Clone)/spr_img_hand_tap: (pointer)", screens[i]);
+                    Assert.DoesNotContain(tips[i], screens[i + 1]);
+                }
+                Assert.Single(System.Text.RegularExpressions.Regex.Matches(game.ServerLog, "NWSAVETUTORIALPROGRESS Ninja1 SUCCESS"));
+                // the next start's step: the enhance walkthrough's, which waits for forest 5
+                Assert.Equal(6, Send<NWPlayerData>("NWLOGIN", new NWLoginData { mobileID = Crypto.Hash.Encrypt(UnityEngine.SystemInfo.deviceUniqueIdentifier) }).tutorialProgress);
+            }
+        }
+
         // Before the desert's sixth stage (the forest and desert 1 to 5 run, forest 9's loot found): the stage select paged on
         // to the desert, its sixth stage run to the beam, where the tip stops the run until the swipe it asks; the finish
         // saves the last step, and the next start shows no walkthrough.
@@ -235,14 +273,7 @@ namespace NinjaWarrior.Tests
                 Reach(game, 9, 9);
                 NWPlayerData player = Send<NWPlayerData>("NWLOGIN", new NWLoginData { mobileID = Crypto.Hash.Encrypt(UnityEngine.SystemInfo.deviceUniqueIdentifier) });
                 Send<ReplyBase>("NWSAVEMIDORIYAMAREWARDS", new NWSaveMidoriyamaRewardsSent { accountID = player._id, levelID = ObjectId.Parse("f10000000000000000000009") });
-                for (int i = 1; i <= 5; i++)
-                {
-                    NWAddLeaderboardEntryPracticeData run = new NWAddLeaderboardEntryPracticeData { accountID = player._id, tutorialStep = 9, mode = Mode.SinglePlayer };
-                    run.leaderboardEntry.accountID = player._id;
-                    run.leaderboardEntry.challengeID = ObjectId.Parse("f2000000000000000000000" + i);
-                    run.leaderboardEntry.courseTime = 600000000;
-                    Send<ReplyBase>("NWADDLEADERBOARDENTRY", run);
-                }
+                Runs(player, "f2", 5, 9);
                 // the course's swipes as the fourth stage's test has them, to the beam
                 string shown = game.Play("wait 20", "tap " + Home + "btn_a_single_player", "wait 3", "swipe left", "wait 2",
                     "tap GameUI_BASE/Menus/NW_UI_MAP/tbl_stage_selection/tbl_parent/tbl_moveable_table/NW_UI_STAGE_SELECT_STAGE_05/btn_stage", "wait 3",
