@@ -18,14 +18,15 @@ namespace NinjaWarrior.Tests
         // The device's player as the game has left it: a first start, then the runs of the first
         // stages of the forest (each carrying the tutorial step), the day's login bonus taken and
         // the steps saved since, as the game sends them.
-        static void Reach(Game game, int runs, int step, params int[] saved)
+        static NWPlayerData Reach(Game game, int runs, int step, params int[] saved)
         {
             game.Play("wait 20", "quit");
-            NWPlayerData player = Send<NWPlayerData>("NWLOGIN", new NWLoginData { mobileID = Crypto.Hash.Encrypt(UnityEngine.SystemInfo.deviceUniqueIdentifier) });
+            NWPlayerData player = Device();
             Runs(player, "f1", runs, step);
             Send<ReplyBase>(ServerConnSettings.NWAwardLoginItem, player);
             foreach (int done in saved)
                 Send<ReplyBase>("NWSAVETUTORIALPROGRESS", new NWTutorialProgressData(player._id, done));
+            return player;
         }
 
         // That many runs of a theme's first stages (its level ids begin with the theme's two characters), each carrying the
@@ -42,10 +43,16 @@ namespace NinjaWarrior.Tests
             }
         }
 
+        // The device's player as the server keeps it.
+        static NWPlayerData Device()
+        {
+            return Send<NWPlayerData>("NWLOGIN", new NWLoginData { mobileID = Crypto.Hash.Encrypt(UnityEngine.SystemInfo.deviceUniqueIdentifier) });
+        }
+
         // What the server keeps for the device's player: coins, gems, avatar parts, boosts.
         static string Held()
         {
-            NWPlayerData player = Send<NWPlayerData>("NWLOGIN", new NWLoginData { mobileID = Crypto.Hash.Encrypt(UnityEngine.SystemInfo.deviceUniqueIdentifier) });
+            NWPlayerData player = Device();
             NWInvAllItems inv = Send<NWInvAllItems>("NWGETPLAYERINVENTORY", new SentBase { accountID = player._id });
             return player.countCoins + "/" + player.countGems + "/" + inv.avatarParts.Count + "/" + System.Linq.Enumerable.Sum(inv.boosts, b => b.levelOrCount);
         }
@@ -258,7 +265,7 @@ namespace NinjaWarrior.Tests
                 }
                 Assert.Single(System.Text.RegularExpressions.Regex.Matches(game.ServerLog, "NWSAVETUTORIALPROGRESS Ninja1 SUCCESS"));
                 // the next start's step: the enhance walkthrough's, which waits for forest 5
-                Assert.Equal(6, Send<NWPlayerData>("NWLOGIN", new NWLoginData { mobileID = Crypto.Hash.Encrypt(UnityEngine.SystemInfo.deviceUniqueIdentifier) }).tutorialProgress);
+                Assert.Equal(6, Device().tutorialProgress);
             }
         }
 
@@ -270,8 +277,7 @@ namespace NinjaWarrior.Tests
         {
             using (Game game = new Game())
             {
-                Reach(game, 9, 9);
-                NWPlayerData player = Send<NWPlayerData>("NWLOGIN", new NWLoginData { mobileID = Crypto.Hash.Encrypt(UnityEngine.SystemInfo.deviceUniqueIdentifier) });
+                NWPlayerData player = Reach(game, 9, 9);
                 Send<ReplyBase>("NWSAVEMIDORIYAMAREWARDS", new NWSaveMidoriyamaRewardsSent { accountID = player._id, levelID = ObjectId.Parse("f10000000000000000000009") });
                 Runs(player, "f2", 5, 9);
                 // the course's swipes as the fourth stage's test has them, to the beam
