@@ -211,6 +211,7 @@ public class Menu_Friends : Menu_Base
 					break;
 				case "btn_suggested_friend":
 					menuFilter = FriendMenuFilters.SugguestedFriends;
+					friendsDrawDone = true;
 					break;
 				case "btn_friends_request":
 					menuFilter = FriendMenuFilters.FriendRequests;
@@ -245,6 +246,7 @@ public class Menu_Friends : Menu_Base
 					// length check. An empty result is ignored without a popup, and 1 to 2
 					// characters show the too-short popup.
 					string userName = addFriendInputLabel.text.Trim(new char[]{'|'});
+					friendsDrawDone = userName.Length < 3;
 					if(userName.Length >= 3)
 					{
 						StartCoroutine(SearchFriends());

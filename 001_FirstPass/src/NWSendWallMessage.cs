@@ -52,6 +52,11 @@ public class NWSendWallMessage
             Bark.Event( new string[] { "PLAYER", "SENDWALL", "OK", outMessage.senderID.ToString(), outMessage.receiverID.ToString(),
                                         replacedMessageTxt, outMessage.giftID.ToString(), reply.repliedAt.Ticks.ToString() } );
             
+            // The local copy (MessageManager.SendWallMessage) takes the server's time and is saved, so the next read asks
+            // only for what came after it.
+            outMessage.dateSent = reply.repliedAt;
+            MessageManager.Instance.SaveWallMessages();
+
             // Remove the gift
             if (giftID != ObjectId.Empty)
             {

@@ -26,7 +26,7 @@ namespace GameServer
             });
             On<SentBase>("NWGETPLAYERDATA", s => Public(Acc(s.accountID)));
             On<SentBase>("NWGETPLAYERINVENTORY", s => Acc(s.accountID).inv);
-            On<SentBase>("NWGETCOLLECTEDITEMS", s => new NWItemCollectionList { _id = s.accountID, collectedItems = Acc(s.accountID).collected });
+            On<SentBase>("NWGETCOLLECTEDITEMS", s => new NWItemCollectionList { _id = s.accountID, collectedItems = Acc(s.accountID).collected.FindAll(id => refs.items.avatarParts.Exists(r => r._id == id)) });
             On<NWChangeNameParams>("NWCHANGEPLAYERNAME", s =>
             {
                 Account a = Acc(s.accountID);

@@ -184,7 +184,10 @@ namespace GameServer
                 // By ninja points, each with its zero-based place in the dojo.
                 List<NWPlayerData> members = dojos[s.dojoID].members.Select(id => Public(accounts[id])).OrderByDescending(p => p.countNinjaPoints).ToList();
                 for (int i = 0; i < members.Count; i++)
+                {
                     members[i].dojoPosition = i;
+                    members[i].countDojoPoints = members[i].countNinjaPoints;
+                }
                 return new NWDojoMemberListReply { memberList = members };
             });
             On<NWDojoFindData>("NWDOJOSEARCH", s =>
@@ -194,17 +197,19 @@ namespace GameServer
                 return new NWDojoDataList { dojoList = DojosByNinjaPoints().Where(d => d.data.name.IndexOf(name, StringComparison.OrdinalIgnoreCase) >= 0).Select(d => d.data).ToList() };
             });
             // A master may set any rank, a sensei those below sensei; making another master makes
-            // the old one a sensei.
+            // the old one a sensei, and NONE (a kick) takes the member out of the dojo.
             On<NWDojoChangeRankData>("NWDOJOCHANGERANK", s =>
             {
                 Account a = Acc(s.accountID), target = Acc(s.accountIDTarget);
                 Member(a, s.dojoID);
                 Member(target, s.dojoID);
-                Check(a != target && s.newRank >= DojoRank.INITIATE, ErrorCode.ERROR_ARGUMENTS);
+                Check(a != target && s.newRank != DojoRank.PENDING, ErrorCode.ERROR_ARGUMENTS);
                 Check(a.data.dojoRank == DojoRank.MASTER || (a.data.dojoRank == DojoRank.SENSEI && s.newRank < DojoRank.SENSEI && target.data.dojoRank < DojoRank.SENSEI));
                 target.data.dojoRank = s.newRank;
                 if (s.newRank == DojoRank.MASTER)
                     a.data.dojoRank = DojoRank.SENSEI;
+                if (s.newRank == DojoRank.NONE && dojos[s.dojoID].members.Remove(target.data._id))
+                    target.data.dojoID = ObjectId.Empty;
                 return new NWDojoRankChangeReply { rankResult = NWDojoRankChangeReply.RankChangeState.SUCCESS, newRank = s.newRank };
             });
             On<SentBase>("NWGETPLAYERPROFILE", s =>

@@ -362,6 +362,7 @@ namespace GameServer
             foreach (Dojo dojo in dojos.Values)
             {
                 dojo.data.countNinjaPoints = dojo.members.Sum(id => accounts[id].data.countNinjaPoints);
+                dojo.data.countLifetimeNinjaPointsGained = dojo.data.countNinjaPoints;
                 dojo.data.countMemebers = dojo.members.Count;
             }
             return dojos.Values.OrderByDescending(d => d.data.countNinjaPoints).ToList();
