@@ -45,19 +45,27 @@ namespace NinjaWarrior.Tests
 
         // The profile and its links to the achievements and the collection, and the leaderboards:
         // each shows what the server holds for Hana and goes back. A done achievement is claimed
-        // and pays its reward; one not done shows no claim button to tap.
+        // and pays its reward; one not done shows no claim button to tap; the stage count the
+        // screen sends at each visit is not added up. The collection holds her avatar parts only.
+        // Top Players lists its rows, and a row opens that player's profile.
         [Fact]
         public void ProfileAchievementsCollectionAndLeaderboardsShowTheServersValues()
         {
             const string P = "GameUI_BASE/Menus/NW_UI_PROFILE/profile_box/";
             const string A = "GameUI_BASE/Menus/NW_UI_ACHIEVEMENT/pnl_achievement_drag/tbl_achievements_table/";
+            const string Board = "GameUI_BASE/Menus/NW_UI_LEADERBOARDS/";
+            const string Rows = "leaderboard_backboard/NW_UI_LEADERBOARD_RANKING_BOX_2/parent_ranking_table/pnl_ranking_table/tbl_rankings/tbl_rankings_main/";
             using (Game game = new Game { Login = "seed-hana" })
             {
                 string shown = game.Play(FromHome("tap " + Home + "btn_e_profile", "wait 3", "screen",
                     "tap " + P + "btn_achievements", "wait 3", "screen",
                     "tap " + A + "ach_jump/achievement_box/btn_claim", "tap " + A + "ach_coins/achievement_box/btn_claim", "wait 2", "screen",
+                    "tap " + Top + "btn_back", "wait 2", "tap " + P + "btn_achievements", "wait 3", "tap " + Top + "btn_back", "wait 2",
+                    "tap " + P + "btn_achievements", "wait 3", "screen",
                     "tap " + Top + "btn_back", "wait 2", "tap " + P + "btn_collection", "wait 3", "screen",
-                    "tap " + Top + "btn_home", "wait 2", "tap " + Home + "btn_d_leaderboard", "wait 3", "screen"));
+                    "tap " + Top + "btn_home", "wait 2", "tap " + Home + "btn_d_leaderboard", "wait 3", "screen",
+                    "tap " + Board + "leaderboard_tabs/tabs_leaderboard/btn_tab_multiplayer", "wait 3", "screen",
+                    "tap " + Board + Rows + "01/btn_view_profile", "wait 3", "screen"));
 
                 Assert.Contains("NW_UI_PROFILE/profile_box/lbl_username: Hana", shown);
                 Assert.Contains("NW_UI_PROFILE/profile_box/lbl_user_lvl: 6", shown);
@@ -67,10 +75,15 @@ namespace NinjaWarrior.Tests
                 Assert.Single(Regex.Matches(game.ServerLog, "NWCLAIMACHIEVEMENT Hana SUCCESS"));
                 Assert.Contains("ach_coins/achievement_box/lbl_achievement_name: Savings", shown);
                 Assert.Contains("coin_and_gems/lbl_countGem: 131", shown);
+                string visits = shown.Substring(0, shown.IndexOf("> tap " + P + "btn_collection"));
+                Assert.Contains("ach_levels/achievement_box/lbl_progress_number: 6/10", visits.Substring(visits.LastIndexOf("> screen")));
                 Assert.Contains("NW_UI_PLAYER_COLLECTION/table_box/box_1/lbl_avatar_parts_name: Headband", shown);
-                Assert.Contains("NW_UI_PLAYER_COLLECTION/footer_page/lbl_page_number: 1/2", shown);
+                Assert.Contains("NW_UI_PLAYER_COLLECTION/footer_page/lbl_page_number: 1/1", shown);
                 Assert.Contains("NW_UI_LEADERBOARD_RANKING_BOX_2/lbl_menu_header: Forest - 1", shown);
                 Assert.Contains("tbl_rankings_main/02/lbl_player1_firstname: Hana", shown);
+                Assert.Contains(Rows + "00/lbl_display_name: Kenji", shown);
+                Assert.Contains(Rows + "01/lbl_player1_dojo_name: Lotus Dojo", shown);
+                Assert.Contains("NW_UI_PROFILE/profile_box/lbl_username: Mei", shown);
             }
         }
 

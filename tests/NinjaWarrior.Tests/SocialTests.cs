@@ -1,3 +1,5 @@
+using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace NinjaWarrior.Tests
@@ -86,6 +88,26 @@ namespace NinjaWarrior.Tests
                 Assert.Contains("HANA0001", hana);
             }
         }
+
+        // A too-short search, an empty one ('|' is trimmed away) and the suggested tab draw nothing;
+        // the screen still takes a search and the friends tab after them.
+        [Fact]
+        public void After_a_too_short_search_a_search_and_the_friends_tab_still_work()
+        {
+            using (Game game = new Game { Login = "seed-hana" })
+            {
+                string hana = game.Play(Game.ToHome.Concat(new[] { "tap " + Social.HomeMenu + "btn_k_friend", "wait 2",
+                    "tap " + Social.Friends + "btn_tabs/btn_search_for_friend", "wait 1",
+                    "type " + Social.Search + "search_box ab", "tap " + Social.Search + "btn_search_button", "wait 1", "screen", Social.Yes,
+                    "type " + Social.Search + "search_box |", "tap " + Social.Search + "btn_search_button",
+                    "tap " + Social.Friends + "btn_tabs/btn_suggested_friend", "wait 1", "tap " + Social.Friends + "btn_tabs/btn_search_for_friend", "wait 1",
+                    "type " + Social.Search + "search_box Mei", "tap " + Social.Search + "btn_search_button", "wait 2", "screen",
+                    "tap " + Social.Friends + "btn_tabs/btn_your_friend", "wait 2", "screen", "quit" }).ToArray());
+                Assert.Contains("lbl_body_message: Search Must be at Least 3 letters", hana);
+                Assert.Contains(Social.Mei + "_NW_UI_SEARCH_FRIENDS_BOX/btn_link_to_profile/lbl_friends_name: Mei", hana);
+                Assert.Contains(Social.FriendRows + Social.Kenji + "_NW_UI_FRIENDS_BOX/btn_link_to_profile/lbl_friends_name: Kenji", hana);
+            }
+        }
     }
 
     public class WallTests
@@ -122,14 +144,21 @@ namespace NinjaWarrior.Tests
                     "tap " + Social.FriendRows + Social.Kenji + "_NW_UI_FRIENDS_BOX", "wait 2", "tap " + Social.Wall, "wait 2",
                     "tap " + Social.Wall + "/wall_friends/btn_post", "wait 1",
                     "type " + input + " a", "tap " + Social.Wall + "/wall_friends/btn_post", "wait 1", "screen", Social.Yes,
-                    "type " + input + " Race me, damn fast ninja", "tap " + Social.Wall + "/wall_friends/btn_post", "wait 2", "quit");
+                    "type " + input + " Race me, damn fast ninja", "tap " + Social.Wall + "/wall_friends/btn_post", "wait 2",
+                    "type " + input + " Forest 3 at noon", "tap " + Social.Wall + "/wall_friends/btn_post", "wait 2", "screen", "quit");
                 Assert.Contains("lbl_body_message: A post needs at least two characters.", mei);
-                Assert.Single(game.ServerLog.Split('\n'), l => l.StartsWith("NWSENDWALLMESSAGE"));
+                Assert.Equal(2, game.ServerLog.Split('\n').Count(l => l.StartsWith("NWSENDWALLMESSAGE")));
+                // The poster's view holds each post once, dated by the server.
+                string posted = mei.Substring(mei.LastIndexOf("> screen"));
+                Assert.Single(Regex.Matches(posted, "lbl_message: Race me, kittens fast ninja"));
+                Assert.Single(Regex.Matches(posted, "lbl_message: Forest 3 at noon"));
+                Assert.DoesNotContain("lbl_date: 01/01/0001", posted);
 
                 string kenji = Social.As(game, "seed-kenji", Social.Boot, "screen", "tap " + Social.Wall, "wait 2", "screen", "quit");
-                Assert.Contains("btn_mail_tab/spr_notification/lbl_countNotification: 1", kenji);
+                Assert.Contains("btn_mail_tab/spr_notification/lbl_countNotification: 2", kenji);
                 Assert.Contains("lbl_name_receipient: Mei", kenji);
                 Assert.Contains("lbl_message: Race me, kittens fast ninja", kenji);
+                Assert.Contains("lbl_message: Forest 3 at noon", kenji);
             }
         }
     }
@@ -149,7 +178,7 @@ namespace NinjaWarrior.Tests
                     "type " + Social.DojoForm + "description_input_box Fly high", "tap " + Social.DojoForm + "btn_create_edit", "wait 2", "screen",
                     "tap " + Social.Dojo + "tabs_dojo/btn_tab_edit_dojo_info", "type " + Social.DojoForm + "description_input_box Fly higher",
                     "tap " + Social.DojoForm + "btn_create_edit", "wait 1", "screen", Social.Yes, "wait 2", "screen", "quit");
-                Assert.Contains("lbl_body_message: A dojo name needs at least two characters.", yuki);
+                Assert.Contains("lbl_body_message: A dojo name needs at least three characters.", yuki);
                 Assert.Contains("NWDOJOCREATE Yuki ERROR", game.ServerLog);
                 Assert.Contains("pnl_dojo_info_box/lbl_dojo_title: Crane Dojo", yuki);
                 Assert.Contains(Social.Members + "00/lbl_dojo_title: Master", yuki);
@@ -182,6 +211,51 @@ namespace NinjaWarrior.Tests
                     "tap " + info + "btn_leave", "wait 1", Social.Yes, "wait 2", "screen", "quit");
                 Assert.Contains("NWDOJOLEAVE Yuki SUCCESS", game.ServerLog);
                 Assert.DoesNotContain("lbl_dojo_title: Lotus Dojo", left.Substring(left.LastIndexOf("> screen")));
+            }
+        }
+    }
+
+    public class DojoBoardTests
+    {
+        // Top Dojos lists the dojos by their members' points; a row opens that dojo's profile, which
+        // shows the same points and each member's.
+        [Fact]
+        public void Top_dojos_list_the_dojos_and_a_row_opens_its_profile_with_its_points()
+        {
+            using (Game game = new Game { Login = "seed-hana" })
+            {
+                string board = "GameUI_BASE/Menus/NW_UI_LEADERBOARDS/";
+                string rows = board + "leaderboard_backboard/NW_UI_LEADERBOARD_RANKING_BOX_2/parent_ranking_table/pnl_ranking_table/tbl_rankings/tbl_rankings_main/";
+                string hana = game.Play(Game.ToHome.Concat(new[] { "tap " + Social.HomeMenu + "btn_d_leaderboard", "wait 3",
+                    "tap " + board + "leaderboard_tabs/tabs_leaderboard/btn_tab_multiplayer", "wait 3",
+                    "tap " + board + "leaderboard_tabs/sort_btns_multiplayer/btn_sort_dojo", "wait 3", "screen",
+                    "tap " + rows + "00/btn_view_profile", "wait 3", "screen", "quit" }).ToArray());
+                Assert.Contains(rows + "00/lbl_display_name: Shadow Dojo", hana);
+                Assert.Contains(rows + "00/lbl_display_np: 1070", hana);
+                Assert.Contains(rows + "00/lbl_dojo1_member_number: MEMBERS: 03/50", hana);
+                Assert.Contains(rows + "01/lbl_display_name: Lotus Dojo", hana);
+                Assert.Contains(Social.Dojo + "pnl_dojo_profile/pnl_dojo_info_box/lbl_ninja_point_#: 1070", hana);
+                Assert.Contains(Social.Members + "00/lbl_username: Kenji", hana);
+                Assert.Contains(Social.Members + "00/lbl_ninja_point_#: 520", hana);
+            }
+        }
+
+        // The master's kick (demoting an initiate) takes Taro out of Shadow Dojo: gone from its list,
+        // and his next start shows no dojo rank.
+        [Fact]
+        public void A_master_kicks_an_initiate_whose_next_start_shows_no_dojo()
+        {
+            using (Game game = new Game { Login = "seed-hana" })
+            {
+                string hana = game.Play(Game.ToHome.Concat(new[] { "tap " + Social.HomeMenu + "btn_j_dojo", "wait 2",
+                    "tap " + Social.Members + "02/btn_demote", "wait 1", Social.Yes, "wait 2", "screen", "quit" }).ToArray());
+                Assert.Contains("NWDOJOCHANGERANK Hana SUCCESS", game.ServerLog);
+                string after = hana.Substring(hana.LastIndexOf("> screen"));
+                Assert.Contains("pnl_dojo_info_box/lbl_members_#: 2/50", after);
+                Assert.DoesNotContain("lbl_username: Taro", after);
+
+                string taro = Social.As(game, "seed-taro", Game.ToHome.Concat(new[] { "screen", "quit" }).ToArray());
+                Assert.Contains("NW_UI_HOME/prnt_bars_rankings/ranking/lbl_countDojoRanking: -", taro);
             }
         }
     }
