@@ -64,7 +64,7 @@ public static class Scenes
 	}
 
 	// The plainest straight course, run along +z from the spawn at z 0 on one floor: the swipe tutorial's stops (jump, vault,
-	// slide, drop, climb), a vault, a crouch area, a hazard, coins, a chest; from the fourth stage on (where the course tips begin), Midoriyama's loot runs aside,
+	// slide, drop, climb), a vault, a crouch area, a hazard, the level's coins and chests; from the fourth stage on (where the course tips begin), Midoriyama's loot runs aside,
 	// one obstacle of each further kind the locomotion states handle; then the finish.
 	static void Course(bool obstacles)
 	{
@@ -108,14 +108,18 @@ public static class Scenes
 		// before the course tips: a respawn here starts them from the first (the value a tipped stage's respawns carry)
 		respawn.tutorialAreaCount = 0;
 
+		// the level's coin spots and chests, as many as its data gives
 		GameObject loot = new GameObject("Loot");
-		GameObject coins = Child(loot, "Coins");
-		for (int i = 0; i < 5; i++) Box("Coin_" + i, "TriggerCoin", new Vector3(0, 1, 400 + 4 * i), new Vector3(1, 2, 2), true).transform.parent = coins.transform;
-		GameObject chest = Child(Child(loot, "Boxes"), "Chest");
-		chest.transform.position = new Vector3(0, 0, 430);
-		GameObject lid = Box("Chest_Trigger", "TriggerLoot", new Vector3(0, 1, 430), new Vector3(1, 2, 2), true);
-		lid.transform.parent = chest.transform;
-		lid.AddComponent<Loot>().lootTableName = "chest";
+		GameObject coins = Child(loot, "Coins"), boxes = Child(loot, "Boxes");
+		for (int i = 0; i < Globals.GetCurrentLevel().totalCoinPickups; i++) Box("Coin_" + i, "TriggerCoin", new Vector3(0, 1, 400 + 2 * i), new Vector3(1, 2, 2), true).transform.parent = coins.transform;
+		for (int i = 0; i < Globals.GetCurrentLevel().totalLootBoxes; i++)
+		{
+			GameObject chest = Child(boxes, "Chest");
+			chest.transform.position = new Vector3(0, 0, 441 + 6 * i);
+			GameObject lid = Box("Chest_Trigger", "TriggerLoot", new Vector3(0, 1, 441 + 6 * i), new Vector3(1, 2, 6), true);
+			lid.transform.parent = chest.transform;
+			lid.AddComponent<Loot>().lootTableName = "chest";
+		}
 		Box("Finish", "TriggerFinish", new Vector3(0, 0, obstacles ? Obstacles(course) : 460), new Vector3(10, 4, obstacles ? 20 : 4), true);
 	}
 

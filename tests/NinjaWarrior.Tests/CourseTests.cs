@@ -11,6 +11,7 @@ namespace NinjaWarrior.Tests
         const string Stage = Menus + "NW_UI_MAP/tbl_stage_selection/tbl_parent/tbl_moveable_table/NW_UI_STAGE_SELECT_STAGE_";
         const string Go = "tap " + Menus + "NW_UI_ITEM_INVENTORY/NW_UI_ITEM_MENU_LEFT_BOX/left_box/btn_red_big";
         const string Results = Menus + "NW_UI_INGAME_STAGE_RESULT_2/";
+        const string Boost = Menus + "NW_UI_ITEM_INVENTORY/NW_UI_ITEM_MENU_BASE/parent_Cycler/pnl_Cycler/tbl_Cycler/NW_UI_ITEM_BOX_00";
         const string Pause = "tap " + Menus + "NW_UI_INGAME_ALLINONE/NW_UI_INGAME_TOP/btn_pause";
 
         // Hana's start of the day (login bonus and its screens), then her stage select, then the lines.
@@ -25,22 +26,36 @@ namespace NinjaWarrior.Tests
         {
             using (Game game = new Game { Login = "seed-hana" })
             {
-                // the run: off at a right swipe, down at the hazard, back at the respawn, a right swipe on to the finish
-                string shown = game.Play(AsHana("tap " + Stage + "01/btn_stage", "wait 3", Go, "wait 10", "swipe right",
+                // the run with a Speed Tea picked: off at a right swipe, down at the hazard, back at the respawn, a right swipe on to
+                // the finish; then from the stage select Midoriyama 1 in the same session, its boost screen showing the tea used
+                string shown = game.Play(AsHana("tap " + Stage + "01/btn_stage", "wait 3", "tap " + Boost, "wait 1", Go, "wait 10", "swipe right",
                     "wait 9", "swipe right", "wait 5", "screen",
-                    "tap " + Results + "btn_bottom/btn_select_stage", "wait 15", "screen"));
+                    "tap " + Results + "btn_bottom/btn_select_stage", "wait 15", "screen",
+                    "tap " + Stage + "04/btn_stage", "wait 3", "screen", Go, "wait 12", "tap", "wait 1", "swipe right", "wait 5",
+                    "tap", "wait 1", "swipe right", "wait 1", "tap", "wait 3", "swipe right", "wait 4", "screen"));
 
-                Assert.Contains("NWUSEBOOST", game.ServerLog);
-                Assert.Contains("PLAYER,DEATH,SinglePlayer", game.ServerLog);
+                Assert.Contains("NWUSEBOOST Hana SUCCESS", game.ServerLog);
+                Assert.Contains("PLAYER,USEBOOST,OUT,b00000000000000000000001 Hana", game.ServerLog);
+                Assert.Contains("NW_UI_ITEM_BOX_00/btn_item/lbl_boost_count: x2", shown);
+                // the tea's tenth more speed still meets the hazard (read as 10 it ran the stage in under three seconds)
+                Assert.Contains("PLAYER,DEATH,SinglePlayer,f10000000000000000000002", game.ServerLog);
                 Assert.Contains("NWADDLEADERBOARDENTRY Hana SUCCESS", game.ServerLog);
                 string time = Regex.Match(shown, Results + @"center_box/lbl_countTimepassed: (\S+)").Groups[1].Value;
-                Assert.Matches(@"^0:[01]\d:\d{3}$", time);
+                Assert.Matches(@"^0:1\d:\d{3}$", time);
                 Assert.Contains(Results + "center_box/lbl_best_time: 0:55:000", shown);
                 Assert.Contains(Results + "center_box/spr_stamp_new_record: NEW RECORD", shown);
                 Assert.Contains(Results + "center_box/sp_stars/star_3/spr_star: STAR", shown);
                 Assert.Contains(Results + "sp_rewards/bar_coins/lbl_countCoin: 80", shown);
                 Assert.Contains(Stage + "01/btn_stage/lbl_countBestScore: " + time, shown);
                 Assert.Contains(Stage + "00/btn_stage/lbl_countBestScore: 0:44:000", shown);
+                // below its 18 stars, Midoriyama 2's lock shows the count; a theme's eight stages give 24
+                Assert.Contains(Stage + "09/btn_stage/locked/lbl_star_count: 08/18", shown);
+                Assert.Contains("NW_UI_MAP/theme_title/lbl_countStar: 08/24", shown);
+                // Midoriyama after the regular course: its three chests, coins and XP
+                Assert.Contains("NWSAVEMIDORIYAMAREWARDS Hana SUCCESS", game.ServerLog);
+                Assert.Contains("NW_UI_INGAME_MIDORIYAMA_RESULT/center_box/bar_loot/lbl_countLootBox: 3/3", shown);
+                Assert.Contains("NW_UI_INGAME_MIDORIYAMA_RESULT/center_box/bar_coins/lbl_countCoin: 100", shown);
+                Assert.Contains("NW_UI_INGAME_MIDORIYAMA_RESULT/center_box/bar_exp/lbl_countExp: 20", shown);
             }
         }
 
@@ -99,7 +114,7 @@ namespace NinjaWarrior.Tests
                     "tap " + Menus + "NW_UI_LEVEL_UP_POPUP/center_box/btn_ok", "wait 2", "screen",
                     "tap " + Results + "btn_bottom/btn_home", "wait 20", "screen", "quit");
 
-                foreach (string step in new[] { "Run! The course starts as soon as you move.", "Swipe up to jump.", "Swipe up to vault over the obstacle.", "Swipe down to slide.", "Swipe down to tuck and roll." })
+                foreach (string step in new[] { "Run! The course starts as soon as you move.", "Swipe up to jump.", "Swipe right to vault over the obstacle.", "Swipe down to slide.", "Swipe down to tuck and roll." })
                     Assert.Contains("tutorial_girl/spr_txt_lbl: " + step, shown);
                 Assert.Contains("NWSAVETUTORIALPROGRESS Ninja1 SUCCESS", game.ServerLog);
                 Assert.Contains("NWADDLEADERBOARDENTRY Ninja1 SUCCESS", game.ServerLog);

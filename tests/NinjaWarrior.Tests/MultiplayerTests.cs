@@ -154,9 +154,9 @@ namespace NinjaWarrior.Tests
                 }, Run);
 
                 Assert.Contains("NWSAVEMIDORIYAMAREWARDS Hana SUCCESS", game.ServerLog);
-                // The course's chest of three and its five coins at 5 each.
-                Assert.Contains("NW_UI_INGAME_MIDORIYAMA_RESULT/center_box/bar_loot/lbl_countLootBox: 1/3", shown);
-                Assert.Contains("NW_UI_INGAME_MIDORIYAMA_RESULT/center_box/bar_coins/lbl_countCoin: 25", shown);
+                // The course's three chests and its twenty coins at 5 each.
+                Assert.Contains("NW_UI_INGAME_MIDORIYAMA_RESULT/center_box/bar_loot/lbl_countLootBox: 3/3", shown);
+                Assert.Contains("NW_UI_INGAME_MIDORIYAMA_RESULT/center_box/bar_coins/lbl_countCoin: 100", shown);
                 Assert.Contains("NW_UI_INGAME_MIDORIYAMA_RESULT_LOOT(Clone)/lbl_item_name", shown);
             }
         }

@@ -269,16 +269,17 @@ namespace NinjaWarrior.Tests
             }
         }
 
-        // Before the desert's sixth stage (the forest and desert 1 to 5 run, forest 9's loot found): the stage select paged on
-        // to the desert, its sixth stage run to the beam, where the tip stops the run until the swipe it asks; the finish
-        // saves the last step, and the next start shows no walkthrough.
+        // Before the desert's sixth stage (the forest and desert 1 to 5 run, the loot of the forest's Midoriyama 2 and the desert's
+        // Midoriyama 1 found): the stage select paged on to the desert, its sixth stage run to the beam, where the tip stops the run
+        // until the swipe it asks; the finish saves the last step, and the next start shows no walkthrough.
         [Fact]
         public void DesertSixTipKeepsTheBalanceAndEndsTheWalkthrough()
         {
             using (Game game = new Game())
             {
                 NWPlayerData player = Reach(game, 9, 9);
-                Send<ReplyBase>("NWSAVEMIDORIYAMAREWARDS", new NWSaveMidoriyamaRewardsSent { accountID = player._id, levelID = ObjectId.Parse("f10000000000000000000009") });
+                foreach (string midoriyama in new[] { "f1000000000000000000000a", "f20000000000000000000005" })
+                    Send<ReplyBase>("NWSAVEMIDORIYAMAREWARDS", new NWSaveMidoriyamaRewardsSent { accountID = player._id, levelID = ObjectId.Parse(midoriyama) });
                 Runs(player, "f2", 5, 9);
                 // the course's swipes as the fourth stage's test has them, to the beam
                 string shown = game.Play("wait 20", "tap " + Home + "btn_a_single_player", "wait 3", "swipe left", "wait 2",
