@@ -344,11 +344,11 @@ public class Menu_Evolve : Menu_InventoryBase
         TimeSpan timeSpan = TimeSpan.FromSeconds(secondsRemaining);
         // Picks the two largest units to show. For example, 90000 s is 1 day 1 hour, and 5400 s is
         // 1 hour 30 minutes.
-        if (timeSpan.TotalDays > 1)
+        if (timeSpan.TotalDays >= 1)
         {
             sharedInventoryUI.evolveTimerLbl.text = string.Format(Localization.instance.Localize("ID_DAYS_HOURS"), timeSpan.Days.ToString("N0"), timeSpan.Hours.ToString("N0"));
         }
-        else if (timeSpan.TotalHours > 1)
+        else if (timeSpan.TotalHours >= 1)
         {
             sharedInventoryUI.evolveTimerLbl.text = string.Format(Localization.instance.Localize("ID_HOURS_MINS"), timeSpan.Hours.ToString("N0"), timeSpan.Minutes.ToString("N0"));
         }

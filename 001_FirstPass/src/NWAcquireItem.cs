@@ -106,17 +106,17 @@ public class NWAcquireItem
 					boostItem.itemType = ItemType.Boost;
 					boostItem.levelOrCount = itemData.item.levelOrCount;
 					InventoryManager.BoostItems.Add( boostItem );			
+				}
 				
-					switch( itemData.item.purchase )
-					{
-						case PurchaseType.Cash:
-							Globals.Player.UpdateGem( -boostRef.costGem );
-						break;
-						
-						case PurchaseType.Coins:
-							Globals.Player.UpdateCoin( -boostRef.costCoin );
-						break;
-					}
+				switch( itemData.item.purchase )
+				{
+					case PurchaseType.Cash:
+						Globals.Player.UpdateGem( -boostRef.costGem );
+					break;
+					
+					case PurchaseType.Coins:
+						Globals.Player.UpdateCoin( -boostRef.costCoin );
+					break;
 				}
 			break;
 			

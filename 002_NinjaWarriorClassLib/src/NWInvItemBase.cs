@@ -9,7 +9,7 @@ namespace NinjaWarriorClassLib
         public ObjectId refID;
         public ItemType itemType;
         public int levelOrCount;
-        public bool claimed;
+        public bool claimed = true;
         public DateTime claimBy;
 
         public NWInvItemBase() { }

@@ -85,7 +85,8 @@ namespace GameServer
             {
                 Account a = Acc(s.accountID);
                 NWRefItemBase r = Ref(s.itemRefID, s.itemType);
-                // A coin or ninja-point refill is credited, not kept, and costs nothing: as the client does.
+                Buy(a, new List<NWAcquireItemData> { s });
+                // A coin or ninja-point refill is credited, not kept: as the client does.
                 NWRefBoostData boost = r as NWRefBoostData;
                 if (boost != null && (boost.statBoostValue[5] > 0 || boost.statBoostValue[6] > 0))
                 {
@@ -97,7 +98,6 @@ namespace GameServer
                         a.collected.Add(r._id);
                     return new NWGenericReply { message = "refill" };
                 }
-                Buy(a, new List<NWAcquireItemData> { s });
                 return new NWGenericReply { _id = Give(a, s.itemRefID, s.itemType, s.levelOrCount, true)._id, message = r.name };
             });
             On<NWAcquireItemDataList>(ServerConnSettings.NWPurchaseSet, s =>
@@ -167,6 +167,8 @@ namespace GameServer
             {
                 Account a = Acc(s.accountID);
                 NWRefMoneyPurchaseData money = Money(s.itemRefID);
+                // A pack with no in-game price is paid for only through a store receipt.
+                Check(money.costCoin > 0 || money.costGem > 0);
                 Pay(a, money);
                 return Credit(a, money);
             });
@@ -235,7 +237,7 @@ namespace GameServer
                 Account a = Acc(s.accountID);
                 int coins = 0, gems = 0;
                 if (s.gachaType == PurchaseType.GachaFree)
-                    Check(Now() - a.data.dateLastGacha >= TimeSpan.FromDays(1));
+                    Check(a.data.dateLastGacha.Date != Now().Date);
                 else if (s.gachaType == PurchaseType.GachaDaily)
                     coins = refs.globals.gachaDailyCoinCost;
                 else if (s.gachaType == PurchaseType.GachaPremium || s.gachaType == PurchaseType.GachaEvent)

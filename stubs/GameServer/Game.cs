@@ -254,6 +254,13 @@ namespace GameServer
         private NWInvItemBase Give(Account a, ObjectId refID, ItemType type, int count, bool claimed)
         {
             Ref(refID, type);
+            // A boost joins the stack of its reference, as the game's BoostItemsManager.Add does.
+            NWBoostData stack = a.inv.boosts.Find(b => type == ItemType.Boost && claimed && b.claimed && b.refID == refID);
+            if (stack != null)
+            {
+                stack.levelOrCount += count;
+                return stack;
+            }
             NWInvItemBase item;
             if (type == ItemType.AvatarPart)
                 a.inv.avatarParts.Add((NWAvatarPartsData)(item = new NWAvatarPartsData()));

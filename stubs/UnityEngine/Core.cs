@@ -209,9 +209,10 @@ namespace UnityEngine
 		public Transform Find(string path)
 		{
 			Transform t = this;
-			foreach (string part in path.Split('/'))
+			// a '/' within a name is written \/ (the prefab views' escape)
+			foreach (string part in System.Text.RegularExpressions.Regex.Split(path, @"(?<!\\)/"))
 			{
-				t = t.children.FirstOrDefault(c => c.go.name == part && !c.go.destroyed);
+				t = t.children.FirstOrDefault(c => c.go.name == part.Replace("\\/", "/") && !c.go.destroyed);
 				if (t == null) return null;
 			}
 			return t;

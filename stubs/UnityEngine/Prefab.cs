@@ -6,6 +6,7 @@
 //   Root/Back tag=Background          tag=NAME gives it that tag (before active=false when both are written).
 //     + UILabel                       a component added to the last node (the component type by its simple name).
 //       text = Hello                  an indented "name = value" sets a public field of the last component.
+// A '/' within a node's name is written \/ ("Root/btn_coin\/gem"), as `tap` and Transform.Find take it too.
 // Values are parsed by the field's type: string, enum by name, number or bool, @Root/Panel (that node, or its component of the
 // field's type), @Root/Panel:UIButton (that component); arrays and List<T>: elements separated by ';' (none: empty).
 using System;
@@ -45,7 +46,8 @@ namespace UnityEngine
 					string tag = tagAt < 0 ? "Untagged" : path.Substring(tagAt + 5);
 					if (tagAt >= 0) path = path.Substring(0, tagAt);
 					int slash = path.LastIndexOf('/');
-					node = new GameObject(path.Substring(slash + 1), true) { self = active, tag = tag };
+					while (slash > 0 && path[slash - 1] == '\\') slash = path.LastIndexOf('/', slash - 2);
+					node = new GameObject(path.Substring(slash + 1).Replace("\\/", "/"), true) { self = active, tag = tag };
 					if (slash < 0) root = node;
 					else
 					{
