@@ -102,7 +102,7 @@ public class Menu_MoneyShop : Menu_Base {
 			while(!activate.shieldActivated)
 				yield return Globals.waitForEndOfFrame;
 			bought = data.dateShieldOver != shieldOver;
-			TopBar.newShieldPurchased = bought;
+			TopBar.newShieldPurchased |= bought;
 		}else if(item.costCoin > 0 || item.costGem > 0){
 			int coins = data.countCoins, gems = data.countGems;
 			NWPurchaseMoney purchase = new NWPurchaseMoney();

@@ -19,7 +19,7 @@ namespace NinjaWarrior.Tests
         const string Chest = "GameUI_BASE/Menus/NW_UI_CHANCE_DAILY/center_box/";
 
         // The day's first start: the login bonus, its reward, the chance reminder, the event banner, then home.
-        static string[] FromHome(params string[] lines)
+        internal static string[] FromHome(params string[] lines)
         {
             return Game.ToHome.Concat(lines).Concat(new[] { "quit" }).ToArray();
         }
@@ -118,17 +118,18 @@ namespace NinjaWarrior.Tests
             }
         }
 
-        // The Headband evolves for 1,000 coins into the Master Headband; its hour runs and is
-        // skipped for a gem a minute.
+        // The Headband evolves for 1,000 coins into the Master Headband; its hour (shown as such
+        // before) runs and is skipped for a gem a minute.
         [Fact]
         public void EvolveStartsItsTimerAndGemsFinishIt()
         {
             using (Game game = new Game { Login = "seed-hana" })
             {
                 string shown = game.Play(FromHome("tap " + Home + "btn_i_evolve", "wait 2",
-                    "tap " + Item + "0", "wait 2", "tap " + Left + "btn_red_big", "wait 2", "tap " + Yes, "wait 3", "screen",
+                    "tap " + Item + "0", "wait 2", "screen", "tap " + Left + "btn_red_big", "wait 2", "tap " + Yes, "wait 3", "screen",
                     "tap " + Left + "btn_red_big", "wait 2", "screen", "tap " + Yes, "wait 3", "screen"));
 
+                Assert.Contains("evolve_time/lbl_time_required: 1h 0m", shown.Split("> tap " + Left)[0]);
                 Assert.Contains("NWEVOLVE Hana SUCCESS", game.ServerLog);
                 Assert.Contains(Top + "lbl_countCoin: 4,200", shown);
                 Assert.Contains(Left + "NW_UI_ITEM_BOX/btn_item/lbl_item_name: Master Headband", shown);
