@@ -52,12 +52,8 @@ public class Menu_MoneyShop : Menu_Base {
 		TopBar.instance.SetBannerText(Localization.instance.Localize("ID_SHOP_HEADER"));
 	}
 	
-	public override void Update ()
-	{}
-	
 	public override void Exit ()
 	{
-		StopAllCoroutines();
 		buying = false;
 		
 		UIUtils.SetUIWidgetRecursively(gameObject, false);
@@ -65,11 +61,9 @@ public class Menu_MoneyShop : Menu_Base {
 	
 	public override void ReceiveEvent(MenuEventParam param)
 	{
-		if(param.eventType == MenuEvents.ButtonClicked && param.sender.name.StartsWith("row_") && !buying){
-			int i = int.Parse(param.sender.name.Substring(4));
-			if(i < items.Count)
-				StartCoroutine(BuyCo(items[i]));
-		}
+		// Hidden rows have their colliders off, so a tapped row is one of the list.
+		if(param.eventType == MenuEvents.ButtonClicked && param.sender.name.StartsWith("row_") && !buying)
+			StartCoroutine(BuyCo(items[int.Parse(param.sender.name.Substring(4))]));
 	}
 	
 	private void ShowSlots ()
