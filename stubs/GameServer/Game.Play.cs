@@ -145,6 +145,7 @@ namespace GameServer
             On<NWForfeitSent>("NWFORFEIT", s =>
             {
                 Account a = Acc(s.accountID);
+                a.data.tutorialProgress = Math.Max(a.data.tutorialProgress, s.tutorialStep);
                 int loss = Math.Min(refs.forfeitNPLoss, a.data.countNinjaPoints);
                 a.data.countNinjaPoints -= loss;
                 return new NWForfeitReply { npLoss = -loss };
@@ -216,8 +217,9 @@ namespace GameServer
             Account a = Acc(run.accountID);
             NWRefLevelData level = Level(run.challengeID);
             Check(level != null && run.courseTime > 0, ErrorCode.ERROR_ARGUMENTS);
-            // A run carries the runner's tutorial step: the steps done only on the device are kept with it.
-            a.data.tutorialProgress = Math.Max(a.data.tutorialProgress, s.tutorialStep);
+            // A run carries the runner's tutorial step: the steps done only on the device are kept with it. A run at step 1 is
+            // the walkthrough's first course, whose end the client counts on without a save: the next step is kept.
+            a.data.tutorialProgress = Math.Max(a.data.tutorialProgress, s.tutorialStep == 1 ? 2 : s.tutorialStep);
             Check(!refs.themes.specialCompThemes.Exists(t => t.levels.Contains(level)) || a.data.inSpecialComp);
             bool versus = s.mode == Mode.Multiplayer && run.opponentID != ObjectId.Empty;
             Entry theirs = versus ? entries.Find(e => e.data.accountID == run.opponentID && e.data.challengeID == run.challengeID) : null;

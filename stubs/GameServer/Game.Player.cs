@@ -245,6 +245,9 @@ namespace GameServer
                 Pay(a, coins, gems);
                 if (s.gachaType == PurchaseType.GachaFree)
                     a.data.dateLastGacha = Now();
+                // the walkthrough's free draw ends its first chance (step 2), which the client counts on without a save
+                else if (s.gachaType == PurchaseType.GachaTutorial)
+                    a.data.tutorialProgress = Math.Max(a.data.tutorialProgress, 3);
                 return new NWGetGachaRewardReply { costCoin = coins, costGem = gems, reward = Loot(a, Pick(refs.gachaLoot)) };
             });
             On<NWPlayerData>(ServerConnSettings.NWAwardLoginItem, s =>

@@ -136,11 +136,12 @@ public static class Scenes
 		Pivot<GameDataLedgeGrab>(course, "GameplayLedgeGrab", new Vector3(0, 5, 1300), new Vector3(0, -2.5f, -50), new Vector3(4, 5, 100));
 		// a bar 4.5 high, caught by a jump (up swipe) into its reach, left by a right swipe
 		Pivot<Transform>(course, "GameplayBarSwing", new Vector3(0, 4.5f, 1600), new Vector3(0, 1.5f, -5), new Vector3(4, 12, 10));
-		// a rope hung at 8, caught running: a tap lets the swing die to a climb, up swipes climb, a right swipe swings again, a right swipe lets go
+		// a rope hung at 8, caught running: a tap lets the swing die to a climb, up swipes climb, a right swipe swings again, a right swipe lets go;
+		// 4 long, so that the climb's lowest hold (3.5 below its end) keeps the player above the floor and in its reach
 		GameObject rope = new GameObject("RopeSwing") { tag = "GameplayRopeSwing" };
 		rope.transform.parent = course.transform;
 		rope.transform.position = new Vector3(0, 8, 1800);
-		rope.AddComponent<CapsuleCollider>().height = 8;
+		rope.AddComponent<CapsuleCollider>().height = 4;
 		BoxCollider reach = rope.AddComponent<BoxCollider>();
 		reach.center = new Vector3(0, -4, -5);
 		reach.size = new Vector3(4, 8, 10);

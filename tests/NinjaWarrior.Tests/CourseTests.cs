@@ -60,6 +60,8 @@ namespace NinjaWarrior.Tests
                     "wait 2.2", "swipe up", "wait 1.5", "swipe right", "wait 3.7", "swipe up", "wait 6", "swipe right", "wait 12", "screen"));
 
                 Assert.Contains("NWADDLEADERBOARDENTRY Hana SUCCESS", game.ServerLog);
+                // the rope swung from again after its climb
+                Assert.DoesNotContain("Exception", game.EngineLog.ToString());
                 // the jumps to the ledge, the bars, the wall and the rope slide; the beam crossed without a fall
                 Assert.Contains("ACHIEVEMENT,OUT,ach_jump,40", game.ServerLog);
                 Assert.Single(Regex.Matches(game.ServerLog, "PLAYER,DEATH"));

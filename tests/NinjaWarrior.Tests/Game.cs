@@ -37,6 +37,9 @@ namespace NinjaWarrior.Tests
         // The server's log: one line per command ("COMMAND player errorCode").
         public string ServerLog { get { return log.ToString(); } }
 
+        // The engine's log (the game's standard error) of every start.
+        public readonly StringWriter EngineLog = new StringWriter();
+
         // A seeded player's first start of the day, to the home menu: today's box on the login bonus
         // calendar, its reward, the chance reminder, the event banner.
         public static readonly string[] ToHome =
@@ -66,13 +69,14 @@ namespace NinjaWarrior.Tests
             }
             using (Process player = Process.Start(start))
             {
-                player.ErrorDataReceived += (o, e) => { };
+                player.ErrorDataReceived += (o, e) => { lock (EngineLog) EngineLog.WriteLine(e.Data); };
                 player.BeginErrorReadLine();
                 foreach (string line in lines)
                     player.StandardInput.WriteLine(line);
                 player.StandardInput.Close();
                 string shown = player.StandardOutput.ReadToEnd();
                 Assert.True(player.WaitForExit(120000));
+                player.WaitForExit();
                 return shown;
             }
         }

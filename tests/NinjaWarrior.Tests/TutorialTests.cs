@@ -137,14 +137,14 @@ namespace NinjaWarrior.Tests
             }
         }
 
-        // The free draw: a chest opened shows its reward, and closing it takes the walkthrough on
-        // to the avatar part.
+        // The free draw (after the first course's run, as the game sends it): a chest opened shows its reward, and closing it
+        // takes the walkthrough on to the avatar part; a quit there, and the next start resumes at it, with no second draw.
         [Fact]
         public void FirstChanceShowsAndKeepsItsReward()
         {
             using (Game game = new Game())
             {
-                Reach(game, 1, 1, 1);
+                Reach(game, 1, 1);
                 string before = Held();
                 string chest = "GameUI_BASE/Menus/NW_UI_CHANCE_DAILY/center_box";
                 string shown = game.Play("wait 20", "tap " + Home + "btn_f_chance", "wait 3", "tap GameUI_BASE/Menus/NW_UI_CHANCE/btn_rare", "wait 3",
@@ -153,6 +153,11 @@ namespace NinjaWarrior.Tests
                 Assert.Matches(chest + @"/result/lbl_reward: \S", shown);
                 Assert.NotEqual(before, Held());
                 Assert.Contains(Girl + "Tap Customize to change your ninja's look.", shown.Substring(shown.LastIndexOf("> screen")));
+
+                shown = game.Play("wait 20", "screen", "quit");
+
+                Assert.Contains(Girl + "Tap Customize to change your ninja's look.", shown);
+                Assert.Single(System.Text.RegularExpressions.Regex.Matches(game.ServerLog, "NWGETGACHAREWARD"));
             }
         }
 
