@@ -213,12 +213,12 @@ public class Menu_RandomOpponent : Menu_Base
 						
 						if (Globals.multiplayerOpponent != null)
 						{
-							// Here found means "not yet in the list"; the current opponent is
-							// added once so the server can skip them on the next reroll.
+							// Here found means "not yet in the list"; the current opponent's run is
+							// added once so the server can skip it on the next reroll.
 							bool found = true;
 							foreach(NWIgnoreOpponentData entry in Globals.ignoreOpponentList.ignoreOpponentDataList)
 							{
-								if(entry._id == Globals.multiplayerOpponent._id)
+								if(entry._id == Globals.multiplayerOpponent._id && entry.challengeID == Globals.multiplayerOpponent.oppStageData.challengeID)
 								{
 									found = false;
 								}
@@ -502,7 +502,7 @@ public class Menu_RandomOpponent : Menu_Base
 		Globals.multiplayerOpponent = getRandOpp.opponent;
 		
 		// Get the opponents profile pic
-		StartCoroutine(FriendManager.Instance.LoadProfilePic("http://profilepics.example/" + 
+		StartCoroutine(FriendManager.Instance.LoadProfilePic(DevOrAlive.GetProfilePicURL() + 
 				getRandOpp.opponent._id, tempProfilePic, string.Empty, false));
 		
 		while (!FriendManager.Instance.ProfilePicLoaded())

@@ -30,7 +30,6 @@ namespace GameServer
         // A finished run gives coins, gems, ninja points and XP, each times one plus its stars.
         public List<int> runRewards;
         public int randomOpponentCost;
-        public int forfeitNPLoss;
         public int midoriyamaCoinValue;
         public int midoriyamaXP;
         public int giftClaimDays;

@@ -112,7 +112,8 @@ namespace GameServer
                     dojoRank = dojo == null ? 0 : DojosByNinjaPoints().IndexOf(dojo) + 1
                 };
             });
-            // Another player's best run on a single-player level, not ignored and not shielded.
+            // Another player's best run on a single-player level, not ignored and not shielded: a player
+            // not yet in the ignore list (the opponents seen) while one is left.
             On<NWOpponentRequestData>("NWGETRANDOMOPPONENT", s =>
             {
                 Account a = Acc(s.playerData._id);
@@ -121,8 +122,9 @@ namespace GameServer
                 List<Entry> candidates = entries.FindAll(e => e.data.accountID != a.data._id && levels.Contains(e.data.challengeID)
                     && !Shielded(accounts[e.data.accountID]) && !ignore.Exists(i => i._id == e.data.accountID && i.challengeID == e.data.challengeID));
                 Check(candidates.Count > 0);
+                List<Entry> unseen = candidates.FindAll(e => !ignore.Exists(i => i._id == e.data.accountID));
                 Pay(a, refs.randomOpponentCost, 0);
-                return Opponent(Pick(candidates));
+                return Opponent(Pick(unseen.Count > 0 ? unseen : candidates));
             });
             On<NWGetRetaliateOppSent>("NWGETRETALIATEOPPONENT", s =>
             {
@@ -142,11 +144,15 @@ namespace GameServer
                 a.data.dateShieldOver = Now();
                 return new NWGenericReply { message = "retaliating" };
             });
+            // A forfeit is a lost race, priced from the gear sent as the pause menu's confirm prices it.
             On<NWForfeitSent>("NWFORFEIT", s =>
             {
                 Account a = Acc(s.accountID);
-                int loss = Math.Min(refs.forfeitNPLoss, a.data.countNinjaPoints);
+                int loss = Math.Min(StatReward((Bonus(s.opponentEquippedBoostRefs, s.opponentEquippedParts) - Bonus(s.playerEquippedBoostRefs, s.playerEquippedParts)) * 100), a.data.countNinjaPoints);
                 a.data.countNinjaPoints -= loss;
+                Account o;
+                if (accounts.TryGetValue(s.opponentID, out o))
+                    Battle(a, o, loss, s.challengeID, s.isRetaliation);
                 return new NWForfeitReply { npLoss = -loss };
             });
             On<SentBase>("NWJOINSPECIALCOMP", s =>
@@ -247,22 +253,25 @@ namespace GameServer
                     reply.mpNPTimeDiffReward = (int)((opponent.courseTime - run.courseTime) / TimeSpan.TicksPerSecond);
                 Account o;
                 if (accounts.TryGetValue(run.opponentID, out o))
-                {
-                    int theirChange = won ? -Math.Min(reply.mpNPStatDiffReward, o.data.countNinjaPoints) : -reply.mpNPStatDiffReward;
-                    o.data.countNinjaPoints += theirChange;
-                    Wall(run.opponentID).Add(new NWWallMessage
-                    {
-                        _id = ObjectId.GenerateNewId(), type = WallMessageType.Battle, senderID = a.data._id, receiverID = run.opponentID,
-                        message = (theirChange > 0 ? "win|" : "lose|") + theirChange, oppID = a.data._id, challengeID = run.challengeID,
-                        dateSent = Now(), oppIsRetaliating = run.isRetaliation, oppDojoName = DojoOf(a) == null ? "" : DojoOf(a).data.name, oppDojoRank = a.data.dojoRank
-                    });
-                }
+                    Battle(a, o, won ? -Math.Min(reply.mpNPStatDiffReward, o.data.countNinjaPoints) : -reply.mpNPStatDiffReward, run.challengeID, run.isRetaliation);
             }
             a.data.countCoins += reply.rewards[0];
             a.data.countGems += reply.rewards[1];
             a.data.countNinjaPoints += reply.rewards[2] + reply.mpNPStatDiffReward + reply.mpNPTimeDiffReward;
             AddXp(a, reply.rewards[3], reply.levelUpRewardIDs);
             return reply;
+        }
+
+        // The opponent's side of a race: their points and a battle message on their wall.
+        private void Battle(Account a, Account o, int theirChange, ObjectId challengeID, bool isRetaliation)
+        {
+            o.data.countNinjaPoints += theirChange;
+            Wall(o.data._id).Add(new NWWallMessage
+            {
+                _id = ObjectId.GenerateNewId(), type = WallMessageType.Battle, senderID = a.data._id, receiverID = o.data._id,
+                message = (theirChange > 0 ? "win|" : "lose|") + theirChange, oppID = a.data._id, challengeID = challengeID,
+                dateSent = Now(), oppIsRetaliating = isRetaliation, oppDojoName = DojoOf(a) == null ? "" : DojoOf(a).data.name, oppDojoRank = a.data.dojoRank
+            });
         }
 
         // As the random opponent screen adds it up: every stat value of each boost, and the five
@@ -357,7 +366,7 @@ namespace GameServer
             Dojo dojo = DojoOf(o);
             return new NWRandomOpponent
             {
-                oppName = o.data.name, oppLevel = o.data.countLevel, oppLevelRank = Ranked(entry).data.courseRank, oppNinjaPoints = o.data.countNinjaPoints,
+                _id = o.data._id, oppName = o.data.name, oppLevel = o.data.countLevel, oppLevelRank = Ranked(entry).data.courseRank, oppNinjaPoints = o.data.countNinjaPoints,
                 oppDojoName = dojo == null ? "" : dojo.data.name, oppDojoIcon = dojo == null ? "" : dojo.data.imageURL, dojoRank = o.data.dojoRank,
                 isShielded = Shielded(o), oppStageData = entry.data
             };

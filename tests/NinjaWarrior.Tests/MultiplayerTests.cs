@@ -63,6 +63,51 @@ namespace NinjaWarrior.Tests
             }
         }
 
+        // Seven in a row: each a run not shown before, and no player twice until all four are shown.
+        [Fact]
+        public void FindAnotherSkipsTheOpponentsSeenAndLoadsTheirPictures()
+        {
+            using (Game game = new Game { Login = "seed-hana" })
+            {
+                string shown = Play(game, Game.ToHome, new[] { "tap " + Home + "btn_b_multiplayer", "wait 2", "tap GameUI_BASE/Menus/NW_UI_MULTIPLAYER/center_box/btn_random_opp", "wait 3" },
+                    Enumerable.Repeat(new[] { "tap GameUI_BASE/Menus/NW_UI_RANDOM_OPPONENT/opponent_box/right_box/btn_another_opp", "wait 3", "screen" }, 7).SelectMany(x => x).ToArray());
+
+                string[] names = Regex.Matches(shown, "lbl_opp_name: (.*)").Select(m => m.Groups[1].Value).ToArray();
+                string[] stages = Regex.Matches(shown, "right_box/lbl_stage_num: (.*)").Select(m => m.Groups[1].Value).ToArray();
+                Assert.Equal(7, names.Zip(stages, (n, st) => n + st).Distinct().Count());
+                Assert.Equal(4, names.Take(4).Distinct().Count());
+                // Kenji's picture is in the file store.
+                Assert.Contains("FILES GET /profilepics/100000000000000000000002 200", game.ServerLog);
+            }
+        }
+
+        // The points the confirm priced leave Hana's count, and the opponent's battle log shows the win of them.
+        [Fact]
+        public void AForfeitTakesThePointsItsConfirmShowedAndTellsTheOpponent()
+        {
+            using (Game game = new Game { Login = "seed-hana" })
+            {
+                const string Menus = "GameUI_BASE/Menus/";
+                string shown = Play(game, Game.ToHome, new[]
+                {
+                    "tap " + Home + "btn_b_multiplayer", "wait 2", "tap GameUI_BASE/Menus/NW_UI_MULTIPLAYER/center_box/btn_random_opp", "wait 3",
+                    "tap GameUI_BASE/Menus/NW_UI_RANDOM_OPPONENT/opponent_box/right_box/btn_another_opp", "wait 3", "screen",
+                    "tap GameUI_BASE/Menus/NW_UI_RANDOM_OPPONENT/opponent_box/right_box/btn_challenge", "wait 3",
+                    "tap " + Go, "wait 12", "tap", "wait 1", "swipe right", "wait 1", "tap " + Menus + "NW_UI_INGAME_ALLINONE/NW_UI_INGAME_TOP/btn_pause", "wait 1",
+                    "tap " + Menus + "NW_UI_INGAME_PAUSE/pause_menu/btn_go_back_to_home", "wait 1", "screen", "tap NW_UI_POPUP(Clone)/center_box/btn_choice_1", "wait 15", "screen",
+                });
+
+                string loss = Regex.Match(Label(shown, "NW_UI_POPUP(Clone)/center_box/lbl_body_message"), @"You will lose (\d+) ninja points").Groups[1].Value;
+                Assert.Equal(Label(shown, "opponent_box/right_box/lbl_np_lose_#"), loss);
+                Assert.Contains("ninja_point/lbl_countNinjaPoint: " + (340 - int.Parse(loss)), shown.Substring(shown.LastIndexOf("> screen")));
+
+                game.Login = "seed-" + Label(shown, "btn_profile/lbl_opp_name").ToLowerInvariant();
+                string theirs = Play(game, Game.ToHome, new[] { "tap " + Wall, "wait 3", "tap " + Wall + "/btn_tab_battle_log", "wait 3", "screen" });
+                string hana = Regex.Match(theirs, @"tbl_messages/(\d+)/lbl_name: Hana").Groups[1].Value;
+                Assert.Contains("tbl_messages/" + hana + "/lbl_np#_win: +" + loss, theirs);
+            }
+        }
+
         // Retaliated and lost (the player waits at the respawn): the points taken are those the
         // opponent screen priced for a loss, and Taro's battle log shows his win of them.
         [Fact]
