@@ -74,6 +74,39 @@ namespace NinjaWarrior.Tests
             }
         }
 
+        // The inventory's tabs (the boost tabs on the boost tab) and a profile's buttons: unfriend for
+        // a friend (Kenji), add friend for another (Mei, found by search), practice for both.
+        [Fact]
+        public void TheItemTabsAndAProfilesButtonsShowTheirFixedTexts()
+        {
+            const string Tabs = "GameUI_BASE/Menus/NW_UI_ITEM_INVENTORY/NW_UI_ITEM_MENU_BASE/top_bar/";
+            const string F = "GameUI_BASE/Menus/NW_UI_FRIENDS/";
+            const string P = "GameUI_BASE/Menus/NW_UI_PROFILE/profile_box/";
+            using (Game game = new Game { Login = "seed-hana" })
+            {
+                string shown = game.Play(FromHome("tap " + Home + "btn_g_inventory", "wait 2", "screen", "tap " + Tabs + "top_tabs/btn_boost", "wait 2", "screen",
+                    "tap " + Top + "btn_home", "wait 2", "tap " + Home + "btn_k_friend", "wait 2", "tap " + F + "btn_tabs/btn_your_friend", "wait 2",
+                    "tap " + F + "white_box/pnl_friends_panels_parent/pnl_friends_panels/grd_friends_grid/100000000000000000000002_NW_UI_FRIENDS_BOX", "wait 2", "screen",
+                    "tap " + Top + "btn_back", "wait 2", "tap " + F + "btn_tabs/btn_search_for_friend", "wait 1",
+                    "type " + F + "white_box/search_box/search_box Mei", "tap " + F + "white_box/search_box/btn_search_button", "wait 2",
+                    "tap " + F + "white_box/search_box/pnl_search_friends_panels_parent/pnl_search_friends_panels/grd_search_friends_grid/100000000000000000000005_NW_UI_SEARCH_FRIENDS_BOX", "wait 2", "screen"));
+
+                string[] screens = shown.Split("> screen");
+                foreach (string tab in new[] { "btn_a_all/lbl_tab: Show all", "btn_b_hat/lbl_tab: Hats", "btn_c_shirt/lbl_tab: Shirts", "btn_d_pants/lbl_tab: Pants",
+                    "btn_e_shoes/lbl_tab: Shoes", "btn_f_accessories/lbl_tab: Accessories" })
+                    Assert.Contains(Tabs + "tabs_avatar_part/" + tab, screens[1]);
+                foreach (string tab in new[] { "btn_a_all/lbl_tab: Show all", "btn_b_jmp/lbl_tab: Jump", "btn_c_end/lbl_tab: Endurance", "btn_d_str/lbl_tab: Strength",
+                    "btn_e_dex/lbl_tab: Dexterity", "btn_f_spd/lbl_tab: Speed" })
+                    Assert.Contains(Tabs + "tabs_boost/" + tab, screens[2]);
+                Assert.Contains(P + "lbl_username: Kenji", screens[3]);
+                Assert.Contains(P + "btn_top_friend_unfriend/lbl_unfriend_this_person: UNFRIEND", screens[3]);
+                Assert.Contains(P + "btn_challenge_practice/lbl_practice: PRACTICE", screens[3]);
+                Assert.Contains(P + "lbl_username: Mei", screens[4]);
+                Assert.Contains(P + "btn_top_friend_unfriend/lbl_friend_this_person: ADD FRIEND", screens[4]);
+                Assert.Contains(P + "btn_challenge_practice/lbl_practice: PRACTICE", screens[4]);
+            }
+        }
+
         // Settings: a rude name is changed by the swear-word filter, a one-letter name and a wrong
         // friend code are refused with the game's messages; music off and the new name are kept
         // at the next start.

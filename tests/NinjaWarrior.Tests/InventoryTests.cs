@@ -166,13 +166,13 @@ namespace NinjaWarrior.Tests
         }
 
         // From the reminder after the login bonus: the free chance; then the daily chance for the
-        // globals' 500 coins and the rare one for 20 gems, each reward shown.
+        // globals' 500 coins and the rare one for 20 gems, each reward shown; each screen's fixed labels.
         [Fact]
         public void ChanceDrawsPayTheGlobalsPricesAndShowTheReward()
         {
             using (Game game = new Game { Login = "seed-hana" })
             {
-                string shown = game.Play("wait 20", "tap " + Box, "wait 2", "tap GameUI_BASE/Menus/NW_UI_REWARD_POPUP/btn_ok", "wait 1",
+                string shown = game.Play("wait 20", "tap " + Box, "wait 2", "tap GameUI_BASE/Menus/NW_UI_REWARD_POPUP/btn_ok", "wait 1", "screen",
                     "tap GameUI_BASE/Menus/NW_UI_CHANCE_REMINDER/btn_daily_chance", "wait 2", "tap " + Chest + "btn_chance_0", "wait 4", "screen",
                     "tap " + Chest.TrimEnd('/'), "wait 1", "tap " + Chest.TrimEnd('/'), "wait 2",
                     "tap " + Home + "btn_f_chance", "wait 2", "screen", "tap GameUI_BASE/Menus/NW_UI_CHANCE/btn_daily", "wait 2",
@@ -182,11 +182,18 @@ namespace NinjaWarrior.Tests
 
                 string[] draws = shown.Split("> screen");
                 Assert.Equal(3, game.ServerLog.Split('\n').Count(l => l.StartsWith("NWGETGACHAREWARD Hana SUCCESS")));
-                Assert.Contains(Chest + "result/lbl_reward: ", draws[1]);
-                Assert.Contains("NW_UI_CHANCE/btn_daily/lbl_coins_num: 500", draws[2]);
-                Assert.Contains("NW_UI_CHANCE/btn_rare/lbl_gem_num: 20", draws[2]);
-                Assert.Contains(Chest + "result/lbl_reward: ", draws[3]);
+                Assert.Contains("NW_UI_CHANCE_REMINDER/lbl_reminder: Your free daily chance is waiting!", draws[1]);
+                Assert.Contains("NW_UI_CHANCE_REMINDER/btn_home/lbl_home: HOME", draws[1]);
+                Assert.Contains("NW_UI_CHANCE_REMINDER/btn_daily_chance/lbl_daily_chance: DAILY CHANCE", draws[1]);
+                Assert.Contains(Chest + "result/lbl_reward: ", draws[2]);
+                Assert.Contains(Chest + "result/lbl_received: RECEIVED!", draws[2]);
+                Assert.Contains("NW_UI_CHANCE/btn_daily/lbl_free_daily_chance: DAILY CHANCE", draws[3]);
+                Assert.Contains("NW_UI_CHANCE/btn_daily/lbl_cost: COST", draws[3]);
+                Assert.Contains("NW_UI_CHANCE/btn_daily/lbl_coins_num: 500", draws[3]);
+                Assert.Contains("NW_UI_CHANCE/btn_rare/lbl_rare_chance: RARE CHANCE", draws[3]);
+                Assert.Contains("NW_UI_CHANCE/btn_rare/lbl_gem_num: 20", draws[3]);
                 Assert.Contains(Chest + "result/lbl_reward: ", draws[4]);
+                Assert.Contains(Chest + "result/lbl_reward: ", draws[5]);
             }
         }
     }

@@ -52,19 +52,24 @@ namespace NinjaWarrior.Tests
 
     public class SetTests
     {
-        // The shop's set tab lists the ninja set; Hana buys it for its coins.
+        // The shop's categories and its set tab, which lists the ninja set by its name; Hana buys it for its coins.
         [Fact]
         public void The_ninja_set_is_bought_from_the_shops_set_tab()
         {
             using (Game game = new Game())
             {
                 Social.Home(game, "seed-hana");
-                string hana = Social.As(game, "seed-hana", Social.Boot, "tap " + Social.HomeMenu + "btn_c_shop", "wait 2",
+                string hana = Social.As(game, "seed-hana", Social.Boot, "tap " + Social.HomeMenu + "btn_c_shop", "wait 2", "screen",
                     "tap GameUI_BASE/Menus/NW_UI_SHOP/btn_avatar_part", "wait 2",
                     "tap " + Leftover.Inv + "NW_UI_ITEM_MENU_BASE/top_bar/tabs_avatar_part/btn_g_set", "wait 2",
                     "tap " + Leftover.Item + "0", "wait 2", Leftover.Big, "wait 1", "screen", Social.Yes, "wait 2", "screen", "quit");
-                Assert.Contains(Leftover.Item + "0/btn_item/lbl_item_name: ninja", hana);
-                Assert.Contains("lbl_body_message: Buy ninja for :img_coin:500?", hana);
+                Assert.Contains("NW_UI_SHOP/btn_avatar_part/lbl_avatar_part: Avatar Parts", hana);
+                Assert.Contains("NW_UI_SHOP/btn_boost/lbl_boost: Boosts", hana);
+                Assert.Contains("NW_UI_SHOP/btn_inventory_slots/lbl_inventory_slots: Inventory Slots", hana);
+                Assert.Contains("NW_UI_SHOP/btn_shield/lbl_shield: Shields", hana);
+                Assert.Contains("tabs_avatar_part/btn_g_set/lbl_tab: Sets", hana);
+                Assert.Contains(Leftover.Item + "0/btn_item/lbl_item_name: Ninja Set", hana);
+                Assert.Contains("lbl_body_message: Buy Ninja Set for :img_coin:500?", hana);
                 Assert.Contains("NWPURCHASESET Hana SUCCESS", game.ServerLog);
                 Assert.Contains("coin_and_gems/lbl_countCoin: 4,700", hana.Substring(hana.LastIndexOf("> screen")));
             }
