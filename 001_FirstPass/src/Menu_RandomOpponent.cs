@@ -213,12 +213,12 @@ public class Menu_RandomOpponent : Menu_Base
 						
 						if (Globals.multiplayerOpponent != null)
 						{
-							// Here found means "not yet in the list"; the current opponent's run is
-							// added once so the server can skip it on the next reroll.
+							// Here found means "not yet in the list"; the current opponent is
+							// added once so the server can skip them on the next reroll.
 							bool found = true;
 							foreach(NWIgnoreOpponentData entry in Globals.ignoreOpponentList.ignoreOpponentDataList)
 							{
-								if(entry._id == Globals.multiplayerOpponent._id && entry.challengeID == Globals.multiplayerOpponent.oppStageData.challengeID)
+								if(entry._id == Globals.multiplayerOpponent._id)
 								{
 									found = false;
 								}

@@ -63,18 +63,17 @@ namespace NinjaWarrior.Tests
             }
         }
 
-        // Seven in a row: each a run not shown before, and no player twice until all four are shown.
+        // Seven in a row after the first opponent: no player twice until all four are shown.
         [Fact]
         public void FindAnotherSkipsTheOpponentsSeenAndLoadsTheirPictures()
         {
             using (Game game = new Game { Login = "seed-hana" })
             {
-                string shown = Play(game, Game.ToHome, new[] { "tap " + Home + "btn_b_multiplayer", "wait 2", "tap GameUI_BASE/Menus/NW_UI_MULTIPLAYER/center_box/btn_random_opp", "wait 3" },
+                string shown = Play(game, Game.ToHome, new[] { "tap " + Home + "btn_b_multiplayer", "wait 2", "tap GameUI_BASE/Menus/NW_UI_MULTIPLAYER/center_box/btn_random_opp", "wait 3", "screen" },
                     Enumerable.Repeat(new[] { "tap GameUI_BASE/Menus/NW_UI_RANDOM_OPPONENT/opponent_box/right_box/btn_another_opp", "wait 3", "screen" }, 7).SelectMany(x => x).ToArray());
 
                 string[] names = Regex.Matches(shown, "lbl_opp_name: (.*)").Select(m => m.Groups[1].Value).ToArray();
-                string[] stages = Regex.Matches(shown, "right_box/lbl_stage_num: (.*)").Select(m => m.Groups[1].Value).ToArray();
-                Assert.Equal(7, names.Zip(stages, (n, st) => n + st).Distinct().Count());
+                Assert.Equal(8, names.Length);
                 Assert.Equal(4, names.Take(4).Distinct().Count());
                 // Kenji's picture is in the file store.
                 Assert.Contains("FILES GET /profilepics/100000000000000000000002 200", game.ServerLog);
