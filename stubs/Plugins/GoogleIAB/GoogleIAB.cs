@@ -15,9 +15,7 @@ public static class GoogleIAB
 
 	public static void setAutoVerifySignatures(bool shouldVerify) { }
 
-	public static void purchaseProduct(string sku) { purchaseProduct(sku, ""); }
-
-	public static void purchaseProduct(string sku, string developerPayload)
+	public static void purchaseProduct(string sku)
 	{
 		if (!initialized || !paid)
 		{
@@ -25,14 +23,13 @@ public static class GoogleIAB
 			return;
 		}
 		string order = Guid.NewGuid().ToString("N");
-		GoogleIABManager.Succeed(new GooglePurchase { orderId = order, productId = sku, developerPayload = developerPayload, purchaseToken = order,
-			originalJson = "{\"orderId\":\"" + order + "\",\"productId\":\"" + sku + "\",\"purchaseToken\":\"" + order + "\"}", signature = "" });
+		GoogleIABManager.Succeed(new GooglePurchase { originalJson = "{\"orderId\":\"" + order + "\",\"productId\":\"" + sku + "\",\"purchaseToken\":\"" + order + "\"}", signature = "" });
 	}
 }
 
 public class GooglePurchase
 {
-	public string orderId, productId, developerPayload, purchaseToken, originalJson, signature;
+	public string originalJson, signature;
 }
 
 public class GoogleIABManager : MonoBehaviour
