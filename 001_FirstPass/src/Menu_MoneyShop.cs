@@ -125,10 +125,11 @@ public class Menu_MoneyShop : Menu_Base {
 				while(!validate.validateReceiptDone)
 					yield return Globals.waitForEndOfFrame;
 				bought = validate.receiptValidated;
-				if(bought && ((NWRefMoneyPurchaseData)item).isCoinPurchase)
-					Globals.Player.UpdateCoin(((NWRefMoneyPurchaseData)item).gainMoney);
+				NWRefMoneyPurchaseData pack = (NWRefMoneyPurchaseData)item;
+				if(bought && pack.isCoinPurchase)
+					Globals.Player.UpdateCoin(pack.gainMoney);
 				else if(bought)
-					Globals.Player.UpdateGem(((NWRefMoneyPurchaseData)item).gainMoney);
+					Globals.Player.UpdateGem(pack.gainMoney);
 			}
 		}
 		

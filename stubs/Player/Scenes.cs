@@ -111,8 +111,9 @@ public static class Scenes
 		// the level's coin spots and chests, as many as its data gives
 		GameObject loot = new GameObject("Loot");
 		GameObject coins = Child(loot, "Coins"), boxes = Child(loot, "Boxes");
-		for (int i = 0; i < Globals.GetCurrentLevel().totalCoinPickups; i++) Box("Coin_" + i, "TriggerCoin", new Vector3(0, 1, 400 + 2 * i), new Vector3(1, 2, 2), true).transform.parent = coins.transform;
-		for (int i = 0; i < Globals.GetCurrentLevel().totalLootBoxes; i++)
+		NWRefLevelData level = Globals.GetCurrentLevel();
+		for (int i = 0; i < level.totalCoinPickups; i++) Box("Coin_" + i, "TriggerCoin", new Vector3(0, 1, 400 + 2 * i), new Vector3(1, 2, 2), true).transform.parent = coins.transform;
+		for (int i = 0; i < level.totalLootBoxes; i++)
 		{
 			GameObject chest = Child(boxes, "Chest");
 			chest.transform.position = new Vector3(0, 0, 441 + 6 * i);

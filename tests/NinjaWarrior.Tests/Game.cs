@@ -76,6 +76,7 @@ namespace NinjaWarrior.Tests
                 player.StandardInput.Close();
                 string shown = player.StandardOutput.ReadToEnd();
                 Assert.True(player.WaitForExit(120000));
+                // the untimed wait also takes in the engine log's last lines
                 player.WaitForExit();
                 return shown;
             }
