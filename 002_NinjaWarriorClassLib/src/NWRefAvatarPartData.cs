@@ -13,11 +13,11 @@ namespace NinjaWarriorClassLib
         public bool hideHair;
         public bool hideHead;
         public ObjectId evolveID;
-        public List<int> endurance = new List<int>();
-        public List<int> strength = new List<int>();
-        public List<int> dexterity = new List<int>();
-        public List<int> jump = new List<int>();
-        public List<int> speed = new List<int>();
+        public List<float> endurance = new List<float>();
+        public List<float> strength = new List<float>();
+        public List<float> dexterity = new List<float>();
+        public List<float> jump = new List<float>();
+        public List<float> speed = new List<float>();
         public List<int> sellAmount = new List<int>();
 
         public NWRefAvatarPartData() { }

@@ -29,19 +29,19 @@ namespace NinjaWarrior.Tests
                 // the run with a Speed Tea picked: off at a right swipe, down at the hazard, back at the respawn, a right swipe on to
                 // the finish; then from the stage select Midoriyama 1 in the same session, its boost screen showing the tea used
                 string shown = game.Play(AsHana("tap " + Stage + "01/btn_stage", "wait 3", "tap " + Boost, "wait 1", Go, "wait 10", "swipe right",
-                    "wait 9", "swipe right", "wait 5", "screen",
+                    "wait 12.43", "swipe right", "wait 6", "screen",
                     "tap " + Results + "btn_bottom/btn_select_stage", "wait 15", "screen",
-                    "tap " + Stage + "04/btn_stage", "wait 3", "screen", Go, "wait 12", "tap", "wait 1", "swipe right", "wait 5",
-                    "tap", "wait 1", "swipe right", "wait 1", "tap", "wait 3", "swipe right", "wait 4", "screen"));
+                    "tap " + Stage + "04/btn_stage", "wait 3", "screen", Go, "wait 12", "tap", "wait 1", "swipe right", "wait 13.2", "swipe right", "wait 6", "screen"));
 
                 Assert.Contains("NWUSEBOOST Hana SUCCESS", game.ServerLog);
                 Assert.Contains("PLAYER,USEBOOST,OUT,b00000000000000000000001 Hana", game.ServerLog);
                 Assert.Contains("NW_UI_ITEM_BOX_00/btn_item/lbl_boost_count: x2", shown);
-                // the tea's tenth more speed still meets the hazard (read as 10 it ran the stage in under three seconds)
+                // the tea's tenth more speed still meets the hazard, and sooner: the second swipe comes when only a runner with
+                // the tea is up again (without it the runner meets the hazard and gets up half a second later, and the swipe is lost)
                 Assert.Contains("PLAYER,DEATH,SinglePlayer,f10000000000000000000002", game.ServerLog);
                 Assert.Contains("NWADDLEADERBOARDENTRY Hana SUCCESS", game.ServerLog);
                 string time = Regex.Match(shown, Results + @"center_box/lbl_countTimepassed: (\S+)").Groups[1].Value;
-                Assert.Matches(@"^0:1\d:\d{3}$", time);
+                Assert.Matches(@"^0:14:\d{3}$", time);
                 Assert.Contains(Results + "center_box/lbl_best_time: 0:55:000", shown);
                 Assert.Contains(Results + "center_box/spr_stamp_new_record: NEW RECORD", shown);
                 Assert.Contains(Results + "center_box/sp_stars/star_3/spr_star: STAR", shown);
@@ -68,11 +68,11 @@ namespace NinjaWarrior.Tests
                 // to the ledge and up over it, a jump to the bar and off it, the rope (a tap to climb, up, back to swinging, let go),
                 // a jump to the wall, off it backwards and turned round; a jump to a bar and off it, a jump to the rope slide, the beam kept
                 // in balance with a right swipe, to the finish
-                string shown = game.Play(AsHana("tap " + Stage + "03/btn_stage", "wait 3", Go, "wait 10", "swipe right", "wait 9", "swipe right",
-                    "wait 7.3", "swipe up", "wait 7.6", "swipe up", "wait 1.5", "swipe up", "wait 2.3", "swipe up", "wait 2", "swipe right",
-                    "wait 4.8", "tap", "wait 2", "swipe up", "wait 1.5", "swipe right", "wait 2.5", "swipe right",
-                    "wait 2", "swipe up", "wait 1.6", "swipe up", "wait 4", "swipe right",
-                    "wait 2.2", "swipe up", "wait 1.5", "swipe right", "wait 3.7", "swipe up", "wait 6", "swipe right", "wait 12", "screen"));
+                string shown = game.Play(AsHana("tap " + Stage + "03/btn_stage", "wait 3", Go, "wait 10", "swipe right", "wait 13.2", "swipe right",
+                    "wait 7.5", "swipe up", "wait 16.6", "swipe up", "wait 1.6", "swipe up", "wait 6.9", "swipe up", "wait 2", "swipe right",
+                    "wait 8.5", "tap", "wait 2.6", "swipe up", "wait 1.4", "swipe right", "wait 2.4", "swipe right",
+                    "wait 5.9", "swipe up", "wait 1.1", "swipe up", "wait 3.9", "swipe right",
+                    "wait 5.8", "swipe up", "wait 2", "swipe right", "wait 11.3", "swipe up", "wait 9.4", "swipe right", "wait 16", "screen"));
 
                 Assert.Contains("NWADDLEADERBOARDENTRY Hana SUCCESS", game.ServerLog);
                 // the rope swung from again after its climb
@@ -81,8 +81,8 @@ namespace NinjaWarrior.Tests
                 Assert.Contains("ACHIEVEMENT,OUT,ach_jump,40", game.ServerLog);
                 Assert.Single(Regex.Matches(game.ServerLog, "PLAYER,DEATH"));
                 Match time = Regex.Match(shown, Results + @"center_box/lbl_countTimepassed: (\d):(\d\d):");
-                // the holds on the wall, ledge, bars, ropes, wall jump and beam take about a minute beyond the plain run
-                Assert.InRange(60 * int.Parse(time.Groups[1].Value) + int.Parse(time.Groups[2].Value), 65, 85);
+                // the holds on the wall, ledge, bars, ropes, wall jump and beam take about 45 seconds beyond the plain run's 70
+                Assert.InRange(60 * int.Parse(time.Groups[1].Value) + int.Parse(time.Groups[2].Value), 105, 125);
             }
         }
 
@@ -91,7 +91,8 @@ namespace NinjaWarrior.Tests
         {
             using (Game game = new Game { Login = "seed-hana" })
             {
-                string shown = game.Play(AsHana("tap " + Stage + "00/btn_stage", "wait 3", Go, "wait 10", "swipe right", "wait 1",
+                // forest 3, paused just after the vault's right swipe
+                string shown = game.Play(AsHana("tap " + Stage + "02/btn_stage", "wait 3", Go, "wait 10", "swipe right", "wait 4.3", "swipe right", "wait 1",
                     Pause, "wait 1", "screen", "tap " + Menus + "NW_UI_INGAME_PAUSE/pause_menu/btn_resume", "wait 1", "screen",
                     Pause, "wait 1", "tap " + Menus + "NW_UI_INGAME_PAUSE/pause_menu/btn_go_back_to_home", "wait 15", "screen"));
 
@@ -101,6 +102,7 @@ namespace NinjaWarrior.Tests
                 string home = shown.Substring(shown.LastIndexOf("> screen"));
                 Assert.Contains(Menus + "NW_UI_HOME/prnt_bars_rankings/ranking/lbl_countGlobalRanking", home);
                 Assert.DoesNotContain("NW_UI_INGAME_PAUSE", home);
+                Assert.DoesNotContain("Exception", game.EngineLog.ToString());
             }
         }
 
@@ -111,8 +113,8 @@ namespace NinjaWarrior.Tests
             {
                 string shown = game.Play("wait 25", "tap " + Menus + "NW_UI_HOME/tbl_mainmenutable/tbl_draggable_panel/btn_a_single_player", "wait 3",
                     "tap", "wait 1", "tap " + Stage + "00/btn_stage", "wait 3", "tap", "wait 1", Go, "wait 10",
-                    "screen", "swipe right", "wait 2", "screen", "swipe up", "wait 5", "screen", "swipe right", "wait 3", "screen",
-                    "swipe down", "wait 3", "screen", "swipe down", "wait 8",
+                    "screen", "swipe right", "wait 1.6", "screen", "swipe up", "wait 4.2", "screen", "swipe right", "wait 2.5", "screen",
+                    "swipe down", "wait 1.8", "screen", "swipe down", "wait 9.9", "swipe right", "wait 6",
                     "tap " + Menus + "NW_UI_LEVEL_UP_POPUP/center_box/btn_ok", "wait 2", "screen",
                     "tap " + Results + "btn_bottom/btn_home", "wait 20", "screen", "quit");
 

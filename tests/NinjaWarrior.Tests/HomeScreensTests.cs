@@ -69,7 +69,7 @@ namespace NinjaWarrior.Tests
 
                 Assert.Contains("NW_UI_PROFILE/profile_box/lbl_username: Hana", shown);
                 Assert.Contains("NW_UI_PROFILE/profile_box/lbl_user_lvl: 6", shown);
-                Assert.Contains("NW_UI_PROFILE/profile_box/NW_UI_STATS_BARS/bar_a_jmp/lbl_difference_numb: 400", shown);
+                Assert.Contains("NW_UI_PROFILE/profile_box/NW_UI_STATS_BARS/bar_a_jmp/lbl_difference_numb: 40", shown);
                 Assert.Contains("ach_jump/achievement_box/lbl_progress_number: 35/50", shown);
                 Assert.Contains("no active object " + A + "ach_jump/achievement_box/btn_claim", shown);
                 Assert.Single(Regex.Matches(game.ServerLog, "NWCLAIMACHIEVEMENT Hana SUCCESS"));

@@ -36,9 +36,9 @@ namespace NinjaWarrior.Tests
                     "tap " + Item + "5", "wait 1", "tap " + Left + "btn_white_small", "wait 1", "screen", "tap " + Yes, "wait 2", "screen"));
 
                 Assert.Contains(Item + "4/btn_item/lbl_item_name: Ninja Tabi", shown);
-                Assert.Contains(Left + "NW_UI_STATS_BARS/bar_a_jmp/lbl_difference_numb: 400", shown);
+                Assert.Contains(Left + "NW_UI_STATS_BARS/bar_a_jmp/lbl_difference_numb: 40", shown);
                 Assert.Contains("NWSETAVATARPART Hana SUCCESS", game.ServerLog);
-                Assert.Contains(Left + "NW_UI_STATS_BARS/bar_a_jmp/lbl_difference_numb: 800", shown);
+                Assert.Contains(Left + "NW_UI_STATS_BARS/bar_a_jmp/lbl_difference_numb: 80", shown);
                 Assert.Contains(Left + "btn_red_small_right/lbl_label: Unequip", shown);
                 Assert.Contains("lbl_body_message: Sell Training Shirt for 50 coins?", shown);
                 Assert.Contains("NWSELLITEM Hana SUCCESS", game.ServerLog);
@@ -48,7 +48,7 @@ namespace NinjaWarrior.Tests
                 shown = game.Play("wait 20", "tap " + Home + "btn_g_inventory", "wait 2", "screen", "tap " + Item + "4", "wait 2", "screen", "quit");
 
                 Assert.Contains(Top + "lbl_countCoin: 5,250", shown);
-                Assert.Contains(Left + "NW_UI_STATS_BARS/bar_a_jmp/lbl_difference_numb: 800", shown.Split("> tap " + Item)[0]);
+                Assert.Contains(Left + "NW_UI_STATS_BARS/bar_a_jmp/lbl_difference_numb: 80", shown.Split("> tap " + Item)[0]);
                 Assert.Contains(Left + "btn_red_small_right/lbl_label: Unequip", shown);
                 Assert.DoesNotContain(Item + "5/btn_item/lbl_item_name", shown);
             }

@@ -16,8 +16,7 @@ namespace NinjaWarrior.Tests
         // The course from the boost screen's Go: the intro, the run, up again after the hazard, the finish.
         static readonly string[] Run =
         {
-            "tap " + Go, "wait 12", "tap", "wait 1", "swipe right", "wait 5",
-            "tap", "wait 1", "swipe right", "wait 1", "tap", "wait 3", "swipe right", "wait 4", "screen",
+            "tap " + Go, "wait 12", "tap", "wait 1", "swipe right", "wait 13.2", "swipe right", "wait 6", "screen",
         };
 
         static string Play(Game game, params string[][] parts)

@@ -193,8 +193,7 @@ namespace NinjaWarrior.Tests
                 string shown = game.Play("wait 20", "tap " + Home + "btn_b_multiplayer", "wait 3",
                     "tap GameUI_BASE/Menus/NW_UI_MULTIPLAYER/center_box/btn_random_opp", "wait 3", "tap", "wait 1",
                     "tap GameUI_BASE/Menus/NW_UI_RANDOM_OPPONENT/opponent_box/right_box/btn_challenge", "wait 3",
-                    "tap GameUI_BASE/Menus/NW_UI_ITEM_INVENTORY/NW_UI_ITEM_MENU_LEFT_BOX/left_box/btn_red_big", "wait 12", "tap", "wait 1", "swipe right", "wait 5",
-                    "tap", "wait 1", "swipe right", "wait 1", "tap", "wait 3", "swipe right", "wait 4",
+                    "tap GameUI_BASE/Menus/NW_UI_ITEM_INVENTORY/NW_UI_ITEM_MENU_LEFT_BOX/left_box/btn_red_big", "wait 12", "tap", "wait 1", "swipe right", "wait 13.8", "swipe right", "wait 6",
                     "tap GameUI_BASE/Menus/NW_UI_LEVEL_UP_POPUP/center_box/btn_ok", "wait 2", "screen", "tap", "wait 1",
                     "tap GameUI_BASE/Menus/NW_UI_INGAME_STAGE_RESULT_2/btn_bottom/btn_home", "wait 15", "screen", "quit");
 
@@ -255,9 +254,9 @@ namespace NinjaWarrior.Tests
                 // as the fourth stage's run up to the rope; then a jump to the bar past the wall jump, and a run to the rope slide
                 string shown = game.Play("wait 20", "tap " + Home + "btn_a_single_player", "wait 3",
                     "tap GameUI_BASE/Menus/NW_UI_MAP/tbl_stage_selection/tbl_parent/tbl_moveable_table/NW_UI_STAGE_SELECT_STAGE_03/btn_stage", "wait 3",
-                    "tap GameUI_BASE/Menus/NW_UI_ITEM_INVENTORY/NW_UI_ITEM_MENU_LEFT_BOX/left_box/btn_red_big", "wait 10", "swipe right", "wait 9", "swipe right",
-                    "wait 7.3", "swipe up", "wait 7.6", "swipe up", "wait 1.5", "swipe up", "wait 2.3", "swipe up", "wait 2", "swipe right",
-                    "wait 6", "screen", "swipe right", "wait 3.3", "swipe up", "wait 1.5", "screen", "swipe right", "wait 6", "screen", "swipe up", "wait 16", "screen", "quit");
+                    "tap GameUI_BASE/Menus/NW_UI_ITEM_INVENTORY/NW_UI_ITEM_MENU_LEFT_BOX/left_box/btn_red_big", "wait 10", "swipe right", "wait 13.8", "swipe right",
+                    "wait 7.8", "swipe up", "wait 17.3", "swipe up", "wait 1.5", "swipe up", "wait 7.3", "swipe up", "wait 2", "swipe right",
+                    "wait 8.6", "screen", "swipe right", "wait 10.6", "swipe up", "wait 1.3", "screen", "swipe right", "wait 11.6", "screen", "swipe up", "wait 24", "screen", "quit");
 
                 string[] tips = { "Swipe right to let go of the rope at the right moment.", "Swipe right to swing from bar to bar.", "Swipe up to jump onto the rope slide." };
                 string[] screens = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Skip(shown.Split("> screen"), 1));
@@ -286,14 +285,14 @@ namespace NinjaWarrior.Tests
                 foreach (string midoriyama in new[] { "f1000000000000000000000a", "f20000000000000000000005" })
                     Send<ReplyBase>("NWSAVEMIDORIYAMAREWARDS", new NWSaveMidoriyamaRewardsSent { accountID = player._id, levelID = ObjectId.Parse(midoriyama) });
                 Runs(player, "f2", 5, 9);
-                // the course's swipes as the fourth stage's test has them, to the beam
+                // the course's swipes as the fourth stage's test asks them, at a new player's speed, to the beam
                 string shown = game.Play("wait 20", "tap " + Home + "btn_a_single_player", "wait 3", "swipe left", "wait 2",
                     "tap GameUI_BASE/Menus/NW_UI_MAP/tbl_stage_selection/tbl_parent/tbl_moveable_table/NW_UI_STAGE_SELECT_STAGE_05/btn_stage", "wait 3",
-                    "tap GameUI_BASE/Menus/NW_UI_ITEM_INVENTORY/NW_UI_ITEM_MENU_LEFT_BOX/left_box/btn_red_big", "wait 10", "swipe right", "wait 9", "swipe right",
-                    "wait 7.3", "swipe up", "wait 7.6", "swipe up", "wait 1.5", "swipe up", "wait 2.3", "swipe up", "wait 2", "swipe right",
-                    "wait 4.8", "tap", "wait 2", "swipe up", "wait 1.5", "swipe right", "wait 2.5", "swipe right",
-                    "wait 2", "swipe up", "wait 1.6", "swipe up", "wait 4", "swipe right",
-                    "wait 2.2", "swipe up", "wait 1.5", "swipe right", "wait 3.7", "swipe up", "wait 7", "screen", "swipe right", "wait 1", "screen", "wait 6", "quit");
+                    "tap GameUI_BASE/Menus/NW_UI_ITEM_INVENTORY/NW_UI_ITEM_MENU_LEFT_BOX/left_box/btn_red_big", "wait 10", "swipe right", "wait 13.8", "swipe right",
+                    "wait 7.8", "swipe up", "wait 17.3", "swipe up", "wait 1.5", "swipe up", "wait 7.3", "swipe up", "wait 2", "swipe right",
+                    "wait 8.7", "tap", "wait 2.6", "swipe up", "wait 1.3", "swipe right", "wait 2.3", "swipe right",
+                    "wait 6.2", "swipe up", "wait 1", "swipe up", "wait 3.8", "swipe right",
+                    "wait 6.1", "swipe up", "wait 1.9", "swipe right", "wait 11.7", "swipe up", "wait 10.7", "screen", "swipe right", "wait 0.8", "screen", "wait 13", "quit");
 
                 int answered = shown.LastIndexOf("> screen");
                 Assert.Contains(Girl + "Swipe right to keep your balance on the log.", shown.Substring(0, answered));
