@@ -212,7 +212,8 @@ namespace UnityEngine
 			// a '/' within a name is written \/ (the prefab views' escape)
 			foreach (string part in System.Text.RegularExpressions.Regex.Split(path, @"(?<!\\)/"))
 			{
-				t = t.children.FirstOrDefault(c => c.go.name == part.Replace("\\/", "/") && !c.go.destroyed);
+				string name = part.Replace("\\/", "/");
+				t = t.children.FirstOrDefault(c => c.go.name == name && !c.go.destroyed);
 				if (t == null) return null;
 			}
 			return t;

@@ -53,8 +53,6 @@ namespace NinjaWarrior.Tests
         {
             const string P = "GameUI_BASE/Menus/NW_UI_PROFILE/profile_box/";
             const string A = "GameUI_BASE/Menus/NW_UI_ACHIEVEMENT/pnl_achievement_drag/tbl_achievements_table/";
-            const string Board = "GameUI_BASE/Menus/NW_UI_LEADERBOARDS/";
-            const string Rows = "leaderboard_backboard/NW_UI_LEADERBOARD_RANKING_BOX_2/parent_ranking_table/pnl_ranking_table/tbl_rankings/tbl_rankings_main/";
             using (Game game = new Game { Login = "seed-hana" })
             {
                 string shown = game.Play(FromHome("tap " + Home + "btn_e_profile", "wait 3", "screen",
@@ -64,8 +62,8 @@ namespace NinjaWarrior.Tests
                     "tap " + P + "btn_achievements", "wait 3", "screen",
                     "tap " + Top + "btn_back", "wait 2", "tap " + P + "btn_collection", "wait 3", "screen",
                     "tap " + Top + "btn_home", "wait 2", "tap " + Home + "btn_d_leaderboard", "wait 3", "screen",
-                    "tap " + Board + "leaderboard_tabs/tabs_leaderboard/btn_tab_multiplayer", "wait 3", "screen",
-                    "tap " + Board + Rows + "01/btn_view_profile", "wait 3", "screen"));
+                    "tap " + Social.Board + "leaderboard_tabs/tabs_leaderboard/btn_tab_multiplayer", "wait 3", "screen",
+                    "tap " + Social.BoardRows + "01/btn_view_profile", "wait 3", "screen"));
 
                 Assert.Contains("NW_UI_PROFILE/profile_box/lbl_username: Hana", shown);
                 Assert.Contains("NW_UI_PROFILE/profile_box/lbl_user_lvl: 6", shown);
@@ -81,8 +79,8 @@ namespace NinjaWarrior.Tests
                 Assert.Contains("NW_UI_PLAYER_COLLECTION/footer_page/lbl_page_number: 1/1", shown);
                 Assert.Contains("NW_UI_LEADERBOARD_RANKING_BOX_2/lbl_menu_header: Forest - 1", shown);
                 Assert.Contains("tbl_rankings_main/02/lbl_player1_firstname: Hana", shown);
-                Assert.Contains(Rows + "00/lbl_display_name: Kenji", shown);
-                Assert.Contains(Rows + "01/lbl_player1_dojo_name: Lotus Dojo", shown);
+                Assert.Contains(Social.BoardRows + "00/lbl_display_name: Kenji", shown);
+                Assert.Contains(Social.BoardRows + "01/lbl_player1_dojo_name: Lotus Dojo", shown);
                 Assert.Contains("NW_UI_PROFILE/profile_box/lbl_username: Mei", shown);
             }
         }

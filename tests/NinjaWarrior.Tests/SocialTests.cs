@@ -19,6 +19,8 @@ namespace NinjaWarrior.Tests
         public const string Dojo = "GameUI_BASE/Menus/NW_UI_DOJO_PROFILE/";
         public const string DojoForm = Dojo + "pnl_create_edit_dojo/create_dojo/";
         public const string Members = Dojo + "pnl_dojo_profile/pnl_members_parent/pnl_members/tbl_dojo_members/";
+        public const string Board = "GameUI_BASE/Menus/NW_UI_LEADERBOARDS/";
+        public const string BoardRows = Board + "leaderboard_backboard/NW_UI_LEADERBOARD_RANKING_BOX_2/parent_ranking_table/pnl_ranking_table/tbl_rankings/tbl_rankings_main/";
         public const string Yes = "tap NW_UI_POPUP(Clone)/center_box/btn_choice_1";
         public const string Hana = "100000000000000000000001", Kenji = "100000000000000000000002", Yuki = "100000000000000000000003", Mei = "100000000000000000000005";
 
@@ -224,16 +226,14 @@ namespace NinjaWarrior.Tests
         {
             using (Game game = new Game { Login = "seed-hana" })
             {
-                string board = "GameUI_BASE/Menus/NW_UI_LEADERBOARDS/";
-                string rows = board + "leaderboard_backboard/NW_UI_LEADERBOARD_RANKING_BOX_2/parent_ranking_table/pnl_ranking_table/tbl_rankings/tbl_rankings_main/";
                 string hana = game.Play(Game.ToHome.Concat(new[] { "tap " + Social.HomeMenu + "btn_d_leaderboard", "wait 3",
-                    "tap " + board + "leaderboard_tabs/tabs_leaderboard/btn_tab_multiplayer", "wait 3",
-                    "tap " + board + "leaderboard_tabs/sort_btns_multiplayer/btn_sort_dojo", "wait 3", "screen",
-                    "tap " + rows + "00/btn_view_profile", "wait 3", "screen", "quit" }).ToArray());
-                Assert.Contains(rows + "00/lbl_display_name: Shadow Dojo", hana);
-                Assert.Contains(rows + "00/lbl_display_np: 1070", hana);
-                Assert.Contains(rows + "00/lbl_dojo1_member_number: MEMBERS: 03/50", hana);
-                Assert.Contains(rows + "01/lbl_display_name: Lotus Dojo", hana);
+                    "tap " + Social.Board + "leaderboard_tabs/tabs_leaderboard/btn_tab_multiplayer", "wait 3",
+                    "tap " + Social.Board + "leaderboard_tabs/sort_btns_multiplayer/btn_sort_dojo", "wait 3", "screen",
+                    "tap " + Social.BoardRows + "00/btn_view_profile", "wait 3", "screen", "quit" }).ToArray());
+                Assert.Contains(Social.BoardRows + "00/lbl_display_name: Shadow Dojo", hana);
+                Assert.Contains(Social.BoardRows + "00/lbl_display_np: 1070", hana);
+                Assert.Contains(Social.BoardRows + "00/lbl_dojo1_member_number: MEMBERS: 03/50", hana);
+                Assert.Contains(Social.BoardRows + "01/lbl_display_name: Lotus Dojo", hana);
                 Assert.Contains(Social.Dojo + "pnl_dojo_profile/pnl_dojo_info_box/lbl_ninja_point_#: 1070", hana);
                 Assert.Contains(Social.Members + "00/lbl_username: Kenji", hana);
                 Assert.Contains(Social.Members + "00/lbl_ninja_point_#: 520", hana);
