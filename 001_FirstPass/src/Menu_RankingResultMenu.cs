@@ -682,7 +682,7 @@ public class Menu_RankingResultMenu : Menu_Base
 	/// <summary>
 	/// Builds the ghost avatar from the opponent's equipped parts. Stat slots 0 to 4 are endurance,
 	/// strength, dexterity, jump and speed; each starts at 1.0 and adds the part's value at its
-	/// partLevel.
+	/// partLevel (index partLevel - 1, as levels run from 1).
 	/// </summary>
 	void GivePlayerEquip() {
 	    List<float> totalStat = new List<float>(7);
@@ -698,11 +698,11 @@ public class Menu_RankingResultMenu : Menu_Base
 	        if (InventoryManager.Inventory.avatarPartsRef.ContainsKey(Ixnonex.NinjaWarrior.Globals.multiplayerOpponent.oppStageData.equippedParts[i].partRefId)) {
 	            var tempRef = InventoryManager.Inventory.avatarPartsRef[Ixnonex.NinjaWarrior.Globals.multiplayerOpponent.oppStageData.equippedParts[i].partRefId];
 
-	            totalStat[3] += tempRef.jump[Ixnonex.NinjaWarrior.Globals.multiplayerOpponent.oppStageData.equippedParts[i].partLevel];
-	            totalStat[4] += tempRef.speed[Ixnonex.NinjaWarrior.Globals.multiplayerOpponent.oppStageData.equippedParts[i].partLevel];
-	            totalStat[1] += tempRef.strength[Ixnonex.NinjaWarrior.Globals.multiplayerOpponent.oppStageData.equippedParts[i].partLevel];
-	            totalStat[2] += tempRef.dexterity[Ixnonex.NinjaWarrior.Globals.multiplayerOpponent.oppStageData.equippedParts[i].partLevel];
-	            totalStat[0] += tempRef.endurance[Ixnonex.NinjaWarrior.Globals.multiplayerOpponent.oppStageData.equippedParts[i].partLevel];
+	            totalStat[3] += tempRef.jump[Ixnonex.NinjaWarrior.Globals.multiplayerOpponent.oppStageData.equippedParts[i].partLevel - 1];
+	            totalStat[4] += tempRef.speed[Ixnonex.NinjaWarrior.Globals.multiplayerOpponent.oppStageData.equippedParts[i].partLevel - 1];
+	            totalStat[1] += tempRef.strength[Ixnonex.NinjaWarrior.Globals.multiplayerOpponent.oppStageData.equippedParts[i].partLevel - 1];
+	            totalStat[2] += tempRef.dexterity[Ixnonex.NinjaWarrior.Globals.multiplayerOpponent.oppStageData.equippedParts[i].partLevel - 1];
+	            totalStat[0] += tempRef.endurance[Ixnonex.NinjaWarrior.Globals.multiplayerOpponent.oppStageData.equippedParts[i].partLevel - 1];
 
 	            // Asset gender follows the local player's isFemale, not the opponent's.
 	            if (Ixnonex.NinjaWarrior.Globals.Player.Data.isFemale)

@@ -326,18 +326,17 @@ public class Menu_SinglePlayerStageSelect : Menu_Base {
         // entry with more than seven parts would run past the array.
         string[] partAssetNames = new string[7];
 
-        // partLevel indexes straight into each stat array of the part reference, so it must lie
-        // within those arrays.
+        // partLevel runs from 1, so level n reads index n - 1 of each stat array of the part reference.
         for (int i = 0; i < entry.equippedParts.Count; i++)
         {
             if (InventoryManager.Inventory.avatarPartsRef.ContainsKey(entry.equippedParts[i].partRefId) )
             {
                 NWRefAvatarPartData partRef = InventoryManager.Inventory.avatarPartsRef[entry.equippedParts[i].partRefId];
-                partBoost[3] += (float)partRef.jump[entry.equippedParts[i].partLevel];
-                partBoost[4] += (float)partRef.speed[entry.equippedParts[i].partLevel];
-                partBoost[1] += (float)partRef.strength[entry.equippedParts[i].partLevel];
-                partBoost[2] += (float)partRef.dexterity[entry.equippedParts[i].partLevel];
-                partBoost[0] += (float)partRef.endurance[entry.equippedParts[i].partLevel];
+                partBoost[3] += (float)partRef.jump[entry.equippedParts[i].partLevel - 1];
+                partBoost[4] += (float)partRef.speed[entry.equippedParts[i].partLevel - 1];
+                partBoost[1] += (float)partRef.strength[entry.equippedParts[i].partLevel - 1];
+                partBoost[2] += (float)partRef.dexterity[entry.equippedParts[i].partLevel - 1];
+                partBoost[0] += (float)partRef.endurance[entry.equippedParts[i].partLevel - 1];
                 if (entry.isFemale)
                 {
                     partAssetNames[i] = partRef.assetNameFemale;

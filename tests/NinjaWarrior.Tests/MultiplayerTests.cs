@@ -62,20 +62,25 @@ namespace NinjaWarrior.Tests
             }
         }
 
-        // Seven in a row after the first opponent: no player twice until all four are shown.
+        // Seven in a row after the first opponent: no player twice until all four are shown. The last
+        // one's name and picture open their profile.
         [Fact]
-        public void FindAnotherSkipsTheOpponentsSeenAndLoadsTheirPictures()
+        public void FindAnotherSkipsTheOpponentsSeenAndLoadsTheirPicturesAndProfiles()
         {
             using (Game game = new Game { Login = "seed-hana" })
             {
                 string shown = Play(game, Game.ToHome, new[] { "tap " + Home + "btn_b_multiplayer", "wait 2", "tap GameUI_BASE/Menus/NW_UI_MULTIPLAYER/center_box/btn_random_opp", "wait 3", "screen" },
-                    Enumerable.Repeat(new[] { "tap GameUI_BASE/Menus/NW_UI_RANDOM_OPPONENT/opponent_box/right_box/btn_another_opp", "wait 3", "screen" }, 7).SelectMany(x => x).ToArray());
+                    Enumerable.Repeat(new[] { "tap GameUI_BASE/Menus/NW_UI_RANDOM_OPPONENT/opponent_box/right_box/btn_another_opp", "wait 3", "screen" }, 7).SelectMany(x => x).ToArray(),
+                    new[] { "tap GameUI_BASE/Menus/NW_UI_RANDOM_OPPONENT/opponent_box/left_box/btn_profile", "wait 3", "screen" });
 
                 string[] names = Regex.Matches(shown, "lbl_opp_name: (.*)").Select(m => m.Groups[1].Value).ToArray();
                 Assert.Equal(8, names.Length);
                 Assert.Equal(4, names.Take(4).Distinct().Count());
                 // Kenji's picture is in the file store.
                 Assert.Contains("FILES GET /profilepics/100000000000000000000002 200", game.ServerLog);
+                string profile = shown.Substring(shown.LastIndexOf("> screen"));
+                Assert.Contains(Social.Profile + "lbl_username: " + names[7], profile);
+                Assert.Contains(Social.Profile + "lbl_user_lvl: " + Regex.Matches(shown, "lbl_opp_lvl: LVL. (.*)").Last().Groups[1].Value, profile);
             }
         }
 
@@ -143,8 +148,10 @@ namespace NinjaWarrior.Tests
             }
         }
 
+        // Kenji's runs wear his Ninja Gi at its top level (5): his ghost is practised from the friend
+        // ranking, then raced from his profile, whose stage builds the ghost's outfit from those parts.
         [Fact]
-        public void AFriendsGhostIsPractisedFromTheFriendRanking()
+        public void AFriendsGhostIsPractisedFromTheFriendRankingAndRacedFromTheirProfile()
         {
             using (Game game = new Game { Login = "seed-hana" })
             {
@@ -159,6 +166,16 @@ namespace NinjaWarrior.Tests
                 Assert.Contains("FILES GET /replays/100000000000000000000002f10000000000000000000002 200", game.ServerLog);
                 Assert.Contains("lbl_best_time: 0:58:000", shown);
                 Assert.Contains("NWADDLEADERBOARDENTRY Hana SUCCESS", game.ServerLog);
+
+                string raced = Play(game, new[]
+                {
+                    Social.Boot, "tap " + Home + "btn_k_friend", "wait 2", "tap " + Social.Friends + "btn_tabs/btn_your_friend", "wait 2",
+                    "tap " + Social.FriendRows + Social.Kenji + "_NW_UI_FRIENDS_BOX", "wait 3", "tap " + Social.Profile + "btn_challenge_practice", "wait 3",
+                    "tap GameUI_BASE/Menus/NW_UI_MAP/tbl_stage_selection/tbl_parent/tbl_moveable_table/NW_UI_STAGE_SELECT_STAGE_01/btn_stage", "wait 3",
+                }, Run);
+
+                Assert.Contains(Result + "center_box/lbl_best_time: 0:58:000", raced);
+                Assert.Contains("mp_youwin_lose/lbl_you_win: YOU WIN", raced);
             }
         }
 
