@@ -52,8 +52,7 @@ public class AssetBundleRetriever : MonoBehaviour
 				{
 					StartCoroutine(DownloadZip(urlPrefix + "/PC.zip"));
 				}
-				
-				if (Application.platform == RuntimePlatform.Android)
+				else if (Application.platform == RuntimePlatform.Android)
 				{
 					StartCoroutine(DownloadZip(urlPrefix + "/Android.zip"));
 				}
@@ -82,6 +81,12 @@ public class AssetBundleRetriever : MonoBehaviour
 	
 		WWW www = new WWW (s3Url);
 		yield return www;
+		if (!string.IsNullOrEmpty(www.error))
+		{
+			Bark.Error("EXTRACTZIP", "LOADFAILED", www.error);
+			StartCoroutine(RequestBundlesList());
+			yield break;
+		}
 		IxnonexDebug.LogUI ("Downloaded zip from: " + s3Url);
 
 		// save the file and then unzip
@@ -292,12 +297,6 @@ public class AssetBundleRetriever : MonoBehaviour
 			}
 		}
 
-		if (dataToDownload.Count > 0)
-		{
-			// Save a local hash of the latest asset bundles for use on next game launch. This way there is only a single round trip for download game requests
-			LocalStorage.Save<AssetBundleHashContainer>("Hashes.data", new AssetBundleHashContainer(dataList.ToArray()));
-		}
-		
 		foreach (NWAssetBundleHashData data in dataToDownload)
 		{
 			while(filesLoading > 3)
@@ -307,6 +306,17 @@ public class AssetBundleRetriever : MonoBehaviour
 			
 			filesLoading++;
 			StartCoroutine(DownloadBundle(data));
+		}
+		
+		while (processingBundles.Count > 0)
+		{
+			yield return Globals.waitForEndOfFrame;
+		}
+		
+		if (dataToDownload.Count > 0)
+		{
+			// Save a local hash of the latest asset bundles for use on next game launch. This way there is only a single round trip for download game requests
+			LocalStorage.Save<AssetBundleHashContainer>("Hashes.data", new AssetBundleHashContainer(dataList.ToArray()));
 		}
 			
 		isDone = true;
