@@ -124,6 +124,12 @@ public class AvatarStreamingLoader : MonoBehaviour
                 // asset loading.
                 request.requestBegan = DateTime.UtcNow;
                 yield return helper.GetWWW();
+                if (!string.IsNullOrEmpty(helper.GetWWW().error) || helper.GetWWW().assetBundle == null)
+                {
+                    request.result = AvatarPieceRequest.Result.eFILE_UNAVAILABLE;
+                    IxnonexDebug.LogWarning("Avatar Request bundle unavailable for part: '" + request.name + "'");
+                    continue;
+                }
                 helper.LoadContents();
                 // stop is checked only in this wait. A cancel during the download takes effect
                 // once the download finishes.
@@ -384,10 +390,10 @@ public class AvatarStreamingLoader : MonoBehaviour
                             }
                             else
                             {
-                                defaultConfig[x] = InventoryManager.Inventory.avatarPartsRef[instID].assetName;
+                                // An id missing from avatarPartsRef leaves the slot at its default.
                             }
                         }
-                        else
+                        else if (InventoryManager.Inventory.avatarPartsRef.ContainsKey(instID) == true)
                         {
                             defaultConfig[x] = InventoryManager.Inventory.avatarPartsRef[instID].assetName;
                         }
