@@ -374,10 +374,10 @@ public class AvatarSystemManager
                         }
                         else
                         {
-                            avatarNames[i] = InventoryManager.Inventory.avatarPartsRef[StatsManager.Player.Data.equippedAvatarItems[i]].assetName;
+                            // An unknown reference id keeps the gender default.
                         }
                     }
-                    else
+                    else if (InventoryManager.Inventory.avatarPartsRef.ContainsKey(StatsManager.Player.Data.equippedAvatarItems[i]))
                     {
                         avatarNames[i] = InventoryManager.Inventory.avatarPartsRef[StatsManager.Player.Data.equippedAvatarItems[i]].assetName;
                     }
