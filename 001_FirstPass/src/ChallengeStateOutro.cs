@@ -66,6 +66,8 @@ public class ChallengeStateOutro : BaseState
         cameraGO.transform.parent = playerLocomotion.transform;
         cameraGO.transform.localPosition = Vector3.zero;
 
+        entryData = null;
+
         // A personal best for this level is loaded when one exists; without one a solo run counts
         // as a win.
         if (playerLocomotion.currLvl != null && LeaderboardManager.Leaderboard.personalLeaderBoard.ContainsKey(playerLocomotion.currLvl.levelID.ToString()))
