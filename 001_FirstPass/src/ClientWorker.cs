@@ -98,13 +98,15 @@ internal static class ClientWorker
         	
             // Attempts to connect to the server.  Will select the next available Server,
             // by IP address, as long as the first one fails.
+            string hostName;
             lock(lockAvailableHosts)
             {
-            	sr = StartClient(
-	                            cc,
-	                            DNS.Get(AvailableHosts[working_server_index])
-	                          );
+            	hostName = AvailableHosts[working_server_index];
             }
+            sr = StartClient(
+                            cc,
+                            DNS.Get(hostName)
+                          );
 
             switch (sr)
             {
