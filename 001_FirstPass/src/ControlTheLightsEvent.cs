@@ -21,8 +21,8 @@ public class ControlTheLightsEvent : MonoBehaviour
 	private ControlTheLight lightMaster;
 	// Use this for initialization
 	void Start () {
-		// This depends on ControlTheLight.Start having run first; OnTriggerEnter takes the
-		// instance again if it is still null.
+		// This depends on ControlTheLight.Start having run first; OnTriggerEnter and the Space
+		// key take the instance again if it is still null.
 		lightMaster = ControlTheLight.LIGHTCONTROLMASTER;
 	}
 	
@@ -44,6 +44,10 @@ public class ControlTheLightsEvent : MonoBehaviour
 		// The Space key fires the new-color change without needing a trigger.
 		if(Input.GetKeyUp(KeyCode.Space))
 		{
+			if(lightMaster==null)
+			{
+				lightMaster = ControlTheLight.LIGHTCONTROLMASTER;
+			}
 			print("Should Start Changing The Lights " + lightMaster.transform.name);
 			
 			switch(whatToChange)
