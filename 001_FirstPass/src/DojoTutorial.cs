@@ -257,10 +257,10 @@ public class DojoTutorial
 			break;
 		case Steps.EnableHomeUI:
 			if (MenuManager.Instance.GetCurrentMenuEnum () == MenusToDisplay.HomeMenu) {
-				// Turns every collider off, then restores normal sprites on all buttons except
+				// Turns every collider back on, then restores normal sprites on all buttons except
 				// those named with "evolve" or "dojo".
 				foreach (Transform child in mainMenuUI.transform) {
-					child.GetComponent<Collider> ().enabled = false;
+					child.GetComponent<Collider> ().enabled = true;
 					if (!child.name.Contains ("evolve") && !child.name.Contains ("dojo")) {
 						foreach (Transform grandchild in child) {
 							if (grandchild.name.Contains ("disabled")) {
