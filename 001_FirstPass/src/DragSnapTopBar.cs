@@ -40,8 +40,8 @@ public class DragSnapTopBar : MonoBehaviour
 
 	public void Update()
 	{
-		// Both flags are cleared every frame, so they only suppress a second handler within the
-		// same frame.
+		// Both flags are cleared every frame, so each only stops its own handler running twice
+		// within the same frame.
 		mousePressed = false;
 		mouseClicked = false;
 		// Accumulates horizontal movement of this transform since the last release; its sign
@@ -89,7 +89,7 @@ public class DragSnapTopBar : MonoBehaviour
 	{
 		if (!mouseClicked)
 		{
-			mousePressed = true;
+			mouseClicked = true;
 			if (!isOver)
 			{
 				if (delta > 0f)
