@@ -251,7 +251,7 @@ public class EnhanceTutorial
 					TutorialManager.Instance.HideTutorialText ();
 					step = Steps.ShowTutorial_3;
 				}
-			} else if (Input.GetMouseButton (0)) {
+			} else if (Input.GetMouseButtonDown (0)) {
 				TutorialManager.Instance.HideTutorialText ();
 				step = Steps.ShowTutorial_3;
 			}
@@ -267,7 +267,7 @@ public class EnhanceTutorial
 					TutorialManager.Instance.HideTutorialText ();
 					step = Steps.ShowTutorial_4;
 				}
-			} else if (Input.GetMouseButton (0)) {
+			} else if (Input.GetMouseButtonDown (0)) {
 				TutorialManager.Instance.HideTutorialText ();
 				step = Steps.ShowTutorial_4;
 			}
@@ -286,7 +286,7 @@ public class EnhanceTutorial
 					TutorialManager.Instance.ProgressTutorial ();
 					step = Steps.EnableEnhanceUI;
 				}
-			} else if (Input.GetMouseButton (0)) {
+			} else if (Input.GetMouseButtonDown (0)) {
 				TutorialManager.Instance.HideTutorialText ();
 				TutorialManager.Instance.ProgressTutorial ();
 				step = Steps.EnableEnhanceUI;
@@ -308,9 +308,9 @@ public class EnhanceTutorial
 			// mainMenuUI belongs to it.
 			if (MenuManager.Instance.GetCurrentMenuEnum () == MenusToDisplay.HomeMenu) {
 				foreach (Transform child in mainMenuUI.transform) {
-					child.GetComponent<Collider> ().enabled = false;
+					child.GetComponent<Collider> ().enabled = true;
 					// Sprites are restored for every button except those named with "evolve" or
-					// "dojo"; all colliders are first set off.
+					// "dojo"; every collider is turned back on.
 					if (!child.name.Contains ("evolve") && !child.name.Contains ("dojo")) {
 						foreach (Transform grandchild in child) {
 							if (grandchild.name.Contains ("disabled")) {
