@@ -303,7 +303,7 @@ public class EvolveTutorial {
 						step = Steps.ShowTutorial_3;
 					}
 				}
-				else if (Input.GetMouseButton(0)) {
+				else if (Input.GetMouseButtonDown(0)) {
 					TutorialManager.Instance.HideTutorialText();
 					step = Steps.ShowTutorial_3;
 				}
@@ -323,7 +323,7 @@ public class EvolveTutorial {
 						step = Steps.ShowTutorial_4;
 					}
 				}
-				else if (Input.GetMouseButton(0)) {
+				else if (Input.GetMouseButtonDown(0)) {
 					TutorialManager.Instance.HideTutorialText();
 					step = Steps.ShowTutorial_4;
 				}
@@ -346,7 +346,7 @@ public class EvolveTutorial {
 						step = Steps.EnableEvolveUI;
 					}
 				}
-				else if (Input.GetMouseButton(0)) {
+				else if (Input.GetMouseButtonDown(0)) {
 					TutorialManager.Instance.HideTutorialText();
 					TutorialManager.Instance.ProgressTutorial();
 					step = Steps.EnableEvolveUI;
@@ -368,7 +368,7 @@ public class EvolveTutorial {
 				if (MenuManager.Instance.GetCurrentMenuEnum() == MenusToDisplay.HomeMenu) {
 					// enable all other buttons
 					foreach (Transform child in mainMenuUI.transform) {
-						child.GetComponent<Collider>().enabled = false;
+						child.GetComponent<Collider>().enabled = true;
 						if (!child.name.Contains("dojo")) {
 							foreach (Transform part in child) {
 								if (part.name.Contains("disabled")) {
