@@ -109,11 +109,11 @@ class FacebookFriendRetriever : MonoBehaviour
         IxnonexDebug.Log("SAVE PROFILE PIC 1");
 
         string url = "me";
-        Facebook.instance.graphRequest(url, CompletionHandler);
-
-        // The flag is reset right before waiting, so that a completion left over from an earlier
+        // The flag is reset before the request, so that a completion left over from an earlier
         // upload does not end the wait.
         GetS3URL.isDone = false;
+        Facebook.instance.graphRequest(url, CompletionHandler);
+
         while (!GetS3URL.isDone)
         {
             yield return Ixnonex.NinjaWarrior.Globals.waitForEndOfFrame;
@@ -245,6 +245,7 @@ class FacebookFriendRetriever : MonoBehaviour
         if (error != null)
         {
             IxnonexDebug.Log("ERROR : " + error);
+            GetS3URL.isDone = true;
         }
         else
         {

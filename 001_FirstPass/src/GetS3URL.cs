@@ -12,7 +12,8 @@ public class GetS3URL : MonoBehaviour
 {
 	public delegate void ReadDelegate(byte[] bytes, object context);
 
-	// Set when a write has ended, whether it succeeded or not; the waiting caller clears it.
+	// Set when a write has ended, whether it succeeded or not, or when the profile lookup before
+	// it fails; the waiting caller clears it.
 	public static bool isDone = false;
 
 	private static GetS3URL instance;
