@@ -84,6 +84,7 @@ namespace FirstPass
 			while (loading)
 			{
 				loading = false;
+				bool basesPending = false;
 				foreach (AvatarBaseLoader loader in baseLoaders.Values)
 				{
 					// Each pass waits for every base download. IsLoading stays true after Load, so
@@ -98,16 +99,26 @@ namespace FirstPass
 						loading = true;
 					}
 
-					loading = !loader.IsDoneLoading();
+					if (!loader.IsDoneLoading())
+					{
+						basesPending = true;
+					}
 				}
+				loading = basesPending;
 			}
 
+			HashSet<AvatarPieceLoader> unloaded = new HashSet<AvatarPieceLoader>();
 			loading = true;
 			while (loading)
 			{
 				loading = false;
+				bool piecesPending = false;
 				foreach (AvatarPieceLoader helper in pieceLoaders)
 				{
+					if (unloaded.Contains(helper))
+					{
+						continue;
+					}
 					// Once a bundle's contents are ready, its piece data is built and cached in
 					// the loader before the bundle is unloaded.
 					yield return helper.GetWWW();
@@ -124,15 +135,18 @@ namespace FirstPass
 					if (!helper.IsContentsLoaded())
 					{
 						loading = true;
+						piecesPending = true;
 					}
 					else
 					{               
 						helper.GetAvatarPieceData();
 						helper.UnloadContents();                
+						unloaded.Add(helper);
 
 						loading = false;
 					}
 				}
+				loading = piecesPending;
 
 				yield return new WaitForEndOfFrame();
 			}
