@@ -65,9 +65,10 @@ public class ForestSixTutorial
 			{
 				case Steps.TrampolineText:
 
-					// This pause does not set tutorialPause, so the check after the switch hides
-					// the hand if isPause reports this pause.
+					// This pause sets tutorialPause, so the check after the switch does not hide
+					// the hand for this pause.
 					TutorialManager.Instance.Pause(true);
+					this.tutorialPause = true;
 
 					TutorialManager.Instance.ShowTutorialText("ID_TUT_START_LEVEL_01");
 
@@ -111,6 +112,7 @@ public class ForestSixTutorial
 				case Steps.Unpause:
 
 					TutorialManager.Instance.Pause(false);
+					this.tutorialPause = false;
 
 					// One area exists, so the first completion reaches 2 and GetOutOfTrigger then
 					// moves to DONE.
