@@ -123,6 +123,9 @@ public class ItemContainerUtility : MonoBehaviour
     /// </summary>
     public void PoolAllSlots()
     {
+        loadRight = null;
+        loadLeft = null;
+
         foreach (var slot in itemSlotsLoaded)
         {
             itemSlotsPool.Add(slot);
