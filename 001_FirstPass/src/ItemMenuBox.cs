@@ -158,9 +158,19 @@ public class ItemMenuBox : MonoBehaviour
 
         invItem = avatarPart;
 
-        // When no cycle is running, the coroutine runs straight through in this call. The lines
-        // below then override its default level "1" and its equipped and locked state.
-        StartCoroutine(FillItemBoxCo(avatar));
+        // When no cycle is running, the coroutine runs straight through in this call. Once
+        // FillItemBoxCo is done, the lines after it override its default level "1" and its
+        // equipped and locked state.
+        StartCoroutine(FillInvAvatarPartCo(avatar, avatarPart));
+    }
+
+    private IEnumerator FillInvAvatarPartCo(NWRefAvatarPartData avatar, NWAvatarPartsData avatarPart)
+    {
+        IEnumerator fill = FillItemBoxCo(avatar);
+        while (fill.MoveNext())
+        {
+            yield return fill.Current;
+        }
 
         itemLevel.text = avatarPart.levelOrCount.ToString();
         SetEquippedBox(InventoryManager.AvatarParts.IsAvatarPartEquipped(avatarPart));
@@ -259,9 +269,9 @@ public class ItemMenuBox : MonoBehaviour
         itemName.text = Localization.instance.Localize(avatarPart.setName);
         FillStars(avatarPart.rarity);
 
-        // refSet[0] is already being shown, so the next piece is index 1. The index wraps around,
-        // so with 3 parts the order is 0, 1, 2, 0, 1 and so on.
-        int i = 1;
+        // refSet[0] is already being shown, so the next piece is index 1, or 0 for a set of one
+        // part. The index wraps around, so with 3 parts the order is 0, 1, 2, 0, 1 and so on.
+        int i = 1 % refSet.Count;
         while (!stopCycling)
         {
             if (Globals.Player.Data.isFemale)
@@ -596,9 +606,10 @@ public class ItemMenuBox : MonoBehaviour
                 waitForSetRescaling = false;
                 yield break;
             }
-            // The shrink stops when the scale is within 1 of unit scale. Lerping toward zero would
-            // otherwise never quite end.
-            while (modelObject != null && Vector3.Distance(modelObject.transform.localScale, Vector3.one) > 1)
+            // The shrink stops when the scale is within 1 of unit scale, or has dropped below it.
+            // Lerping toward zero would otherwise never quite end.
+            while (modelObject != null && Vector3.Distance(modelObject.transform.localScale, Vector3.one) > 1
+                && modelObject.transform.localScale.sqrMagnitude > Vector3.one.sqrMagnitude)
             {
                 if (stopCycling)
                 {
