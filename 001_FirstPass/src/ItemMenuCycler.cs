@@ -166,9 +166,9 @@ public class ItemMenuCycler : MonoBehaviour
 			}
 		}
 
-		// Fewer items than boxes means everything fits at once, so scrolling down is turned off
+		// No more items than boxes means everything fits at once, so scrolling down is turned off
 		// and the unused boxes are hidden.
-		if (boxCount < BOX_MAX)
+		if ((avatarSlot == NWEquipmentSlot.SlotSet ? shopSetList.Count : shopItemsList.Count) <= BOX_MAX)
 		{
 			canCycleDown = false;
 			for(int i = boxCount; i < BOX_MAX; i++)
@@ -207,7 +207,7 @@ public class ItemMenuCycler : MonoBehaviour
 			if (enhanceMaterialList.Contains(inventoryItemList[i] as NWAvatarPartsData))
 				itemBoxes[i].ShowMaterialSelectionFrame(true);
 		}
-		if (boxCount < BOX_MAX)
+		if (inventoryItemList.Count <= BOX_MAX)
 		{
 			canCycleDown = false;
 			for(int i = boxCount; i < BOX_MAX; i++)
@@ -243,7 +243,7 @@ public class ItemMenuCycler : MonoBehaviour
 			itemBoxes[i].FillItemBox(shopItemsList[i] as NWRefBoostData);
 		}
 
-		if (boxCount < BOX_MAX)
+		if (shopItemsList.Count <= BOX_MAX)
 		{
 			canCycleDown = false;
 			for(int i = boxCount; i < BOX_MAX; i++)
@@ -278,7 +278,7 @@ public class ItemMenuCycler : MonoBehaviour
 			itemBoxes[i].gameObject.SetActive(true);
 			itemBoxes[i].FillItemBox(inventoryItemList[i] as NWBoostData);
 		}
-		if (boxCount < BOX_MAX)
+		if (inventoryItemList.Count <= BOX_MAX)
 		{
 			canCycleDown = false;
 			for(int i = boxCount; i < BOX_MAX; i++)
@@ -423,6 +423,10 @@ public class ItemMenuCycler : MonoBehaviour
 			{
 				boxesCycled = boxesToFill = Mathf.Min((inventoryItemList.Count - cycleIndex), cycleTable.columns);
 			}
+			else if (cycleFilter == CyclerMode.Customization)
+			{
+				boxesCycled = boxesToFill = Mathf.Min((InventoryManager.AvatarParts.avatarColorRef.Count - cycleIndex), cycleTable.columns);
+			}
 
 			// Only the recycled bottom row is refilled, and it starts at index BOX_MAX - columns.
 			int endBoxIndex = BOX_MAX - cycleTable.columns + boxesToFill;
@@ -447,6 +451,8 @@ public class ItemMenuCycler : MonoBehaviour
 					if (enhanceMaterialList.Contains(invPart)) {
 						itemBoxes[i].ShowMaterialSelectionFrame(true);
 					}
+				} else if (cycleFilter == CyclerMode.Customization) {
+					itemBoxes[i].FillSkinBox(GetSkinColor(cycleIndex++));
 				} else if (cycleFilter == CyclerMode.InventoryBoosts) {
 					itemBoxes[i].FillItemBox(inventoryItemList[cycleIndex++] as NWBoostData);
 
@@ -456,7 +462,8 @@ public class ItemMenuCycler : MonoBehaviour
 			// If after cycling the last of the items are displayed, lock the cycling since there are no more items to cycle
 			if ((cycleFilter == CyclerMode.ShopAvatar && avatarFilter== NWEquipmentSlot.SlotSet && cycleIndex >= shopSetList.Count) ||
 				((cycleFilter == CyclerMode.ShopAvatar && avatarFilter != NWEquipmentSlot.SlotSet )|| cycleFilter == CyclerMode.ShopBoosts) && cycleIndex >= shopItemsList.Count ||
-				(cycleFilter == CyclerMode.InventoryAvatar || cycleFilter == CyclerMode.InventoryBoosts) && cycleIndex >= inventoryItemList.Count)
+				(cycleFilter == CyclerMode.InventoryAvatar || cycleFilter == CyclerMode.InventoryBoosts) && cycleIndex >= inventoryItemList.Count ||
+				cycleFilter == CyclerMode.Customization && cycleIndex >= InventoryManager.AvatarParts.avatarColorRef.Count)
 			{
 				canCycleDown = false;
 				for(int i = endBoxIndex; i < BOX_MAX; i++)
@@ -469,7 +476,7 @@ public class ItemMenuCycler : MonoBehaviour
 
 	private void CycleBoxesUpwards()
 	{
-		while (itemBoxBottom.transform.position.y <= bottomCyclePosition.position.y)
+		while (cycleIndex > BOX_MAX && itemBoxBottom.transform.position.y <= bottomCyclePosition.position.y)
 		{
 			// Mirror of the downward step: the bottom row moves above box 0 and becomes the top
 			// row.
@@ -521,6 +528,8 @@ public class ItemMenuCycler : MonoBehaviour
 					if (enhanceMaterialList.Contains (invPart)) {
 						itemBoxes [i].ShowMaterialSelectionFrame (true);
 					}
+				} else if (cycleFilter == CyclerMode.Customization) {
+					itemBoxes [i].FillSkinBox (GetSkinColor (dataTracker++));
 				} else if (cycleFilter == CyclerMode.InventoryBoosts) {
 					itemBoxes [i].FillItemBox (inventoryItemList [dataTracker++] as NWBoostData);
 				}
@@ -540,6 +549,13 @@ public class ItemMenuCycler : MonoBehaviour
 	{
 		// SlotNone acts as "any slot".
 		return (avatarFilter == NWEquipmentSlot.SlotNone || avatarFilter == pieceSlot) ? true : false;
+	}
+
+	private NWRefAvatarColor GetSkinColor(int index)
+	{
+		NWRefAvatarColor[] avatarColors = new NWRefAvatarColor[InventoryManager.AvatarParts.avatarColorRef.Count];
+		InventoryManager.AvatarParts.avatarColorRef.Values.CopyTo(avatarColors, 0);
+		return avatarColors[index];
 	}
 
 	private bool BoostFilterApplies(NWRefBoostData boostRef)
@@ -573,7 +589,7 @@ public class ItemMenuCycler : MonoBehaviour
 		// item 4.
 		int boxRow = Mathf.Max (0, ((cycleIndex - 1) / cycleTable.columns - (cycleTable.columns - 1)) * cycleTable.columns);
 		int iStart = cycleIndex - BOX_MAX;
-		if(selectedIndex != -1 && selectedIndex >= iStart && selectedIndex <= cycleIndex)
+		if(selectedIndex != -1 && selectedIndex >= Mathf.Max(iStart, boxRow) && selectedIndex < cycleIndex)
 			itemBoxes[selectedIndex-boxRow].ShowSelectionFrame(false);
 		
 		for (int i = 0; i < BOX_MAX; i++)
