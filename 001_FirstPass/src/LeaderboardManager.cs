@@ -234,13 +234,14 @@ public class LeaderboardManager
     {
         string levelID = lvlID.ToString();
 
-        // A new entry starts with the default course time of 0, so only a time of 0 or below
-        // passes the check that follows.
+        // A new entry starts with Int64.MaxValue as its course time, meaning no recorded time, so
+        // any confirmed time passes the check that follows.
         if (!personalLeaderBoard.ContainsKey(levelID))
         {
             NWLeaderboardDisplayData newLeaderBoardEntry = new NWLeaderboardDisplayData();
             newLeaderBoardEntry.rank = rank;
             newLeaderBoardEntry.leaderboardData = new NWLeaderboardEntryData();
+            newLeaderBoardEntry.leaderboardData.courseTime = Int64.MaxValue;
             personalLeaderBoard.Add(levelID, newLeaderBoardEntry);
         }
 
