@@ -37,7 +37,7 @@ public class LocalArchive
             if (File.Exists(tocName))
             {
                 //Collect TOD
-                toReturn.toc = LocalStorage.Load<Dictionary<string, Entry>>(tocName);
+                toReturn.toc = LocalStorage.Load<Dictionary<string, Entry>>(archiveName + "/archive.jsn");
             }
             else
             {
@@ -116,7 +116,7 @@ public class LocalArchive
         Entry entry = GetEntry(userName);
         if (entry != null)
         {
-            File.Delete(entry.fileSystemName);
+            File.Delete(LocalStorage.GetPath() + name + "/" + entry.fileSystemName);
             toc.Remove(userName);
             //Save TOC
             SaveTOC();
@@ -183,14 +183,9 @@ public class LocalArchive
     private void SaveTOC()
     {
         //Update TOC
-        string tocName = LocalStorage.GetPath() + "/archive.jsn";
+        string tocName = LocalStorage.GetPath() + name + "/archive.jsn";
 
-        if (File.Exists(tocName))
-        {
-            //Collect TOD
-            LocalArchive ap = new LocalArchive();
-            ap.toc = LocalStorage.Load<Dictionary<string, Entry>>(tocName);
-        }
+        File.WriteAllText(tocName, JsonMapper.ToJson(toc));
     }
 
     public void Close()
