@@ -54,6 +54,10 @@ public class LocomotionBalanceLog : LocomotionBase
 	private float idleSpeed;
 		
 	private GameDataBalanceLog balanceGameData;
+	private float authoredSpeedMax;
+	private float authoredSpeedMin;
+	private float authoredSpeed;
+	private float authoredPlayerSpeedMod;
 	
 	private float animSpeedMax = 3.25f;
 	private float balanceSpeedCurrent = 5.0f;
@@ -170,9 +174,12 @@ public class LocomotionBalanceLog : LocomotionBase
 		
 		balanceGameData = balanceObject.GetComponent<GameDataBalanceLog>();
 		
-		// Scales the speeds stored on the obstacle's shared GameDataBalanceLog component in place,
-		// so every entry multiplies them again by DexterityFactor; two crossings with a factor of
-		// 1.2 leave balanceSpeedMax at 1.44 times its authored value.
+		// Scales the speeds stored on the obstacle's shared GameDataBalanceLog component in place;
+		// the authored values are kept here and put back on Exit.
+		authoredSpeedMax = balanceGameData.balanceSpeedMax;
+		authoredSpeedMin = balanceGameData.balanceSpeedMin;
+		authoredSpeed = balanceGameData.balanceSpeed;
+		authoredPlayerSpeedMod = balanceGameData.playerSpeedMod;
 		balanceGameData.balanceSpeedMax *= playerLocomotion.DexterityFactor();
 		balanceGameData.balanceSpeedMin *= playerLocomotion.DexterityFactor();
 		balanceGameData.balanceSpeed *= playerLocomotion.DexterityFactor();
@@ -427,7 +434,7 @@ public class LocomotionBalanceLog : LocomotionBase
 			// balanceFactor maps the current speed onto 0..1 between the min and max speeds, e.g.
 			// min 1, max 5, speed 2 gives 0.25 and the backward lean; it reaches 0 or below at min
 			// and 1 or above at max, which trigger the falls. Equal min and max divide by zero.
-			balanceFactor = (balanceSpeedCurrent - balanceGameData.balanceSpeedMin) / (balanceGameData.balanceSpeedMax - balanceGameData.balanceSpeedMin);
+			balanceFactor = (balanceSpeedCurrent * fromRightMod - balanceGameData.balanceSpeedMin) / (balanceGameData.balanceSpeedMax - balanceGameData.balanceSpeedMin);
 			
 			if(balanceFactor < 0.3f) // BACKWARD
 			{
@@ -594,6 +601,14 @@ public class LocomotionBalanceLog : LocomotionBase
 		fromSide = false;
 		
 		playerLocomotion.SetCameraSpeedFactor(0.0f);
+		
+		if(balanceGameData != null)
+		{
+			balanceGameData.balanceSpeedMax = authoredSpeedMax;
+			balanceGameData.balanceSpeedMin = authoredSpeedMin;
+			balanceGameData.balanceSpeed = authoredSpeed;
+			balanceGameData.playerSpeedMod = authoredPlayerSpeedMod;
+		}
 			
 		touchInput.Clear();
 		
