@@ -160,7 +160,10 @@ public class LocomotionBarSwing : LocomotionBase
         {
             case States.In:
                 {
-                    ReadInput();
+                    if (inTranslationTime < 0.0f)
+                    {
+                        ReadInput();
+                    }
 
                     // Moves toward the attach point until the timer runs out, then either jumps
                     // off or starts swinging.
@@ -257,7 +260,7 @@ public class LocomotionBarSwing : LocomotionBase
         // Unparents from the bar and resets scale and rotation that parenting may have changed.
         playerLocomotion.transform.parent = null;
         playerLocomotion.transform.localScale = new Vector3(2,2,2);
-        playerLocomotion.transform.localRotation = new Quaternion(Quaternion.identity.x, playerLocomotion.transform.rotation.y, Quaternion.identity.z, 0);
+        playerLocomotion.transform.localRotation = Quaternion.Euler(0.0f, playerLocomotion.transform.rotation.eulerAngles.y, 0.0f);
 
         AchievementManager.Instance.OnAchievementAction(NinjaWarriorClassLib.Achievements.AchievementType.BarSwing, 1);
 
