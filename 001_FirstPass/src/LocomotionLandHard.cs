@@ -146,9 +146,8 @@ public class LocomotionLandHard : LocomotionBase
             vfxHardLandInstRing.transform.localScale = new Vector3(scaleXRing, 1.0f, scaleXRing);
         }
 
-        // This waits on clipLandHard only, so when the vault-stop clip plays, Run is requested on
-        // the first Update.
-        if (!playerLocomotion.IsAnimationPlaying(clipLandHard))
+        // This waits on whichever landing clip was played before Run is requested.
+        if (!playerLocomotion.IsAnimationPlaying(clipLandHard) && !playerLocomotion.IsAnimationPlaying(clipVaultHit))
         {
             playerLocomotion.RequestState(LocomotionStates.Run, false);
         }
