@@ -301,7 +301,7 @@ public class LocomotionLedgeGrab : LocomotionBase
 		case States.LedgeRollOver:
 			if( outTranslationTime >= 0.0f  )
 			{
-				playerLocomotion.transform.Translate( outTranslation * outTranslationSpeed * Time.deltaTime );
+				playerLocomotion.transform.Translate( outTranslation * outTranslationSpeed * Time.deltaTime, Space.World );
 				outTranslationTime -= Time.deltaTime;
 			}
 			else
