@@ -92,7 +92,7 @@ public class LocomotionRopeClimb : LocomotionBase
 		
 
 		// Play animations until in swing
-		if (ropeObject == null)
+		if (!canRopeSwing)
 		{
 			ropeHoldPosition = hitPoint.y;
 			hitPoint = playerLocomotion.GetControllerHit().point;
