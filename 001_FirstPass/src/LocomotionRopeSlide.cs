@@ -209,6 +209,11 @@ public class LocomotionRopeSlide : LocomotionBase
 	{
 		touchInput.Clear();
 		((CapsuleCollider)ropeObject.GetComponent<CapsuleCollider>()).enabled = true;
+		if (obstacleCollider != null)
+		{
+			obstacleCollider.enabled = true;
+			obstacleCollider = null;
+		}
 		playerLocomotion.EnableCollision(true);
 		return false;
 	}
