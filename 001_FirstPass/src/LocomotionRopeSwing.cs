@@ -382,11 +382,11 @@ public class LocomotionRopeSwing : LocomotionBase
                 // rope and player rotate together toward level over the swing-out clip.
                 if (playerLocomotion.transform.rotation.eulerAngles.x <= 2 || playerLocomotion.transform.rotation.eulerAngles.x >= 358)
                 {
-                    playerLocomotion.transform.rotation = new Quaternion(Quaternion.identity.x, playerLocomotion.transform.rotation.y, Quaternion.identity.z, 0);
+                    playerLocomotion.transform.rotation = Quaternion.Euler(0, playerLocomotion.transform.eulerAngles.y, 0);
                 }
                 else
                 {
-                    float theta = (Mathf.Tan(swingAngle) * Time.deltaTime * swingOutTime);
+                    float theta = (Mathf.Tan(swingAngle * Mathf.Deg2Rad) * Time.deltaTime * swingOutTime);
                     ropeObject.transform.RotateAround(Vector3.left, -theta);
                     playerLocomotion.transform.RotateAround(Vector3.left, -theta);
                 }
@@ -514,7 +514,7 @@ public class LocomotionRopeSwing : LocomotionBase
         }
 
         playerLocomotion.SetCameraSpeedFactor(0.0f);
-        playerLocomotion.transform.rotation = new Quaternion(Quaternion.identity.x, playerLocomotion.transform.rotation.y, Quaternion.identity.z, 0);
+        playerLocomotion.transform.rotation = Quaternion.Euler(0, playerLocomotion.transform.eulerAngles.y, 0);
 
         // Zeroing targetEnergy here is what makes the next Enter take the fromClimb reset path.
         targetEnergy = 0;
