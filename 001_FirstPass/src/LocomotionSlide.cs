@@ -228,7 +228,7 @@ public class LocomotionSlide : LocomotionBase {
 		
 		// Run keeps its speed only when the exit speed is at least 40% of the run speed; for
 		// example, with a run speed of 10 the exit speed must be 4 or more.
-		if (playerLocomotion.GetVelocity().z >= run.GetSpeedRun()/2.5f) {
+		if (Mathf.Abs(playerLocomotion.GetVelocity().z) >= run.GetSpeedRun()/2.5f) {
 			run.KeepSpeed(true);
 		}
 
