@@ -353,9 +353,9 @@ public class LocomotionVault : LocomotionBase
 			{
 				if (playerLocomotion.transform.position.y >= collider.transform.position.y + collider.bounds.size.y - 0.5f)
 				{
-					if (playerLocomotion.transform.position.z <= collider.transform.position.z)
+					if ((playerLocomotion.transform.position.z - collider.transform.position.z) * vaultFactor <= 0)
 					{
-						if (playerLocomotion.transform.position.z >= collider.transform.position.z - 0.5f * vaultFactor)
+						if (Mathf.Abs(playerLocomotion.transform.position.z - collider.transform.position.z) <= 0.5f * Mathf.Abs(vaultFactor))
 						{
 							if (base.playerLocomotion.RequestState(LocomotionStates.Vault, true, 10))
 							{
