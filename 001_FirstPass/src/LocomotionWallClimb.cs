@@ -458,10 +458,10 @@ public class LocomotionWallClimb : LocomotionBase
     }
 
     public override void Collided(ControllerColliderHit hit) {
-        // Both rope tags switch to RopeSlide. The stored hit is handed to the next state.
+        // Each rope tag switches to its matching rope state. The stored hit is handed to the next state.
         if (hit.collider.gameObject.tag == "GameplayRopeSwing") {
             IxnonexDebug.Log("Hit ROPE SWING! " + hit.collider.gameObject.name);
-            playerLocomotion.RequestState(LocomotionStates.RopeSlide, false);
+            playerLocomotion.RequestState(LocomotionStates.RopeSwing, false);
             playerLocomotion.StoreControllerHit(hit);
         } else if (hit.collider.gameObject.tag == "GameplayRopeSlide") {
             IxnonexDebug.Log("Hit ROPE SLIDE! " + hit.collider.gameObject.name);
