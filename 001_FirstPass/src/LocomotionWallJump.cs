@@ -160,6 +160,7 @@ public class LocomotionWallJump : LocomotionBase
 				   ( (wallDirection == WallDirections.Left && touchInput.Swipe().x < 0) || (wallDirection == WallDirections.Right && touchInput.Swipe().x > 0) || touchInput.swipeCurrent == TouchInput.Swipes.Up) 
 				  )
 				{
+					playerLocomotion.SetMoveDir(Vector3.zero);
 					DoJump();
 					state = States.Out;
 				}
