@@ -60,8 +60,8 @@ public class MapThemeManager : MonoBehaviour
 	/// </summary>
 	public void LockStages(int lockPastIndex)
 	{
-		// This loop has no bound check, so lockPastIndex must not exceed mapNodes.Count.
-		for(int i = 0; i < lockPastIndex; i++)
+		// This loop stops at mapNodes.Count, so a larger lockPastIndex unlocks every node.
+		for(int i = 0; i < lockPastIndex && i < mapNodes.Count; i++)
         {
 			mapNodes[i].LockStage(false);
 		}
