@@ -399,6 +399,7 @@ public class Menu_ChooseBoostInventory : Menu_InventoryBase {
 			// keep track of what index is the boost bottles are at
 			boostBottles[x-1] = boostBottles[x];
 		}
+		boostBottles[selectedBoosts.Count - 1] = null;
 		
 		// Remove info from the boost properties
 		NWBoostData removedBoost = selectedBoosts[index];
@@ -484,17 +485,14 @@ public class Menu_ChooseBoostInventory : Menu_InventoryBase {
 			AchievementManager.Instance.OnAchievementAction(AchievementType.BoostUsed, selectedBoosts.Count);	
 		}
 		
-		// Boosts are popped from the end, so the analytics string lists them in reverse selection
-		// order. The list is empty afterwards.
-		while (selectedBoosts.Count > 0)
+		// Boosts are read from the end, so the analytics string lists them in reverse selection
+		// order. The list is kept until the level starts.
+		for (int i = selectedBoosts.Count - 1; i >= 0; i--)
         {
-            FlurryBinding.logEvent(Globals.Player.Data._id.ToString() + "_Started_Course_with_Boost_" + selectedBoosts[selectedBoosts.Count - 1].refID, false);
-            bark = bark + selectedBoosts[selectedBoosts.Count - 1].refID.ToString() + ",";
-            boostId.Add(selectedBoosts[selectedBoosts.Count - 1]._id);
-            selectedBoosts.RemoveAt(selectedBoosts.Count - 1);
+            FlurryBinding.logEvent(Globals.Player.Data._id.ToString() + "_Started_Course_with_Boost_" + selectedBoosts[i].refID, false);
+            bark = bark + selectedBoosts[i].refID.ToString() + ",";
+            boostId.Add(selectedBoosts[i]._id);
         }
-        // Uses the instance ids, not the ref ids, so the specific owned items are consumed.
-        InventoryManager.BoostItems.UseBoostItems(boostId);
         foreach (ObjectId avatarId in Globals.Player.Data.equippedAvatarItems)
         {
             bark = bark + avatarId.ToString() + ",";
@@ -517,6 +515,8 @@ public class Menu_ChooseBoostInventory : Menu_InventoryBase {
 		} else {
 			Bark.Event(new string[] { "PLAYER", "STARTLEVEL", Globals.mode.ToString(), 
                 Globals.GetCurrentLevel().levelID.ToString(), "NOTRETALIATION", bark });
+            // Uses the instance ids, not the ref ids, so the specific owned items are consumed.
+            InventoryManager.BoostItems.UseBoostItems(boostId);
             if (inventoryFilter == InventoryFilter.AvatarParts)
             {
                 sharedInventoryUI.menuCycler.ResetCycler();
@@ -576,6 +576,11 @@ public class Menu_ChooseBoostInventory : Menu_InventoryBase {
 					// Clears the parameters so that a later GoToGame on this menu does not send a
 					// second retaliation.
 					enterParameters = string.Empty;
+					List<ObjectId> boostId = new List<ObjectId>();
+					for (int i = selectedBoosts.Count - 1; i >= 0; i--) {
+						boostId.Add(selectedBoosts[i]._id);
+					}
+					InventoryManager.BoostItems.UseBoostItems(boostId);
 					
 				    Bark.Event(new string[] { "PLAYER", "STARTLEVEL", Globals.mode.ToString(), 
 						Globals.GetCurrentLevel().levelID.ToString(), "RETALIATION", bark });
@@ -676,9 +681,12 @@ public class Menu_ChooseBoostInventory : Menu_InventoryBase {
         double opponentStats = 0;
         foreach (ObjectId j in Globals.multiplayerOpponent.oppStageData.equippedBoosts)
         {
-            foreach (double val in InventoryManager.Inventory.boostsRef[j].statBoostValue)
+            if (InventoryManager.Inventory.boostsRef.ContainsKey(j))
             {
-                opponentStats += val;
+                foreach (double val in InventoryManager.Inventory.boostsRef[j].statBoostValue)
+                {
+                    opponentStats += val;
+                }
             }
         }
         foreach (NWEquippedAvatarPart avatar in Globals.multiplayerOpponent.oppStageData.equippedParts)
