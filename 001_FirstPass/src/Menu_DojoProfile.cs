@@ -152,7 +152,7 @@ public class Menu_DojoProfile : Menu_Base
         UIUtils.SetUIWidgetRecursively(createDojoTab, false);
 
         //Determing appropriate dynamic tabs
-        if (string.IsNullOrEmpty(opParams) || (Globals.cachedPlayer != null && Globals.cachedPlayer._id == Globals.Player.Data._id))
+        if (string.IsNullOrEmpty(opParams) || (Globals.cachedPlayer != null && Globals.cachedPlayer._id == Globals.Player.Data._id && Globals.cachedPlayer.playerData.dojoID == Globals.Player.Data.dojoID))
         {
             if (Globals.Player.Data.dojoID == ObjectId.Empty)
             {
@@ -231,11 +231,19 @@ public class Menu_DojoProfile : Menu_Base
             }
             else if (param.sender.name == "btn_view_dojo_profile")         //Opens another dojo profile (requires ObjectId in event message)
             {
-                // The id is written into the cached player's dojo id, and Enter("friend") then
-                // loads it through the "other player" path. This changes what Globals.cachedPlayer
-                // reports as that player's dojo.
-                Globals.cachedPlayer.playerData.dojoID = new ObjectId(param.eventMessage);
-                Enter("friend");
+                // When another player is cached, the id is written into that player's dojo id, and
+                // Enter("friend") then loads it through the "other player" path. This changes what
+                // Globals.cachedPlayer reports as that player's dojo. Otherwise the dojo is loaded directly.
+                ObjectId viewDojoID = new ObjectId(param.eventMessage);
+                if (Globals.cachedPlayer != null && Globals.cachedPlayer._id != Globals.Player.Data._id)
+                {
+                    Globals.cachedPlayer.playerData.dojoID = viewDojoID;
+                    Enter("friend");
+                }
+                else
+                {
+                    StartCoroutine(GetDojoCo(viewDojoID));
+                }
             }
         }
         else if (param.eventType == MenuEvents.TextSubmitted)
@@ -331,9 +339,12 @@ public class Menu_DojoProfile : Menu_Base
         {
             yield return Globals.waitForEndOfFrame;
         }
-        // Stored even when null or empty, so the cached player's dojo data always matches the last
-        // lookup.
-        Globals.cachedPlayer.dojoData = DojoManager.Instance.cachedDojo;
+        // Stored even when null or empty, so the cached player's dojo data, when a player is
+        // cached, always matches the last lookup.
+        if (Globals.cachedPlayer != null)
+        {
+            Globals.cachedPlayer.dojoData = DojoManager.Instance.cachedDojo;
+        }
         if (DojoManager.Instance.cachedDojo != null && DojoManager.Instance.cachedDojo._id != ObjectId.Empty)
         {
             
