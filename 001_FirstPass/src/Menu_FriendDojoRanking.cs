@@ -47,6 +47,8 @@ public class Menu_FriendDojoRanking : Menu_Base
 
     GameObject loadingIcon;
 
+    int drawRequestId;
+
     Dictionary<FriendDojoRankingFilter, List<NWLeaderboardDisplayData>> cachedEntries;
     /// <summary>
     /// Initializes the ranking menu
@@ -234,11 +236,15 @@ public class Menu_FriendDojoRanking : Menu_Base
 
         // The tabs and the cleared table update right away, while the rows fill in later from the
         // coroutine.
+        drawRequestId++;
         StartCoroutine(DrawFriendDojoMenuCo());
     }
 
     private IEnumerator DrawFriendDojoMenuCo()
     {
+        int requestId = drawRequestId;
+        FriendDojoRankingFilter requestFilter = menuFilter;
+
         if (loadingIcon.activeSelf)
         {
             UIUtils.SetUIWidgetRecursively(loadingIcon, false);
@@ -273,9 +279,14 @@ public class Menu_FriendDojoRanking : Menu_Base
             }
 
             // The entries are copied into a new list, so later queries that refill the shared
-            // leaderboard list do not change this tab's cache. If two draws for the same filter
-            // overlap, both reach this Add. Dictionary.Add throws on a duplicate key.
-            cachedEntries.Add(menuFilter, new List<NWLeaderboardDisplayData>(
+            // leaderboard list do not change this tab's cache. A draw that was replaced by a newer
+            // one stops here without caching or drawing.
+            if (requestId != drawRequestId)
+            {
+                yield break;
+            }
+
+            cachedEntries.Add(requestFilter, new List<NWLeaderboardDisplayData>(
                 LeaderboardManager.Leaderboard.leaderboardEntries));
         }
 
