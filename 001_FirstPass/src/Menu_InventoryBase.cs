@@ -854,8 +854,8 @@ public class Menu_InventoryBase : Menu_Base
 		
 		foreach(GameObject filterButton in sharedInventoryUI.boostFilters)
 		{
-			filterButton.transform.GetChild(0).GetComponent<UILabel>().color = Color.grey;
-			filterButton.collider.enabled = false;
+			filterButton.transform.GetChild(0).GetComponent<UILabel>().color = Color.white;
+			filterButton.collider.enabled = true;
 		}
 	}
 	
