@@ -248,9 +248,9 @@ public class Menu_Leaderboards : Menu_Base
                 refList = Globals.GetSpecialCompThemeRefs();
             }
 
-            // The move forward is allowed only when the current stage index is below the last
-            // index of the final theme's level list.
-            if (currentThemeLevel.Item1 < refList.Count && currentThemeLevel.Item2 < refList[refList.Count - 1].levels.Count - 1)
+            // The move forward is allowed everywhere except on the last stage of the last theme,
+            // the limit ShowArrows uses.
+            if (currentThemeLevel.Item1 < refList.Count && (currentThemeLevel.Item1 < refList.Count - 1 || currentThemeLevel.Item2 < refList[currentThemeLevel.Item1].levels.Count - 1))
             {
                 // The stage index is checked against Globals.GetCurrentThemeRefs(), which may not
                 // be the same list as refList.
@@ -461,6 +461,8 @@ public class Menu_Leaderboards : Menu_Base
 
     private void DrawLeaderboardEntries()
     {
+        StopCoroutine("DrawLeaderEntriesCo");
+        StopCoroutine("DrawMPLeaderboardsCo");
         ResetLeaderboard();
         noEntriesLabel.text = string.Empty;
         switch (mainFilter)
@@ -757,8 +759,7 @@ public class Menu_Leaderboards : Menu_Base
             }
 
             // Dictionary.Add throws on a duplicate key; the ContainsKey check before the fetch
-            // normally prevents this, but two overlapping draws for the same sub-filter would both
-            // reach this point.
+            // prevents this, as each new draw stops the one before it.
             cachedMultiplayerLeaderboard.Add(mpSubFilter, new List<NWNinjaPointLeaderBoardEntry>());
             cachedMultiplayerLeaderboard[mpSubFilter].AddRange(entriesToDisplay);
         }
