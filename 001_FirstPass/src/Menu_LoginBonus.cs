@@ -119,8 +119,8 @@ public class Menu_LoginBonus : Menu_Base {
 	
     private IEnumerator TweenColorsCo()
     {
-		// countLogin is used directly as an index into the 30 boxes.
-		int curDay = (int)Ixnonex.NinjaWarrior.Globals.Player.Data.countLogin;
+		// countLogin is one-based, so it is shifted to a zero-based index into the 30 boxes.
+		int curDay = Mathf.Clamp((int)Ixnonex.NinjaWarrior.Globals.Player.Data.countLogin - 1, 0, dailyEventButton.Count - 1);
 		
 		// move drgPanel toward day
 		Vector3 newPos = drgPanel.transform.worldToLocalMatrix.MultiplyPoint3x4( dailyEventButton[curDay].transform.position );

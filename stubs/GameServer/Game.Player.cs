@@ -257,7 +257,7 @@ namespace GameServer
                 Account a = Acc(s._id);
                 Check(a.data.dateLastLoginBonus.Date < Now().Date);
                 a.data.dateLastLoginBonus = Now();
-                // The day's reward is that of the calendar box the client lights: box countLogin.
+                // The day's reward is picked by countLogin, the day the client lights (its box countLogin - 1).
                 return Loot(a, refs.loginBonusLoot[(int)(a.data.countLogin % refs.loginBonusLoot.Count)]);
             });
             // The claim names only the item: its owner is whoever holds it.
