@@ -83,7 +83,7 @@ public class Menu_MessageWall : Menu_Base
 		UIUtils.AssignLayerRecursively(transform, 17);
 		messageWallPnl = transform.FindChild("tbl_message_wall").GetComponent<UIPanel>();
 		messageWallCollider = messageWallPnl.GetComponent<BoxCollider>();
-		origColliderSize = messageWallCollider.bounds.size;
+		origColliderSize = messageWallCollider.size;
 		drgSnpScript = messageWallPnl.GetComponent<DragSnap>();
 		Vector2 dimension = UIUtils.GetWidgetAbsoluteDimensions(messageWallPnl.transform);
 		// Width is doubled before building the clip range and snap points below; the panel slides
