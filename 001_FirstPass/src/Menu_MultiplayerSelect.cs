@@ -56,9 +56,9 @@ public class Menu_MultiplayerSelect : Menu_Base
 		{
 			if (param.sender.name == "btn_random_opp")
 			{
-				// The coin check here uses a fixed 150, while the price label shows
-				// Globals.GetRandomOpponentCost().
-				if (Globals.Player.Data.countCoins < 150)
+				// The coin check here uses the same Globals.GetRandomOpponentCost() that the
+				// price label shows.
+				if (Globals.Player.Data.countCoins < Globals.GetRandomOpponentCost())
 				{
 					StartCoroutine(NotEnoughCoinsCo());
 				}
