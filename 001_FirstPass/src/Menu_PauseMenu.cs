@@ -38,8 +38,9 @@ public class Menu_PauseMenu : Menu_Base
 
         // Early tutorial steps, and step 4 on level 3, lock restart, stage select and home: the
         // enabled box sprites are hidden and their EventButtons turned off.
-        if (Globals.Player.Data.tutorialProgress <= 3 ||
-            Globals.Player.Data.tutorialProgress == 4 && Globals.currentLevel == 3)
+        bool tutorialLocked = Globals.Player.Data.tutorialProgress <= 3 ||
+            Globals.Player.Data.tutorialProgress == 4 && Globals.currentLevel == 3;
+        if (tutorialLocked)
         {
             UIUtils.SetUIWidgetRecursively(restartButton.transform.FindChild("spr_whitebox").gameObject, false);
             UIUtils.SetUIWidgetRecursively(stageSelectButton.transform.FindChild("spr_whitebox").gameObject, false);
@@ -54,6 +55,8 @@ public class Menu_PauseMenu : Menu_Base
             UIUtils.SetUIWidgetRecursively(restartButton.transform.FindChild("spr_whitebox_disabled").gameObject, false);
             UIUtils.SetUIWidgetRecursively(stageSelectButton.transform.FindChild("spr_whitebox_disabled").gameObject, false);
             UIUtils.SetUIWidgetRecursively(homeButton.transform.FindChild("spr_whitebox_disabled").gameObject, false);
+            homeButton.GetComponent<EventButton>().enabled = true;
+            restartButton.GetComponent<EventButton>().enabled = true;
         }
 
         // Making sure that we don't show the disabled version of the resume button
@@ -80,11 +83,14 @@ public class Menu_PauseMenu : Menu_Base
         else
         {
             transform.FindChild("pause_menu/btn_go_back_to_home/lbl_go_back_to_home").GetComponent<UILabel>().text = "GO BACK TO HOME";
-            UIUtils.SetUIWidgetRecursively(stageSelectBtnOn, true);
-            UIUtils.SetUIWidgetRecursively(stageSelectBtnOff, false);
-            // Re-enabled here because an earlier online visit turns it off, and the menu object is
-            // reused.
-            stageSelectButton.GetComponent<EventButton>().enabled = true;
+            UIButton restart = transform.FindChild("pause_menu/btn_restart").GetComponent<UIButton>();
+            restart.collider.enabled = true;
+            restart.UpdateColor(true, true);
+            UIUtils.SetUIWidgetRecursively(stageSelectBtnOn, !tutorialLocked);
+            UIUtils.SetUIWidgetRecursively(stageSelectBtnOff, tutorialLocked);
+            // Re-enabled here, unless the tutorial locks it, because an earlier online visit turns
+            // it off, and the menu object is reused.
+            stageSelectButton.GetComponent<EventButton>().enabled = !tutorialLocked;
         }
     }
 
@@ -224,9 +230,12 @@ public class Menu_PauseMenu : Menu_Base
 
         foreach (ObjectId boostRefID in Globals.multiplayerOpponent.oppStageData.equippedBoosts)
         {
-            foreach (double stat in InventoryManager.Inventory.boostsRef[boostRefID].statBoostValue)
+            if (InventoryManager.Inventory.boostsRef.ContainsKey(boostRefID))
             {
-                opponentStatTotal += stat;
+                foreach (double stat in InventoryManager.Inventory.boostsRef[boostRefID].statBoostValue)
+                {
+                    opponentStatTotal += stat;
+                }
             }
         }
 
