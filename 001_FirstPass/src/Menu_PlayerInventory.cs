@@ -250,6 +250,7 @@ public class Menu_PlayerInventory : Menu_InventoryBase
 		if(lastSelectedSkinColor != null)
 		{
 			RevertPlayerAvatarSkin();
+			lastSelectedSkinColor = null;
 		}
 		
 		//revert gender
