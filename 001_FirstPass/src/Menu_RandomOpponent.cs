@@ -381,13 +381,15 @@ public class Menu_RandomOpponent : Menu_Base
 		
 		// Get the opponent bonus
 		double opponentBonus = 0;
-		// Opponent parts whose ref is unknown on this client are skipped. Boost refs are looked up
-		// without a ContainsKey check.
+		// Opponent parts and boosts whose ref is unknown on this client are skipped.
 		foreach(ObjectId powerId in Globals.multiplayerOpponent.oppStageData.equippedBoosts)
 		{
-			foreach(double boostVal in InventoryManager.Inventory.boostsRef[powerId].statBoostValue)
+			if(InventoryManager.Inventory.boostsRef.ContainsKey(powerId))
 			{
-				opponentBonus += boostVal;
+				foreach(double boostVal in InventoryManager.Inventory.boostsRef[powerId].statBoostValue)
+				{
+					opponentBonus += boostVal;
+				}
 			}
 		}
 		foreach(NWEquippedAvatarPart equippedPart in Globals.multiplayerOpponent.oppStageData.equippedParts)
