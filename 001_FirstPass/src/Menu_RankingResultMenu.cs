@@ -276,8 +276,8 @@ public class Menu_RankingResultMenu : Menu_Base
 					NinjaWarriorClassLib.Reply.NWRandomOpponent newOpponent = new NinjaWarriorClassLib.Reply.NWRandomOpponent();
 					
 					// The index is the row position i from FillTableRankings and is looked up in
-					// the manager's current entry list.
-					newOpponent.oppStageData = LeaderboardManager.Leaderboard.leaderboardEntries[arrayPos].leaderboardData;
+					// the rows shown for the current filter.
+					newOpponent.oppStageData = cachedLeaderBoardEntries[currRankFilt][arrayPos].leaderboardData;
 					
 					if (param.sender.name.Contains("practice"))
 					{
@@ -318,7 +318,7 @@ public class Menu_RankingResultMenu : Menu_Base
 					// gives 2.
 					int arrayPos = int.Parse(param.sender.name.Split('_')[1]);
 					
-					string opParams = "opponent" + '|' + LeaderboardManager.Leaderboard.leaderboardEntries[arrayPos].leaderboardData.accountID.ToString();
+					string opParams = "opponent" + '|' + cachedLeaderBoardEntries[currRankFilt][arrayPos].leaderboardData.accountID.ToString();
 					
 					MenuManager.Instance.ShowMenu(MenusToDisplay.PlayerProfile, opParams);
 				}
@@ -551,6 +551,10 @@ public class Menu_RankingResultMenu : Menu_Base
 			UIUtils.SetUIWidgetRecursively(nextBtnEnabled, false);
 			UIUtils.SetUIWidgetRecursively(nextBtnDisabled, true);
 			((EventButton)nextBtn.GetComponent<EventButton>()).enabled = false;
+		}
+		else
+		{
+			((EventButton)nextBtn.GetComponent<EventButton>()).enabled = true;
 		}
 		
 		// Clear old rows at once so stale entries do not show while the new ones load.
