@@ -95,6 +95,9 @@ public class Menu_RewardPopup : Menu_Base {
 				} else {
 					string reward = rewards[0];
 					rewards.Remove(reward);
+					if (this.request != null)
+						request.stop = true;
+					StopAllCoroutines();
 					StartCoroutine(DisplayRewardCo(reward));
 				}
 			}
