@@ -811,6 +811,11 @@ public class Menu_StageResultMenu : Menu_Base {
             MainMenu.menuToReturnTo = MenusToDisplay.BoostAvatarEditor;
             Ixnonex.Shared.StateManager.Instance.Set(Ixnonex.Shared.GameStates.MainMenuLoading);
         }
+        else {
+            // Payment did not go through, so the results screen is brought back.
+            uiShown = true;
+            ShowStageResultMenu();
+        }
     }
 
     public GameObject GetParentUI() {
