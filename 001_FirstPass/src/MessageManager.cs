@@ -239,11 +239,11 @@ public class MessageManager
 		string id = accountID.ToString();
 		if ( boardMessages.ContainsKey( id ) )
 		{
-			// Trimming happens only at exactly 50 cached messages; other counts are left as they
-			// are.
-			if (boardMessages[id].messageList.Count == 50)
+			// The oldest cached messages are trimmed so the wall holds at most 50 after adding.
+			int excess = boardMessages[id].messageList.Count + newMessagesList.messageList.Count - 50;
+			if (excess > 0)
 			{
-				boardMessages[id].messageList.RemoveRange(0, newMessagesList.messageList.Count - 1);
+				boardMessages[id].messageList.RemoveRange(0, Math.Min(excess, boardMessages[id].messageList.Count));
 			}
 		}
 		else
