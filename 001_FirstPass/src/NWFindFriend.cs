@@ -31,14 +31,15 @@ public class NWFindFriend
 			conn.Send("NWFINDFRIEND", friend);
 			Bark.Event(new string[]{"PLAYER", "FINDFRIEND", "OUT", friend.userName});
 		}else{
-			// A rejected search still adds a pending request that is never removed, because
-			// OnReply does not run.
+			// OnReply does not run for a rejected search, so its pending request is removed here.
+			NetworkLoadingScreen.RemovePendingNetworkRequest();
 			replyReceived = true;
 			IxnonexDebug.LogUI("Your search must be at least 3 charcters");
 		}
 	}
 	
 	public void OnReply(ClientConnection conn){
+		NetworkLoadingScreen.RemovePendingNetworkRequest();
 		replyReceived = true;
 		
 		string replyString = conn.RawMessage();
