@@ -60,6 +60,7 @@ public class NWGetRefHashes
     public void OnReply(ClientConnection conn)
     {
         string str = conn.RawMessage();
+        bool parsed = true;
         try
         {
             // A reply that cannot be parsed becomes an empty list, so every later step still runs
@@ -68,8 +69,9 @@ public class NWGetRefHashes
         }
         catch (Exception)
         {
-            // With an empty list nothing is marked for refresh and the saved hashes are
-            // overwritten with nothing, so the next run treats every collection as new.
+            // With an empty list the saved hashes are kept and every saved collection is
+            // marked for refresh.
+            parsed = false;
             response = new NWRefHashDataList(new List<NWRefHashData>());
         }
 
@@ -99,6 +101,10 @@ public class NWGetRefHashes
                 // Add throws on a repeated collection name, so the saved file must hold each
                 // collection once.
                 oldHashes.Add(item.collection, item.crc);
+                if (!parsed)
+                {
+                    refreshValues.Add(item.collection, true);
+                }
             }
 
             
@@ -140,7 +146,10 @@ public class NWGetRefHashes
         // reads as up to date on the next run unless its cache file is gone.
         NWRefHashDataSerializable temp = new NWRefHashDataSerializable();
         temp.data = response.hashValues.ToArray();
-        LocalStorage.Save<NWRefHashDataSerializable>("RefHashes.data", temp);
+        if (parsed)
+        {
+            LocalStorage.Save<NWRefHashDataSerializable>("RefHashes.data", temp);
+        }
 
         Globals.RefHashData = refreshValues;
 
