@@ -120,7 +120,7 @@ public class NWPlayer
 	{
 		if( Data.countCoins + value < 0 )
 		{
-			value = Data.countCoins;
+			value = -Data.countCoins;
 		}
 		
 		Data.countCoins += value;
@@ -140,7 +140,7 @@ public class NWPlayer
 	{
 		if( Data.countGems + value < 0 )
 		{
-			value = Data.countGems;
+			value = -Data.countGems;
 		}
 		
 		Data.countGems      += value;
