@@ -44,9 +44,9 @@ public class PressTimerButton : MonoBehaviour {
 		}
 		else if(shown)
 		{
-			// Sends the release event on the first frame with no new mouse click, or when the
+			// Sends the release event once the mouse button is no longer held, or when the
 			// first touch is cancelled.
-			if(!Input.GetMouseButtonDown(0) || Input.GetTouch(0).phase == TouchPhase.Canceled)
+			if(!Input.GetMouseButton(0) || (Input.touchCount > 0 && Input.GetTouch(0).phase == TouchPhase.Canceled))
 			{
 				shown = false;
 				pressed = false;
