@@ -44,6 +44,7 @@ public class RetryDialog : MonoBehaviour
 
     private string title = string.Empty;
     private string messageTxt = string.Empty;
+    private bool closed = false;
 
     private void Set(string iTitle, string iMessage)
     {
@@ -54,11 +55,27 @@ public class RetryDialog : MonoBehaviour
     void OnEnable()
     {
         EtceteraAndroidManager.alertButtonClickedEvent += alertButtonClicked;
+        EtceteraAndroidManager.alertCancelledEvent += alertCancelled;
     }
 
     void OnDisable()
     {
         EtceteraAndroidManager.alertButtonClickedEvent -= alertButtonClicked;
+        EtceteraAndroidManager.alertCancelledEvent -= alertCancelled;
+    }
+
+    void OnDestroy()
+    {
+        if (!closed)
+        {
+            closed = true;
+            ClosedDialog();
+        }
+    }
+
+    void alertCancelled()
+    {
+        DestroyObject(gameObject);
     }
 
     void Start()
@@ -69,10 +86,11 @@ public class RetryDialog : MonoBehaviour
 
     void alertButtonClicked(string text)
     {
-        // The text must match buttonTitle from Start, or the dialog never closes and the count
-        // never drops.
+        // The text must match buttonTitle from Start, or the dialog stays open until it is
+        // cancelled or destroyed.
         if (text == "Retry") 
         {
+            closed = true;
             ClosedDialog();
             DestroyObject(gameObject);
         }

@@ -30,6 +30,7 @@ public static class EtceteraAndroid
 public class EtceteraAndroidManager : MonoBehaviour
 {
 	public static Action<string> alertButtonClickedEvent;
+	public static Action alertCancelledEvent;
 }
 
 public class EtceteraAndroidEventListener : MonoBehaviour { }
