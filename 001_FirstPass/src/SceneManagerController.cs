@@ -68,6 +68,14 @@ class SceneManagerController: MonoBehaviour
                 AssetBundle bundle = request.assetBundle;
                 IxnonexDebug.Log("Finished loading bundle: " + request.url);
 
+				if (bundle == null)
+				{
+					// Hand the theme back to the shared pending list so the next pass retries it.
+					IxnonexDebug.Log("Theme bundle not loaded: " + request.url + " " + request.error);
+					SceneManager.Instance.GetPendingThemeRequests().Add(theme);
+					continue;
+				}
+
 				SceneManager.Instance.GetThemeBundles().Add(theme, bundle);
             }
 
@@ -91,6 +99,14 @@ class SceneManagerController: MonoBehaviour
                 yield return request;
                 AssetBundle bundle = request.assetBundle;
                 IxnonexDebug.Log("Finished loading bundle: " + request.url);
+
+				if (bundle == null)
+				{
+					// Hand the level back to the shared pending list so the next pass retries it.
+					IxnonexDebug.Log("Level bundle not loaded: " + request.url + " " + request.error);
+					SceneManager.Instance.GetPendingLevelRequests().Add(levelName);
+					continue;
+				}
 
                 SceneManager.Instance.GetLevelBundles().Add(levelName, bundle);
             }
