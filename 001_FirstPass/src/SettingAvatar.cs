@@ -270,8 +270,8 @@ public class SettingAvatar
             case Steps.EnableHomeUI:
                 foreach (Transform child in mainMenuUI.transform)
                 {
-                    // Colliders on all home buttons stay off, even ones shown in their normal
-                    // look. Only the top bar, message button and panel dragging are unlocked here.
+                    // Colliders start off. Buttons given back their normal look below get their
+                    // collider back; greyed buttons stay unclickable.
                     child.GetComponent<Collider>().enabled = false;
                     // Buttons whose names match these words stay visibly greyed. All others get
                     // their normal look back.
@@ -280,6 +280,7 @@ public class SettingAvatar
                         !child.name.Contains("dojo") &&
                         !child.name.Contains("multiplayer"))
                     {
+                        child.GetComponent<Collider>().enabled = true;
                         foreach (Transform subChild in child)
                         {
                             if (subChild.name.Contains("disabled"))
