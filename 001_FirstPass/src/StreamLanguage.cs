@@ -26,7 +26,7 @@ public class StreamLanguage : MonoBehaviour
 		{
 			path = Application.dataPath + "/Resources/Language/";
 		}
-		if(Application.platform == RuntimePlatform.Android)
+		else if(Application.platform == RuntimePlatform.Android)
 		{
 			path = "jar:file://" + Application.dataPath + "!/Resources/Language/";
 		}
