@@ -75,7 +75,7 @@ public class TopBar : MonoBehaviour
 
         if (Globals.Player != null)
         {
-            // These subscriptions have no removal, since OnDestroy is empty.
+            // These subscriptions are removed again in OnDestroy.
             Globals.Player.XpChange += new NWPlayer.PlayerDataHandlerU(SetCurExp);
             Globals.Player.LevelChange += new NWPlayer.PlayerDataHandlerLevel(SetCurrentLevel);
             Globals.Player.GemChange += new NWPlayer.PlayerDataHandler(SetCurrentGems);
@@ -156,6 +156,14 @@ public class TopBar : MonoBehaviour
 
     private void OnDestroy()
     {
+        if (Globals.Player != null)
+        {
+            Globals.Player.XpChange -= new NWPlayer.PlayerDataHandlerU(SetCurExp);
+            Globals.Player.LevelChange -= new NWPlayer.PlayerDataHandlerLevel(SetCurrentLevel);
+            Globals.Player.GemChange -= new NWPlayer.PlayerDataHandler(SetCurrentGems);
+            Globals.Player.CoinChange -= new NWPlayer.PlayerDataHandler(SetCurrentCoins);
+            Globals.Player.NinjaPointChange -= new NWPlayer.PlayerDataHandler(SetCurNinjaPoints);
+        }
 	}
 
     private IEnumerator SetShieldCo()
