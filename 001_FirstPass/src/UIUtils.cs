@@ -256,9 +256,8 @@ public static class UIUtils
 	//Gets the center of the screen
 	public static Vector3 GetScreenCenter()
 	{
-		// The null check is on UIMainCamera while CurrentUICamera is read, so CurrentUICamera has
-		// to be set before this is called.
-		if(UIMainCamera != null)
+		// The null check is on CurrentUICamera, which is the camera read here.
+		if(CurrentUICamera != null)
 		{
 			return CurrentUICamera.transform.position;		
 		}
@@ -509,17 +508,17 @@ public static class UIUtils
 		// A max of zero means no limit on that axis.
 		if(maxX != 0.0f && dimensions.x > maxX)
 		{
-			// This reduces to maxX, so the scale is set to the limit in units, not to a ratio of
-			// the current scale.
-			transformedScale.x = dimensions.x*(maxX/dimensions.x);
-			transformedScale.y = dimensions.y*(transformedScale.x/dimensions.x);
+			// Both axes are scaled by the same ratio of the current scale to keep the aspect.
+			transformedScale.x = label.transform.localScale.x * (maxX/dimensions.x);
+			transformedScale.y = label.transform.localScale.y * (maxX/dimensions.x);
 			label.transform.localScale = transformedScale;
 		}
+		dimensions = GetLabelDimensions(label);
 		
 		if(maxY != 0.0f && dimensions.y > maxY)
 		{
-			transformedScale.y = dimensions.y*(maxY/dimensions.y);
-			transformedScale.x = dimensions.x*(transformedScale.y/dimensions.y);
+			transformedScale.y = label.transform.localScale.y * (maxY/dimensions.y);
+			transformedScale.x = label.transform.localScale.x * (maxY/dimensions.y);
 			label.transform.localScale = transformedScale;
 		}
 	}
