@@ -26,6 +26,11 @@ public class XpBar : MonoBehaviour {
 		sprite.fillAmount = Globals.Player.Data.countXP / 100.0f;
 	}
 	
+	void OnDestroy () {
+		if (Globals.Player != null)
+			Globals.Player.XpChange -= XpBarChange;
+	}
+	
 	// Update is called once per frame
 	void Update () {
 	
