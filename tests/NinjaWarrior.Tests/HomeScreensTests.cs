@@ -4,7 +4,7 @@ using Xunit;
 
 namespace NinjaWarrior.Tests
 {
-    // Issue 16: the information screens of the home menu, as the seeded player Hana.
+    // The information screens of the home menu, as the seeded player Hana.
     public class HomeScreensTests
     {
         const string Box = "GameUI_BASE/Menus/NW_UI_LOGIN_BONUS/center_box/scrn_login_bonus_screen/tbl_calendar_boxes/NW_UI_LOGIN_BONUS_BOX_";

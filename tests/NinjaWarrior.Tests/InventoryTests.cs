@@ -4,7 +4,7 @@ using Xunit;
 
 namespace NinjaWarrior.Tests
 {
-    // Issue 18: inventory, shop, enhance, evolve and the chance draws, as the seeded player Hana
+    // Inventory, shop, enhance, evolve and the chance draws, as the seeded player Hana
     // (5,200 coins; 120 gems, 130 after the day's login bonus).
     public class InventoryTests
     {

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace NinjaWarrior.Tests
 {
-    // Gifts to a friend (issue 17) and buying a set (issue 18), as the seeded players do them from their menus.
+    // Gifts to a friend and buying a set, as the seeded players do them from their menus.
     internal static class Leftover
     {
         public const string Inv = "GameUI_BASE/Menus/NW_UI_ITEM_INVENTORY/";

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace NinjaWarrior.Tests
 {
-    // Issue 24: the money shop, and what is bought in the shop, as the seeded player Hana (5,200 coins; 130 gems after the day's login bonus).
+    // The money shop, and what is bought in the shop, as the seeded player Hana (5,200 coins; 130 gems after the day's login bonus).
     public class ShopTests
     {
         const string Home = "GameUI_BASE/Menus/NW_UI_HOME/tbl_mainmenutable/tbl_draggable_panel/";
