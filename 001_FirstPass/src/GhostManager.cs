@@ -141,7 +141,7 @@ public class GhostManager : MonoBehaviour
 	/// than one clip; calls must pair with HideGhost or the offsets pile up.
 	/// </summary>
 	public void ShowGhost() {
-		GhostLocomotion locoScript = ((GhostLocomotion)ghostObject.transform.parent.GetComponent<GhostLocomotion>());
+		GhostLocomotion locoScript = ghostObject.transform.parent.GetComponent<GhostLocomotion>();
 		/* Force the animation to playback when enabled */
         if (locoScript.transform.GetComponentInChildren<Animation>().GetClipCount() > 1)
         {
@@ -151,7 +151,7 @@ public class GhostManager : MonoBehaviour
 	}
 
 	public void HideGhost() {
-		GhostLocomotion locoScript = ((GhostLocomotion)ghostObject.transform.parent.GetComponent<GhostLocomotion>());
+		GhostLocomotion locoScript = ghostObject.transform.parent.GetComponent<GhostLocomotion>();
 		locoScript.enabled = false;
 		ghostObject.transform.parent.position += new Vector3(100f, 0f, 0f);
 	}

@@ -106,7 +106,7 @@ public class LocomotionRopeSlide : LocomotionBase
 		playerLocomotion.PlayAnimationClip(clipRopeIn);
 		playerLocomotion.PlayAnimationClipQueued(clipRopeSlide, QueueMode.CompleteOthers);
 
-		((CapsuleCollider)ropeObject.GetComponent<CapsuleCollider>()).enabled = false;
+		ropeObject.GetComponent<CapsuleCollider>().enabled = false;
 		playerLocomotion.EnableCollision(false);
 
 		playerLocomotion.SetMoveDir(Vector3.zero);
@@ -208,7 +208,7 @@ public class LocomotionRopeSlide : LocomotionBase
 	public override bool Exit()
 	{
 		touchInput.Clear();
-		((CapsuleCollider)ropeObject.GetComponent<CapsuleCollider>()).enabled = true;
+		ropeObject.GetComponent<CapsuleCollider>().enabled = true;
 		if (obstacleCollider != null)
 		{
 			obstacleCollider.enabled = true;

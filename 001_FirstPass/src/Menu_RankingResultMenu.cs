@@ -550,11 +550,11 @@ public class Menu_RankingResultMenu : Menu_Base
 		{
 			UIUtils.SetUIWidgetRecursively(nextBtnEnabled, false);
 			UIUtils.SetUIWidgetRecursively(nextBtnDisabled, true);
-			((EventButton)nextBtn.GetComponent<EventButton>()).enabled = false;
+			nextBtn.GetComponent<EventButton>().enabled = false;
 		}
 		else
 		{
-			((EventButton)nextBtn.GetComponent<EventButton>()).enabled = true;
+			nextBtn.GetComponent<EventButton>().enabled = true;
 		}
 		
 		// Clear old rows at once so stale entries do not show while the new ones load.
