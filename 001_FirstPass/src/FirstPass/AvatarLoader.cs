@@ -84,7 +84,6 @@ namespace FirstPass
 			while (loading)
 			{
 				loading = false;
-				bool basesPending = false;
 				foreach (AvatarBaseLoader loader in baseLoaders.Values)
 				{
 					// Each pass waits for every base download. IsLoading stays true after Load, so
@@ -94,17 +93,12 @@ namespace FirstPass
 					{
 						loader.Load();
 					}
-					else
-					{
-						loading = true;
-					}
 
 					if (!loader.IsDoneLoading())
 					{
-						basesPending = true;
+						loading = true;
 					}
 				}
-				loading = basesPending;
 			}
 
 			HashSet<AvatarPieceLoader> unloaded = new HashSet<AvatarPieceLoader>();
@@ -112,7 +106,6 @@ namespace FirstPass
 			while (loading)
 			{
 				loading = false;
-				bool piecesPending = false;
 				foreach (AvatarPieceLoader helper in pieceLoaders)
 				{
 					if (unloaded.Contains(helper))
@@ -127,26 +120,18 @@ namespace FirstPass
 					{
 						helper.LoadContents();
 					}
-					else
-					{
-						loading = true;
-					}
 
 					if (!helper.IsContentsLoaded())
 					{
 						loading = true;
-						piecesPending = true;
 					}
 					else
 					{               
 						helper.GetAvatarPieceData();
 						helper.UnloadContents();                
 						unloaded.Add(helper);
-
-						loading = false;
 					}
 				}
-				loading = piecesPending;
 
 				yield return new WaitForEndOfFrame();
 			}
