@@ -311,10 +311,7 @@ public class ItemMenuCycler : MonoBehaviour
 
 		cycleIndex = boxCount;
 
-		// The copy follows the dictionary's enumeration order, which sets the order of the skin
-		// boxes.
-		NWRefAvatarColor[] avatarColors = new NWRefAvatarColor[InventoryManager.AvatarParts.avatarColorRef.Count];
-		InventoryManager.AvatarParts.avatarColorRef.Values.CopyTo(avatarColors, 0);
+		NWRefAvatarColor[] avatarColors = SkinColors();
 		for (int i = 0; i < boxCount; i++)
 		{
 			itemBoxes[i].gameObject.SetActive(true);
@@ -452,7 +449,7 @@ public class ItemMenuCycler : MonoBehaviour
 						itemBoxes[i].ShowMaterialSelectionFrame(true);
 					}
 				} else if (cycleFilter == CyclerMode.Customization) {
-					itemBoxes[i].FillSkinBox(GetSkinColor(cycleIndex++));
+					itemBoxes[i].FillSkinBox(SkinColors()[cycleIndex++]);
 				} else if (cycleFilter == CyclerMode.InventoryBoosts) {
 					itemBoxes[i].FillItemBox(inventoryItemList[cycleIndex++] as NWBoostData);
 
@@ -529,7 +526,7 @@ public class ItemMenuCycler : MonoBehaviour
 						itemBoxes [i].ShowMaterialSelectionFrame (true);
 					}
 				} else if (cycleFilter == CyclerMode.Customization) {
-					itemBoxes [i].FillSkinBox (GetSkinColor (dataTracker++));
+					itemBoxes [i].FillSkinBox (SkinColors() [dataTracker++]);
 				} else if (cycleFilter == CyclerMode.InventoryBoosts) {
 					itemBoxes [i].FillItemBox (inventoryItemList [dataTracker++] as NWBoostData);
 				}
@@ -551,11 +548,13 @@ public class ItemMenuCycler : MonoBehaviour
 		return (avatarFilter == NWEquipmentSlot.SlotNone || avatarFilter == pieceSlot) ? true : false;
 	}
 
-	private NWRefAvatarColor GetSkinColor(int index)
+	private NWRefAvatarColor[] SkinColors()
 	{
+		// The copy follows the dictionary's enumeration order, which sets the order of the skin
+		// boxes.
 		NWRefAvatarColor[] avatarColors = new NWRefAvatarColor[InventoryManager.AvatarParts.avatarColorRef.Count];
 		InventoryManager.AvatarParts.avatarColorRef.Values.CopyTo(avatarColors, 0);
-		return avatarColors[index];
+		return avatarColors;
 	}
 
 	private bool BoostFilterApplies(NWRefBoostData boostRef)
