@@ -511,7 +511,7 @@ public class Menu_ChooseBoostInventory : Menu_InventoryBase {
 		// the form "battle|boardKey|messageId". The request is sent before the level loads.
 		// Otherwise the level starts at once.
 		if (!string.IsNullOrEmpty(enterParameters) && !enterParameters.Equals("back")) {
-			StartCoroutine(RetaliateResponseCo(bark));
+			StartCoroutine(RetaliateResponseCo(bark, boostId));
 		} else {
 			Bark.Event(new string[] { "PLAYER", "STARTLEVEL", Globals.mode.ToString(), 
                 Globals.GetCurrentLevel().levelID.ToString(), "NOTRETALIATION", bark });
@@ -527,7 +527,7 @@ public class Menu_ChooseBoostInventory : Menu_InventoryBase {
 		}
     }
 	
-    private IEnumerator RetaliateResponseCo(string bark)
+    private IEnumerator RetaliateResponseCo(string bark, List<ObjectId> boostId)
     {
         bool progress = true;
         // A shield is up while dateShieldOver is still in the future. The player must confirm
@@ -576,10 +576,6 @@ public class Menu_ChooseBoostInventory : Menu_InventoryBase {
 					// Clears the parameters so that a later GoToGame on this menu does not send a
 					// second retaliation.
 					enterParameters = string.Empty;
-					List<ObjectId> boostId = new List<ObjectId>();
-					for (int i = selectedBoosts.Count - 1; i >= 0; i--) {
-						boostId.Add(selectedBoosts[i]._id);
-					}
 					InventoryManager.BoostItems.UseBoostItems(boostId);
 					
 				    Bark.Event(new string[] { "PLAYER", "STARTLEVEL", Globals.mode.ToString(), 
