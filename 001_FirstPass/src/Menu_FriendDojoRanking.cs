@@ -243,7 +243,6 @@ public class Menu_FriendDojoRanking : Menu_Base
     private IEnumerator DrawFriendDojoMenuCo()
     {
         int requestId = drawRequestId;
-        FriendDojoRankingFilter requestFilter = menuFilter;
 
         if (loadingIcon.activeSelf)
         {
@@ -280,13 +279,14 @@ public class Menu_FriendDojoRanking : Menu_Base
 
             // The entries are copied into a new list, so later queries that refill the shared
             // leaderboard list do not change this tab's cache. A draw that was replaced by a newer
-            // one stops here without caching or drawing.
+            // one stops here without caching or drawing; every filter change starts a new draw, so
+            // a draw still current is keyed by menuFilter.
             if (requestId != drawRequestId)
             {
                 yield break;
             }
 
-            cachedEntries.Add(requestFilter, new List<NWLeaderboardDisplayData>(
+            cachedEntries.Add(menuFilter, new List<NWLeaderboardDisplayData>(
                 LeaderboardManager.Leaderboard.leaderboardEntries));
         }
 
