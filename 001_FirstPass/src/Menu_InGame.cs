@@ -18,7 +18,6 @@ public class Menu_InGame : Menu_Base
 	GameObject multiplayerTime;
 	GameObject pauseButton;
 	bool pausing = false;
-	bool resuming = false;
 	
 	public Menu_InGame()
 	{
@@ -85,7 +84,7 @@ public class Menu_InGame : Menu_Base
 		{
 			// A zero reading, other than on the return from the pause menu, is taken to mean a
 			// fresh course; after a pause the running time is kept and the handler is not added again.
-			if (!resuming && Globals.CourseTimer.GetCurrentTimeInSeconds() == 0.0f)
+			if (!pausing && Globals.CourseTimer.GetCurrentTimeInSeconds() == 0.0f)
 			{
 				float courseTime = (float)Globals.GetCurrentLevel().targetTimes[0] / 10000000;
 				Globals.CourseTimer.Init(Timer.TimerType.CountDown, courseTime);
@@ -96,7 +95,7 @@ public class Menu_InGame : Menu_Base
 			UIUtils.SetUIWidgetRecursively(multiplayerTime, false);
 			UIUtils.SetUIWidgetRecursively(Globals.PlayerTimer.gameObject, false);
 		}
-		resuming = false;
+		pausing = false;
 	}
 
 	public override void Update()
@@ -116,7 +115,6 @@ public class Menu_InGame : Menu_Base
 	public override void Exit()
 	{
 		// Pausing keeps the opponent timer alive for the return from the pause menu.
-		resuming = pausing;
 		if (!pausing)
 		{
 			if (Globals.OpponentTimer != null)
@@ -125,7 +123,6 @@ public class Menu_InGame : Menu_Base
 			}
 			Globals.OpponentTimer = null;
 		}
-		pausing = false;
 		UIUtils.SetUIWidgetRecursively(gameObject, false);
 	}
 	
