@@ -231,11 +231,12 @@ public class Menu_DojoProfile : Menu_Base
             }
             else if (param.sender.name == "btn_view_dojo_profile")         //Opens another dojo profile (requires ObjectId in event message)
             {
-                // When another player is cached, the id is written into that player's dojo id, and
-                // Enter("friend") then loads it through the "other player" path. This changes what
+                // When a player is cached, the id is written into that player's dojo id, and
+                // Enter("friend") then loads it through the "other player" path (for the player
+                // themselves too, as the dojo id no longer matches their own). This changes what
                 // Globals.cachedPlayer reports as that player's dojo. Otherwise the dojo is loaded directly.
                 ObjectId viewDojoID = new ObjectId(param.eventMessage);
-                if (Globals.cachedPlayer != null && Globals.cachedPlayer._id != Globals.Player.Data._id)
+                if (Globals.cachedPlayer != null)
                 {
                     Globals.cachedPlayer.playerData.dojoID = viewDojoID;
                     Enter("friend");
