@@ -70,6 +70,11 @@ public class AssetBundleRetriever : MonoBehaviour
 				StartCoroutine(RequestBundlesList());
 			}	
 		}
+		else
+		{
+			// Without the server's hashes nothing is downloaded, and the bundles on disk are used.
+			isDone = true;
+		}
 	}
 	
 	

@@ -744,6 +744,9 @@ public class Avatar
 			// we need to perform a special lookup to get eyes and mouth items
 			if (equippedItems[i] != MongoDB.Bson.ObjectId.Empty && (i == (int)NWEquipmentSlot.SlotEyes || i == (int)NWEquipmentSlot.SlotMouth))
 			{
+				// An id not in the reference table leaves the slot empty, as in SetSlotPieceFromEquip.
+				if (!InventoryManager.Inventory.avatarPartsRef.ContainsKey(equippedItems[i]))
+					continue;
                 if (isAvatarFemale)
 					configurationAssetNames[i] = InventoryManager.Inventory.avatarPartsRef[equippedItems[i]].assetNameFemale;
                 else
@@ -1031,7 +1034,7 @@ public class Avatar
 	{
         // Parts flagged with the default skin colour, and any part built during a screenshot
         // export, keep their textures untouched.
-        if (part.defaultSkinColor == false && TakeScreenshot.exportingScreenshot == false)
+        if (part.defaultSkinColor == false && TakeScreenshot.exportingScreenshot == false && !(part.toTint && rend.GetType() == typeof(UnityEngine.SkinnedMeshRenderer)))
         {
             //------------------ tint other body parts &&  head
 
@@ -1075,9 +1078,8 @@ public class Avatar
         }
         if (part.defaultSkinColor == false && TakeScreenshot.exportingScreenshot == false)
         {	//------ for body only ----------------------------
-            // This second pass is for skinned parts flagged toTint. A texture already tinted by
-            // the body pass above is a cache hit here, so the face shader is only used for
-            // textures the body pass did not reach.
+            // This second pass is for skinned parts flagged toTint, which the body pass above
+            // leaves to it, so their textures get the face shader and its mask.
             if (rend.GetType() == typeof(UnityEngine.SkinnedMeshRenderer))
             {
                 // head color
@@ -1139,9 +1141,9 @@ public class Avatar
             // Restore all of the instantiated avatar's renderers
             // (There is no reason to reset updated pieces,
             // since we match both meshes and textures to the avatar colour)
-            if (part != null && part.avatarPiece != null)
+            if (part != null && avatarPieceObjects[(int)part.slot] != null)
             {
-                Renderer[] rendLocal = ((GameObject)part.avatarPiece).GetComponentsInChildren<Renderer>();
+                Renderer[] rendLocal = avatarPieceObjects[(int)part.slot].GetComponentsInChildren<Renderer>();
                 foreach (Renderer r in rendLocal)
                 {
                     foreach (Material m in r.materials)

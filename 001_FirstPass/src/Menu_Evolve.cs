@@ -193,7 +193,7 @@ public class Menu_Evolve : Menu_InventoryBase
         sharedInventoryUI.bigButtonLblMid.enabled = true;
         sharedInventoryUI.bigButtonLblBottom.enabled = false;
         sharedInventoryUI.bigButtonLblMid.text = Localization.instance.Localize("ID_MAX_REACHED");
-        // The collider stays off after this, and nothing in this class turns it back on.
+        // The collider stays off until ShowBigRedEvolveButton turns the whole button back on.
         sharedInventoryUI.bigButton.collider.enabled = false;
         UIUtils.SetUIWidgetRecursively(sharedInventoryUI.buttonBackground, true);
     }
@@ -310,8 +310,11 @@ public class Menu_Evolve : Menu_InventoryBase
                 {
                     yield return Globals.waitForEndOfFrame;
                 }
-                // The menu is unlocked as soon as a reply arrives, whatever its error code is.
-                UnlockMenu();
+                // Only a successful skip unlocks the menu; otherwise the part stays locked.
+                if (evolveSkipObj.reply.errorCode == ErrorCode.SUCCESS)
+                {
+                    UnlockMenu();
+                }
             }
         }
         yield return Globals.waitForEndOfFrame;
@@ -410,8 +413,16 @@ public class Menu_Evolve : Menu_InventoryBase
             sharedInventoryUI.menuCycler.OnAvatarPartEvolved(lastSelectedItem as NWAvatarPartsData);
             sharedInventoryUI.evolveItemBox.Purge();
             sharedInventoryUI.evolveItemBox.FillItemBox(lastSelectedItem as NWAvatarPartsData);
-            // After an evolve finishes, the part is shown as maxed.
-            ShowBigRedMaxReachedButton();
+            // After an evolve finishes, the evolved part shows its own next step, or max reached.
+            lastSelectAvatarRef = InventoryManager.Inventory.avatarPartsRef[(lastSelectedItem as NWAvatarPartsData).refID];
+            if (lastSelectAvatarRef.evolveID != ObjectId.Empty)
+            {
+                ShowBigRedEvolveButton(lastSelectedItem as NWAvatarPartsData);
+            }
+            else
+            {
+                ShowBigRedMaxReachedButton();
+            }
         }
         (MenuManager.Instance.GetMenu(MenusToDisplay.HomeMenu) as Menu_HomeMenu).ClearEvolvedItem();
     }

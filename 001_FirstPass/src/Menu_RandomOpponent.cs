@@ -504,6 +504,7 @@ public class Menu_RandomOpponent : Menu_Base
 		Globals.multiplayerOpponent = getRandOpp.opponent;
 		
 		// Get the opponents profile pic
+		tempProfilePic = new Texture2D(64, 64);
 		StartCoroutine(FriendManager.Instance.LoadProfilePic(DevOrAlive.GetProfilePicURL() + 
 				getRandOpp.opponent._id, tempProfilePic, string.Empty, false));
 		

@@ -713,7 +713,8 @@ public class PlayerLocomotion : MonoBehaviour
                     Globals.stageBestTime = Globals.PlayerTimer.GetTimeInFloat();
 
                     // midori
-                    GhostManager.Instance.SetAsFastest(Globals.Player.Data._id, currLvl.levelID);
+                    if (currLvl != null)
+                        GhostManager.Instance.SetAsFastest(Globals.Player.Data._id, currLvl.levelID);
                 }
 
                 showResults = true;
@@ -912,7 +913,8 @@ public class PlayerLocomotion : MonoBehaviour
                         Globals.stageBestTime = Globals.PlayerTimer.GetTimeInFloat();
 
                         // midori
-                        GhostManager.Instance.SetAsFastest(Globals.Player.Data._id, currLvl.levelID);
+                        if (currLvl != null)
+                            GhostManager.Instance.SetAsFastest(Globals.Player.Data._id, currLvl.levelID);
                     }
                     showResults = true;
 

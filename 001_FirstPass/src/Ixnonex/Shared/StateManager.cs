@@ -177,9 +177,9 @@ namespace Ixnonex.Shared
 			Globals.currentLevel--;
 			if(Globals.currentLevel < 0 && Globals.currentThemeIndex > 0)
 			{
-				// Uses the level count of the current theme before decrementing the theme index.
-				Globals.currentLevel = Globals.GetCurrentThemeRefs()[Globals.currentThemeIndex].levels.Count-1;
+				// The theme index is decremented first, so the level count is the previous theme's.
 				Globals.currentThemeIndex--;
+				Globals.currentLevel = Globals.GetCurrentThemeRefs()[Globals.currentThemeIndex].levels.Count-1;
 			}
 			else if(Globals.currentLevel < 0 && Globals.currentThemeIndex == 0)
 			{
